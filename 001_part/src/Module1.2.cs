@@ -1,0 +1,1282 @@
+using System;
+using Mcd;
+using Mpl.Run;
+
+internal partial class Module1
+{
+    /// <summary>
+    /// Walks a nested matrix column by column, mapping scalars through dk and column vectors
+    /// through dl. Cells of any other kind raise an error.
+    /// </summary>
+    internal static MatVal dm(MatVal x)
+    {
+        int i;
+        int j;
+        MatVal ret;
+        int rows = x.Data.m_rows;
+        int cols = x.Data.m_cols;
+        object tmp;
+        NumVal retXnv;
+        object tmp2;
+        MatVal retnv = new MatVal(rows, cols);
+        j = 0;
+        if (0 < cols)
+        {
+            do
+            {
+                i = 0;
+                if (0 < rows)
+                {
+                    do
+                    {
+                        tmp2 = x.get___nd4735e3a265e16eee03f5971(i, j);
+                        retXnv = tmp2 as NumVal;
+                        if (retXnv != null)
+                        {
+                            tmp = dk(retXnv);
+                        }
+                        else
+                        {
+                            ret = tmp2 as MatVal;
+                            if (ret == null)
+                            {
+                                AppException.Raise("must be a scalar or a vector", 1u);
+                                return retnv;
+                            }
+                            if (ret.Data.m_cols != 1)
+                            {
+                                AppException.Raise("must be vector", 1u);
+                                return retnv;
+                            }
+                            tmp = dl(ret);
+                        }
+                        retnv.set___nd4735e3a265e16eee03f5971(i, j, tmp);
+                        i += 1;
+                    } while (i < rows);
+                }
+                j += 1;
+            } while (j < cols);
+        }
+        return retnv;
+    }
+
+    /// <summary>
+    /// Complex-element loop over a strided buffer using dj. It has the same column skip and the
+    /// same lazy imaginary array as dt.
+    /// </summary>
+    internal static MatVal dn(MatVal x)
+    {
+        int rows = x.Data.m_rows;
+        int size = x.Data.m_cols * rows;
+        double[] rret = new double[size];
+        double[] iret = null;
+        if (size != 0)
+        {
+            double[] arr = x.m_rarr;
+            double[] iarr = x.m_iarr;
+            int i = 0;
+            int ri = rows;
+            int j = x.m_offset;
+            num_val tarr = default(num_val);
+            num_val retarr = default(num_val);
+            while (true)
+            {
+                tarr.rp = arr[j];
+                tarr.ip = iarr[j];
+                j += 1;
+                dj(ref retarr, ref tarr);
+                if (double.IsInfinity(retarr.ip) || double.IsInfinity(retarr.rp))
+                {
+                    AppException.Raise("floating point error");
+                }
+                rret[i] = retarr.rp;
+                double val = retarr.ip;
+                if (val != 0d)
+                {
+                    if (iret == null)
+                    {
+                        iret = new double[size];
+                    }
+                    iret[i] = val;
+                }
+                i += 1;
+                if (i >= ri)
+                {
+                    if (i >= size) break;
+                    ri += rows;
+                    j += x.Data.m_anr - rows;
+                }
+            }
+        }
+        return new MatVal(rret, iret, rows, size / rows);
+    }
+
+    /// <summary>
+    /// Real-input loop using dj that keeps only the real part of each result. The output never has
+    /// an imaginary array, and only an infinite real part is checked.
+    /// </summary>
+    internal static MatVal dp(MatVal x)
+    {
+        int rows = x.Data.m_rows;
+        int size = x.Data.m_cols * rows;
+        double[] rret = new double[size];
+        if (size != 0)
+        {
+            double[] arr = x.m_rarr;
+            int i = 0;
+            int rrows = rows;
+            int j = x.m_offset;
+            num_val tarr = default(num_val);
+            num_val retarr = default(num_val);
+            tarr.ip = 0d;
+            while (true)
+            {
+                tarr.rp = arr[j];
+                j += 1;
+                dj(ref retarr, ref tarr);
+                if (double.IsInfinity(retarr.rp))
+                {
+                    AppException.Raise("floating point error");
+                }
+                rret[i] = retarr.rp;
+                i += 1;
+                if (i >= rrows)
+                {
+                    if (i >= size) break;
+                    rrows += rows;
+                    j += x.Data.m_anr - rows;
+                }
+            }
+        }
+        return new MatVal(rret, (double[])null, rows, size / rows);
+    }
+
+    /// <summary>
+    /// Inverse hyperbolic cotangent via 0.5*log((a+1)/(a-1)). Raises "singularity" at exactly +1 or
+    /// -1 on the real axis; any operand with a part above 1E+153 in magnitude returns 0.
+    /// </summary>
+    internal static void mcacoth(ref num_val res, ref num_val a)
+    {
+        double t;
+        double c;
+        num_val den = default(num_val);
+        num_val num = default(num_val);
+        double rpt;
+        double ipt;
+        double ipt2;
+        double denRp;
+        double numRp;
+        double ipSq;
+        ipt = a.ip;
+        // For real a with |a| > 1 the result is real and equals atanh(1/a). For example a = 2
+        // gives atanh(0.5), about 0.5493, so no complex log is needed.
+        if (ipt == 0d)
+        {
+            if (Math.Abs(a.rp) > 1d)
+            {
+                num_val atmp = default(num_val);
+                atmp.rp = 1d / a.rp;
+                atmp.ip = 0d;
+                mcatanh(ref res, ref atmp);
+                return;
+            }
+        }
+        // This case and the next both return 0, the limit of acoth at infinity. Squaring a part
+        // above 1E+153 would exceed double range in t and c, so the quotient is never formed for
+        // such inputs.
+        if (a.rp == 0d && Math.Abs(ipt) > 1E+153)
+        {
+            res.rp = 0d;
+            res.ip = 0d;
+        }
+        else if (Math.Abs(a.rp) > 1E+153 || Math.Abs(ipt) > 1E+153)
+        {
+            res.rp = 0d;
+            res.ip = 0d;
+        }
+        else
+        {
+            rpt = a.rp;
+            ipt2 = ipt;
+            if (ipt2 == 0d)
+            {
+                if (rpt == 1d || rpt == -1d)
+                {
+                    AppException.Raise("singularity", uint.MaxValue);
+                }
+            }
+            num.rp = rpt + 1d;
+            num.ip = ipt2;
+            den.rp = rpt - 1d;
+            den.ip = ipt2;
+            denRp = den.rp;
+            // The quotient (a+1)/(a-1) is formed as (a+1)*conj(a-1)/|a-1|^2. Writing a = x+iy, t =
+            // (x-1)^2 + y^2, the real numerator is c = (x+1)(x-1) + y^2 and the imaginary
+            // numerator is -2y.
+            ipSq = ipt2 * ipt2;
+            t = denRp * denRp + ipSq;
+            numRp = num.rp;
+            c = numRp * denRp + ipSq;
+            // This equals (x-1)y - (x+1)y = -2y. It overwrites ipt2 only after ipSq has already
+            // captured y^2.
+            ipt2 = denRp * ipt2 - numRp * ipt2;
+            // t is zero only when a = 1 exactly. The earlier check already covers that; this one
+            // still guards the division.
+            if (t == 0d)
+            {
+                AppException.Raise("singularity", uint.MaxValue);
+            }
+            num.rp = c / t;
+            num.ip = ipt2 / t;
+            mclog(ref den, ref num);
+            // Halving the log finishes the formula. For example a = 3 gives num = 2, and log 2 / 2
+            // is about 0.3466.
+            res.rp = den.rp * 0.5;
+            res.ip = den.ip * 0.5;
+        }
+    }
+
+    /// <summary>
+    /// Scalar acoth. The result takes its unit from Dim.Id(dim, 1u) unless the operand already has
+    /// the identity dimension, which is reused by reference. An infinite part in the result raises
+    /// "floating point error".
+    /// </summary>
+    internal static NumVal dq(NumVal a)
+    {
+        NumVal tmp = new NumVal();
+        Dim dim = ((DimVal)a).m_dim;
+        Dim dim2;
+        if (object.ReferenceEquals(dim, Dim.identity))
+        {
+            dim2 = dim;
+        }
+        else
+        {
+            dim2 = Dim.Id(dim, 1u);
+        }
+        ((DimVal)tmp).m_dim = dim2;
+        mcacoth(ref tmp.Data, ref a.Data);
+        if (double.IsInfinity(tmp.Data.ip) || double.IsInfinity(tmp.Data.rp))
+        {
+            AppException.Raise("floating point error");
+        }
+        return tmp;
+    }
+
+    /// <summary>
+    /// Matrix acoth. Nested matrices go through ds element by element. Flat matrices pick the
+    /// real-only loop (du) or the complex loop (dt) depending on whether an imaginary array exists.
+    /// </summary>
+    internal static MatVal dr(MatVal mx)
+    {
+        if (mx.HasPtrs)
+        {
+            return ds(mx);
+        }
+        MatVal tmp;
+        Dim dim = ((DimVal)mx).m_dim;
+        Dim dim2;
+        if (object.ReferenceEquals(dim, Dim.identity))
+        {
+            dim2 = dim;
+        }
+        else
+        {
+            dim2 = Dim.Id(dim, 1u);
+        }
+        if (mx.m_iarr == null)
+        {
+            tmp = du(mx);
+        }
+        else
+        {
+            tmp = dt(mx);
+        }
+        ((DimVal)tmp).m_dim = dim2;
+        return tmp;
+    }
+
+    /// <summary>
+    /// Applies acoth to each cell of a nested matrix, column by column. Scalars go to dq and column
+    /// vectors recurse through dr. Any other cell raises an error, and the partly filled result is
+    /// returned if Raise comes back.
+    /// </summary>
+    internal static MatVal ds(MatVal x)
+    {
+        int i;
+        int j;
+        MatVal ret;
+        int rows = x.Data.m_rows;
+        int cols = x.Data.m_cols;
+        object tmp;
+        NumVal retXnv;
+        object tmp2;
+        MatVal retnv = new MatVal(rows, cols);
+        j = 0;
+        if (0 < cols)
+        {
+            do
+            {
+                i = 0;
+                if (0 < rows)
+                {
+                    do
+                    {
+                        tmp2 = x.get___nd4735e3a265e16eee03f5971(i, j);
+                        retXnv = tmp2 as NumVal;
+                        if (retXnv != null)
+                        {
+                            tmp = dq(retXnv);
+                        }
+                        else
+                        {
+                            ret = tmp2 as MatVal;
+                            if (ret == null)
+                            {
+                                AppException.Raise("must be a scalar or a vector", 1u);
+                                return retnv;
+                            }
+                            if (ret.Data.m_cols != 1)
+                            {
+                                AppException.Raise("must be vector", 1u);
+                                return retnv;
+                            }
+                            tmp = dr(ret);
+                        }
+                        retnv.set___nd4735e3a265e16eee03f5971(i, j, tmp);
+                        i += 1;
+                    } while (i < rows);
+                }
+                j += 1;
+            } while (j < cols);
+        }
+        return retnv;
+    }
+
+    /// <summary>
+    /// Complex-element loop. Elements are read from a possibly strided buffer that starts at
+    /// m_offset. After each column of `rows` elements, j skips m_anr - rows slots to reach the next
+    /// column. For example rows = 2, m_anr = 5 skips 3 slots.
+    /// </summary>
+    internal static MatVal dt(MatVal x)
+    {
+        int rows = x.Data.m_rows;
+        int size = x.Data.m_cols * rows;
+        double[] rret = new double[size];
+        // The imaginary array is created only when the first nonzero imaginary result appears, so
+        // a result that is entirely real stays real-only. Earlier entries keep the default 0.
+        double[] iret = null;
+        if (size != 0)
+        {
+            double[] arr = x.m_rarr;
+            double[] iarr = x.m_iarr;
+            int i = 0;
+            int ri = rows;
+            int j = x.m_offset;
+            num_val tarr = default(num_val);
+            num_val retarr = default(num_val);
+            while (true)
+            {
+                tarr.rp = arr[j];
+                tarr.ip = iarr[j];
+                j += 1;
+                mcacoth(ref retarr, ref tarr);
+                if (double.IsInfinity(retarr.ip) || double.IsInfinity(retarr.rp))
+                {
+                    AppException.Raise("floating point error");
+                }
+                rret[i] = retarr.rp;
+                double val = retarr.ip;
+                if (val != 0d)
+                {
+                    if (iret == null)
+                    {
+                        iret = new double[size];
+                    }
+                    iret[i] = val;
+                }
+                i += 1;
+                if (i >= ri)
+                {
+                    if (i >= size) break;
+                    ri += rows;
+                    j += x.Data.m_anr - rows;
+                }
+            }
+        }
+        // size / rows recovers the column count. It is reached only when size is nonzero, or when
+        // the division is 0/rows with rows nonzero.
+        return new MatVal(rret, iret, rows, size / rows);
+    }
+
+    /// <summary>
+    /// Real-input loop. The output can still be complex, because acoth of a real x with |x| &lt; 1
+    /// has a nonzero imaginary part, so the imaginary array is allocated lazily as in dt.
+    /// </summary>
+    internal static MatVal du(MatVal x)
+    {
+        int rows = x.Data.m_rows;
+        int size = x.Data.m_cols * rows;
+        double[] rret = new double[size];
+        double[] iret = null;
+        if (size != 0)
+        {
+            double[] arr = x.m_rarr;
+            int i = 0;
+            int ri = rows;
+            int j = x.m_offset;
+            num_val tarr = default(num_val);
+            num_val retarr = default(num_val);
+            tarr.ip = 0d;
+            while (true)
+            {
+                tarr.rp = arr[j];
+                j += 1;
+                mcacoth(ref retarr, ref tarr);
+                if (double.IsInfinity(retarr.rp) || double.IsInfinity(retarr.ip))
+                {
+                    AppException.Raise("floating point error");
+                }
+                rret[i] = retarr.rp;
+                double val = retarr.ip;
+                if (val != 0d)
+                {
+                    if (iret == null)
+                    {
+                        iret = new double[size];
+                    }
+                    iret[i] = val;
+                }
+                i += 1;
+                if (i >= ri)
+                {
+                    if (i >= size) break;
+                    ri += rows;
+                    j += x.Data.m_anr - rows;
+                }
+            }
+        }
+        return new MatVal(rret, iret, rows, size / rows);
+    }
+
+    /// <summary>
+    /// Inverse cosecant as asin(1/a). Zero raises "singularity" before the division.
+    /// </summary>
+    internal static void mcacsc(ref num_val res, ref num_val a)
+    {
+        num_val tmp = default(num_val);
+        if (a.ip == 0d && a.rp == 0d)
+        {
+            AppException.Raise("singularity", uint.MaxValue);
+        }
+        num_val tmp2 = new num_val(1d);
+        mcdiv(ref tmp, ref tmp2, ref a);
+        mcasin(ref res, ref tmp);
+    }
+
+    internal static NumVal dv(NumVal a)
+    {
+        NumVal tmp = new NumVal();
+        Dim dim = ((DimVal)a).m_dim;
+        Dim dim2;
+        if (object.ReferenceEquals(dim, Dim.identity))
+        {
+            dim2 = dim;
+        }
+        else
+        {
+            dim2 = Dim.Id(dim, 1u);
+        }
+        ((DimVal)tmp).m_dim = dim2;
+        mcacsc(ref tmp.Data, ref a.Data);
+        if (double.IsInfinity(tmp.Data.ip) || double.IsInfinity(tmp.Data.rp))
+        {
+            AppException.Raise("floating point error");
+        }
+        return tmp;
+    }
+
+    /// <summary>
+    /// Matrix acsc. This follows the same dispatch as dr: nested matrices go to dx, real-only
+    /// matrices to dz, complex matrices to dy.
+    /// </summary>
+    internal static MatVal dw(MatVal mx)
+    {
+        if (mx.HasPtrs)
+        {
+            return dx(mx);
+        }
+        MatVal tmp;
+        Dim dim = ((DimVal)mx).m_dim;
+        Dim dim2;
+        if (object.ReferenceEquals(dim, Dim.identity))
+        {
+            dim2 = dim;
+        }
+        else
+        {
+            dim2 = Dim.Id(dim, 1u);
+        }
+        if (mx.m_iarr == null)
+        {
+            tmp = dz(mx);
+        }
+        else
+        {
+            tmp = dy(mx);
+        }
+        ((DimVal)tmp).m_dim = dim2;
+        return tmp;
+    }
+
+    internal static MatVal dx(MatVal x)
+    {
+        int i;
+        int j;
+        MatVal ret;
+        int rows = x.Data.m_rows;
+        int cols = x.Data.m_cols;
+        object tmp;
+        NumVal retXnv;
+        object tmp2;
+        MatVal retnv = new MatVal(rows, cols);
+        j = 0;
+        if (0 < cols)
+        {
+            do
+            {
+                i = 0;
+                if (0 < rows)
+                {
+                    do
+                    {
+                        tmp2 = x.get___nd4735e3a265e16eee03f5971(i, j);
+                        retXnv = tmp2 as NumVal;
+                        if (retXnv != null)
+                        {
+                            tmp = dv(retXnv);
+                        }
+                        else
+                        {
+                            ret = tmp2 as MatVal;
+                            if (ret == null)
+                            {
+                                AppException.Raise("must be a scalar or a vector", 1u);
+                                return retnv;
+                            }
+                            if (ret.Data.m_cols != 1)
+                            {
+                                AppException.Raise("must be vector", 1u);
+                                return retnv;
+                            }
+                            tmp = dw(ret);
+                        }
+                        retnv.set___nd4735e3a265e16eee03f5971(i, j, tmp);
+                        i += 1;
+                    } while (i < rows);
+                }
+                j += 1;
+            } while (j < cols);
+        }
+        return retnv;
+    }
+
+    internal static MatVal dy(MatVal x)
+    {
+        int rows = x.Data.m_rows;
+        int size = x.Data.m_cols * rows;
+        double[] rret = new double[size];
+        double[] iret = null;
+        if (size != 0)
+        {
+            double[] arr = x.m_rarr;
+            double[] iarr = x.m_iarr;
+            int i = 0;
+            int ri = rows;
+            int j = x.m_offset;
+            num_val tarr = default(num_val);
+            num_val retarr = default(num_val);
+            while (true)
+            {
+                tarr.rp = arr[j];
+                tarr.ip = iarr[j];
+                j += 1;
+                // This is mcacsc inlined per element. A zero element raises "singularity", and the
+                // break ends the loop if Raise returns.
+                num_val quot = default(num_val);
+                if (tarr.ip == 0d && tarr.rp == 0d)
+                {
+                    AppException.Raise("singularity", uint.MaxValue);
+                    break;
+                }
+                num_val one = new num_val(1d);
+                mcdiv(ref quot, ref one, ref tarr);
+                mcasin(ref retarr, ref quot);
+                if (double.IsInfinity(retarr.ip) || double.IsInfinity(retarr.rp))
+                {
+                    AppException.Raise("floating point error");
+                }
+                rret[i] = retarr.rp;
+                double val = retarr.ip;
+                if (val != 0d)
+                {
+                    if (iret == null)
+                    {
+                        iret = new double[size];
+                    }
+                    iret[i] = val;
+                }
+                i += 1;
+                if (i >= ri)
+                {
+                    if (i >= size) break;
+                    ri += rows;
+                    j += x.Data.m_anr - rows;
+                }
+            }
+        }
+        return new MatVal(rret, iret, rows, size / rows);
+    }
+
+    /// <summary>
+    /// Real-input acsc. Values in (-1, 1) give 1/x outside [-1, 1], so asin can return a complex
+    /// result; the imaginary array is therefore allocated lazily.
+    /// </summary>
+    internal static MatVal dz(MatVal x)
+    {
+        int rows = x.Data.m_rows;
+        int size = x.Data.m_cols * rows;
+        double[] rret = new double[size];
+        double[] iret = null;
+        if (size != 0)
+        {
+            double[] arr = x.m_rarr;
+            int i = 0;
+            int ri = rows;
+            int j = x.m_offset;
+            num_val tarr = default(num_val);
+            num_val retarr = default(num_val);
+            tarr.ip = 0d;
+            while (true)
+            {
+                tarr.rp = arr[j];
+                j += 1;
+                num_val quot = default(num_val);
+                if (tarr.ip == 0d && tarr.rp == 0d)
+                {
+                    AppException.Raise("singularity", uint.MaxValue);
+                    break;
+                }
+                num_val one = new num_val(1d);
+                mcdiv(ref quot, ref one, ref tarr);
+                mcasin(ref retarr, ref quot);
+                if (double.IsInfinity(retarr.rp) || double.IsInfinity(retarr.ip))
+                {
+                    AppException.Raise("floating point error");
+                }
+                rret[i] = retarr.rp;
+                double val = retarr.ip;
+                if (val != 0d)
+                {
+                    if (iret == null)
+                    {
+                        iret = new double[size];
+                    }
+                    iret[i] = val;
+                }
+                i += 1;
+                if (i >= ri)
+                {
+                    if (i >= size) break;
+                    ri += rows;
+                    j += x.Data.m_anr - rows;
+                }
+            }
+        }
+        return new MatVal(rret, iret, rows, size / rows);
+    }
+
+    /// <summary>
+    /// Inverse hyperbolic cosecant as asinh(1/a). Zero raises "singularity" before the division.
+    /// </summary>
+    internal static void mcacsch(ref num_val res, ref num_val a)
+    {
+        num_val tmp = default(num_val);
+        if (a.ip == 0d && a.rp == 0d)
+        {
+            AppException.Raise("singularity", uint.MaxValue);
+        }
+        num_val tmp2 = new num_val(1d);
+        mcdiv(ref tmp, ref tmp2, ref a);
+        mcasinh(ref res, ref tmp);
+    }
+
+    internal static NumVal ea(NumVal a)
+    {
+        NumVal tmp = new NumVal();
+        Dim dim = ((DimVal)a).m_dim;
+        Dim dim2;
+        if (object.ReferenceEquals(dim, Dim.identity))
+        {
+            dim2 = dim;
+        }
+        else
+        {
+            dim2 = Dim.Id(dim, 1u);
+        }
+        ((DimVal)tmp).m_dim = dim2;
+        mcacsch(ref tmp.Data, ref a.Data);
+        if (double.IsInfinity(tmp.Data.ip) || double.IsInfinity(tmp.Data.rp))
+        {
+            AppException.Raise("floating point error");
+        }
+        return tmp;
+    }
+
+    /// <summary>
+    /// Matrix acsch. Nested matrices go to ec, real-only matrices to ee, complex matrices to ed.
+    /// </summary>
+    internal static MatVal eb(MatVal mx)
+    {
+        if (mx.HasPtrs)
+        {
+            return ec(mx);
+        }
+        MatVal tmp;
+        Dim dim = ((DimVal)mx).m_dim;
+        Dim dim2;
+        if (object.ReferenceEquals(dim, Dim.identity))
+        {
+            dim2 = dim;
+        }
+        else
+        {
+            dim2 = Dim.Id(dim, 1u);
+        }
+        if (mx.m_iarr == null)
+        {
+            tmp = ee(mx);
+        }
+        else
+        {
+            tmp = ed(mx);
+        }
+        ((DimVal)tmp).m_dim = dim2;
+        return tmp;
+    }
+
+    internal static MatVal ec(MatVal x)
+    {
+        int i;
+        int j;
+        MatVal ret;
+        int rows = x.Data.m_rows;
+        int cols = x.Data.m_cols;
+        object tmp;
+        NumVal retXnv;
+        object tmp2;
+        MatVal retnv = new MatVal(rows, cols);
+        j = 0;
+        if (0 < cols)
+        {
+            do
+            {
+                i = 0;
+                if (0 < rows)
+                {
+                    do
+                    {
+                        tmp2 = x.get___nd4735e3a265e16eee03f5971(i, j);
+                        retXnv = tmp2 as NumVal;
+                        if (retXnv != null)
+                        {
+                            tmp = ea(retXnv);
+                        }
+                        else
+                        {
+                            ret = tmp2 as MatVal;
+                            if (ret == null)
+                            {
+                                AppException.Raise("must be a scalar or a vector", 1u);
+                                return retnv;
+                            }
+                            if (ret.Data.m_cols != 1)
+                            {
+                                AppException.Raise("must be vector", 1u);
+                                return retnv;
+                            }
+                            tmp = eb(ret);
+                        }
+                        retnv.set___nd4735e3a265e16eee03f5971(i, j, tmp);
+                        i += 1;
+                    } while (i < rows);
+                }
+                j += 1;
+            } while (j < cols);
+        }
+        return retnv;
+    }
+
+    internal static MatVal ed(MatVal x)
+    {
+        int rows = x.Data.m_rows;
+        int size = x.Data.m_cols * rows;
+        double[] rret = new double[size];
+        double[] iret = null;
+        if (size != 0)
+        {
+            double[] arr = x.m_rarr;
+            double[] iarr = x.m_iarr;
+            int i = 0;
+            int ri = rows;
+            int j = x.m_offset;
+            num_val tarr = default(num_val);
+            num_val retarr = default(num_val);
+            while (true)
+            {
+                tarr.rp = arr[j];
+                tarr.ip = iarr[j];
+                j += 1;
+                // This is mcacsch inlined per element. A zero element raises "singularity" before
+                // 1/x is formed.
+                num_val quot = default(num_val);
+                if (tarr.ip == 0d && tarr.rp == 0d)
+                {
+                    AppException.Raise("singularity", uint.MaxValue);
+                    break;
+                }
+                num_val one = new num_val(1d);
+                mcdiv(ref quot, ref one, ref tarr);
+                mcasinh(ref retarr, ref quot);
+                if (double.IsInfinity(retarr.ip) || double.IsInfinity(retarr.rp))
+                {
+                    AppException.Raise("floating point error");
+                }
+                rret[i] = retarr.rp;
+                double val = retarr.ip;
+                if (val != 0d)
+                {
+                    if (iret == null)
+                    {
+                        iret = new double[size];
+                    }
+                    iret[i] = val;
+                }
+                i += 1;
+                if (i >= ri)
+                {
+                    if (i >= size) break;
+                    ri += rows;
+                    j += x.Data.m_anr - rows;
+                }
+            }
+        }
+        return new MatVal(rret, iret, rows, size / rows);
+    }
+
+    internal static MatVal ee(MatVal x)
+    {
+        int rows = x.Data.m_rows;
+        int size = x.Data.m_cols * rows;
+        double[] rret = new double[size];
+        double[] iret = null;
+        if (size != 0)
+        {
+            double[] arr = x.m_rarr;
+            int i = 0;
+            int ri = rows;
+            int j = x.m_offset;
+            num_val tarr = default(num_val);
+            num_val retarr = default(num_val);
+            tarr.ip = 0d;
+            while (true)
+            {
+                tarr.rp = arr[j];
+                j += 1;
+                num_val quot = default(num_val);
+                if (tarr.ip == 0d && tarr.rp == 0d)
+                {
+                    AppException.Raise("singularity", uint.MaxValue);
+                    break;
+                }
+                num_val one = new num_val(1d);
+                mcdiv(ref quot, ref one, ref tarr);
+                mcasinh(ref retarr, ref quot);
+                if (double.IsInfinity(retarr.rp) || double.IsInfinity(retarr.ip))
+                {
+                    AppException.Raise("floating point error");
+                }
+                rret[i] = retarr.rp;
+                double val = retarr.ip;
+                if (val != 0d)
+                {
+                    if (iret == null)
+                    {
+                        iret = new double[size];
+                    }
+                    iret[i] = val;
+                }
+                i += 1;
+                if (i >= ri)
+                {
+                    if (i >= size) break;
+                    ri += rows;
+                    j += x.Data.m_anr - rows;
+                }
+            }
+        }
+        return new MatVal(rret, iret, rows, size / rows);
+    }
+
+    internal static void mcadd(ref num_val res, ref num_val a, ref num_val b)
+    {
+        res.rp = a.rp + b.rp;
+        res.ip = a.ip + b.ip;
+    }
+
+    internal static void ef(ref num_val r, ref num_val a, ref num_val b)
+    {
+        r.rp = a.rp + b.rp;
+        r.ip = a.ip + b.ip;
+    }
+
+    /// <summary>
+    /// Scalar addition. The result unit is shared by reference when both operands have the same Dim
+    /// object; otherwise Dim.Eq combines them. An infinite part in the sum, including from
+    /// overflow, raises "floating point error".
+    /// </summary>
+    internal static NumVal eg(NumVal a, NumVal b)
+    {
+        NumVal tmp = new NumVal();
+        Dim dim = ((DimVal)a).m_dim;
+        Dim dim2 = ((DimVal)b).m_dim;
+        Dim dim3;
+        if (object.ReferenceEquals(dim, dim2))
+        {
+            dim3 = dim;
+        }
+        else
+        {
+            dim3 = Dim.Eq(dim, dim2);
+        }
+        ((DimVal)tmp).m_dim = dim3;
+        tmp.Data.rp = a.Data.rp + b.Data.rp;
+        double numTmp1 = a.Data.ip + b.Data.ip;
+        tmp.Data.ip = numTmp1;
+        if (double.IsInfinity(numTmp1) || double.IsInfinity(tmp.Data.rp))
+        {
+            AppException.Raise("floating point error");
+        }
+        return tmp;
+    }
+
+    /// <summary>
+    /// Matrix plus scalar. This chooses a loop by operand shape: nested matrices go to ek; a real
+    /// matrix with a real scalar uses er so the result stays real-only; a complex scalar uses el; a
+    /// complex matrix uses em.
+    /// </summary>
+    internal static MatVal eh(MatVal a, NumVal b)
+    {
+        if (a.HasPtrs)
+        {
+            return ek(a, b);
+        }
+        MatVal tmp;
+        Dim dim = ((DimVal)a).m_dim;
+        Dim dim2 = ((DimVal)b).m_dim;
+        Dim dim3;
+        if (object.ReferenceEquals(dim, dim2))
+        {
+            dim3 = dim;
+        }
+        else
+        {
+            dim3 = Dim.Eq(dim, dim2);
+        }
+        if (a.m_iarr == null)
+        {
+            if (b.Data.ip == 0d)
+            {
+                tmp = er(a, ref b.Data);
+            }
+            else
+            {
+                tmp = el(a, ref b.Data);
+            }
+        }
+        else
+        {
+            tmp = em(a, ref b.Data);
+        }
+        ((DimVal)tmp).m_dim = dim3;
+        return tmp;
+    }
+
+    /// <summary>
+    /// The same dispatch as eh, for the operand order where the scalar is the other side. Dim.Eq
+    /// receives the scalar's unit first.
+    /// </summary>
+    internal static MatVal ei(MatVal a, NumVal b)
+    {
+        if (a.HasPtrs)
+        {
+            return en(a, b);
+        }
+        MatVal tmp;
+        Dim dim = ((DimVal)b).m_dim;
+        Dim dim2 = ((DimVal)a).m_dim;
+        Dim dim3;
+        if (object.ReferenceEquals(dim, dim2))
+        {
+            dim3 = dim;
+        }
+        else
+        {
+            dim3 = Dim.Eq(dim, dim2);
+        }
+        if (a.m_iarr == null)
+        {
+            if (b.Data.ip == 0d)
+            {
+                tmp = es(a, ref b.Data);
+            }
+            else
+            {
+                tmp = eo(a, ref b.Data);
+            }
+        }
+        else
+        {
+            tmp = ep(a, ref b.Data);
+        }
+        ((DimVal)tmp).m_dim = dim3;
+        return tmp;
+    }
+
+    /// <summary>
+    /// Element-wise matrix addition. The sizes must match exactly; otherwise this raises "array
+    /// size mismatch" and returns null if Raise comes back.
+    /// </summary>
+    internal static MatVal ej(MatVal a, MatVal b)
+    {
+        if (a.Data.m_rows == b.Data.m_rows && a.Data.m_cols == b.Data.m_cols)
+        {
+            return eq(a, b);
+        }
+        AppException.Raise("array size mismatch", uint.MaxValue);
+        return null;
+    }
+
+    /// <summary>
+    /// Adds a scalar to every cell of a nested matrix. Each cell may itself be a scalar (eg) or a
+    /// matrix (ej). A cell that is neither raises an error tagged as argument 1.
+    /// </summary>
+    internal static MatVal ek(MatVal a, NumVal b)
+    {
+        int i;
+        int j;
+        object val;
+        NumVal XnvtmpB;
+        int rows = a.Data.m_rows;
+        int cols = a.Data.m_cols;
+        NumVal val2;
+        MatVal elemMv;
+        MatVal bMv;
+        MatVal tmpMv;
+        NumVal XnvtmpA;
+        object tmp;
+        MatVal retmv = new MatVal(rows, cols);
+        j = 0;
+        if (0 < cols)
+        {
+            do
+            {
+                i = 0;
+                if (0 < rows)
+                {
+                    do
+                    {
+                        tmp = a.get___nd4735e3a265e16eee03f5971(i, j);
+                        val2 = tmp as NumVal;
+                        if (val2 != null)
+                        {
+                            XnvtmpB = b as NumVal;
+                            if (XnvtmpB != null)
+                            {
+                                val = eg(val2, XnvtmpB);
+                            }
+                            else
+                            {
+                                tmpMv = (object)b as MatVal;
+                                if (tmpMv == null)
+                                {
+                                    AppException.Raise("must be a scalar or a matrix", 2u);
+                                    return retmv;
+                                }
+                                val = ei(tmpMv, val2);
+                            }
+                        }
+                        else
+                        {
+                            elemMv = tmp as MatVal;
+                            if (elemMv == null)
+                            {
+                                AppException.Raise("must be a scalar or a matrix", 1u);
+                                return retmv;
+                            }
+                            XnvtmpA = b as NumVal;
+                            if (XnvtmpA != null)
+                            {
+                                val = eh(elemMv, XnvtmpA);
+                            }
+                            else
+                            {
+                                bMv = (object)b as MatVal;
+                                if (bMv == null)
+                                {
+                                    AppException.Raise("must be a scalar or a matrix", 2u);
+                                    return retmv;
+                                }
+                                val = ej(elemMv, bMv);
+                            }
+                        }
+                        retmv.set___nd4735e3a265e16eee03f5971(i, j, val);
+                        i += 1;
+                    } while (i < rows);
+                }
+                j += 1;
+            } while (j < cols);
+        }
+        return retmv;
+    }
+
+    /// <summary>
+    /// This is the nested counterpart used by ei. Scalar cells use ez, and matrix cells recurse
+    /// through ei, so the argument numbers in the errors are swapped relative to ek.
+    /// </summary>
+    internal static MatVal en(MatVal a, NumVal b)
+    {
+        int i;
+        int j;
+        object val;
+        NumVal XnvtmpA;
+        int rows = a.Data.m_rows;
+        int cols = a.Data.m_cols;
+        NumVal val2;
+        MatVal elemMv;
+        MatVal bMv;
+        MatVal tmpMv;
+        NumVal XnvtmpB;
+        object tmp2;
+        MatVal retmv = new MatVal(rows, cols);
+        j = 0;
+        if (0 < cols)
+        {
+            do
+            {
+                i = 0;
+                if (0 < rows)
+                {
+                    do
+                    {
+                        tmp2 = a.get___nd4735e3a265e16eee03f5971(i, j);
+                        val2 = tmp2 as NumVal;
+                        if (val2 != null)
+                        {
+                            XnvtmpB = b as NumVal;
+                            if (XnvtmpB != null)
+                            {
+                                val = ez(val2, XnvtmpB);
+                            }
+                            else
+                            {
+                                tmpMv = (object)b as MatVal;
+                                if (tmpMv == null)
+                                {
+                                    AppException.Raise("must be a scalar or a matrix", 1u);
+                                    return retmv;
+                                }
+                                val = fa(tmpMv, val2);
+                            }
+                        }
+                        else
+                        {
+                            elemMv = tmp2 as MatVal;
+                            if (elemMv == null)
+                            {
+                                AppException.Raise("must be a scalar or a matrix", 2u);
+                                return retmv;
+                            }
+                            XnvtmpA = b as NumVal;
+                            if (XnvtmpA != null)
+                            {
+                                val = ei(elemMv, XnvtmpA);
+                            }
+                            else
+                            {
+                                bMv = (object)b as MatVal;
+                                if (bMv == null)
+                                {
+                                    AppException.Raise("must be a scalar or a matrix", 1u);
+                                    return retmv;
+                                }
+                                val = fb(elemMv, bMv);
+                            }
+                        }
+                        retmv.set___nd4735e3a265e16eee03f5971(i, j, val);
+                        i += 1;
+                    } while (i < rows);
+                }
+                j += 1;
+            } while (j < cols);
+        }
+        return retmv;
+    }
+
+    /// <summary>
+    /// Equal-size matrix addition. Only when neither side is nested are the flat kernels chosen by
+    /// which sides have imaginary parts. Otherwise eu walks the cells.
+    /// </summary>
+    internal static MatVal eq(MatVal a, MatVal b)
+    {
+        if (!a.HasPtrs && !b.HasPtrs)
+        {
+            MatVal tmp;
+            Dim dim = ((DimVal)a).m_dim;
+            Dim dim2 = ((DimVal)b).m_dim;
+            Dim dim3;
+            if (object.ReferenceEquals(dim, dim2))
+            {
+                dim3 = dim;
+            }
+            else
+            {
+                dim3 = Dim.Eq(dim, dim2);
+            }
+            if (a.m_iarr == null)
+            {
+                if (b.m_iarr == null)
+                {
+                    tmp = ey(a, b);
+                }
+                else
+                {
+                    tmp = ev(a, b);
+                }
+            }
+            else
+            {
+                tmp = (b.m_iarr == null) ? ew(a, b) : ex(a, b);
+            }
+            ((DimVal)tmp).m_dim = dim3;
+            return tmp;
+        }
+        return eu(a, b);
+    }
+
+    internal static void et(ref num_val res, ref num_val x, ref num_val y)
+    {
+        res.rp = x.rp + y.rp;
+        res.ip = x.ip + y.ip;
+    }
+}

@@ -1,0 +1,1023 @@
+internal partial class Module1
+{
+	internal static Mcd.NumVal pb(Mcd.NumVal a)
+	{
+		Mcd.NumVal result = new Mcd.NumVal();
+		Mcd.Dim dim = ((Mcd.DimVal)a).m_dim;
+		// The dimensionless identity is passed through as is. Any other dimension goes through
+		// Dim.Id(dim, 1u), which these unit-carrying functions apply to every argument.
+		Mcd.Dim resultDim = (((object)dim != (object)Mcd.Dim.identity) ? Mcd.Dim.Id(dim, 1u) : dim);
+		((Mcd.DimVal)result).m_dim = resultDim;
+		Module1.mccosh(ref result.Data, ref a.Data);
+		// An infinite part is reported here; a NaN result is not caught by this test.
+		if (global::System.Double.IsInfinity(result.Data.ip) || global::System.Double.IsInfinity(result.Data.rp))
+		{
+			global::Mpl.Run.AppException.Raise("floating point error");
+		}
+		return result;
+	}
+	internal static Mcd.MatVal pc(Mcd.MatVal mx)
+	{
+		// Matrices that hold references to nested values take the per-element path. Flat numeric
+		// storage is split by whether an imaginary array exists.
+		if (mx.HasPtrs)
+		{
+			return Module1.pd(mx);
+		}
+		Mcd.Dim dim = ((Mcd.DimVal)mx).m_dim;
+		Mcd.Dim resultDim = (((object)dim != (object)Mcd.Dim.identity) ? Mcd.Dim.Id(dim, 1u) : dim);
+		Mcd.MatVal result = ((mx.m_iarr == null) ? Module1.pf(mx) : Module1.pe(mx));
+		((Mcd.DimVal)result).m_dim = resultDim;
+		return result;
+	}
+	internal static Mcd.MatVal pd(Mcd.MatVal x)
+	{
+		int rows = x.Data.m_rows;
+		int cols = x.Data.m_cols;
+		Mcd.MatVal result = new Mcd.MatVal(rows, cols);
+		for (int col = 0; col < cols; col++)
+		{
+			for (int row = 0; row < rows; row++)
+			{
+				// The elements are walked column by column. Each must be a scalar or a
+				// single-column matrix; any other element stops the walk after raising an error,
+				// and the result so far is returned.
+				object element = x.get___nd4735e3a265e16eee03f5971(row, col);
+				object value;
+				Mcd.NumVal scalar = element as Mcd.NumVal;
+				if ((object)scalar != null)
+				{
+					value = Module1.pb(scalar);
+				}
+				else
+				{
+					Mcd.MatVal vector = element as Mcd.MatVal;
+					if ((object)vector == null)
+					{
+						global::Mpl.Run.AppException.Raise("must be a scalar or a vector", 1u);
+						return result;
+					}
+					if (vector.Data.m_cols != 1)
+					{
+						global::Mpl.Run.AppException.Raise("must be vector", 1u);
+						return result;
+					}
+					// Recursion, so a nested vector may itself hold further nested values.
+					value = Module1.pc(vector);
+				}
+				result.set___nd4735e3a265e16eee03f5971(row, col, value);
+			}
+		}
+		return result;
+	}
+	internal static Mcd.MatVal pe(Mcd.MatVal x)
+	{
+		int rows = x.Data.m_rows;
+		// The storage is column-major with a leading dimension of m_anr. At the end of each column
+		// the offset jumps ahead by m_anr - rows to skip the padding. For example, rows = 2 and
+		// m_anr = 5 read offsets 0,1 then 5,6.
+		int count = x.Data.m_cols * rows;
+		double[] imagValues = null;
+		double[] realValues = new double[count];
+		if (count != 0)
+		{
+			double[] sourceReal = x.m_rarr;
+			double[] sourceImag = x.m_iarr;
+			int index = 0;
+			int columnEnd = rows;
+			int offset = x.m_offset;
+			Mcd.num_val output = default(Mcd.num_val);
+			Mcd.num_val input = default(Mcd.num_val);
+			while (true)
+			{
+				input.rp = sourceReal[offset];
+				input.ip = sourceImag[offset];
+				offset++;
+				Module1.mccosh(ref output, ref input);
+				double ip = output.ip;
+				double rp = output.rp;
+				if (global::System.Double.IsInfinity(ip) || global::System.Double.IsInfinity(rp))
+				{
+					global::Mpl.Run.AppException.Raise("floating point error");
+				}
+				realValues[index] = rp;
+				// The imaginary array is created only once some result has a nonzero imaginary
+				// part, so an all-real result comes back as a real matrix.
+				if (ip != 0.0)
+				{
+					if (imagValues == null)
+					{
+						imagValues = new double[count];
+					}
+					imagValues[index] = ip;
+				}
+				index++;
+				if (index >= columnEnd)
+				{
+					if (index >= count)
+					{
+						break;
+					}
+					columnEnd += rows;
+					offset += x.Data.m_anr - rows;
+				}
+			}
+		}
+		// When count is 0, rows may also be 0, and then this division throws.
+		return new Mcd.MatVal(realValues, imagValues, rows, count / rows);
+	}
+	internal static Mcd.MatVal pf(Mcd.MatVal x)
+	{
+		int rows = x.Data.m_rows;
+		int count = x.Data.m_cols * rows;
+		double[] values = new double[count];
+		if (count != 0)
+		{
+			double[] source = x.m_rarr;
+			int index = 0;
+			int columnEnd = rows;
+			int offset = x.m_offset;
+			while (true)
+			{
+				double input = source[offset];
+				offset++;
+				double output = Module1.pa(input);
+				if (double.IsInfinity(output))
+				{
+					global::Mpl.Run.AppException.Raise("floating point error");
+				}
+				values[index] = output;
+				index++;
+				if (index >= columnEnd)
+				{
+					if (index >= count)
+					{
+						break;
+					}
+					columnEnd += rows;
+					offset += x.Data.m_anr - rows;
+				}
+			}
+		}
+		return new Mcd.MatVal(values, (double[])null, rows, count / rows);
+	}
+	internal static void mccot(ref Mcd.num_val res, ref Mcd.num_val a)
+	{
+		double rp = a.rp;
+		// When |x| is above 1e12 the spacing between doubles is large compared with pi, so the
+		// angle reduction done inside Sin and Cos has no meaning left.
+		if (global::System.Math.Abs(rp) > 1000000000000.0)
+		{
+			global::Mpl.Run.AppException.Raise("significance lost", uint.MaxValue);
+		}
+		double ip = a.ip;
+		if (ip == 0.0)
+		{
+			res.rp = Module1.mccot(rp);
+			res.ip = 0.0;
+		}
+		else
+		{
+			// Uses cot(x+iy) = (sin 2x - i sinh 2y) / (cosh 2y - cos 2x).
+			double twiceImag = ip * 2.0;
+			double twiceReal = rp * 2.0;
+			double denominator = Module1.cosh(twiceImag) - global::System.Math.Cos(twiceReal);
+			double sine = global::System.Math.Sin(twiceReal);
+			double negativeSinh = -Module1.sinh(twiceImag);
+			// Below 0.25 the plain difference is dominated by rounding, so the series takes over.
+			// For example, at x = pi + 1e-9 and y = 1e-9 the true value is about 4e-18, which a
+			// direct subtraction would lose completely.
+			if (global::System.Math.Abs(denominator) < 0.25)
+			{
+				double quotient = rp / 3.141592653589793;
+				int nearest = ((!(quotient >= 0.0)) ? ((int)(quotient - 0.5)) : ((int)(quotient + 0.5)));
+				double fourImagSquared = ip * 4.0 * ip;
+				double imagPower = fourImagSquared;
+				double multiple = (double)nearest;
+				// Reduces the argument by the nearest multiple of pi, with pi split into three
+				// parts so that nearest*pi is subtracted with little rounding error; the result is
+				// then doubled, because the series below works on 2*(x - n*pi).
+				double reduced = (rp - multiple * 3.141592651605606 - multiple * 1.9841871479187034E-09 - multiple * 1.1442377452219664E-17) * 2.0;
+				reduced = -(reduced * reduced);
+				int order = 2;
+				double realPower = -reduced;
+				double factorial = 2.0;
+				// Near a pole, cosh(2y) - cos(2x) loses its leading digits to cancellation, so it
+				// is rebuilt as the sum of the terms (u^k + (2y)^k)/k! over even k. Here reduced
+				// holds -u^2, which makes the real powers alternate in sign as cos needs, while
+				// the imaginary powers stay positive as cosh needs.
+				double sum = 0.0 + (realPower + fourImagSquared) * 0.5;
+				// A zero first term means the reduced argument and y are both zero, so every later
+				// term is zero too and the loop is skipped.
+				if (sum != 0.0)
+				{
+					double previous;
+					do
+					{
+						previous = sum;
+						order += 2;
+						factorial = (order - 1) * order * factorial;
+						imagPower = fourImagSquared * imagPower;
+						realPower *= reduced;
+						sum = (realPower + imagPower) / factorial + sum;
+					}
+					while (sum != previous);
+				}
+				denominator = sum;
+			}
+			// A zero denominator can only come from the series and means an exact pole, such as z
+			// = n*pi; this is reported instead of dividing.
+			if (denominator == 0.0)
+			{
+				global::Mpl.Run.AppException.Raise("overflow", uint.MaxValue);
+			}
+			res.rp = sine / denominator;
+			res.ip = negativeSinh / denominator;
+		}
+	}
+	internal static Mcd.NumVal pg(Mcd.NumVal a)
+	{
+		Mcd.NumVal result = new Mcd.NumVal();
+		Mcd.Dim dim = ((Mcd.DimVal)a).m_dim;
+		Mcd.Dim resultDim = (((object)dim != (object)Mcd.Dim.identity) ? Mcd.Dim.Id(dim, 1u) : dim);
+		((Mcd.DimVal)result).m_dim = resultDim;
+		Module1.mccot(ref result.Data, ref a.Data);
+		if (global::System.Double.IsInfinity(result.Data.ip) || global::System.Double.IsInfinity(result.Data.rp))
+		{
+			global::Mpl.Run.AppException.Raise("floating point error");
+		}
+		return result;
+	}
+	internal static Mcd.MatVal ph(Mcd.MatVal mx)
+	{
+		if (mx.HasPtrs)
+		{
+			return Module1.pi(mx);
+		}
+		Mcd.Dim dim = ((Mcd.DimVal)mx).m_dim;
+		Mcd.Dim resultDim = (((object)dim != (object)Mcd.Dim.identity) ? Mcd.Dim.Id(dim, 1u) : dim);
+		Mcd.MatVal result = ((mx.m_iarr == null) ? Module1.pk(mx) : Module1.pj(mx));
+		((Mcd.DimVal)result).m_dim = resultDim;
+		return result;
+	}
+	internal static Mcd.MatVal pi(Mcd.MatVal x)
+	{
+		int rows = x.Data.m_rows;
+		int cols = x.Data.m_cols;
+		Mcd.MatVal result = new Mcd.MatVal(rows, cols);
+		for (int col = 0; col < cols; col++)
+		{
+			for (int row = 0; row < rows; row++)
+			{
+				object element = x.get___nd4735e3a265e16eee03f5971(row, col);
+				object value;
+				Mcd.NumVal scalar = element as Mcd.NumVal;
+				if ((object)scalar != null)
+				{
+					value = Module1.pg(scalar);
+				}
+				else
+				{
+					Mcd.MatVal vector = element as Mcd.MatVal;
+					if ((object)vector == null)
+					{
+						global::Mpl.Run.AppException.Raise("must be a scalar or a vector", 1u);
+						return result;
+					}
+					if (vector.Data.m_cols != 1)
+					{
+						global::Mpl.Run.AppException.Raise("must be vector", 1u);
+						return result;
+					}
+					value = Module1.ph(vector);
+				}
+				result.set___nd4735e3a265e16eee03f5971(row, col, value);
+			}
+		}
+		return result;
+	}
+	internal static Mcd.MatVal pj(Mcd.MatVal x)
+	{
+		int rows = x.Data.m_rows;
+		int count = x.Data.m_cols * rows;
+		double[] imagValues = null;
+		double[] realValues = new double[count];
+		if (count != 0)
+		{
+			double[] sourceReal = x.m_rarr;
+			double[] sourceImag = x.m_iarr;
+			int index = 0;
+			int columnEnd = rows;
+			int offset = x.m_offset;
+			Mcd.num_val output = default(Mcd.num_val);
+			Mcd.num_val input = default(Mcd.num_val);
+			while (true)
+			{
+				input.rp = sourceReal[offset];
+				input.ip = sourceImag[offset];
+				offset++;
+				Module1.mccot(ref output, ref input);
+				double ip = output.ip;
+				double rp = output.rp;
+				if (global::System.Double.IsInfinity(ip) || global::System.Double.IsInfinity(rp))
+				{
+					global::Mpl.Run.AppException.Raise("floating point error");
+				}
+				realValues[index] = rp;
+				if (ip != 0.0)
+				{
+					if (imagValues == null)
+					{
+						imagValues = new double[count];
+					}
+					imagValues[index] = ip;
+				}
+				index++;
+				if (index >= columnEnd)
+				{
+					if (index >= count)
+					{
+						break;
+					}
+					columnEnd += rows;
+					offset += x.Data.m_anr - rows;
+				}
+			}
+		}
+		return new Mcd.MatVal(realValues, imagValues, rows, count / rows);
+	}
+	internal static Mcd.MatVal pk(Mcd.MatVal x)
+	{
+		int rows = x.Data.m_rows;
+		int count = x.Data.m_cols * rows;
+		double[] values = new double[count];
+		if (count != 0)
+		{
+			double[] source = x.m_rarr;
+			int index = 0;
+			int columnEnd = rows;
+			int offset = x.m_offset;
+			while (true)
+			{
+				double input = source[offset];
+				offset++;
+				double output = Module1.mccot(input);
+				if (double.IsInfinity(output))
+				{
+					global::Mpl.Run.AppException.Raise("floating point error");
+				}
+				values[index] = output;
+				index++;
+				if (index >= columnEnd)
+				{
+					if (index >= count)
+					{
+						break;
+					}
+					columnEnd += rows;
+					offset += x.Data.m_anr - rows;
+				}
+			}
+		}
+		return new Mcd.MatVal(values, (double[])null, rows, count / rows);
+	}
+	internal static void mccoth(ref Mcd.num_val res, ref Mcd.num_val a)
+	{
+		double rp = a.rp;
+		double ip = a.ip;
+		double real;
+		double imag;
+		if (rp != 0.0)
+		{
+			if (ip != 0.0)
+			{
+				double cosImag = global::System.Math.Cos(ip);
+				double sinhReal = Module1.sinh(rp);
+				double sinImag = global::System.Math.Sin(ip);
+				double coshReal = Module1.cosh(rp);
+				// Uses coth(x+iy) = (sinh x cosh x - i sin y cos y) / (sinh^2 x cos^2 y + cosh^2 x
+				// sin^2 y). Very large |x| can push these products to infinity or NaN, and the
+				// callers check only for infinity.
+				double denominator = sinImag * sinImag * coshReal * coshReal + cosImag * cosImag * sinhReal * sinhReal;
+				real = coshReal * sinhReal / denominator;
+				imag = -(sinImag * cosImag) / denominator;
+			}
+			else
+			{
+				real = 1.0 / Module1.tanh(rp);
+				imag = 0.0;
+			}
+		}
+		else if (ip != 0.0)
+		{
+			real = 0.0;
+			imag = -(global::System.Math.Cos(ip) / global::System.Math.Sin(ip));
+		}
+		else
+		{
+			// Zero is the only pole on the real axis. It is raised here so that the result is
+			// never written.
+			global::Mpl.Run.AppException.Raise("singularity", uint.MaxValue);
+			return;
+		}
+		res.rp = real;
+		res.ip = imag;
+	}
+	internal static Mcd.NumVal pl(Mcd.NumVal a)
+	{
+		Mcd.NumVal result = new Mcd.NumVal();
+		Mcd.Dim dim = ((Mcd.DimVal)a).m_dim;
+		Mcd.Dim resultDim = (((object)dim != (object)Mcd.Dim.identity) ? Mcd.Dim.Id(dim, 1u) : dim);
+		((Mcd.DimVal)result).m_dim = resultDim;
+		Module1.mccoth(ref result.Data, ref a.Data);
+		if (global::System.Double.IsInfinity(result.Data.ip) || global::System.Double.IsInfinity(result.Data.rp))
+		{
+			global::Mpl.Run.AppException.Raise("floating point error");
+		}
+		return result;
+	}
+	internal static Mcd.MatVal pm(Mcd.MatVal mx)
+	{
+		if (mx.HasPtrs)
+		{
+			return Module1.pn(mx);
+		}
+		Mcd.Dim dim = ((Mcd.DimVal)mx).m_dim;
+		Mcd.Dim resultDim = (((object)dim != (object)Mcd.Dim.identity) ? Mcd.Dim.Id(dim, 1u) : dim);
+		Mcd.MatVal result = ((mx.m_iarr == null) ? Module1.pp(mx) : Module1.po(mx));
+		((Mcd.DimVal)result).m_dim = resultDim;
+		return result;
+	}
+	internal static Mcd.MatVal pn(Mcd.MatVal x)
+	{
+		int rows = x.Data.m_rows;
+		int cols = x.Data.m_cols;
+		Mcd.MatVal result = new Mcd.MatVal(rows, cols);
+		for (int col = 0; col < cols; col++)
+		{
+			for (int row = 0; row < rows; row++)
+			{
+				object element = x.get___nd4735e3a265e16eee03f5971(row, col);
+				object value;
+				Mcd.NumVal scalar = element as Mcd.NumVal;
+				if ((object)scalar != null)
+				{
+					value = Module1.pl(scalar);
+				}
+				else
+				{
+					Mcd.MatVal vector = element as Mcd.MatVal;
+					if ((object)vector == null)
+					{
+						global::Mpl.Run.AppException.Raise("must be a scalar or a vector", 1u);
+						return result;
+					}
+					if (vector.Data.m_cols != 1)
+					{
+						global::Mpl.Run.AppException.Raise("must be vector", 1u);
+						return result;
+					}
+					value = Module1.pm(vector);
+				}
+				result.set___nd4735e3a265e16eee03f5971(row, col, value);
+			}
+		}
+		return result;
+	}
+	internal static Mcd.MatVal po(Mcd.MatVal x)
+	{
+		int rows = x.Data.m_rows;
+		int count = x.Data.m_cols * rows;
+		double[] imagValues = null;
+		double[] realValues = new double[count];
+		if (count != 0)
+		{
+			double[] sourceReal = x.m_rarr;
+			double[] sourceImag = x.m_iarr;
+			int index = 0;
+			int columnEnd = rows;
+			int offset = x.m_offset;
+			Mcd.num_val output = default(Mcd.num_val);
+			Mcd.num_val input = default(Mcd.num_val);
+			while (true)
+			{
+				input.rp = sourceReal[offset];
+				input.ip = sourceImag[offset];
+				offset++;
+				Module1.mccoth(ref output, ref input);
+				double ip = output.ip;
+				double rp = output.rp;
+				if (global::System.Double.IsInfinity(ip) || global::System.Double.IsInfinity(rp))
+				{
+					global::Mpl.Run.AppException.Raise("floating point error");
+				}
+				realValues[index] = rp;
+				if (ip != 0.0)
+				{
+					if (imagValues == null)
+					{
+						imagValues = new double[count];
+					}
+					imagValues[index] = ip;
+				}
+				index++;
+				if (index >= columnEnd)
+				{
+					if (index >= count)
+					{
+						break;
+					}
+					columnEnd += rows;
+					offset += x.Data.m_anr - rows;
+				}
+			}
+		}
+		return new Mcd.MatVal(realValues, imagValues, rows, count / rows);
+	}
+	internal static Mcd.MatVal pp(Mcd.MatVal x)
+	{
+		int rows = x.Data.m_rows;
+		int count = x.Data.m_cols * rows;
+		double[] values = new double[count];
+		if (count != 0)
+		{
+			double[] source = x.m_rarr;
+			int index = 0;
+			int columnEnd = rows;
+			int offset = x.m_offset;
+			while (true)
+			{
+				double input = source[offset];
+				offset++;
+				double output = 1.0 / Module1.tanh(input);
+				if (double.IsInfinity(output))
+				{
+					global::Mpl.Run.AppException.Raise("floating point error");
+				}
+				values[index] = output;
+				index++;
+				if (index >= columnEnd)
+				{
+					if (index >= count)
+					{
+						break;
+					}
+					columnEnd += rows;
+					offset += x.Data.m_anr - rows;
+				}
+			}
+		}
+		return new Mcd.MatVal(values, (double[])null, rows, count / rows);
+	}
+	internal static void mccsc(ref Mcd.num_val res, ref Mcd.num_val a)
+	{
+		double ip = a.ip;
+		// When |Im z| is above 706, cosh and sinh come close to double overflow (e^706 is about
+		// 1e306), while the true csc is within about 2e-306 of zero, so zero is returned directly.
+		if (ip != 0.0 && global::System.Math.Abs(ip) > 706.0)
+		{
+			res.rp = 0.0;
+			res.ip = 0.0;
+			return;
+		}
+		double rp = a.rp;
+		// A real part of exactly zero skips this test; for any other value, |x| above 1e12 leaves
+		// too few digits for sin.
+		if (rp != 0.0 && global::System.Math.Abs(rp) > 1000000000000.0)
+		{
+			global::Mpl.Run.AppException.Raise("significance lost", uint.MaxValue);
+		}
+		Mcd.num_val magnitude = default(Mcd.num_val);
+		Module1.mcabs(ref magnitude, ref a);
+		// The magnitude is zero only at z = 0, the single pole that is reached exactly; other
+		// multiples of pi cannot be represented exactly.
+		if (magnitude.rp == 0.0)
+		{
+			global::Mpl.Run.AppException.Raise("singularity", uint.MaxValue);
+		}
+		// The imaginary part is read again from the input, because the early return above kept
+		// only the large case.
+		ip = a.ip;
+		if (ip != 0.0)
+		{
+			// Uses csc(x+iy) = (sin x cosh y - i cos x sinh y) / (sin^2 x cosh^2 y + cos^2 x
+			// sinh^2 y).
+			double y = a.rp;
+			double x = ip;
+			double sinReal = global::System.Math.Sin(y);
+			double coshImag = Module1.cosh(x);
+			double cosReal = global::System.Math.Cos(y);
+			double sinhImag = Module1.sinh(x);
+			double denominator = cosReal * cosReal * sinhImag * sinhImag + sinReal * sinReal * coshImag * coshImag;
+			res.rp = coshImag * sinReal / denominator;
+			res.ip = -(sinhImag * cosReal) / denominator;
+		}
+		else
+		{
+			res.rp = 1.0 / global::System.Math.Sin(a.rp);
+			res.ip = 0.0;
+		}
+	}
+	internal static Mcd.NumVal pq(Mcd.NumVal a)
+	{
+		Mcd.NumVal result = new Mcd.NumVal();
+		Mcd.Dim dim = ((Mcd.DimVal)a).m_dim;
+		Mcd.Dim resultDim = (((object)dim != (object)Mcd.Dim.identity) ? Mcd.Dim.Id(dim, 1u) : dim);
+		((Mcd.DimVal)result).m_dim = resultDim;
+		Module1.mccsc(ref result.Data, ref a.Data);
+		if (global::System.Double.IsInfinity(result.Data.ip) || global::System.Double.IsInfinity(result.Data.rp))
+		{
+			global::Mpl.Run.AppException.Raise("floating point error");
+		}
+		return result;
+	}
+	internal static Mcd.MatVal pr(Mcd.MatVal mx)
+	{
+		if (mx.HasPtrs)
+		{
+			return Module1.ps(mx);
+		}
+		Mcd.Dim dim = ((Mcd.DimVal)mx).m_dim;
+		Mcd.Dim resultDim = (((object)dim != (object)Mcd.Dim.identity) ? Mcd.Dim.Id(dim, 1u) : dim);
+		Mcd.MatVal result = ((mx.m_iarr == null) ? Module1.pu(mx) : Module1.pt(mx));
+		((Mcd.DimVal)result).m_dim = resultDim;
+		return result;
+	}
+	internal static Mcd.MatVal ps(Mcd.MatVal x)
+	{
+		int rows = x.Data.m_rows;
+		int cols = x.Data.m_cols;
+		Mcd.MatVal result = new Mcd.MatVal(rows, cols);
+		for (int col = 0; col < cols; col++)
+		{
+			for (int row = 0; row < rows; row++)
+			{
+				object element = x.get___nd4735e3a265e16eee03f5971(row, col);
+				object value;
+				Mcd.NumVal scalar = element as Mcd.NumVal;
+				if ((object)scalar != null)
+				{
+					value = Module1.pq(scalar);
+				}
+				else
+				{
+					Mcd.MatVal vector = element as Mcd.MatVal;
+					if ((object)vector == null)
+					{
+						global::Mpl.Run.AppException.Raise("must be a scalar or a vector", 1u);
+						return result;
+					}
+					if (vector.Data.m_cols != 1)
+					{
+						global::Mpl.Run.AppException.Raise("must be vector", 1u);
+						return result;
+					}
+					value = Module1.pr(vector);
+				}
+				result.set___nd4735e3a265e16eee03f5971(row, col, value);
+			}
+		}
+		return result;
+	}
+	internal static Mcd.MatVal pt(Mcd.MatVal x)
+	{
+		int rows = x.Data.m_rows;
+		int count = x.Data.m_cols * rows;
+		double[] imagValues = null;
+		double[] realValues = new double[count];
+		if (count != 0)
+		{
+			double[] sourceReal = x.m_rarr;
+			double[] sourceImag = x.m_iarr;
+			int index = 0;
+			int columnEnd = rows;
+			int offset = x.m_offset;
+			Mcd.num_val output = default(Mcd.num_val);
+			Mcd.num_val input = default(Mcd.num_val);
+			while (true)
+			{
+				input.rp = sourceReal[offset];
+				input.ip = sourceImag[offset];
+				offset++;
+				Module1.mccsc(ref output, ref input);
+				double ip = output.ip;
+				double rp = output.rp;
+				if (global::System.Double.IsInfinity(ip) || global::System.Double.IsInfinity(rp))
+				{
+					global::Mpl.Run.AppException.Raise("floating point error");
+				}
+				realValues[index] = rp;
+				if (ip != 0.0)
+				{
+					if (imagValues == null)
+					{
+						imagValues = new double[count];
+					}
+					imagValues[index] = ip;
+				}
+				index++;
+				if (index >= columnEnd)
+				{
+					if (index >= count)
+					{
+						break;
+					}
+					columnEnd += rows;
+					offset += x.Data.m_anr - rows;
+				}
+			}
+		}
+		return new Mcd.MatVal(realValues, imagValues, rows, count / rows);
+	}
+	internal static Mcd.MatVal pu(Mcd.MatVal x)
+	{
+		int rows = x.Data.m_rows;
+		int count = x.Data.m_cols * rows;
+		double[] values = new double[count];
+		if (count != 0)
+		{
+			double[] source = x.m_rarr;
+			int index = 0;
+			int columnEnd = rows;
+			int offset = x.m_offset;
+			while (true)
+			{
+				double input = source[offset];
+				offset++;
+				// These are the same real-axis limits as in mccsc, checked per element. After
+				// either error the loop breaks, leaving the remaining values at zero.
+				if (global::System.Math.Abs(input) > 1000000000000.0)
+				{
+					global::Mpl.Run.AppException.Raise("significance lost", uint.MaxValue);
+					break;
+				}
+				if (input == 0.0)
+				{
+					global::Mpl.Run.AppException.Raise("singularity", uint.MaxValue);
+					break;
+				}
+				double output = 1.0 / global::System.Math.Sin(input);
+				if (double.IsInfinity(output))
+				{
+					global::Mpl.Run.AppException.Raise("floating point error");
+				}
+				values[index] = output;
+				index++;
+				if (index >= columnEnd)
+				{
+					if (index >= count)
+					{
+						break;
+					}
+					columnEnd += rows;
+					offset += x.Data.m_anr - rows;
+				}
+			}
+		}
+		return new Mcd.MatVal(values, (double[])null, rows, count / rows);
+	}
+	internal static void mccsch(ref Mcd.num_val res, ref Mcd.num_val a)
+	{
+		double rp = a.rp;
+		double ip = a.ip;
+		double real;
+		double imag;
+		// When |Re z| is above 706, sinh and cosh would come close to overflow, while csch is
+		// effectively zero.
+		if (rp > 706.0 || rp < -706.0)
+		{
+			real = 0.0;
+			imag = 0.0;
+		}
+		else if (ip == 0.0)
+		{
+			if (rp == 0.0)
+			{
+				global::Mpl.Run.AppException.Raise("singularity", uint.MaxValue);
+			}
+			real = 1.0 / Module1.sinh(rp);
+			imag = 0.0;
+		}
+		else if (rp == 0.0)
+		{
+			double sinImag = global::System.Math.Sin(ip);
+			// Sin of a nonzero double is never exactly zero, so this catches only cases where the
+			// sine itself comes out as zero.
+			if (sinImag == 0.0)
+			{
+				global::Mpl.Run.AppException.Raise("singularity", uint.MaxValue);
+			}
+			real = 0.0;
+			imag = -1.0 / sinImag;
+		}
+		else
+		{
+			double cosImag = global::System.Math.Cos(ip);
+			double sinhReal = Module1.sinh(rp);
+			double sinImag = global::System.Math.Sin(ip);
+			double coshReal = Module1.cosh(rp);
+			double denominator = sinImag * sinImag * coshReal * coshReal + cosImag * cosImag * sinhReal * sinhReal;
+			real = cosImag * sinhReal / denominator;
+			imag = -(coshReal * sinImag) / denominator;
+		}
+		res.rp = real;
+		res.ip = imag;
+	}
+	internal static double pv(double y)
+	{
+		if (y == 0.0)
+		{
+			global::Mpl.Run.AppException.Raise("singularity", uint.MaxValue);
+		}
+		return 1.0 / Module1.sinh(y);
+	}
+	internal static Mcd.NumVal pw(Mcd.NumVal a)
+	{
+		Mcd.NumVal result = new Mcd.NumVal();
+		Mcd.Dim dim = ((Mcd.DimVal)a).m_dim;
+		Mcd.Dim resultDim = (((object)dim != (object)Mcd.Dim.identity) ? Mcd.Dim.Id(dim, 1u) : dim);
+		((Mcd.DimVal)result).m_dim = resultDim;
+		Module1.mccsch(ref result.Data, ref a.Data);
+		if (global::System.Double.IsInfinity(result.Data.ip) || global::System.Double.IsInfinity(result.Data.rp))
+		{
+			global::Mpl.Run.AppException.Raise("floating point error");
+		}
+		return result;
+	}
+	internal static Mcd.MatVal px(Mcd.MatVal mx)
+	{
+		if (mx.HasPtrs)
+		{
+			return Module1.py(mx);
+		}
+		Mcd.Dim dim = ((Mcd.DimVal)mx).m_dim;
+		Mcd.Dim resultDim = (((object)dim != (object)Mcd.Dim.identity) ? Mcd.Dim.Id(dim, 1u) : dim);
+		Mcd.MatVal result = ((mx.m_iarr == null) ? Module1.qa(mx) : Module1.pz(mx));
+		((Mcd.DimVal)result).m_dim = resultDim;
+		return result;
+	}
+	internal static Mcd.MatVal py(Mcd.MatVal x)
+	{
+		int rows = x.Data.m_rows;
+		int cols = x.Data.m_cols;
+		Mcd.MatVal result = new Mcd.MatVal(rows, cols);
+		for (int col = 0; col < cols; col++)
+		{
+			for (int row = 0; row < rows; row++)
+			{
+				object element = x.get___nd4735e3a265e16eee03f5971(row, col);
+				object value;
+				Mcd.NumVal scalar = element as Mcd.NumVal;
+				if ((object)scalar != null)
+				{
+					value = Module1.pw(scalar);
+				}
+				else
+				{
+					Mcd.MatVal vector = element as Mcd.MatVal;
+					if ((object)vector == null)
+					{
+						global::Mpl.Run.AppException.Raise("must be a scalar or a vector", 1u);
+						return result;
+					}
+					if (vector.Data.m_cols != 1)
+					{
+						global::Mpl.Run.AppException.Raise("must be vector", 1u);
+						return result;
+					}
+					value = Module1.px(vector);
+				}
+				result.set___nd4735e3a265e16eee03f5971(row, col, value);
+			}
+		}
+		return result;
+	}
+	internal static Mcd.MatVal pz(Mcd.MatVal x)
+	{
+		int rows = x.Data.m_rows;
+		int count = x.Data.m_cols * rows;
+		double[] imagValues = null;
+		double[] realValues = new double[count];
+		if (count != 0)
+		{
+			double[] sourceReal = x.m_rarr;
+			double[] sourceImag = x.m_iarr;
+			int index = 0;
+			int columnEnd = rows;
+			int offset = x.m_offset;
+			Mcd.num_val output = default(Mcd.num_val);
+			Mcd.num_val input = default(Mcd.num_val);
+			while (true)
+			{
+				input.rp = sourceReal[offset];
+				input.ip = sourceImag[offset];
+				offset++;
+				Module1.mccsch(ref output, ref input);
+				double ip = output.ip;
+				double rp = output.rp;
+				if (global::System.Double.IsInfinity(ip) || global::System.Double.IsInfinity(rp))
+				{
+					global::Mpl.Run.AppException.Raise("floating point error");
+				}
+				realValues[index] = rp;
+				if (ip != 0.0)
+				{
+					if (imagValues == null)
+					{
+						imagValues = new double[count];
+					}
+					imagValues[index] = ip;
+				}
+				index++;
+				if (index >= columnEnd)
+				{
+					if (index >= count)
+					{
+						break;
+					}
+					columnEnd += rows;
+					offset += x.Data.m_anr - rows;
+				}
+			}
+		}
+		return new Mcd.MatVal(realValues, imagValues, rows, count / rows);
+	}
+	internal static Mcd.MatVal qa(Mcd.MatVal x)
+	{
+		int rows = x.Data.m_rows;
+		int count = x.Data.m_cols * rows;
+		double[] values = new double[count];
+		if (count != 0)
+		{
+			double[] source = x.m_rarr;
+			int index = 0;
+			int columnEnd = rows;
+			int offset = x.m_offset;
+			while (true)
+			{
+				double input = source[offset];
+				offset++;
+				double output = Module1.pv(input);
+				if (double.IsInfinity(output))
+				{
+					global::Mpl.Run.AppException.Raise("floating point error");
+				}
+				values[index] = output;
+				index++;
+				if (index >= columnEnd)
+				{
+					if (index >= count)
+					{
+						break;
+					}
+					columnEnd += rows;
+					offset += x.Data.m_anr - rows;
+				}
+			}
+		}
+		return new Mcd.MatVal(values, (double[])null, rows, count / rows);
+	}
+	internal static void mccsign(ref Mcd.num_val res, ref Mcd.num_val a)
+	{
+		// The sign function always gives a real value. A zero real part is decided by the sign of
+		// the imaginary part, so -2i gives -1 and 3i gives +1.
+		res.ip = 0.0;
+		double rp = a.rp;
+		if (rp == 0.0 && a.ip == 0.0)
+		{
+			res.rp = 0.0;
+		}
+		else if (rp > 0.0 || (rp == 0.0 && a.ip > 0.0))
+		{
+			res.rp = 1.0;
+		}
+		else
+		{
+			res.rp = -1.0;
+		}
+	}
+	internal static Mcd.NumVal qb(Mcd.NumVal a)
+	{
+		Mcd.NumVal result = new Mcd.NumVal();
+		// A sign has no unit, so the result is always dimensionless whatever the argument carries.
+		Mcd.Dim dim = Mcd.Dim.identity;
+		((Mcd.DimVal)result).m_dim = dim;
+		Module1.mccsign(ref result.Data, ref a.Data);
+		if (global::System.Double.IsInfinity(result.Data.ip) || global::System.Double.IsInfinity(result.Data.rp))
+		{
+			global::Mpl.Run.AppException.Raise("floating point error");
+		}
+		return result;
+	}
+	internal static Mcd.MatVal qc(Mcd.MatVal mx)
+	{
+		if (mx.HasPtrs)
+		{
+			return Module1.qd(mx);
+		}
+		Mcd.Dim dim = Mcd.Dim.identity;
+		Mcd.MatVal result = ((mx.m_iarr == null) ? Module1.qf(mx) : Module1.qe(mx));
+		((Mcd.DimVal)result).m_dim = dim;
+		return result;
+	}
+}

@@ -1,0 +1,1024 @@
+using System;
+
+internal partial class Module1 {
+    /// <summary>
+    /// Vector-by-vector truncation. Both arguments must be single-column with equal row counts. The
+    /// error code names the failing argument (1 or 2), and uint.MaxValue marks a size mismatch that
+    /// belongs to neither argument alone.
+    /// </summary>
+    internal static Mcd.MatVal akt(Mcd.MatVal a, Mcd.MatVal b)
+    {
+        if (a.Data.m_cols != 1) 
+            Mpl.Run.AppException.Raise("must be vector", 1);
+        if (b.Data.m_cols != 1) 
+            Mpl.Run.AppException.Raise("must be vector", 2);
+        if (a.Data.m_rows != b.Data.m_rows) 
+            Mpl.Run.AppException.Raise("array size mismatch", uint.MaxValue);
+        return alb(a, b);
+    }
+
+    /// <summary>
+    /// Unary truncation of a matrix. A matrix with nested elements goes to alc, which recurses
+    /// element by element.
+    /// </summary>
+    internal static Mcd.MatVal aku(Mcd.MatVal mx)
+    {
+        if (mx.HasPtrs) 
+            return alc(mx);
+        Mcd.MatVal returnvalue;
+        Mcd.Dim dim = mx.m_dim;
+        Mcd.Dim dim2;
+        // The identity Dim is reused as it is. Any other unit is passed through Mcd.Dim.Id with 1
+        // before it is stored on the result.
+        if (ReferenceEquals(dim, Mcd.Dim.identity)) {
+            dim2 = dim;
+        }
+        else {
+            dim2 = Mcd.Dim.Id(dim, 1);
+        }
+        // A null imaginary array means the matrix is purely real, so the cheaper real-only kernel
+        // is used.
+        if (mx.m_iarr == null) {
+            returnvalue = ama(mx);
+        }
+        else {
+            returnvalue = ald(mx);
+        }
+        returnvalue.m_dim = dim2;
+        return returnvalue;
+    }
+
+    /// <summary>
+    /// Truncation of matrix a by scalar b. The units of a and b must agree through Mcd.Dim.Eq.
+    /// </summary>
+    internal static Mcd.MatVal akv(Mcd.MatVal a, Mcd.NumVal b)
+    {
+        if (a.HasPtrs) 
+            return ale(a, b);
+        Mcd.MatVal returnvalue;
+        Mcd.Dim dim = a.m_dim;
+        Mcd.Dim dim2 = b.m_dim;
+        Mcd.Dim dim3;
+        if (ReferenceEquals(dim, dim2)) {
+            dim3 = dim;
+        }
+        else {
+            dim3 = Mcd.Dim.Eq(dim, dim2);
+        }
+        if (a.m_iarr == null) {
+            // A scalar with a zero imaginary part takes the real-only kernel when a is also real.
+            returnvalue = b.Data.ip == (double)0 ? amc(a, ref b.Data) : alf(a, ref b.Data);
+        }
+        else {
+            returnvalue = alg(a, ref b.Data);
+        }
+        returnvalue.m_dim = dim3;
+        return returnvalue;
+    }
+
+    /// <summary>
+    /// Mirror of akv with the operand roles swapped for the unit check and the kernels. The
+    /// scalar's Dim is taken as the first argument.
+    /// </summary>
+    internal static Mcd.MatVal akw(Mcd.MatVal a, Mcd.NumVal b)
+    {
+        if (a.HasPtrs) 
+            return alh(a, b);
+        Mcd.MatVal returnvalue;
+        Mcd.Dim dim = b.m_dim;
+        Mcd.Dim dim2 = a.m_dim;
+        Mcd.Dim dim3;
+        if (ReferenceEquals(dim, dim2)) {
+            dim3 = dim;
+        }
+        else {
+            dim3 = Mcd.Dim.Eq(dim, dim2);
+        }
+        if (a.m_iarr == null) {
+            returnvalue = b.Data.ip == (double)0 ? amg(a, ref b.Data) : ali(a, ref b.Data);
+        }
+        else {
+            returnvalue = alj(a, ref b.Data);
+        }
+        returnvalue.m_dim = dim3;
+        return returnvalue;
+    }
+
+    /// <summary>
+    /// Matrix-by-matrix variant like alb that uses the other kernel set.
+    /// </summary>
+    internal static Mcd.MatVal akx(Mcd.MatVal a, Mcd.MatVal b)
+    {
+        if (!a.HasPtrs && 
+            !b.HasPtrs) {
+            Mcd.MatVal returnvalue;
+            Mcd.Dim dim = a.m_dim;
+            Mcd.Dim dim2 = b.m_dim;
+            Mcd.Dim dim3;
+            if (ReferenceEquals(dim, dim2)) {
+                dim3 = dim;
+            }
+            else {
+                dim3 = Mcd.Dim.Eq(dim, dim2);
+            }
+            if (a.m_iarr == null) {
+                returnvalue = b.m_iarr == null ? amb(a, b) : all(a, b);
+            }
+            else {
+                returnvalue = b.m_iarr == null ? alm(a, b) : aln(a, b);
+            }
+            returnvalue.m_dim = dim3;
+            return returnvalue;
+        }
+        return alk(a, b);
+    }
+
+    /// <summary>
+    /// Unary variant like aku, but its kernels always use the fuzzy truncation.
+    /// </summary>
+    internal static Mcd.MatVal aky(Mcd.MatVal mx)
+    {
+        if (mx.HasPtrs) 
+            return alo(mx);
+        Mcd.MatVal returnvalue;
+        Mcd.Dim dim = mx.m_dim;
+        Mcd.Dim dim2;
+        if (ReferenceEquals(dim, Mcd.Dim.identity)) {
+            dim2 = dim;
+        }
+        else {
+            dim2 = Mcd.Dim.Id(dim, 1);
+        }
+        if (mx.m_iarr == null) {
+            returnvalue = amd(mx);
+        }
+        else {
+            returnvalue = alp(mx);
+        }
+        returnvalue.m_dim = dim2;
+        return returnvalue;
+    }
+
+    /// <summary>
+    /// Scalar variant like akv that routes to the always-fuzzy kernels.
+    /// </summary>
+    internal static Mcd.MatVal akz(Mcd.MatVal a, Mcd.NumVal b)
+    {
+        if (a.HasPtrs) 
+            return alq(a, b);
+        Mcd.MatVal returnvalue;
+        Mcd.Dim dim = a.m_dim;
+        Mcd.Dim dim2 = b.m_dim;
+        Mcd.Dim dim3;
+        if (ReferenceEquals(dim, dim2)) {
+            dim3 = dim;
+        }
+        else {
+            dim3 = Mcd.Dim.Eq(dim, dim2);
+        }
+        if (a.m_iarr == null) {
+            returnvalue = b.Data.ip == (double)0 ? amf(a, ref b.Data) : alr(a, ref b.Data);
+        }
+        else {
+            returnvalue = als(a, ref b.Data);
+        }
+        returnvalue.m_dim = dim3;
+        return returnvalue;
+    }
+
+    /// <summary>
+    /// Swapped-role scalar variant like akw, using the always-fuzzy kernels.
+    /// </summary>
+    internal static Mcd.MatVal ala(Mcd.MatVal a, Mcd.NumVal b)
+    {
+        if (a.HasPtrs) 
+            return alt(a, b);
+        Mcd.MatVal returnvalue;
+        Mcd.Dim dim = b.m_dim;
+        Mcd.Dim dim2 = a.m_dim;
+        Mcd.Dim dim3;
+        if (ReferenceEquals(dim, dim2)) {
+            dim3 = dim;
+        }
+        else {
+            dim3 = Mcd.Dim.Eq(dim, dim2);
+        }
+        if (a.m_iarr == null) {
+            returnvalue = b.Data.ip == (double)0 ? amh(a, ref b.Data) : alu(a, ref b.Data);
+        }
+        else {
+            returnvalue = alv(a, ref b.Data);
+        }
+        returnvalue.m_dim = dim3;
+        return returnvalue;
+    }
+
+    /// <summary>
+    /// Element-wise truncation of matrix a by matrix b. Nested arrays go to alw; flat arrays pick
+    /// one of four kernels depending on which operands carry an imaginary array.
+    /// </summary>
+    internal static Mcd.MatVal alb(Mcd.MatVal a, Mcd.MatVal b)
+    {
+        // The flat path is taken only when neither operand holds nested elements. A nested element
+        // in either one sends the whole pair to the element-by-element walk.
+        if (!a.HasPtrs && 
+            !b.HasPtrs) {
+            Mcd.MatVal returnvalue;
+            Mcd.Dim dim = a.m_dim;
+            Mcd.Dim dim2 = b.m_dim;
+            Mcd.Dim dim3;
+            // Sharing the same Dim instance means the units already agree, so Mcd.Dim.Eq is
+            // skipped.
+            if (ReferenceEquals(dim, dim2)) {
+                dim3 = dim;
+            }
+            else {
+                dim3 = Mcd.Dim.Eq(dim, dim2);
+            }
+            if (a.m_iarr == null) {
+                returnvalue = b.m_iarr == null ? ame(a, b) : alx(a, b);
+            }
+            else {
+                returnvalue = b.m_iarr == null ? aly(a, b) : alz(a, b);
+            }
+            // The kernels build their result without units, so the combined unit is set afterwards
+            // on every flat path.
+            returnvalue.m_dim = dim3;
+            return returnvalue;
+        }
+        return alw(a, b);
+    }
+
+    /// <summary>
+    /// Walks a nested matrix cell by cell. A scalar cell is truncated directly and a vector cell
+    /// recurses into aku. Any other cell, or a matrix with more than one column, raises an error,
+    /// and the partly filled result is returned.
+    /// </summary>
+    internal static Mcd.MatVal alc(Mcd.MatVal x)
+    {
+        int rows = x.Data.m_rows;
+        int cols = x.Data.m_cols;
+        Mcd.MatVal returnvalue = new Mcd.MatVal(rows, cols);
+        // Cells are visited column by column, and the result has the same shape as x.
+        for (int col = 0; col < cols; col++) {
+            for (int row = 0; row < rows; row++) {
+                object GetPtr = x.get___nd4735e3a265e16eee03f5971(row, col);
+                Mcd.NumVal _num53 = GetPtr as Mcd.NumVal;
+                object _tmps4735e3a265e16eee03f5971;
+                if (_num53 != null) {
+                    _tmps4735e3a265e16eee03f5971 = akk(_num53);
+                }
+                else {
+                    Mcd.MatVal _mat54 = GetPtr as Mcd.MatVal;
+                    if (_mat54 == null) {
+                        Mpl.Run.AppException.Raise("must be a scalar or a vector", 1);
+                        return returnvalue;
+                    }
+                    if (_mat54.Data.m_cols != 1) {
+                        Mpl.Run.AppException.Raise("must be vector", 1);
+                        return returnvalue;
+                    }
+                    _tmps4735e3a265e16eee03f5971 = aku(_mat54);
+                }
+                returnvalue.set___nd4735e3a265e16eee03f5971(row, col, _tmps4735e3a265e16eee03f5971);
+            }
+        }
+        return returnvalue;
+    }
+
+    internal static Mcd.MatVal ald(Mcd.MatVal x)
+    {
+        int rows = x.Data.m_rows;
+        int cols = x.Data.m_cols;
+        int num = cols * rows;
+        double[] array = new double[num];
+        double[] array2 = null;
+        if (num != 0) {
+            double[] rarr = x.m_rarr;
+            double[] iarr = x.m_iarr;
+            int i = 0;
+            int num2 = rows;
+            int num3 = x.m_offset;
+            // The source may be a window into a larger column-major buffer. m_offset is the first
+            // element and m_anr is the stored column height, so the walk skips m_anr - rows slots
+            // after each column. For rows=3, m_anr=5 and offset 0, it reads slots 0,1,2 and then
+            // 5,6,7.
+            for (; ; ) {
+                double rp = rarr[num3];
+                double ip = iarr[num3];
+                num3++;
+                double num4;
+                double num5;
+                // Strict mode truncates toward zero by hand: negatives round up and the rest round
+                // down, so -2.7 gives -2 and 2.7 gives 2. Otherwise mctruncFuzzy decides, applying
+                // the tolerant comparison.
+                if (Mcd.RuntimeOptions.strict_comparisons) {
+                    if (rp < (double)0) {
+                        num4 = Math.Ceiling(rp);
+                    }
+                    else {
+                        num4 = Math.Floor(rp);
+                    }
+                    if (ip < (double)0) {
+                        num5 = Math.Ceiling(ip);
+                    }
+                    else {
+                        num5 = Math.Floor(ip);
+                    }
+                }
+                else {
+                    num4 = mctruncFuzzy(rp);
+                    num5 = mctruncFuzzy(ip);
+                }
+                // An infinite real or imaginary part raises "floating point error" before the
+                // value is stored.
+                if (double.IsInfinity(num5) || 
+                    double.IsInfinity(num4)) {
+                    Mpl.Run.AppException.Raise("floating point error");
+                }
+                array[i] = num4;
+                // The imaginary array is allocated only when the first nonzero imaginary part
+                // appears. If every imaginary part truncates to zero, array2 stays null and the
+                // result is a real matrix.
+                if (num5 != (double)0) {
+                    if (array2 == null) {
+                        array2 = new double[num];
+                    }
+                    array2[i] = num5;
+                }
+                i++;
+                // i counts output elements in column-major order. num2 marks the end of the
+                // current column, so the source index jumps only at a column boundary, and the
+                // loop ends once all rows*cols elements are written.
+                if (i >= num2) {
+                    if (i >= num) {
+                        break;
+                    }
+                    num2 = num2 + rows;
+                    num3 = num3 + (x.Data.m_anr - rows);
+                }
+            }
+        }
+        // The column count is rebuilt as num / rows, which equals cols here.
+        return new Mcd.MatVal(array, array2, rows, num / rows);
+    }
+
+    /// <summary>
+    /// Nested walk over a against scalar b. Each cell is dispatched on whether it is a scalar or a
+    /// matrix.
+    /// </summary>
+    internal static Mcd.MatVal ale(Mcd.MatVal a, Mcd.NumVal b)
+    {
+        int rows = a.Data.m_rows;
+        int cols = a.Data.m_cols;
+        Mcd.MatVal returnvalue = new Mcd.MatVal(rows, cols);
+        for (int col = 0; col < cols; col++) {
+            for (int row = 0; row < rows; row++) {
+                object GetPtr = a.get___nd4735e3a265e16eee03f5971(row, col);
+                Mcd.NumVal _num48 = GetPtr as Mcd.NumVal;
+                object _tmps4735e3a265e16eee03f5971;
+                if (_num48 != null) {
+                    Mcd.NumVal _num49 = b as Mcd.NumVal;
+                    if (_num49 != null) {
+                        _tmps4735e3a265e16eee03f5971 = akl(_num48, _num49);
+                    }
+                    else {
+                        // b is typed as NumVal, so the matrix branch is reached only if the cast
+                        // to object yields a MatVal.
+                        Mcd.MatVal _mat51 = (object)b as Mcd.MatVal;
+                        if (_mat51 == null) {
+                            Mpl.Run.AppException.Raise("must be a scalar or a vector", 2);
+                            return returnvalue;
+                        }
+                        _tmps4735e3a265e16eee03f5971 = akn(_mat51, _num48);
+                    }
+                }
+                else {
+                    Mcd.MatVal _mat50 = GetPtr as Mcd.MatVal;
+                    if (_mat50 == null) {
+                        Mpl.Run.AppException.Raise("must be a scalar or a vector", 1);
+                        return returnvalue;
+                    }
+                    Mcd.NumVal _num52 = b as Mcd.NumVal;
+                    if (_num52 != null) {
+                        _tmps4735e3a265e16eee03f5971 = akm(_mat50, _num52);
+                    }
+                    else {
+                        Mcd.MatVal _mat53 = (object)b as Mcd.MatVal;
+                        if (_mat53 == null) {
+                            Mpl.Run.AppException.Raise("must be a scalar or a vector", 2);
+                            return returnvalue;
+                        }
+                        _tmps4735e3a265e16eee03f5971 = ako(_mat50, _mat53);
+                    }
+                }
+                returnvalue.set___nd4735e3a265e16eee03f5971(row, col, _tmps4735e3a265e16eee03f5971);
+            }
+        }
+        return returnvalue;
+    }
+
+    /// <summary>
+    /// Nested walk for the swapped-role variant. Here a matrix b must also be a single-column
+    /// vector.
+    /// </summary>
+    internal static Mcd.MatVal alh(Mcd.MatVal a, Mcd.NumVal b)
+    {
+        int rows = a.Data.m_rows;
+        int cols = a.Data.m_cols;
+        Mcd.MatVal returnvalue = new Mcd.MatVal(rows, cols);
+        for (int col = 0; col < cols; col++) {
+            for (int row = 0; row < rows; row++) {
+                object GetPtr = a.get___nd4735e3a265e16eee03f5971(row, col);
+                Mcd.NumVal _num50 = GetPtr as Mcd.NumVal;
+                object _tmps4735e3a265e16eee03f5971;
+                if (_num50 != null) {
+                    Mcd.NumVal _num51 = b as Mcd.NumVal;
+                    if (_num51 != null) {
+                        _tmps4735e3a265e16eee03f5971 = aml(_num50, _num51);
+                    }
+                    else {
+                        Mcd.MatVal _mat53 = (object)b as Mcd.MatVal;
+                        if (_mat53 == null) {
+                            Mpl.Run.AppException.Raise("must be a scalar or a vector", 1);
+                            return returnvalue;
+                        }
+                        if (_mat53.Data.m_cols != 1) {
+                            Mpl.Run.AppException.Raise("must be vector", 2);
+                            return returnvalue;
+                        }
+                        _tmps4735e3a265e16eee03f5971 = amr(_mat53, _num50);
+                    }
+                }
+                else {
+                    Mcd.MatVal _mat52 = GetPtr as Mcd.MatVal;
+                    if (_mat52 == null) {
+                        Mpl.Run.AppException.Raise("must be a scalar or a vector", 2);
+                        return returnvalue;
+                    }
+                    Mcd.NumVal _num52 = b as Mcd.NumVal;
+                    if (_num52 != null) {
+                        _tmps4735e3a265e16eee03f5971 = akn(_mat52, _num52);
+                    }
+                    else {
+                        Mcd.MatVal _mat54 = (object)b as Mcd.MatVal;
+                        if (_mat54 == null) {
+                            Mpl.Run.AppException.Raise("must be a scalar or a vector", 1);
+                            return returnvalue;
+                        }
+                        _tmps4735e3a265e16eee03f5971 = amn(_mat52, _mat54);
+                    }
+                }
+                returnvalue.set___nd4735e3a265e16eee03f5971(row, col, _tmps4735e3a265e16eee03f5971);
+            }
+        }
+        return returnvalue;
+    }
+
+    /// <summary>
+    /// Pairs the cells of a and b at the same position. Each scalar/vector combination goes to its
+    /// own routine, and the vector side must have a single column.
+    /// </summary>
+    internal static Mcd.MatVal alk(Mcd.MatVal a, Mcd.MatVal b)
+    {
+        int rows = a.Data.m_rows;
+        int cols = a.Data.m_cols;
+        Mcd.MatVal returnvalue = new Mcd.MatVal(rows, cols);
+        for (int col = 0; col < cols; col++) {
+            for (int row = 0; row < rows; row++) {
+                // b's cell is fetched before a's. Both must exist at (row, col), so b must be at
+                // least as large as a.
+                object GetPtr = b.get___nd4735e3a265e16eee03f5971(row, col);
+                object GetPtr2 = a.get___nd4735e3a265e16eee03f5971(row, col);
+                Mcd.NumVal _num58 = GetPtr2 as Mcd.NumVal;
+                object _tmps4735e3a265e16eee03f5971;
+                if (_num58 != null) {
+                    Mcd.NumVal _num59 = GetPtr as Mcd.NumVal;
+                    if (_num59 != null) {
+                        _tmps4735e3a265e16eee03f5971 = akl(_num58, _num59);
+                    }
+                    else {
+                        Mcd.MatVal _mat55 = GetPtr as Mcd.MatVal;
+                        if (_mat55 == null) {
+                            Mpl.Run.AppException.Raise("must be a scalar or a vector", 2);
+                            return returnvalue;
+                        }
+                        if (_mat55.Data.m_cols != 1) {
+                            Mpl.Run.AppException.Raise("must be vector", 2);
+                            return returnvalue;
+                        }
+                        _tmps4735e3a265e16eee03f5971 = akw(_mat55, _num58);
+                    }
+                }
+                else {
+                    Mcd.MatVal matVal = GetPtr2 as Mcd.MatVal;
+                    if (matVal == null) {
+                        Mpl.Run.AppException.Raise("must be a scalar or a vector", 1);
+                        return returnvalue;
+                    }
+                    Mcd.NumVal _num60 = GetPtr as Mcd.NumVal;
+                    if (_num60 != null) {
+                        if (matVal.Data.m_cols != 1) {
+                            Mpl.Run.AppException.Raise("must be vector", 1);
+                            return returnvalue;
+                        }
+                        _tmps4735e3a265e16eee03f5971 = akv(matVal, _num60);
+                    }
+                    else {
+                        Mcd.MatVal _mat58 = GetPtr as Mcd.MatVal;
+                        if (_mat58 == null) {
+                            Mpl.Run.AppException.Raise("must be a scalar or a vector", 2);
+                            return returnvalue;
+                        }
+                        _tmps4735e3a265e16eee03f5971 = ako(matVal, _mat58);
+                    }
+                }
+                returnvalue.set___nd4735e3a265e16eee03f5971(row, col, _tmps4735e3a265e16eee03f5971);
+            }
+        }
+        return returnvalue;
+    }
+
+    /// <summary>
+    /// Nested walk like alc that recurses into aky, the fuzzy unary variant.
+    /// </summary>
+    internal static Mcd.MatVal alo(Mcd.MatVal x)
+    {
+        int rows = x.Data.m_rows;
+        int cols = x.Data.m_cols;
+        Mcd.MatVal returnvalue = new Mcd.MatVal(rows, cols);
+        for (int col = 0; col < cols; col++) {
+            for (int row = 0; row < rows; row++) {
+                object GetPtr = x.get___nd4735e3a265e16eee03f5971(row, col);
+                Mcd.NumVal _num46 = GetPtr as Mcd.NumVal;
+                object _tmps4735e3a265e16eee03f5971;
+                if (_num46 != null) {
+                    _tmps4735e3a265e16eee03f5971 = akp(_num46);
+                }
+                else {
+                    Mcd.MatVal _mat47 = GetPtr as Mcd.MatVal;
+                    if (_mat47 == null) {
+                        Mpl.Run.AppException.Raise("must be a scalar or a vector", 1);
+                        return returnvalue;
+                    }
+                    if (_mat47.Data.m_cols != 1) {
+                        Mpl.Run.AppException.Raise("must be vector", 1);
+                        return returnvalue;
+                    }
+                    _tmps4735e3a265e16eee03f5971 = aky(_mat47);
+                }
+                returnvalue.set___nd4735e3a265e16eee03f5971(row, col, _tmps4735e3a265e16eee03f5971);
+            }
+        }
+        return returnvalue;
+    }
+
+    internal static Mcd.MatVal alp(Mcd.MatVal x)
+    {
+        // This is the same strided walk as ald, but it always uses mctruncFuzzy and ignores
+        // strict_comparisons.
+        int rows = x.Data.m_rows;
+        int cols = x.Data.m_cols;
+        int num = cols * rows;
+        double[] array = new double[num];
+        double[] array2 = null;
+        if (num != 0) {
+            double[] rarr = x.m_rarr;
+            double[] iarr = x.m_iarr;
+            int i = 0;
+            int num2 = rows;
+            int num3 = x.m_offset;
+            for (; ; ) {
+                double rp = rarr[num3];
+                double ip = iarr[num3];
+                num3++;
+                // Both parts are truncated on every branch. Only the inf check and the lazy
+                // imaginary array follow.
+                double num4 = mctruncFuzzy(rp);
+                double num5 = mctruncFuzzy(ip);
+                if (double.IsInfinity(num5) || 
+                    double.IsInfinity(num4)) {
+                    Mpl.Run.AppException.Raise("floating point error");
+                }
+                array[i] = num4;
+                if (num5 != (double)0) {
+                    if (array2 == null) {
+                        array2 = new double[num];
+                    }
+                    array2[i] = num5;
+                }
+                i++;
+                if (i >= num2) {
+                    if (i >= num) {
+                        break;
+                    }
+                    num2 = num2 + rows;
+                    num3 = num3 + (x.Data.m_anr - rows);
+                }
+            }
+        }
+        return new Mcd.MatVal(array, array2, rows, num / rows);
+    }
+
+    /// <summary>
+    /// Nested walk like ale for the fuzzy scalar variant. A matrix-matrix cell goes through akt's
+    /// vector checks.
+    /// </summary>
+    internal static Mcd.MatVal alq(Mcd.MatVal a, Mcd.NumVal b)
+    {
+        int rows = a.Data.m_rows;
+        int cols = a.Data.m_cols;
+        Mcd.MatVal returnvalue = new Mcd.MatVal(rows, cols);
+        for (int col = 0; col < cols; col++) {
+            for (int row = 0; row < rows; row++) {
+                object GetPtr = a.get___nd4735e3a265e16eee03f5971(row, col);
+                Mcd.NumVal _num44 = GetPtr as Mcd.NumVal;
+                object _tmps4735e3a265e16eee03f5971;
+                if (_num44 != null) {
+                    Mcd.NumVal _num45 = b as Mcd.NumVal;
+                    if (_num45 != null) {
+                        _tmps4735e3a265e16eee03f5971 = akq(_num44, _num45);
+                    }
+                    else {
+                        Mcd.MatVal _mat47 = (object)b as Mcd.MatVal;
+                        if (_mat47 == null) {
+                            Mpl.Run.AppException.Raise("must be a scalar or a vector", 2);
+                            return returnvalue;
+                        }
+                        _tmps4735e3a265e16eee03f5971 = aks(_mat47, _num44);
+                    }
+                }
+                else {
+                    Mcd.MatVal _mat46 = GetPtr as Mcd.MatVal;
+                    if (_mat46 == null) {
+                        Mpl.Run.AppException.Raise("must be a scalar or a vector", 1);
+                        return returnvalue;
+                    }
+                    Mcd.NumVal _num46 = b as Mcd.NumVal;
+                    if (_num46 != null) {
+                        _tmps4735e3a265e16eee03f5971 = akr(_mat46, _num46);
+                    }
+                    else {
+                        Mcd.MatVal _mat48 = (object)b as Mcd.MatVal;
+                        if (_mat48 == null) {
+                            Mpl.Run.AppException.Raise("must be a scalar or a vector", 2);
+                            return returnvalue;
+                        }
+                        _tmps4735e3a265e16eee03f5971 = akt(_mat46, _mat48);
+                    }
+                }
+                returnvalue.set___nd4735e3a265e16eee03f5971(row, col, _tmps4735e3a265e16eee03f5971);
+            }
+        }
+        return returnvalue;
+    }
+
+    /// <summary>
+    /// Nested walk like alh for the fuzzy swapped-role variant.
+    /// </summary>
+    internal static Mcd.MatVal alt(Mcd.MatVal a, Mcd.NumVal b)
+    {
+        int rows = a.Data.m_rows;
+        int cols = a.Data.m_cols;
+        Mcd.MatVal returnvalue = new Mcd.MatVal(rows, cols);
+        for (int col = 0; col < cols; col++) {
+            for (int row = 0; row < rows; row++) {
+                object GetPtr = a.get___nd4735e3a265e16eee03f5971(row, col);
+                Mcd.NumVal _num42 = GetPtr as Mcd.NumVal;
+                object _tmps4735e3a265e16eee03f5971;
+                if (_num42 != null) {
+                    Mcd.NumVal _num43 = b as Mcd.NumVal;
+                    if (_num43 != null) {
+                        _tmps4735e3a265e16eee03f5971 = amo(_num42, _num43);
+                    }
+                    else {
+                        Mcd.MatVal _mat45 = (object)b as Mcd.MatVal;
+                        if (_mat45 == null) {
+                            Mpl.Run.AppException.Raise("must be a scalar or a vector", 1);
+                            return returnvalue;
+                        }
+                        if (_mat45.Data.m_cols != 1) {
+                            Mpl.Run.AppException.Raise("must be vector", 2);
+                            return returnvalue;
+                        }
+                        _tmps4735e3a265e16eee03f5971 = amt(_mat45, _num42);
+                    }
+                }
+                else {
+                    Mcd.MatVal _mat44 = GetPtr as Mcd.MatVal;
+                    if (_mat44 == null) {
+                        Mpl.Run.AppException.Raise("must be a scalar or a vector", 2);
+                        return returnvalue;
+                    }
+                    Mcd.NumVal _num44 = b as Mcd.NumVal;
+                    if (_num44 != null) {
+                        _tmps4735e3a265e16eee03f5971 = aks(_mat44, _num44);
+                    }
+                    else {
+                        Mcd.MatVal _mat46 = (object)b as Mcd.MatVal;
+                        if (_mat46 == null) {
+                            Mpl.Run.AppException.Raise("must be a scalar or a vector", 1);
+                            return returnvalue;
+                        }
+                        _tmps4735e3a265e16eee03f5971 = amq(_mat44, _mat46);
+                    }
+                }
+                returnvalue.set___nd4735e3a265e16eee03f5971(row, col, _tmps4735e3a265e16eee03f5971);
+            }
+        }
+        return returnvalue;
+    }
+
+    /// <summary>
+    /// Nested pairwise walk like alk for the fuzzy matrix variant. A vector-vector cell is
+    /// validated by akt.
+    /// </summary>
+    internal static Mcd.MatVal alw(Mcd.MatVal a, Mcd.MatVal b)
+    {
+        int rows = a.Data.m_rows;
+        int cols = a.Data.m_cols;
+        Mcd.MatVal returnvalue = new Mcd.MatVal(rows, cols);
+        for (int col = 0; col < cols; col++) {
+            for (int row = 0; row < rows; row++) {
+                // b's cell is read first, as in alk, so b must cover a's shape.
+                object GetPtr = b.get___nd4735e3a265e16eee03f5971(row, col);
+                object GetPtr2 = a.get___nd4735e3a265e16eee03f5971(row, col);
+                Mcd.NumVal _num49 = GetPtr2 as Mcd.NumVal;
+                object _tmps4735e3a265e16eee03f5971;
+                if (_num49 != null) {
+                    Mcd.NumVal _num50 = GetPtr as Mcd.NumVal;
+                    if (_num50 != null) {
+                        _tmps4735e3a265e16eee03f5971 = akq(_num49, _num50);
+                    }
+                    else {
+                        Mcd.MatVal _mat49 = GetPtr as Mcd.MatVal;
+                        if (_mat49 == null) {
+                            Mpl.Run.AppException.Raise("must be a scalar or a vector", 2);
+                            return returnvalue;
+                        }
+                        if (_mat49.Data.m_cols != 1) {
+                            Mpl.Run.AppException.Raise("must be vector", 2);
+                            return returnvalue;
+                        }
+                        _tmps4735e3a265e16eee03f5971 = ala(_mat49, _num49);
+                    }
+                }
+                else {
+                    Mcd.MatVal _mat46 = GetPtr2 as Mcd.MatVal;
+                    if (_mat46 == null) {
+                        Mpl.Run.AppException.Raise("must be a scalar or a vector", 1);
+                        return returnvalue;
+                    }
+                    Mcd.NumVal _num51 = GetPtr as Mcd.NumVal;
+                    if (_num51 != null) {
+                        if (_mat46.Data.m_cols != 1) {
+                            Mpl.Run.AppException.Raise("must be vector", 1);
+                            return returnvalue;
+                        }
+                        _tmps4735e3a265e16eee03f5971 = akz(_mat46, _num51);
+                    }
+                    else {
+                        Mcd.MatVal _mat48 = GetPtr as Mcd.MatVal;
+                        if (_mat48 == null) {
+                            Mpl.Run.AppException.Raise("must be a scalar or a vector", 2);
+                            return returnvalue;
+                        }
+                        _tmps4735e3a265e16eee03f5971 = akt(_mat46, _mat48);
+                    }
+                }
+                returnvalue.set___nd4735e3a265e16eee03f5971(row, col, _tmps4735e3a265e16eee03f5971);
+            }
+        }
+        return returnvalue;
+    }
+
+    internal static Mcd.MatVal ama(Mcd.MatVal x)
+    {
+        // Real-only counterpart of ald: it reads one array with the same m_offset/m_anr stride,
+        // and the result never has an imaginary part.
+        int rows = x.Data.m_rows;
+        int cols = x.Data.m_cols;
+        int num = cols * rows;
+        double[] array = new double[num];
+        if (num != 0) {
+            double[] rarr = x.m_rarr;
+            int i = 0;
+            int num2 = rows;
+            int num3 = x.m_offset;
+            for (; ; ) {
+                double num4 = rarr[num3];
+                num3++;
+                // akc does the per-element truncation here.
+                double num5 = akc(num4);
+                if (double.IsInfinity(num5)) {
+                    Mpl.Run.AppException.Raise("floating point error");
+                }
+                array[i] = num5;
+                i++;
+                if (i >= num2) {
+                    if (i >= num) {
+                        break;
+                    }
+                    num2 = num2 + rows;
+                    num3 = num3 + (x.Data.m_anr - rows);
+                }
+            }
+        }
+        return new Mcd.MatVal(array, null, rows, num / rows);
+    }
+
+    internal static Mcd.MatVal amd(Mcd.MatVal x)
+    {
+        // Real-only strided walk like ama, but it calls mctruncFuzzy directly, so strict mode has
+        // no effect here.
+        int rows = x.Data.m_rows;
+        int cols = x.Data.m_cols;
+        int num = cols * rows;
+        double[] array = new double[num];
+        if (num != 0) {
+            double[] rarr = x.m_rarr;
+            int i = 0;
+            int num2 = rows;
+            int num3 = x.m_offset;
+            for (; ; ) {
+                double num4 = rarr[num3];
+                num3++;
+                double num5 = mctruncFuzzy(num4);
+                if (double.IsInfinity(num5)) {
+                    Mpl.Run.AppException.Raise("floating point error");
+                }
+                array[i] = num5;
+                i++;
+                if (i >= num2) {
+                    if (i >= num) {
+                        break;
+                    }
+                    num2 = num2 + rows;
+                    num3 = num3 + (x.Data.m_anr - rows);
+                }
+            }
+        }
+        return new Mcd.MatVal(array, null, rows, num / rows);
+    }
+
+    /// <summary>
+    /// mcFloor is applied to the magnitude and the sign is put back, so a negative y is handled as
+    /// -mcFloor(-y, x). For y = -7 this is -mcFloor(7, x), which mirrors the positive case.
+    /// </summary>
+    internal static double ami(double x, double y)
+    {
+        double result;
+        if (y < (double)0) {
+            result = -mcFloor(-y, x);
+        }
+        else {
+            result = mcFloor(y, x);
+        }
+        return result;
+    }
+
+    /// <summary>
+    /// The operands are passed to the truncation helpers as (y, x), in the reverse order of the
+    /// parameters. Changing this order changes which operand is the value and which is the step.
+    /// </summary>
+    internal static void amj(ref Mcd.num_val res, ref Mcd.num_val x, ref Mcd.num_val y)
+    {
+        if (Mcd.RuntimeOptions.strict_comparisons) {
+            mcTruncStrict(ref res, ref y, ref x);
+        }
+        else {
+            mcTruncFuzzy(ref res, ref y, ref x);
+        }
+    }
+
+    /// <summary>
+    /// Same sign mirroring as ami, using the fuzzy floor.
+    /// </summary>
+    internal static double amk(double x, double y)
+    {
+        double result;
+        if (y < (double)0) {
+            result = -mcFloorFuzzy(-y, x);
+        }
+        else {
+            result = mcFloorFuzzy(y, x);
+        }
+        return result;
+    }
+
+    /// <summary>
+    /// Scalar truncation that honours strict_comparisons. The units of a and b must agree through
+    /// Mcd.Dim.Eq, and that unit is given to the result.
+    /// </summary>
+    internal static Mcd.NumVal aml(Mcd.NumVal a, Mcd.NumVal b)
+    {
+        Mcd.NumVal numVal = new Mcd.NumVal();
+        Mcd.Dim dim = b.m_dim;
+        Mcd.Dim dim2 = a.m_dim;
+        Mcd.Dim dim3;
+        if (ReferenceEquals(dim, dim2)) {
+            dim3 = dim;
+        }
+        else {
+            dim3 = Mcd.Dim.Eq(dim, dim2);
+        }
+        numVal.m_dim = dim3;
+        if (Mcd.RuntimeOptions.strict_comparisons) {
+            // The runtime helpers take b before a, so keep this order.
+            mcTruncStrict(ref numVal.Data, ref b.Data, ref a.Data);
+        }
+        else {
+            mcTruncFuzzy(ref numVal.Data, ref b.Data, ref a.Data);
+        }
+        double ip = numVal.Data.ip;
+        double rp = numVal.Data.rp;
+        // An infinite real or imaginary part raises "floating point error".
+        if (double.IsInfinity(ip) || 
+            double.IsInfinity(rp)) {
+            Mpl.Run.AppException.Raise("floating point error");
+        }
+        return numVal;
+    }
+
+    /// <summary>
+    /// Checks that a is single-column and then delegates. The error is reported against argument 2.
+    /// </summary>
+    internal static Mcd.MatVal amm(Mcd.MatVal a, Mcd.NumVal b)
+    {
+        if (a.Data.m_cols != 1) {
+            Mpl.Run.AppException.Raise("must be vector", 2);
+        }
+        return amr(a, b);
+    }
+
+    /// <summary>
+    /// Both arguments must be single-column vectors with matching row counts before ams is called.
+    /// </summary>
+    internal static Mcd.MatVal amn(Mcd.MatVal a, Mcd.MatVal b)
+    {
+        if (a.Data.m_cols != 1) {
+            Mpl.Run.AppException.Raise("must be vector", 1);
+        }
+        if (b.Data.m_cols != 1) {
+            Mpl.Run.AppException.Raise("must be vector", 2);
+        }
+        if (a.Data.m_rows != b.Data.m_rows) {
+            Mpl.Run.AppException.Raise("array size mismatch", uint.MaxValue);
+        }
+        return ams(a, b);
+    }
+
+    /// <summary>
+    /// Same as aml, but it always uses the fuzzy comparison whatever strict_comparisons says.
+    /// </summary>
+    internal static Mcd.NumVal amo(Mcd.NumVal a, Mcd.NumVal b)
+    {
+        Mcd.NumVal numVal = new Mcd.NumVal();
+        Mcd.Dim dim = b.m_dim;
+        Mcd.Dim dim2 = a.m_dim;
+        Mcd.Dim dim3;
+        if (ReferenceEquals(dim, dim2)) {
+            dim3 = dim;
+        }
+        else {
+            dim3 = Mcd.Dim.Eq(dim, dim2);
+        }
+        numVal.m_dim = dim3;
+        mcTruncFuzzy(ref numVal.Data, ref b.Data, ref a.Data);
+        double ip = numVal.Data.ip;
+        double rp = numVal.Data.rp;
+        if (double.IsInfinity(ip) || 
+            double.IsInfinity(rp)) {
+            Mpl.Run.AppException.Raise("floating point error");
+        }
+        return numVal;
+    }
+
+    /// <summary>
+    /// Checks that a is single-column and then delegates to amt, reporting argument 2.
+    /// </summary>
+    internal static Mcd.MatVal amp(Mcd.MatVal a, Mcd.NumVal b)
+    {
+        if (a.Data.m_cols != 1) {
+            Mpl.Run.AppException.Raise("must be vector", 2);
+        }
+        return amt(a, b);
+    }
+
+    /// <summary>
+    /// Same validation as amn, then amu is called.
+    /// </summary>
+    internal static Mcd.MatVal amq(Mcd.MatVal a, Mcd.MatVal b)
+    {
+        if (a.Data.m_cols != 1) {
+            Mpl.Run.AppException.Raise("must be vector", 1);
+        }
+        if (b.Data.m_cols != 1) {
+            Mpl.Run.AppException.Raise("must be vector", 2);
+        }
+        if (a.Data.m_rows != b.Data.m_rows) {
+            Mpl.Run.AppException.Raise("array size mismatch", uint.MaxValue);
+        }
+        return amu(a, b);
+    }
+}

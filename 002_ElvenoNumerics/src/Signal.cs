@@ -1,0 +1,193 @@
+using System;
+using Mcd;
+using Mpl;
+
+namespace Elveno.Numerics
+{
+    public partial struct Signal
+    {
+        /// <summary>
+        /// Builds an inverse-power pseudo-spectrum from the FFTs of the last count columns of X_;
+        /// the result has cols/2 + 1 bins.
+        /// </summary>
+        public static Object music(Object X_, Object Y_)
+        {
+            int count;
+            int l, n;
+            double sum;
+            int j;
+            uint exponent;
+            int half;
+            double power, divisor, magnitude;
+            Mcd.NumVal element;
+            Mcd.MatVal matrix;
+            Mcd.MatVal[] transforms;
+            double[] spectrum;
+            int cols;
+            int rows;
+            const string errNotScalarMatrix = "must be scalar matrix";
+
+            {
+                matrix = X_ as Mcd.MatVal;
+                if (matrix == null || !(matrix.IsUniformScalar))
+                    Mpl.Run.AppException.Raise(errNotScalarMatrix, 1U);
+                // Requires count <= cols - 1, so at least the first column is never transformed;
+                // count of zero gives every bin the 1/1E-08 value.
+                count = (int)Module1.hc(Y_, 2u);
+                cols = matrix.Cols;
+                if (count > cols - 1)
+                    Mpl.Run.AppException.Raise("integer too large", 2U);
+                // Only bins 0..half are kept; for cols = 8 that is 5 bins, read from each column's
+                // transform.
+                half = cols / 2;
+                spectrum = new double[half + 1];
+                transforms = new Mcd.MatVal[count];
+                rows = matrix.Rows;
+                for (j = 0; j < count; j++)
+                {
+                    n = cols - 1 - j;
+                    transforms[j] = MKLFourier.fft(matrix.Column(n)) as Mcd.MatVal;
+                }
+                for (l = 0; l <= half; l++)
+                {
+                    sum = 0.0;
+                    for (j = 0; j < count; j++)
+                    {
+                        Mcd.num_val absValue = default(Mcd.num_val);
+                        const string errNotScalar = "must be scalar";
+                        // Bins are indexed by column count, so each transformed column needs at
+                        // least half + 1 rows or the read goes past its length.
+                        element = transforms[j].get___n6b86b273ff34fce19d6b804e(l) as Mcd.NumVal;
+                        if (element == null)
+                            Mpl.Run.AppException.Raise(errNotScalar, 0xffffffffU);
+                        CoreExports.mcabs(ref absValue, ref element.Data);
+                        // Dividing by rows scales the transform magnitude before it is squared.
+                        magnitude = (double)(absValue.rp) / (double)(rows);
+                        // Square-and-multiply with exponent 2 leaves power equal to magnitude
+                        // squared; a magnitude of 3 gives 9.
+                        exponent = (uint)(2U);
+                        power = (double)(1.0);
+                        while (true)
+                        {
+                            if ((exponent & (uint)1U) != 0U)
+                                power = power * magnitude;
+                            exponent = exponent >> 1;
+                            if (exponent == 0U)
+                                break;
+                            magnitude = magnitude * magnitude;
+                        }
+                        sum = power + sum;
+                    }
+                    // An all-zero sum is replaced by 1E-08 so the bin becomes 1E+08 instead of
+                    // dividing by zero.
+                    if (sum != 0.0)
+                        divisor = sum;
+                    else
+                        divisor = (double)(1E-08);
+                    spectrum[l] = 1.0 / divisor;
+                }
+                return new Mcd.MatVal(spectrum);
+            }
+        }
+
+        /// <summary>
+        /// Group delay summed over column pairs (0,1), (2,3) and so on; an odd last column is
+        /// ignored, and with no pairs all delays stay zero.
+        /// </summary>
+        public static Object grpdelay(Object X_, Object Y_)
+        {
+            int k, length, order, delay;
+            Mcd.NumVal element;
+            Mcd.MatVal product, matrix;
+            Mcd.NumVal quotient;
+            int i, column;
+            Mcd.NumVal numerator, accumulated, denominator;
+            double weight;
+            Mcd.MatVal second;
+            int pairs;
+            double difference;
+            int remaining;
+            Mcd.MatVal paddedSpectrum, weightedSpectrum, reversed;
+            const string errNotScalarMatrix = "must be scalar matrix";
+            int j;
+            Mcd.MatVal first, weighted, padded, delays;
+
+            matrix = X_ as Mcd.MatVal;
+            if ((matrix == null) || !matrix.IsUniformScalar)
+                Mpl.Run.AppException.Raise(errNotScalarMatrix, 1U);
+            order = (int)Module1.hc(Y_, 2U);
+            pairs = matrix.Cols / 2;
+            // Transforms use 2 * order points, so each convolution must have at most that many
+            // rows or the writes exceed length.
+            length = (int)order * 2;
+            delays = new Mcd.MatVal(length);
+            padded = new Mcd.MatVal(length);
+            weighted = new Mcd.MatVal(length);
+
+            if (1 <= pairs)
+            {
+                column = 1;
+                remaining = pairs;
+                while (true)
+                {
+                    first = matrix.Column(column - 1);
+                    second = matrix.Column(column);
+                    reversed = Matrix.reverse(second) as Mcd.MatVal;
+                    // Convolving a column with the reversed next column correlates the pair.
+                    product = convol(first, reversed) as Mcd.MatVal;
+
+                    i = 0;
+                    while (i < product.Rows)
+                    {
+                        element = product.get___n6b86b273ff34fce19d6b804e(i) as Mcd.NumVal;
+                        padded.set___n6b86b273ff34fce19d6b804e(i, element);
+                        // Weighting each sample by its index i makes FFT(weighted)/FFT(padded) the
+                        // derivative-based delay estimate.
+                        weight = i;
+                        element.Data.rp = element.Data.rp * weight;
+                        element.Data.ip = element.Data.ip * weight;
+
+                        // The same element object is stored in padded before scaling, so both
+                        // vectors may share it; this order depends on set copying the value.
+                        weighted.set___n6b86b273ff34fce19d6b804e(i, element);
+                        i++;
+                    }
+
+                    j = product.Rows;
+                    while (j < length)
+                    {
+                        padded.set___n6b86b273ff34fce19d6b804e(j, 0d);
+                        weighted.set___n6b86b273ff34fce19d6b804e(j, 0d);
+                        j++;
+                    }
+ 
+                    weightedSpectrum = MKLFourier.fft(weighted) as Mcd.MatVal;
+                    paddedSpectrum = MKLFourier.fft(padded) as Mcd.MatVal;
+                    // Subtracting rows - 1 removes the shift introduced by reversing the second
+                    // column.
+                    delay = second.Rows - 1;
+
+                    k = 0;
+                    while (k < length)
+                    {
+                        numerator = weightedSpectrum.get___n6b86b273ff34fce19d6b804e(k) as Mcd.NumVal;
+                        denominator = paddedSpectrum.get___n6b86b273ff34fce19d6b804e(k) as Mcd.NumVal;
+                        quotient = Matrix.div(numerator, denominator) as Mcd.NumVal;
+                        accumulated = delays.get___n6b86b273ff34fce19d6b804e(k) as Mcd.NumVal;
+                        // Only the real part of the quotient is accumulated into delays.
+                        difference = quotient.Real - (double)(delay);
+                        accumulated.Data.rp = accumulated.Data.rp + difference;
+                        delays.set___n6b86b273ff34fce19d6b804e(k, accumulated);
+
+                        k++;
+                    }
+
+                    column = column + 2;
+                    remaining--;
+                    if (!(remaining > 0)) break;
+                }
+            }
+            return delays;
+        }
+    }
+}
