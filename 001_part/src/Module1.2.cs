@@ -33,7 +33,7 @@ internal partial class Module1
                         retXnv = tmp2 as NumVal;
                         if (retXnv != null)
                         {
-                            tmp = dk(retXnv);
+                            tmp = AcotScalar(retXnv);
                         }
                         else
                         {
@@ -48,7 +48,7 @@ internal partial class Module1
                                 AppException.Raise("must be vector", 1u);
                                 return retnv;
                             }
-                            tmp = dl(ret);
+                            tmp = AcotMatrix(ret);
                         }
                         retnv.set___nd4735e3a265e16eee03f5971(i, j, tmp);
                         i += 1;
@@ -84,7 +84,7 @@ internal partial class Module1
                 tarr.rp = arr[j];
                 tarr.ip = iarr[j];
                 j += 1;
-                dj(ref retarr, ref tarr);
+                AcotValue(ref retarr, ref tarr);
                 if (double.IsInfinity(retarr.ip) || double.IsInfinity(retarr.rp))
                 {
                     AppException.Raise("floating point error");
@@ -133,7 +133,7 @@ internal partial class Module1
             {
                 tarr.rp = arr[j];
                 j += 1;
-                dj(ref retarr, ref tarr);
+                AcotValue(ref retarr, ref tarr);
                 if (double.IsInfinity(retarr.rp))
                 {
                     AppException.Raise("floating point error");

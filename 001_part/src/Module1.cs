@@ -62,72 +62,60 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
         public static extern unsafe void* EncodePointer(void* Ptr);
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+    // The native entry point is not named in this build, so calling it fails as an unresolved import.
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    internal static extern unsafe void NativeBufferCall(sbyte* p0, ulong p1);
+    internal static unsafe void NativeBufferCall(sbyte* p0, ulong p1) => throw new EntryPointNotFoundException();
 
     [DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "sinh", SetLastError = true)]
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern double sinh(double p0);
 
     [DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "cosh", SetLastError = true)]
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern double cosh(double p0);
 
     [DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "ldexp", SetLastError = true)]
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern double ldexp(double p0, int p1);
 
     [DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "tanh", SetLastError = true)]
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern double tanh(double p0);
 
     [DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "modf", SetLastError = true)]
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe double modf(double p0, double* p1);
 
-    [DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+    // As NativeBufferCall: its native entry point is not named in this build.
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    internal static extern double NativeDoubleFromInt(int p0);
+    internal static double NativeDoubleFromInt(int p0) => throw new EntryPointNotFoundException();
 
     [DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "_isnan", SetLastError = true)]
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern int _isnan(double p0);
 
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, PreserveSig = true)]
     internal static extern unsafe void* _getFiberPtrId();
 
     [DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "_amsg_exit", SetLastError = true)]
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void _amsg_exit(int p0);
 
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, PreserveSig = true)]
     internal static extern void __security_init_cookie();
 
     [DllImport("KERNEL32.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "Sleep", SetLastError = true)]
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void Sleep(uint p0);
 
     [DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "_cexit", SetLastError = true)]
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void _cexit();
 
     [DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "__FrameUnwindFilter", SetLastError = true)]
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern unsafe int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0);
 
 

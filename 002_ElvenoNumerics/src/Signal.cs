@@ -60,7 +60,7 @@ namespace Elveno.Numerics
                         element = transforms[j].get___n6b86b273ff34fce19d6b804e(l) as Mcd.NumVal;
                         if (element == null)
                             Mpl.Run.AppException.Raise(errNotScalar, 0xffffffffU);
-                        CoreExports.mcabs(ref absValue, ref element.Data);
+                        Module1.mcabs(ref absValue, ref element.Data);
                         // Dividing by rows scales the transform magnitude before it is squared.
                         magnitude = (double)(absValue.rp) / (double)(rows);
                         // Square-and-multiply with exponent 2 leaves power equal to magnitude
