@@ -5,8 +5,8 @@ using Mpl.Run;
 internal partial class Module1
 {
     /// <summary>
-    /// Walks a nested matrix column by column, mapping scalars through dk and column vectors
-    /// through dl. Cells of any other kind raise an error.
+    /// Walks a nested matrix column by column, mapping scalars through AcotScalar and column vectors
+    /// through AcotMatrix. Cells of any other kind raise an error.
     /// </summary>
     internal static MatVal dm(MatVal x)
     {
@@ -61,7 +61,7 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Complex-element loop over a strided buffer using dj. It has the same column skip and the
+    /// Complex-element loop over a strided buffer using AcotValue. It has the same column skip and the
     /// same lazy imaginary array as dt.
     /// </summary>
     internal static MatVal dn(MatVal x)
@@ -112,7 +112,7 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Real-input loop using dj that keeps only the real part of each result. The output never has
+    /// Real-input loop using AcotValue that keeps only the real part of each result. The output never has
     /// an imaginary array, and only an infinite real part is checked.
     /// </summary>
     internal static MatVal dp(MatVal x)
