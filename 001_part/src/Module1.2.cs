@@ -1038,16 +1038,16 @@ internal partial class Module1
         {
             if (b.Data.ip == 0d)
             {
-                tmp = es(a, ref b.Data);
+                tmp = er(a, ref b.Data);
             }
             else
             {
-                tmp = eo(a, ref b.Data);
+                tmp = el(a, ref b.Data);
             }
         }
         else
         {
-            tmp = ep(a, ref b.Data);
+            tmp = em(a, ref b.Data);
         }
         ((DimVal)tmp).m_dim = dim3;
         return tmp;
@@ -1151,7 +1151,7 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// This is the nested counterpart used by ei. Scalar cells use ez, and matrix cells recurse
+    /// This is the nested counterpart used by ei. Scalar cells use eg(b, a), and matrix cells recurse
     /// through ei, so the argument numbers in the errors are swapped relative to ek.
     /// </summary>
     internal static MatVal en(MatVal a, NumVal b)
@@ -1186,7 +1186,7 @@ internal partial class Module1
                             XnvtmpB = b as NumVal;
                             if (XnvtmpB != null)
                             {
-                                val = ez(val2, XnvtmpB);
+                                val = eg(XnvtmpB, val2);
                             }
                             else
                             {
@@ -1196,7 +1196,7 @@ internal partial class Module1
                                     AppException.Raise("must be a scalar or a matrix", 1u);
                                     return retmv;
                                 }
-                                val = fa(tmpMv, val2);
+                                val = eh(tmpMv, val2);
                             }
                         }
                         else
@@ -1220,7 +1220,7 @@ internal partial class Module1
                                     AppException.Raise("must be a scalar or a matrix", 1u);
                                     return retmv;
                                 }
-                                val = fb(elemMv, bMv);
+                                val = ej(bMv, elemMv);
                             }
                         }
                         retmv.set___nd4735e3a265e16eee03f5971(i, j, val);
@@ -1266,7 +1266,7 @@ internal partial class Module1
             }
             else
             {
-                tmp = (b.m_iarr == null) ? ew(a, b) : ex(a, b);
+                tmp = (b.m_iarr == null) ? ev(b, a) : ex(a, b);
             }
             ((DimVal)tmp).m_dim = dim3;
             return tmp;
@@ -1278,5 +1278,429 @@ internal partial class Module1
     {
         res.rp = x.rp + y.rp;
         res.ip = x.ip + y.ip;
+    }
+
+    /// <summary>
+    /// Complex inverse hyperbolic tangent, principal branch: atanh(a) = 0.5*log((1+a)/(1-a)). The
+    /// real part is 0.5*atanh(2x/(1+|a|^2)) away from +-1 and the log of |1+a|^2/|1-a|^2 near them, so
+    /// both small and near-singular operands keep their precision. A real a in (-1, 1) gives a real
+    /// result; a real |a| > 1 gives +pi/2 as the imaginary part.
+    /// </summary>
+    internal static void mcatanh(ref num_val r, ref num_val a)
+    {
+        double x = a.rp;
+        double y = a.ip;
+        double u = 2d * x / (1d + x * x + y * y);
+        double ip = 0.5 * Math.Atan2(y == 0d ? 0d : 2d * y, (1d - x) * (1d + x) - y * y);
+        r.rp = Math.Abs(u) < 0.5
+            ? 0.5 * Math.Atanh(u)
+            : 0.25 * Math.Log(((1d + x) * (1d + x) + y * y) / ((1d - x) * (1d - x) + y * y));
+        r.ip = ip;
+    }
+
+    /// <summary>
+    /// Complex inverse hyperbolic sine, principal branch, as asinh(a) = -i*asin(i*a).
+    /// </summary>
+    internal static void mcasinh(ref num_val r, ref num_val a)
+    {
+        System.Numerics.Complex z = System.Numerics.Complex.Asin(new System.Numerics.Complex(-a.ip, a.rp));
+        r.rp = z.Imaginary;
+        r.ip = -z.Real;
+    }
+
+    /// <summary>
+    /// Complex natural log, principal branch: log|a| + i*arg(a) with arg in (-pi, pi], so a
+    /// negative real operand gives +pi even when its imaginary part is -0.
+    /// </summary>
+    internal static void mclog(ref num_val r, ref num_val a)
+    {
+        double ip = Math.Atan2(a.ip == 0d ? 0d : a.ip, a.rp);
+        r.rp = Math.Log(double.Hypot(a.rp, a.ip));
+        r.ip = ip;
+    }
+
+    /// <summary>
+    /// Complex division r = a / b by Smith's scaling, so |b|^2 is never formed. A real b divides
+    /// each part directly. r may be the same variable as a or b.
+    /// </summary>
+    internal static void mcdiv(ref num_val r, ref num_val a, ref num_val b)
+    {
+        double ar = a.rp;
+        double ai = a.ip;
+        double br = b.rp;
+        double bi = b.ip;
+        double q;
+        double d;
+        if (bi == 0d)
+        {
+            r.rp = ar / br;
+            r.ip = ai / br;
+        }
+        else if (Math.Abs(br) >= Math.Abs(bi))
+        {
+            q = bi / br;
+            d = br + bi * q;
+            r.rp = (ar + ai * q) / d;
+            r.ip = (ai - ar * q) / d;
+        }
+        else
+        {
+            q = br / bi;
+            d = br * q + bi;
+            r.rp = (ar * q + ai) / d;
+            r.ip = (ai * q - ar) / d;
+        }
+    }
+
+    /// <summary>
+    /// Real matrix plus real scalar. The result has no imaginary array; an infinite sum raises
+    /// "floating point error".
+    /// </summary>
+    internal static MatVal er(MatVal a, ref num_val b)
+    {
+        int rows = a.Data.m_rows;
+        int size = a.Data.m_cols * rows;
+        double[] rret = new double[size];
+        if (size != 0)
+        {
+            double[] arr = a.m_rarr;
+            int i = 0;
+            int ri = rows;
+            int j = a.m_offset;
+            while (true)
+            {
+                double rp = arr[j] + b.rp;
+                j += 1;
+                if (double.IsInfinity(rp))
+                {
+                    AppException.Raise("floating point error");
+                }
+                rret[i] = rp;
+                i += 1;
+                if (i >= ri)
+                {
+                    if (i >= size) break;
+                    ri += rows;
+                    j += a.Data.m_anr - rows;
+                }
+            }
+        }
+        return new MatVal(rret, (double[])null, rows, size / rows);
+    }
+
+    /// <summary>
+    /// Real matrix plus complex scalar. Every element takes b's imaginary part.
+    /// </summary>
+    internal static MatVal el(MatVal a, ref num_val b)
+    {
+        int rows = a.Data.m_rows;
+        int size = a.Data.m_cols * rows;
+        double[] rret = new double[size];
+        double[] iret = null;
+        if (size != 0)
+        {
+            double[] arr = a.m_rarr;
+            int i = 0;
+            int ri = rows;
+            int j = a.m_offset;
+            while (true)
+            {
+                double rp = arr[j] + b.rp;
+                double val = b.ip;
+                j += 1;
+                if (double.IsInfinity(val) || double.IsInfinity(rp))
+                {
+                    AppException.Raise("floating point error");
+                }
+                rret[i] = rp;
+                if (val != 0d)
+                {
+                    if (iret == null)
+                    {
+                        iret = new double[size];
+                    }
+                    iret[i] = val;
+                }
+                i += 1;
+                if (i >= ri)
+                {
+                    if (i >= size) break;
+                    ri += rows;
+                    j += a.Data.m_anr - rows;
+                }
+            }
+        }
+        return new MatVal(rret, iret, rows, size / rows);
+    }
+
+    /// <summary>
+    /// Complex matrix plus scalar. Imaginary parts that cancel to 0 leave the result real.
+    /// </summary>
+    internal static MatVal em(MatVal a, ref num_val b)
+    {
+        int rows = a.Data.m_rows;
+        int size = a.Data.m_cols * rows;
+        double[] rret = new double[size];
+        double[] iret = null;
+        if (size != 0)
+        {
+            double[] arr = a.m_rarr;
+            double[] iarr = a.m_iarr;
+            int i = 0;
+            int ri = rows;
+            int j = a.m_offset;
+            while (true)
+            {
+                double rp = arr[j] + b.rp;
+                double val = iarr[j] + b.ip;
+                j += 1;
+                if (double.IsInfinity(val) || double.IsInfinity(rp))
+                {
+                    AppException.Raise("floating point error");
+                }
+                rret[i] = rp;
+                if (val != 0d)
+                {
+                    if (iret == null)
+                    {
+                        iret = new double[size];
+                    }
+                    iret[i] = val;
+                }
+                i += 1;
+                if (i >= ri)
+                {
+                    if (i >= size) break;
+                    ri += rows;
+                    j += a.Data.m_anr - rows;
+                }
+            }
+        }
+        return new MatVal(rret, iret, rows, size / rows);
+    }
+
+    /// <summary>
+    /// Real plus real, element-wise. j walks a and k walks b, each with its own offset and
+    /// column stride. The result has no imaginary array.
+    /// </summary>
+    internal static MatVal ey(MatVal a, MatVal b)
+    {
+        int rows = a.Data.m_rows;
+        int size = a.Data.m_cols * rows;
+        double[] rret = new double[size];
+        if (size != 0)
+        {
+            double[] arr = a.m_rarr;
+            double[] barr = b.m_rarr;
+            int i = 0;
+            int ri = rows;
+            int j = a.m_offset;
+            int k = b.m_offset;
+            while (true)
+            {
+                double rp = arr[j] + barr[k];
+                j += 1;
+                k += 1;
+                if (double.IsInfinity(rp))
+                {
+                    AppException.Raise("floating point error");
+                }
+                rret[i] = rp;
+                i += 1;
+                if (i >= ri)
+                {
+                    if (i >= size) break;
+                    ri += rows;
+                    j += a.Data.m_anr - rows;
+                    k += b.Data.m_anr - rows;
+                }
+            }
+        }
+        return new MatVal(rret, (double[])null, rows, size / rows);
+    }
+
+    /// <summary>
+    /// Real a plus complex b, element-wise, walked as in ey. eq also uses it, with the operands
+    /// swapped, for complex a plus real b.
+    /// </summary>
+    internal static MatVal ev(MatVal a, MatVal b)
+    {
+        int rows = a.Data.m_rows;
+        int size = a.Data.m_cols * rows;
+        double[] rret = new double[size];
+        double[] iret = null;
+        if (size != 0)
+        {
+            double[] arr = a.m_rarr;
+            double[] barr = b.m_rarr;
+            double[] biarr = b.m_iarr;
+            int i = 0;
+            int ri = rows;
+            int j = a.m_offset;
+            int k = b.m_offset;
+            while (true)
+            {
+                double rp = arr[j] + barr[k];
+                double val = biarr[k];
+                j += 1;
+                k += 1;
+                if (double.IsInfinity(val) || double.IsInfinity(rp))
+                {
+                    AppException.Raise("floating point error");
+                }
+                rret[i] = rp;
+                if (val != 0d)
+                {
+                    if (iret == null)
+                    {
+                        iret = new double[size];
+                    }
+                    iret[i] = val;
+                }
+                i += 1;
+                if (i >= ri)
+                {
+                    if (i >= size) break;
+                    ri += rows;
+                    j += a.Data.m_anr - rows;
+                    k += b.Data.m_anr - rows;
+                }
+            }
+        }
+        return new MatVal(rret, iret, rows, size / rows);
+    }
+
+    /// <summary>
+    /// Complex plus complex, element-wise, walked as in ey.
+    /// </summary>
+    internal static MatVal ex(MatVal a, MatVal b)
+    {
+        int rows = a.Data.m_rows;
+        int size = a.Data.m_cols * rows;
+        double[] rret = new double[size];
+        double[] iret = null;
+        if (size != 0)
+        {
+            double[] arr = a.m_rarr;
+            double[] iarr = a.m_iarr;
+            double[] barr = b.m_rarr;
+            double[] biarr = b.m_iarr;
+            int i = 0;
+            int ri = rows;
+            int j = a.m_offset;
+            int k = b.m_offset;
+            while (true)
+            {
+                double rp = arr[j] + barr[k];
+                double val = iarr[j] + biarr[k];
+                j += 1;
+                k += 1;
+                if (double.IsInfinity(val) || double.IsInfinity(rp))
+                {
+                    AppException.Raise("floating point error");
+                }
+                rret[i] = rp;
+                if (val != 0d)
+                {
+                    if (iret == null)
+                    {
+                        iret = new double[size];
+                    }
+                    iret[i] = val;
+                }
+                i += 1;
+                if (i >= ri)
+                {
+                    if (i >= size) break;
+                    ri += rows;
+                    j += a.Data.m_anr - rows;
+                    k += b.Data.m_anr - rows;
+                }
+            }
+        }
+        return new MatVal(rret, iret, rows, size / rows);
+    }
+
+    /// <summary>
+    /// Adds two equal-size matrices cell by cell when either is nested. A scalar cell of a meeting a
+    /// matrix cell of b goes through ei, so the result stays a + b with a's unit first.
+    /// </summary>
+    internal static MatVal eu(MatVal a, MatVal b)
+    {
+        int i;
+        int j;
+        object val;
+        NumVal aNv;
+        NumVal bNv;
+        MatVal aMv;
+        MatVal bMv;
+        object tmp;
+        object tmp2;
+        int rows = a.Data.m_rows;
+        int cols = a.Data.m_cols;
+        MatVal retmv = new MatVal(rows, cols);
+        j = 0;
+        if (0 < cols)
+        {
+            do
+            {
+                i = 0;
+                if (0 < rows)
+                {
+                    do
+                    {
+                        tmp2 = b.get___nd4735e3a265e16eee03f5971(i, j);
+                        tmp = a.get___nd4735e3a265e16eee03f5971(i, j);
+                        aNv = tmp as NumVal;
+                        if (aNv != null)
+                        {
+                            bNv = tmp2 as NumVal;
+                            if (bNv != null)
+                            {
+                                val = eg(aNv, bNv);
+                            }
+                            else
+                            {
+                                bMv = tmp2 as MatVal;
+                                if (bMv == null)
+                                {
+                                    AppException.Raise("must be a scalar or a matrix", 2u);
+                                    return retmv;
+                                }
+                                val = ei(bMv, aNv);
+                            }
+                        }
+                        else
+                        {
+                            aMv = tmp as MatVal;
+                            if (aMv == null)
+                            {
+                                AppException.Raise("must be a scalar or a matrix", 1u);
+                                return retmv;
+                            }
+                            bNv = tmp2 as NumVal;
+                            if (bNv != null)
+                            {
+                                val = eh(aMv, bNv);
+                            }
+                            else
+                            {
+                                bMv = tmp2 as MatVal;
+                                if (bMv == null)
+                                {
+                                    AppException.Raise("must be a scalar or a matrix", 2u);
+                                    return retmv;
+                                }
+                                val = ej(aMv, bMv);
+                            }
+                        }
+                        retmv.set___nd4735e3a265e16eee03f5971(i, j, val);
+                        i += 1;
+                    } while (i < rows);
+                }
+                j += 1;
+            } while (j < cols);
+        }
+        return retmv;
     }
 }

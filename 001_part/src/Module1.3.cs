@@ -1,5 +1,37 @@
 internal partial class Module1
 {
+	internal static void mccosh(ref Mcd.num_val res, ref Mcd.num_val a)
+	{
+		double rp = a.rp;
+		if (global::System.Math.Abs(rp) > 1000000000000.0)
+		{
+			global::Mpl.Run.AppException.Raise("overflow", uint.MaxValue);
+		}
+		double ip = a.ip;
+		if (ip != 0.0)
+		{
+			// Uses cosh(x+iy) = cosh x cos y + i sinh x sin y; a zero real part leaves cos y.
+			if (rp != 0.0)
+			{
+				res.rp = global::System.Math.Cos(ip) * global::System.Math.Cosh(rp);
+				res.ip = global::System.Math.Sin(ip) * global::System.Math.Sinh(rp);
+			}
+			else
+			{
+				res.rp = global::System.Math.Cos(ip);
+				res.ip = 0.0;
+			}
+		}
+		else
+		{
+			res.rp = global::System.Math.Cosh(rp);
+			res.ip = 0.0;
+		}
+	}
+	internal static double pa(double x)
+	{
+		return global::System.Math.Cosh(x);
+	}
 	internal static Mcd.NumVal pb(Mcd.NumVal a)
 	{
 		Mcd.NumVal result = new Mcd.NumVal();
@@ -234,6 +266,21 @@ internal partial class Module1
 			res.rp = sine / denominator;
 			res.ip = negativeSinh / denominator;
 		}
+	}
+	internal static double mccot(double x)
+	{
+		// The same real-axis limits as the complex form: too few digits above 1e12, and an exact
+		// pole (x = 0) is reported instead of dividing.
+		if (global::System.Math.Abs(x) > 1000000000000.0)
+		{
+			global::Mpl.Run.AppException.Raise("significance lost", uint.MaxValue);
+		}
+		double sine = global::System.Math.Sin(x);
+		if (sine == 0.0)
+		{
+			global::Mpl.Run.AppException.Raise("overflow", uint.MaxValue);
+		}
+		return global::System.Math.Cos(x) / sine;
 	}
 	internal static Mcd.NumVal pg(Mcd.NumVal a)
 	{
@@ -1019,5 +1066,110 @@ internal partial class Module1
 		Mcd.MatVal result = ((mx.m_iarr == null) ? Module1.qf(mx) : Module1.qe(mx));
 		((Mcd.DimVal)result).m_dim = dim;
 		return result;
+	}
+	internal static Mcd.MatVal qd(Mcd.MatVal x)
+	{
+		int rows = x.Data.m_rows;
+		int cols = x.Data.m_cols;
+		Mcd.MatVal result = new Mcd.MatVal(rows, cols);
+		for (int col = 0; col < cols; col++)
+		{
+			for (int row = 0; row < rows; row++)
+			{
+				object element = x.get___nd4735e3a265e16eee03f5971(row, col);
+				object value;
+				Mcd.NumVal scalar = element as Mcd.NumVal;
+				if ((object)scalar != null)
+				{
+					value = Module1.qb(scalar);
+				}
+				else
+				{
+					Mcd.MatVal vector = element as Mcd.MatVal;
+					if ((object)vector == null)
+					{
+						global::Mpl.Run.AppException.Raise("must be a scalar or a vector", 1u);
+						return result;
+					}
+					if (vector.Data.m_cols != 1)
+					{
+						global::Mpl.Run.AppException.Raise("must be vector", 1u);
+						return result;
+					}
+					value = Module1.qc(vector);
+				}
+				result.set___nd4735e3a265e16eee03f5971(row, col, value);
+			}
+		}
+		return result;
+	}
+	internal static Mcd.MatVal qe(Mcd.MatVal x)
+	{
+		int rows = x.Data.m_rows;
+		int count = x.Data.m_cols * rows;
+		double[] values = new double[count];
+		if (count != 0)
+		{
+			double[] sourceReal = x.m_rarr;
+			double[] sourceImag = x.m_iarr;
+			int index = 0;
+			int columnEnd = rows;
+			int offset = x.m_offset;
+			Mcd.num_val output = default(Mcd.num_val);
+			Mcd.num_val input = default(Mcd.num_val);
+			while (true)
+			{
+				input.rp = sourceReal[offset];
+				input.ip = sourceImag[offset];
+				offset++;
+				// The sign is always real and finite, so no imaginary array and no infinity test.
+				Module1.mccsign(ref output, ref input);
+				values[index] = output.rp;
+				index++;
+				if (index >= columnEnd)
+				{
+					if (index >= count)
+					{
+						break;
+					}
+					columnEnd += rows;
+					offset += x.Data.m_anr - rows;
+				}
+			}
+		}
+		return new Mcd.MatVal(values, (double[])null, rows, count / rows);
+	}
+	internal static Mcd.MatVal qf(Mcd.MatVal x)
+	{
+		int rows = x.Data.m_rows;
+		int count = x.Data.m_cols * rows;
+		double[] values = new double[count];
+		if (count != 0)
+		{
+			double[] source = x.m_rarr;
+			int index = 0;
+			int columnEnd = rows;
+			int offset = x.m_offset;
+			Mcd.num_val output = default(Mcd.num_val);
+			Mcd.num_val input = default(Mcd.num_val);
+			while (true)
+			{
+				input.rp = source[offset];
+				offset++;
+				Module1.mccsign(ref output, ref input);
+				values[index] = output.rp;
+				index++;
+				if (index >= columnEnd)
+				{
+					if (index >= count)
+					{
+						break;
+					}
+					columnEnd += rows;
+					offset += x.Data.m_anr - rows;
+				}
+			}
+		}
+		return new Mcd.MatVal(values, (double[])null, rows, count / rows);
 	}
 }

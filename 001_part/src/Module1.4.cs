@@ -872,7 +872,7 @@ internal partial class Module1
 
     /// <summary>
     /// Mirror of aik for the swapped operand order. Error tags 1 and 2 are exchanged accordingly,
-    /// and aiz and aja are used in place of aig and aii.
+    /// and aiz and aih are used in place of aig and aii.
     /// </summary>
     internal static MatVal ain(MatVal a, NumVal b)
     {
@@ -897,7 +897,7 @@ internal partial class Module1
                             AppException.Raise("must be a scalar or a matrix", 1u);
                             return c;
                         }
-                        z = aja(r, p);
+                        z = aih(r, p);
                     }
                 }
                 else
@@ -918,7 +918,7 @@ internal partial class Module1
                             AppException.Raise("must be a scalar or a matrix", 1u);
                             return c;
                         }
-                        z = ajb(s, u);
+                        z = aij(u, s);
                     }
                 }
                 c.set___nd4735e3a265e16eee03f5971(i, j, z);
@@ -1041,5 +1041,467 @@ internal partial class Module1
             AppException.Raise("floating point error");
         }
         return c;
+    }
+
+    /// <summary>
+    /// Real sin(x)/x. Within 1e-12 of zero the limit 1 is returned instead of dividing.
+    /// </summary>
+    internal static double ahj(double x)
+    {
+        if (x > -1e-12 && x < 1e-12)
+        {
+            return 1.0;
+        }
+        return Math.Sin(x) / x;
+    }
+
+    /// <summary>
+    /// Complex sine, using sin(x + iy) = sin x cosh y + i cos x sinh y.
+    /// </summary>
+    internal static void mcsin(ref num_val r, ref num_val a)
+    {
+        double b = a.rp;
+        double c = a.ip;
+        if (c != 0.0)
+        {
+            // With a zero real part, sin 0 = 0 and cos 0 = 1, so the result reduces to i sinh y.
+            if (b != 0.0)
+            {
+                r.rp = Math.Sin(b) * Math.Cosh(c);
+                r.ip = Math.Cos(b) * Math.Sinh(c);
+            }
+            else
+            {
+                r.rp = 0.0;
+                r.ip = Math.Sinh(c);
+            }
+        }
+        else
+        {
+            r.rp = Math.Sin(b);
+            r.ip = 0.0;
+        }
+    }
+
+    /// <summary>
+    /// The angle of the point (x, y), in (-pi, pi].
+    /// </summary>
+    internal static double hk(double y, double x)
+    {
+        return Math.Atan2(y, x);
+    }
+
+    /// <summary>
+    /// Loops of aih (a - b) and aii (b - a) for a flat array a and a scalar b.
+    /// </summary>
+    internal static MatVal air(MatVal a, ref num_val b)
+    {
+        int m = a.Data.m_rows;
+        int l = a.Data.m_cols * m;
+        var z = new double[l];
+        if (l != 0)
+        {
+            var ra = a.m_rarr;
+            var s = b.rp;
+            int c = 0;
+            int d = m;
+            for (int p = a.m_offset;;)
+            {
+                var y = ra[p++] - s;
+                if (double.IsInfinity(y))
+                {
+                    AppException.Raise("floating point error");
+                }
+                z[c] = y;
+                if (++c >= d)
+                {
+                    if (c >= l)
+                    {
+                        break;
+                    }
+                    d += m;
+                    p += a.Data.m_anr - m;
+                }
+            }
+        }
+        return new MatVal(z, null, m, l / m);
+    }
+
+    internal static MatVal ail(MatVal a, ref num_val b)
+    {
+        int m = a.Data.m_rows;
+        int l = a.Data.m_cols * m;
+        var z = new double[l];
+        double[] zi = null;
+        if (l != 0)
+        {
+            var ra = a.m_rarr;
+            int c = 0;
+            int d = m;
+            num_val u = new num_val(), w = new num_val();
+            for (int p = a.m_offset;;)
+            {
+                u.rp = ra[p++];
+                aif(ref w, ref u, ref b);
+                if (double.IsInfinity(w.ip) || double.IsInfinity(w.rp))
+                {
+                    AppException.Raise("floating point error");
+                }
+                z[c] = w.rp;
+                double i = w.ip;
+                if (i != 0.0)
+                {
+                    if (zi == null) zi = new double[l];
+                    zi[c] = i;
+                }
+                if (++c >= d)
+                {
+                    if (c >= l)
+                    {
+                        break;
+                    }
+                    d += m;
+                    p += a.Data.m_anr - m;
+                }
+            }
+        }
+        return new MatVal(z, zi, m, l / m);
+    }
+
+    internal static MatVal aim(MatVal a, ref num_val b)
+    {
+        int m = a.Data.m_rows;
+        int l = a.Data.m_cols * m;
+        var z = new double[l];
+        double[] zi = null;
+        if (l != 0)
+        {
+            var ra = a.m_rarr;
+            var ia = a.m_iarr;
+            int c = 0;
+            int d = m;
+            num_val u = new num_val(), w = new num_val();
+            for (int p = a.m_offset;;)
+            {
+                u.rp = ra[p];
+                u.ip = ia[p++];
+                aif(ref w, ref u, ref b);
+                if (double.IsInfinity(w.ip) || double.IsInfinity(w.rp))
+                {
+                    AppException.Raise("floating point error");
+                }
+                z[c] = w.rp;
+                double i = w.ip;
+                if (i != 0.0)
+                {
+                    if (zi == null) zi = new double[l];
+                    zi[c] = i;
+                }
+                if (++c >= d)
+                {
+                    if (c >= l)
+                    {
+                        break;
+                    }
+                    d += m;
+                    p += a.Data.m_anr - m;
+                }
+            }
+        }
+        return new MatVal(z, zi, m, l / m);
+    }
+
+    internal static MatVal ais(MatVal a, ref num_val b)
+    {
+        int m = a.Data.m_rows;
+        int l = a.Data.m_cols * m;
+        var z = new double[l];
+        if (l != 0)
+        {
+            var ra = a.m_rarr;
+            var s = b.rp;
+            int c = 0;
+            int d = m;
+            for (int p = a.m_offset;;)
+            {
+                var y = s - ra[p++];
+                if (double.IsInfinity(y))
+                {
+                    AppException.Raise("floating point error");
+                }
+                z[c] = y;
+                if (++c >= d)
+                {
+                    if (c >= l)
+                    {
+                        break;
+                    }
+                    d += m;
+                    p += a.Data.m_anr - m;
+                }
+            }
+        }
+        return new MatVal(z, null, m, l / m);
+    }
+
+    internal static MatVal aio(MatVal a, ref num_val b)
+    {
+        int m = a.Data.m_rows;
+        int l = a.Data.m_cols * m;
+        var z = new double[l];
+        double[] zi = null;
+        if (l != 0)
+        {
+            var ra = a.m_rarr;
+            int c = 0;
+            int d = m;
+            num_val u = new num_val(), w = new num_val();
+            for (int p = a.m_offset;;)
+            {
+                u.rp = ra[p++];
+                aif(ref w, ref b, ref u);
+                if (double.IsInfinity(w.ip) || double.IsInfinity(w.rp))
+                {
+                    AppException.Raise("floating point error");
+                }
+                z[c] = w.rp;
+                double i = w.ip;
+                if (i != 0.0)
+                {
+                    if (zi == null) zi = new double[l];
+                    zi[c] = i;
+                }
+                if (++c >= d)
+                {
+                    if (c >= l)
+                    {
+                        break;
+                    }
+                    d += m;
+                    p += a.Data.m_anr - m;
+                }
+            }
+        }
+        return new MatVal(z, zi, m, l / m);
+    }
+
+    internal static MatVal aip(MatVal a, ref num_val b)
+    {
+        int m = a.Data.m_rows;
+        int l = a.Data.m_cols * m;
+        var z = new double[l];
+        double[] zi = null;
+        if (l != 0)
+        {
+            var ra = a.m_rarr;
+            var ia = a.m_iarr;
+            int c = 0;
+            int d = m;
+            num_val u = new num_val(), w = new num_val();
+            for (int p = a.m_offset;;)
+            {
+                u.rp = ra[p];
+                u.ip = ia[p++];
+                aif(ref w, ref b, ref u);
+                if (double.IsInfinity(w.ip) || double.IsInfinity(w.rp))
+                {
+                    AppException.Raise("floating point error");
+                }
+                z[c] = w.rp;
+                double i = w.ip;
+                if (i != 0.0)
+                {
+                    if (zi == null) zi = new double[l];
+                    zi[c] = i;
+                }
+                if (++c >= d)
+                {
+                    if (c >= l)
+                    {
+                        break;
+                    }
+                    d += m;
+                    p += a.Data.m_anr - m;
+                }
+            }
+        }
+        return new MatVal(z, zi, m, l / m);
+    }
+
+    /// <summary>
+    /// Loops of aiq: a - b for flat arrays of equal size, each walked with its own offset and stride.
+    /// </summary>
+    internal static MatVal aiy(MatVal a, MatVal b)
+    {
+        int m = a.Data.m_rows;
+        int l = a.Data.m_cols * m;
+        var z = new double[l];
+        if (l != 0)
+        {
+            var ra = a.m_rarr;
+            var rb = b.m_rarr;
+            int c = 0;
+            int d = m;
+            for (int p = a.m_offset, q = b.m_offset;;)
+            {
+                var y = ra[p++] - rb[q++];
+                if (double.IsInfinity(y))
+                {
+                    AppException.Raise("floating point error");
+                }
+                z[c] = y;
+                if (++c >= d)
+                {
+                    if (c >= l)
+                    {
+                        break;
+                    }
+                    d += m;
+                    p += a.Data.m_anr - m;
+                    q += b.Data.m_anr - m;
+                }
+            }
+        }
+        return new MatVal(z, null, m, l / m);
+    }
+
+    internal static MatVal aiv(MatVal a, MatVal b)
+    {
+        int m = a.Data.m_rows;
+        int l = a.Data.m_cols * m;
+        var z = new double[l];
+        double[] zi = null;
+        if (l != 0)
+        {
+            var ra = a.m_rarr;
+            var rb = b.m_rarr;
+            var ib = b.m_iarr;
+            int c = 0;
+            int d = m;
+            num_val u = new num_val(), v = new num_val(), w = new num_val();
+            for (int p = a.m_offset, q = b.m_offset;;)
+            {
+                u.rp = ra[p++];
+                v.rp = rb[q];
+                v.ip = ib[q++];
+                aif(ref w, ref u, ref v);
+                if (double.IsInfinity(w.ip) || double.IsInfinity(w.rp))
+                {
+                    AppException.Raise("floating point error");
+                }
+                z[c] = w.rp;
+                double i = w.ip;
+                if (i != 0.0)
+                {
+                    if (zi == null) zi = new double[l];
+                    zi[c] = i;
+                }
+                if (++c >= d)
+                {
+                    if (c >= l)
+                    {
+                        break;
+                    }
+                    d += m;
+                    p += a.Data.m_anr - m;
+                    q += b.Data.m_anr - m;
+                }
+            }
+        }
+        return new MatVal(z, zi, m, l / m);
+    }
+
+    internal static MatVal aiw(MatVal a, MatVal b)
+    {
+        int m = a.Data.m_rows;
+        int l = a.Data.m_cols * m;
+        var z = new double[l];
+        double[] zi = null;
+        if (l != 0)
+        {
+            var ra = a.m_rarr;
+            var ia = a.m_iarr;
+            var rb = b.m_rarr;
+            int c = 0;
+            int d = m;
+            num_val u = new num_val(), v = new num_val(), w = new num_val();
+            for (int p = a.m_offset, q = b.m_offset;;)
+            {
+                u.rp = ra[p];
+                u.ip = ia[p++];
+                v.rp = rb[q++];
+                aif(ref w, ref u, ref v);
+                if (double.IsInfinity(w.ip) || double.IsInfinity(w.rp))
+                {
+                    AppException.Raise("floating point error");
+                }
+                z[c] = w.rp;
+                double i = w.ip;
+                if (i != 0.0)
+                {
+                    if (zi == null) zi = new double[l];
+                    zi[c] = i;
+                }
+                if (++c >= d)
+                {
+                    if (c >= l)
+                    {
+                        break;
+                    }
+                    d += m;
+                    p += a.Data.m_anr - m;
+                    q += b.Data.m_anr - m;
+                }
+            }
+        }
+        return new MatVal(z, zi, m, l / m);
+    }
+
+    internal static MatVal aix(MatVal a, MatVal b)
+    {
+        int m = a.Data.m_rows;
+        int l = a.Data.m_cols * m;
+        var z = new double[l];
+        double[] zi = null;
+        if (l != 0)
+        {
+            var ra = a.m_rarr;
+            var ia = a.m_iarr;
+            var rb = b.m_rarr;
+            var ib = b.m_iarr;
+            int c = 0;
+            int d = m;
+            num_val u = new num_val(), v = new num_val(), w = new num_val();
+            for (int p = a.m_offset, q = b.m_offset;;)
+            {
+                u.rp = ra[p];
+                u.ip = ia[p++];
+                v.rp = rb[q];
+                v.ip = ib[q++];
+                aif(ref w, ref u, ref v);
+                if (double.IsInfinity(w.ip) || double.IsInfinity(w.rp))
+                {
+                    AppException.Raise("floating point error");
+                }
+                z[c] = w.rp;
+                double i = w.ip;
+                if (i != 0.0)
+                {
+                    if (zi == null) zi = new double[l];
+                    zi[c] = i;
+                }
+                if (++c >= d)
+                {
+                    if (c >= l)
+                    {
+                        break;
+                    }
+                    d += m;
+                    p += a.Data.m_anr - m;
+                    q += b.Data.m_anr - m;
+                }
+            }
+        }
+        return new MatVal(z, zi, m, l / m);
     }
 }

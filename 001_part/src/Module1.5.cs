@@ -380,7 +380,7 @@ internal partial class Module1 {
                 if (_num48 != null) {
                     Mcd.NumVal _num49 = b as Mcd.NumVal;
                     if (_num49 != null) {
-                        _tmps4735e3a265e16eee03f5971 = akl(_num48, _num49);
+                        _tmps4735e3a265e16eee03f5971 = aml(_num49, _num48);
                     }
                     else {
                         // b is typed as NumVal, so the matrix branch is reached only if the cast
@@ -447,7 +447,7 @@ internal partial class Module1 {
                             Mpl.Run.AppException.Raise("must be vector", 2);
                             return returnvalue;
                         }
-                        _tmps4735e3a265e16eee03f5971 = amr(_mat53, _num50);
+                        _tmps4735e3a265e16eee03f5971 = akv(_mat53, _num50);
                     }
                 }
                 else {
@@ -495,7 +495,7 @@ internal partial class Module1 {
                 if (_num58 != null) {
                     Mcd.NumVal _num59 = GetPtr as Mcd.NumVal;
                     if (_num59 != null) {
-                        _tmps4735e3a265e16eee03f5971 = akl(_num58, _num59);
+                        _tmps4735e3a265e16eee03f5971 = aml(_num59, _num58);
                     }
                     else {
                         Mcd.MatVal _mat55 = GetPtr as Mcd.MatVal;
@@ -637,7 +637,7 @@ internal partial class Module1 {
                 if (_num44 != null) {
                     Mcd.NumVal _num45 = b as Mcd.NumVal;
                     if (_num45 != null) {
-                        _tmps4735e3a265e16eee03f5971 = akq(_num44, _num45);
+                        _tmps4735e3a265e16eee03f5971 = amo(_num45, _num44);
                     }
                     else {
                         Mcd.MatVal _mat47 = (object)b as Mcd.MatVal;
@@ -701,7 +701,7 @@ internal partial class Module1 {
                             Mpl.Run.AppException.Raise("must be vector", 2);
                             return returnvalue;
                         }
-                        _tmps4735e3a265e16eee03f5971 = amt(_mat45, _num42);
+                        _tmps4735e3a265e16eee03f5971 = akz(_mat45, _num42);
                     }
                 }
                 else {
@@ -748,7 +748,7 @@ internal partial class Module1 {
                 if (_num49 != null) {
                     Mcd.NumVal _num50 = GetPtr as Mcd.NumVal;
                     if (_num50 != null) {
-                        _tmps4735e3a265e16eee03f5971 = akq(_num49, _num50);
+                        _tmps4735e3a265e16eee03f5971 = amo(_num50, _num49);
                     }
                     else {
                         Mcd.MatVal _mat49 = GetPtr as Mcd.MatVal;
@@ -941,18 +941,20 @@ internal partial class Module1 {
     }
 
     /// <summary>
-    /// Checks that a is single-column and then delegates. The error is reported against argument 2.
+    /// Checks that a is single-column and then delegates to akv. The error is reported against
+    /// argument 2.
     /// </summary>
     internal static Mcd.MatVal amm(Mcd.MatVal a, Mcd.NumVal b)
     {
         if (a.Data.m_cols != 1) {
             Mpl.Run.AppException.Raise("must be vector", 2);
         }
-        return amr(a, b);
+        return akv(a, b);
     }
 
     /// <summary>
-    /// Both arguments must be single-column vectors with matching row counts before ams is called.
+    /// Both arguments must be single-column vectors with matching row counts; then akx gives
+    /// trunc(b_ij, a_ij).
     /// </summary>
     internal static Mcd.MatVal amn(Mcd.MatVal a, Mcd.MatVal b)
     {
@@ -965,7 +967,7 @@ internal partial class Module1 {
         if (a.Data.m_rows != b.Data.m_rows) {
             Mpl.Run.AppException.Raise("array size mismatch", uint.MaxValue);
         }
-        return ams(a, b);
+        return akx(b, a);
     }
 
     /// <summary>
@@ -995,18 +997,18 @@ internal partial class Module1 {
     }
 
     /// <summary>
-    /// Checks that a is single-column and then delegates to amt, reporting argument 2.
+    /// Checks that a is single-column and then delegates to akz, reporting argument 2.
     /// </summary>
     internal static Mcd.MatVal amp(Mcd.MatVal a, Mcd.NumVal b)
     {
         if (a.Data.m_cols != 1) {
             Mpl.Run.AppException.Raise("must be vector", 2);
         }
-        return amt(a, b);
+        return akz(a, b);
     }
 
     /// <summary>
-    /// Same validation as amn, then amu is called.
+    /// Same validation as amn, then alb gives the fuzzy trunc(b_ij, a_ij).
     /// </summary>
     internal static Mcd.MatVal amq(Mcd.MatVal a, Mcd.MatVal b)
     {
@@ -1019,6 +1021,651 @@ internal partial class Module1 {
         if (a.Data.m_rows != b.Data.m_rows) {
             Mpl.Run.AppException.Raise("array size mismatch", uint.MaxValue);
         }
-        return amu(a, b);
+        return alb(b, a);
+    }
+
+    /// <summary>
+    /// Vector check on a (argument 1), then akv.
+    /// </summary>
+    internal static Mcd.MatVal akm(Mcd.MatVal a, Mcd.NumVal b)
+    {
+        if (a.Data.m_cols != 1) {
+            Mpl.Run.AppException.Raise("must be vector", 1);
+        }
+        return akv(a, b);
+    }
+
+    /// <summary>
+    /// Vector check on a (argument 2), then akw.
+    /// </summary>
+    internal static Mcd.MatVal akn(Mcd.MatVal a, Mcd.NumVal b)
+    {
+        if (a.Data.m_cols != 1) {
+            Mpl.Run.AppException.Raise("must be vector", 2);
+        }
+        return akw(a, b);
+    }
+
+    /// <summary>
+    /// The checks of akt, then akx.
+    /// </summary>
+    internal static Mcd.MatVal ako(Mcd.MatVal a, Mcd.MatVal b)
+    {
+        if (a.Data.m_cols != 1) {
+            Mpl.Run.AppException.Raise("must be vector", 1);
+        }
+        if (b.Data.m_cols != 1) {
+            Mpl.Run.AppException.Raise("must be vector", 2);
+        }
+        if (a.Data.m_rows != b.Data.m_rows) {
+            Mpl.Run.AppException.Raise("array size mismatch", uint.MaxValue);
+        }
+        return akx(a, b);
+    }
+
+    /// <summary>
+    /// Vector check on a (argument 1), then akz.
+    /// </summary>
+    internal static Mcd.MatVal akr(Mcd.MatVal a, Mcd.NumVal b)
+    {
+        if (a.Data.m_cols != 1) {
+            Mpl.Run.AppException.Raise("must be vector", 1);
+        }
+        return akz(a, b);
+    }
+
+    /// <summary>
+    /// Vector check on a (argument 2), then ala.
+    /// </summary>
+    internal static Mcd.MatVal aks(Mcd.MatVal a, Mcd.NumVal b)
+    {
+        if (a.Data.m_cols != 1) {
+            Mpl.Run.AppException.Raise("must be vector", 2);
+        }
+        return ala(a, b);
+    }
+
+    /// <summary>
+    /// Scalar truncation of each part, strict or fuzzy by strict_comparisons (akc). The unit is
+    /// passed on as aku does.
+    /// </summary>
+    internal static Mcd.NumVal akk(Mcd.NumVal a)
+    {
+        Mcd.NumVal numVal = new Mcd.NumVal();
+        Mcd.Dim dim = a.m_dim;
+        if (ReferenceEquals(dim, Mcd.Dim.identity)) {
+            numVal.m_dim = dim;
+        }
+        else {
+            numVal.m_dim = Mcd.Dim.Id(dim, 1);
+        }
+        numVal.Data.rp = akc(a.Data.rp);
+        numVal.Data.ip = akc(a.Data.ip);
+        if (double.IsInfinity(numVal.Data.ip) || 
+            double.IsInfinity(numVal.Data.rp)) {
+            Mpl.Run.AppException.Raise("floating point error");
+        }
+        return numVal;
+    }
+
+    /// <summary>
+    /// Same as akk, but always fuzzy.
+    /// </summary>
+    internal static Mcd.NumVal akp(Mcd.NumVal a)
+    {
+        Mcd.NumVal numVal = new Mcd.NumVal();
+        Mcd.Dim dim = a.m_dim;
+        if (ReferenceEquals(dim, Mcd.Dim.identity)) {
+            numVal.m_dim = dim;
+        }
+        else {
+            numVal.m_dim = Mcd.Dim.Id(dim, 1);
+        }
+        numVal.Data.rp = mctruncFuzzy(a.Data.rp);
+        numVal.Data.ip = mctruncFuzzy(a.Data.ip);
+        if (double.IsInfinity(numVal.Data.ip) || 
+            double.IsInfinity(numVal.Data.rp)) {
+            Mpl.Run.AppException.Raise("floating point error");
+        }
+        return numVal;
+    }
+
+    /// <summary>
+    /// Fuzzy truncation toward zero: a value within a relative 1e-15 of a whole number is taken as
+    /// that number, so 2.9999999999999996 gives 3.
+    /// </summary>
+    internal static double mctruncFuzzy(double x)
+    {
+        double num = Math.Round(x);
+        if (Math.Abs(x - num) <= Math.Abs(x) * 1e-15) {
+            return num;
+        }
+        return x < (double)0 ? Math.Ceiling(x) : Math.Floor(x);
+    }
+
+    /// <summary>
+    /// Truncation of one real, strict or fuzzy by strict_comparisons, as ald does per part.
+    /// </summary>
+    internal static double akc(double x)
+    {
+        if (Mcd.RuntimeOptions.strict_comparisons) {
+            return x < (double)0 ? Math.Ceiling(x) : Math.Floor(x);
+        }
+        return mctruncFuzzy(x);
+    }
+
+    /// <summary>
+    /// v (>= 0) cut down to a whole multiple of |step|, so a negative step also cuts toward zero.
+    /// A zero step gives 0, the only whole multiple of 0 (the callers raise no error for it).
+    /// </summary>
+    internal static double mcFloor(double v, double step)
+    {
+        if (step == (double)0) {
+            return (double)0;
+        }
+        double num = Math.Abs(step);
+        return num * Math.Floor(v / num);
+    }
+
+    /// <summary>
+    /// Fuzzy form of mcFloor.
+    /// </summary>
+    internal static double mcFloorFuzzy(double v, double step)
+    {
+        if (step == (double)0) {
+            return (double)0;
+        }
+        double num = Math.Abs(step);
+        return num * mctruncFuzzy(v / num);
+    }
+
+    internal static void mcTruncStrict(ref Mcd.num_val res, ref Mcd.num_val v, ref Mcd.num_val step)
+    {
+        mcTruncBy(ref res, ref v, ref step, true);
+    }
+
+    internal static void mcTruncFuzzy(ref Mcd.num_val res, ref Mcd.num_val v, ref Mcd.num_val step)
+    {
+        mcTruncBy(ref res, ref v, ref step, false);
+    }
+
+    /// <summary>
+    /// res = step * trunc(v / step), each part of the quotient cut strictly or fuzzily. The
+    /// quotient is formed as in Smith's method, so for a real step and a real v it is exactly
+    /// v.rp / step.rp: the result equals ami's or amk's, with an imaginary part of 0. A zero step
+    /// gives 0, as in mcFloor.
+    /// </summary>
+    private static void mcTruncBy(ref Mcd.num_val res, ref Mcd.num_val v, ref Mcd.num_val step, bool strict)
+    {
+        double c = step.rp;
+        double d = step.ip;
+        double qr = (double)0;
+        double qi = (double)0;
+        if (Math.Abs(d) <= Math.Abs(c)) {
+            if (c != (double)0) {
+                double r = d / c;
+                double den = c + d * r;
+                qr = (v.rp + v.ip * r) / den;
+                qi = (v.ip - v.rp * r) / den;
+            }
+        }
+        else {
+            double r = c / d;
+            double den = c * r + d;
+            qr = (v.rp * r + v.ip) / den;
+            qi = (v.ip * r - v.rp) / den;
+        }
+        if (strict) {
+            qr = Math.Truncate(qr);
+            qi = Math.Truncate(qi);
+        }
+        else {
+            qr = mctruncFuzzy(qr);
+            qi = mctruncFuzzy(qi);
+        }
+        res.rp = c * qr - d * qi;
+        res.ip = c * qi + d * qr;
+    }
+
+    internal static Mcd.MatVal amc(Mcd.MatVal a, ref Mcd.num_val b)
+    {
+        return mcTruncRealScalar(a, b.rp, Mcd.RuntimeOptions.strict_comparisons, false);
+    }
+
+    internal static Mcd.MatVal amg(Mcd.MatVal a, ref Mcd.num_val b)
+    {
+        return mcTruncRealScalar(a, b.rp, Mcd.RuntimeOptions.strict_comparisons, true);
+    }
+
+    internal static Mcd.MatVal amf(Mcd.MatVal a, ref Mcd.num_val b)
+    {
+        return mcTruncRealScalar(a, b.rp, false, false);
+    }
+
+    internal static Mcd.MatVal amh(Mcd.MatVal a, ref Mcd.num_val b)
+    {
+        return mcTruncRealScalar(a, b.rp, false, true);
+    }
+
+    internal static Mcd.MatVal alf(Mcd.MatVal a, ref Mcd.num_val b)
+    {
+        return mcTruncRealCplxScalar(a, ref b, Mcd.RuntimeOptions.strict_comparisons, false);
+    }
+
+    internal static Mcd.MatVal ali(Mcd.MatVal a, ref Mcd.num_val b)
+    {
+        return mcTruncRealCplxScalar(a, ref b, Mcd.RuntimeOptions.strict_comparisons, true);
+    }
+
+    internal static Mcd.MatVal alr(Mcd.MatVal a, ref Mcd.num_val b)
+    {
+        return mcTruncRealCplxScalar(a, ref b, false, false);
+    }
+
+    internal static Mcd.MatVal alu(Mcd.MatVal a, ref Mcd.num_val b)
+    {
+        return mcTruncRealCplxScalar(a, ref b, false, true);
+    }
+
+    internal static Mcd.MatVal alg(Mcd.MatVal a, ref Mcd.num_val b)
+    {
+        return mcTruncCplxScalar(a, ref b, Mcd.RuntimeOptions.strict_comparisons, false);
+    }
+
+    internal static Mcd.MatVal alj(Mcd.MatVal a, ref Mcd.num_val b)
+    {
+        return mcTruncCplxScalar(a, ref b, Mcd.RuntimeOptions.strict_comparisons, true);
+    }
+
+    internal static Mcd.MatVal als(Mcd.MatVal a, ref Mcd.num_val b)
+    {
+        return mcTruncCplxScalar(a, ref b, false, false);
+    }
+
+    internal static Mcd.MatVal alv(Mcd.MatVal a, ref Mcd.num_val b)
+    {
+        return mcTruncCplxScalar(a, ref b, false, true);
+    }
+
+    internal static Mcd.MatVal amb(Mcd.MatVal a, Mcd.MatVal b)
+    {
+        return mcTruncRealReal(a, b, Mcd.RuntimeOptions.strict_comparisons);
+    }
+
+    internal static Mcd.MatVal ame(Mcd.MatVal a, Mcd.MatVal b)
+    {
+        return mcTruncRealReal(a, b, false);
+    }
+
+    internal static Mcd.MatVal all(Mcd.MatVal a, Mcd.MatVal b)
+    {
+        return mcTruncRealCplx(a, b, Mcd.RuntimeOptions.strict_comparisons);
+    }
+
+    internal static Mcd.MatVal alx(Mcd.MatVal a, Mcd.MatVal b)
+    {
+        return mcTruncRealCplx(a, b, false);
+    }
+
+    internal static Mcd.MatVal alm(Mcd.MatVal a, Mcd.MatVal b)
+    {
+        return mcTruncCplxReal(a, b, Mcd.RuntimeOptions.strict_comparisons);
+    }
+
+    internal static Mcd.MatVal aly(Mcd.MatVal a, Mcd.MatVal b)
+    {
+        return mcTruncCplxReal(a, b, false);
+    }
+
+    internal static Mcd.MatVal aln(Mcd.MatVal a, Mcd.MatVal b)
+    {
+        return mcTruncCplxCplx(a, b, Mcd.RuntimeOptions.strict_comparisons);
+    }
+
+    internal static Mcd.MatVal alz(Mcd.MatVal a, Mcd.MatVal b)
+    {
+        return mcTruncCplxCplx(a, b, false);
+    }
+
+    /// <summary>
+    /// Strided walk like ama over real a with real scalar b: trunc(a_ij, b), or trunc(b, a_ij)
+    /// when swap is set. strict picks ami, otherwise amk (both take the step first).
+    /// </summary>
+    private static Mcd.MatVal mcTruncRealScalar(Mcd.MatVal a, double b, bool strict, bool swap)
+    {
+        int rows = a.Data.m_rows;
+        int cols = a.Data.m_cols;
+        int num = cols * rows;
+        double[] array = new double[num];
+        if (num != 0) {
+            double[] rarr = a.m_rarr;
+            int i = 0;
+            int num2 = rows;
+            int num3 = a.m_offset;
+            for (; ; ) {
+                double num4 = rarr[num3];
+                num3++;
+                double x = swap ? num4 : b;
+                double y = swap ? b : num4;
+                double num5 = strict ? ami(x, y) : amk(x, y);
+                if (double.IsInfinity(num5)) {
+                    Mpl.Run.AppException.Raise("floating point error");
+                }
+                array[i] = num5;
+                i++;
+                if (i >= num2) {
+                    if (i >= num) {
+                        break;
+                    }
+                    num2 = num2 + rows;
+                    num3 = num3 + (a.Data.m_anr - rows);
+                }
+            }
+        }
+        return new Mcd.MatVal(array, null, rows, num / rows);
+    }
+
+    /// <summary>
+    /// Strided walk like ald over real a with complex scalar b: trunc(a_ij, b), or trunc(b, a_ij)
+    /// when swap is set.
+    /// </summary>
+    private static Mcd.MatVal mcTruncRealCplxScalar(Mcd.MatVal a, ref Mcd.num_val b, bool strict, bool swap)
+    {
+        int rows = a.Data.m_rows;
+        int cols = a.Data.m_cols;
+        int num = cols * rows;
+        double[] array = new double[num];
+        double[] array2 = null;
+        if (num != 0) {
+            double[] rarr = a.m_rarr;
+            int i = 0;
+            int num2 = rows;
+            int num3 = a.m_offset;
+            Mcd.num_val x = new Mcd.num_val();
+            Mcd.num_val res = new Mcd.num_val();
+            for (; ; ) {
+                x.rp = rarr[num3];
+                num3++;
+                if (swap) {
+                    mcTruncBy(ref res, ref b, ref x, strict);
+                }
+                else {
+                    mcTruncBy(ref res, ref x, ref b, strict);
+                }
+                if (double.IsInfinity(res.ip) || 
+                    double.IsInfinity(res.rp)) {
+                    Mpl.Run.AppException.Raise("floating point error");
+                }
+                array[i] = res.rp;
+                if (res.ip != (double)0) {
+                    if (array2 == null) {
+                        array2 = new double[num];
+                    }
+                    array2[i] = res.ip;
+                }
+                i++;
+                if (i >= num2) {
+                    if (i >= num) {
+                        break;
+                    }
+                    num2 = num2 + rows;
+                    num3 = num3 + (a.Data.m_anr - rows);
+                }
+            }
+        }
+        return new Mcd.MatVal(array, array2, rows, num / rows);
+    }
+
+    /// <summary>
+    /// Strided walk like ald over complex a with scalar b: trunc(a_ij, b), or trunc(b, a_ij) when
+    /// swap is set.
+    /// </summary>
+    private static Mcd.MatVal mcTruncCplxScalar(Mcd.MatVal a, ref Mcd.num_val b, bool strict, bool swap)
+    {
+        int rows = a.Data.m_rows;
+        int cols = a.Data.m_cols;
+        int num = cols * rows;
+        double[] array = new double[num];
+        double[] array2 = null;
+        if (num != 0) {
+            double[] rarr = a.m_rarr;
+            double[] iarr = a.m_iarr;
+            int i = 0;
+            int num2 = rows;
+            int num3 = a.m_offset;
+            Mcd.num_val x = new Mcd.num_val();
+            Mcd.num_val res = new Mcd.num_val();
+            for (; ; ) {
+                x.rp = rarr[num3];
+                x.ip = iarr[num3];
+                num3++;
+                if (swap) {
+                    mcTruncBy(ref res, ref b, ref x, strict);
+                }
+                else {
+                    mcTruncBy(ref res, ref x, ref b, strict);
+                }
+                if (double.IsInfinity(res.ip) || 
+                    double.IsInfinity(res.rp)) {
+                    Mpl.Run.AppException.Raise("floating point error");
+                }
+                array[i] = res.rp;
+                if (res.ip != (double)0) {
+                    if (array2 == null) {
+                        array2 = new double[num];
+                    }
+                    array2[i] = res.ip;
+                }
+                i++;
+                if (i >= num2) {
+                    if (i >= num) {
+                        break;
+                    }
+                    num2 = num2 + rows;
+                    num3 = num3 + (a.Data.m_anr - rows);
+                }
+            }
+        }
+        return new Mcd.MatVal(array, array2, rows, num / rows);
+    }
+
+    /// <summary>
+    /// Element-wise trunc(a_ij, b_ij) of real matrices; each operand keeps its own m_offset and
+    /// m_anr. strict picks ami, otherwise amk.
+    /// </summary>
+    private static Mcd.MatVal mcTruncRealReal(Mcd.MatVal a, Mcd.MatVal b, bool strict)
+    {
+        int rows = a.Data.m_rows;
+        int cols = a.Data.m_cols;
+        int num = cols * rows;
+        double[] array = new double[num];
+        if (num != 0) {
+            double[] rarr = a.m_rarr;
+            double[] rarr2 = b.m_rarr;
+            int i = 0;
+            int num2 = rows;
+            int num3 = a.m_offset;
+            int num4 = b.m_offset;
+            for (; ; ) {
+                double num5 = strict ? ami(rarr2[num4], rarr[num3]) : amk(rarr2[num4], rarr[num3]);
+                num3++;
+                num4++;
+                if (double.IsInfinity(num5)) {
+                    Mpl.Run.AppException.Raise("floating point error");
+                }
+                array[i] = num5;
+                i++;
+                if (i >= num2) {
+                    if (i >= num) {
+                        break;
+                    }
+                    num2 = num2 + rows;
+                    num3 = num3 + (a.Data.m_anr - rows);
+                    num4 = num4 + (b.Data.m_anr - rows);
+                }
+            }
+        }
+        return new Mcd.MatVal(array, null, rows, num / rows);
+    }
+
+    /// <summary>
+    /// Element-wise trunc(a_ij, b_ij) of real a and complex b.
+    /// </summary>
+    private static Mcd.MatVal mcTruncRealCplx(Mcd.MatVal a, Mcd.MatVal b, bool strict)
+    {
+        int rows = a.Data.m_rows;
+        int cols = a.Data.m_cols;
+        int num = cols * rows;
+        double[] array = new double[num];
+        double[] array2 = null;
+        if (num != 0) {
+            double[] rarr = a.m_rarr;
+            double[] rarr2 = b.m_rarr;
+            double[] iarr2 = b.m_iarr;
+            int i = 0;
+            int num2 = rows;
+            int num3 = a.m_offset;
+            int num4 = b.m_offset;
+            Mcd.num_val x = new Mcd.num_val();
+            Mcd.num_val y = new Mcd.num_val();
+            Mcd.num_val res = new Mcd.num_val();
+            for (; ; ) {
+                x.rp = rarr[num3];
+                y.rp = rarr2[num4];
+                y.ip = iarr2[num4];
+                num3++;
+                num4++;
+                mcTruncBy(ref res, ref x, ref y, strict);
+                if (double.IsInfinity(res.ip) || 
+                    double.IsInfinity(res.rp)) {
+                    Mpl.Run.AppException.Raise("floating point error");
+                }
+                array[i] = res.rp;
+                if (res.ip != (double)0) {
+                    if (array2 == null) {
+                        array2 = new double[num];
+                    }
+                    array2[i] = res.ip;
+                }
+                i++;
+                if (i >= num2) {
+                    if (i >= num) {
+                        break;
+                    }
+                    num2 = num2 + rows;
+                    num3 = num3 + (a.Data.m_anr - rows);
+                    num4 = num4 + (b.Data.m_anr - rows);
+                }
+            }
+        }
+        return new Mcd.MatVal(array, array2, rows, num / rows);
+    }
+
+    /// <summary>
+    /// Element-wise trunc(a_ij, b_ij) of complex a and real b.
+    /// </summary>
+    private static Mcd.MatVal mcTruncCplxReal(Mcd.MatVal a, Mcd.MatVal b, bool strict)
+    {
+        int rows = a.Data.m_rows;
+        int cols = a.Data.m_cols;
+        int num = cols * rows;
+        double[] array = new double[num];
+        double[] array2 = null;
+        if (num != 0) {
+            double[] rarr = a.m_rarr;
+            double[] iarr = a.m_iarr;
+            double[] rarr2 = b.m_rarr;
+            int i = 0;
+            int num2 = rows;
+            int num3 = a.m_offset;
+            int num4 = b.m_offset;
+            Mcd.num_val x = new Mcd.num_val();
+            Mcd.num_val y = new Mcd.num_val();
+            Mcd.num_val res = new Mcd.num_val();
+            for (; ; ) {
+                x.rp = rarr[num3];
+                x.ip = iarr[num3];
+                y.rp = rarr2[num4];
+                num3++;
+                num4++;
+                mcTruncBy(ref res, ref x, ref y, strict);
+                if (double.IsInfinity(res.ip) || 
+                    double.IsInfinity(res.rp)) {
+                    Mpl.Run.AppException.Raise("floating point error");
+                }
+                array[i] = res.rp;
+                if (res.ip != (double)0) {
+                    if (array2 == null) {
+                        array2 = new double[num];
+                    }
+                    array2[i] = res.ip;
+                }
+                i++;
+                if (i >= num2) {
+                    if (i >= num) {
+                        break;
+                    }
+                    num2 = num2 + rows;
+                    num3 = num3 + (a.Data.m_anr - rows);
+                    num4 = num4 + (b.Data.m_anr - rows);
+                }
+            }
+        }
+        return new Mcd.MatVal(array, array2, rows, num / rows);
+    }
+
+    /// <summary>
+    /// Element-wise trunc(a_ij, b_ij) of complex matrices.
+    /// </summary>
+    private static Mcd.MatVal mcTruncCplxCplx(Mcd.MatVal a, Mcd.MatVal b, bool strict)
+    {
+        int rows = a.Data.m_rows;
+        int cols = a.Data.m_cols;
+        int num = cols * rows;
+        double[] array = new double[num];
+        double[] array2 = null;
+        if (num != 0) {
+            double[] rarr = a.m_rarr;
+            double[] iarr = a.m_iarr;
+            double[] rarr2 = b.m_rarr;
+            double[] iarr2 = b.m_iarr;
+            int i = 0;
+            int num2 = rows;
+            int num3 = a.m_offset;
+            int num4 = b.m_offset;
+            Mcd.num_val x = new Mcd.num_val();
+            Mcd.num_val y = new Mcd.num_val();
+            Mcd.num_val res = new Mcd.num_val();
+            for (; ; ) {
+                x.rp = rarr[num3];
+                x.ip = iarr[num3];
+                y.rp = rarr2[num4];
+                y.ip = iarr2[num4];
+                num3++;
+                num4++;
+                mcTruncBy(ref res, ref x, ref y, strict);
+                if (double.IsInfinity(res.ip) || 
+                    double.IsInfinity(res.rp)) {
+                    Mpl.Run.AppException.Raise("floating point error");
+                }
+                array[i] = res.rp;
+                if (res.ip != (double)0) {
+                    if (array2 == null) {
+                        array2 = new double[num];
+                    }
+                    array2[i] = res.ip;
+                }
+                i++;
+                if (i >= num2) {
+                    if (i >= num) {
+                        break;
+                    }
+                    num2 = num2 + rows;
+                    num3 = num3 + (a.Data.m_anr - rows);
+                    num4 = num4 + (b.Data.m_anr - rows);
+                }
+            }
+        }
+        return new Mcd.MatVal(array, array2, rows, num / rows);
     }
 }

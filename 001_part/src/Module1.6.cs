@@ -18,4 +18,12 @@ internal partial class Module1
         
         return (delegate*<void*>)accessorMethodPtr.ToPointer();
     }
+
+    /// <summary>
+    /// The module whose tokens GetFunctionPointerFromToken resolves: this assembly's own.
+    /// </summary>
+    internal static ModuleHandle apz()
+    {
+        return typeof(Module1).Module.ModuleHandle;
+    }
 }

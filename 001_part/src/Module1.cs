@@ -1031,4 +1031,52 @@ internal partial class Module1
 		matVal.m_dim = m_dim2;
 		return matVal;
 	}
+
+	/// <summary>
+	/// Reads an integer argument: the value of a real scalar that is a whole number. Anything else,
+	/// a matrix, a complex or a fractional value, raises against argument arg.
+	/// </summary>
+	internal static double hc(object v, uint arg)
+	{
+		NumVal numVal = v as NumVal;
+		if ((object)numVal == null || numVal.Data.ip != 0.0 || Math.Floor(numVal.Data.rp) != numVal.Data.rp)
+		{
+			AppException.Raise("must be integer", arg);
+		}
+		return numVal.Data.rp;
+	}
+
+	/// <summary>
+	/// Complex arcsine, principal branch. A real argument in [-1, 1] gives a real result; a real
+	/// argument beyond it takes the upper side of the cut, so asin(2) = pi/2 + 1.317i.
+	/// </summary>
+	internal static void mcasin(ref num_val r, ref num_val a)
+	{
+		if (a.ip == 0.0 && Math.Abs(a.rp) <= 1.0)
+		{
+			r.rp = Math.Asin(a.rp);
+			r.ip = 0.0;
+			return;
+		}
+		System.Numerics.Complex z = System.Numerics.Complex.Asin(new System.Numerics.Complex(a.rp, a.ip));
+		r.rp = z.Real;
+		r.ip = z.Imaginary;
+	}
+
+	/// <summary>
+	/// Complex arctangent, principal branch. A real argument gives a real result; at the poles +i
+	/// and -i the imaginary part is infinite.
+	/// </summary>
+	internal static void mcatan(ref num_val r, ref num_val a)
+	{
+		if (a.ip == 0.0)
+		{
+			r.rp = Math.Atan(a.rp);
+			r.ip = 0.0;
+			return;
+		}
+		System.Numerics.Complex z = System.Numerics.Complex.Atan(new System.Numerics.Complex(a.rp, a.ip));
+		r.rp = z.Real;
+		r.ip = z.Imaginary;
+	}
 }

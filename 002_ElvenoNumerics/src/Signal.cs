@@ -189,5 +189,40 @@ namespace Elveno.Numerics
             }
             return delays;
         }
+
+        /// <summary>
+        /// Full linear convolution of two columns: m + n - 1 values, c[k] = sum of a[i] b[k - i].
+        /// </summary>
+        public static Object convol(Object X_, Object Y_)
+        {
+            int i, j, length;
+            double ar, ai, br, bi;
+            bool complex;
+            double[] re, im;
+            Mcd.MatVal a, b;
+
+            a = X_ as Mcd.MatVal;
+            b = Y_ as Mcd.MatVal;
+            length = a.Rows + b.Rows - 1;
+            re = new double[length];
+            im = new double[length];
+            for (i = 0; i < a.Rows; i++)
+            {
+                ar = a.m_rarr[a.m_offset + i];
+                ai = a.m_iarr == null ? 0.0 : a.m_iarr[a.m_offset + i];
+                for (j = 0; j < b.Rows; j++)
+                {
+                    br = b.m_rarr[b.m_offset + j];
+                    bi = b.m_iarr == null ? 0.0 : b.m_iarr[b.m_offset + j];
+                    re[i + j] += ar * br - ai * bi;
+                    if (ai != 0.0 || bi != 0.0)
+                        im[i + j] += ar * bi + ai * br;
+                }
+            }
+            complex = false;
+            for (i = 0; i < length; i++)
+                complex = complex || im[i] != 0.0;
+            return new Mcd.MatVal(re, complex ? im : null, length, 1);
+        }
     }
 }
