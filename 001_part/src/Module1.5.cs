@@ -1191,30 +1191,19 @@ internal partial class Module1 {
 
     /// <summary>
     /// res = step * trunc(v / step), each part of the quotient cut strictly or fuzzily. The
-    /// quotient is formed as in Smith's method, so for a real step and a real v it is exactly
-    /// v.rp / step.rp: the result equals ami's or amk's, with an imaginary part of 0. A zero step
-    /// gives 0, as in mcFloor.
+    /// quotient comes from mcdiv, so for a real step and a real v it is exactly v.rp / step.rp: the
+    /// result equals ami's or amk's, with an imaginary part of 0. A zero step gives 0, as in mcFloor.
     /// </summary>
     private static void mcTruncBy(ref Mcd.num_val res, ref Mcd.num_val v, ref Mcd.num_val step, bool strict)
     {
         double c = step.rp;
         double d = step.ip;
-        double qr = (double)0;
-        double qi = (double)0;
-        if (Math.Abs(d) <= Math.Abs(c)) {
-            if (c != (double)0) {
-                double r = d / c;
-                double den = c + d * r;
-                qr = (v.rp + v.ip * r) / den;
-                qi = (v.ip - v.rp * r) / den;
-            }
+        Mcd.num_val q = default(Mcd.num_val);
+        if (c != (double)0 || d != (double)0) {
+            mcdiv(ref q, ref v, ref step);
         }
-        else {
-            double r = c / d;
-            double den = c * r + d;
-            qr = (v.rp * r + v.ip) / den;
-            qi = (v.ip * r - v.rp) / den;
-        }
+        double qr = q.rp;
+        double qi = q.ip;
         if (strict) {
             qr = Math.Truncate(qr);
             qi = Math.Truncate(qi);
