@@ -972,7 +972,7 @@ internal partial class Module1
 
     /// <summary>
     /// Matrix plus scalar. This chooses a loop by operand shape: nested matrices go to ek; a real
-    /// matrix with a real scalar uses er so the result stays real-only; a complex scalar uses el; a
+    /// matrix with a real scalar uses er so the result stays real-only; a complex scalar or a
     /// complex matrix uses em.
     /// </summary>
     internal static MatVal eh(MatVal a, NumVal b)
@@ -1001,7 +1001,7 @@ internal partial class Module1
             }
             else
             {
-                tmp = el(a, ref b.Data);
+                tmp = em(a, ref b.Data);
             }
         }
         else
@@ -1042,7 +1042,7 @@ internal partial class Module1
             }
             else
             {
-                tmp = el(a, ref b.Data);
+                tmp = em(a, ref b.Data);
             }
         }
         else
@@ -1261,12 +1261,12 @@ internal partial class Module1
                 }
                 else
                 {
-                    tmp = ev(a, b);
+                    tmp = ex(a, b);
                 }
             }
             else
             {
-                tmp = (b.m_iarr == null) ? ev(b, a) : ex(a, b);
+                tmp = ex(a, b);
             }
             ((DimVal)tmp).m_dim = dim3;
             return tmp;
@@ -1389,52 +1389,8 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Real matrix plus complex scalar. Every element takes b's imaginary part.
-    /// </summary>
-    internal static MatVal el(MatVal a, ref num_val b)
-    {
-        int rows = a.Data.m_rows;
-        int size = a.Data.m_cols * rows;
-        double[] rret = new double[size];
-        double[] iret = null;
-        if (size != 0)
-        {
-            double[] arr = a.m_rarr;
-            int i = 0;
-            int ri = rows;
-            int j = a.m_offset;
-            while (true)
-            {
-                double rp = arr[j] + b.rp;
-                double val = b.ip;
-                j += 1;
-                if (double.IsInfinity(val) || double.IsInfinity(rp))
-                {
-                    AppException.Raise("floating point error");
-                }
-                rret[i] = rp;
-                if (val != 0d)
-                {
-                    if (iret == null)
-                    {
-                        iret = new double[size];
-                    }
-                    iret[i] = val;
-                }
-                i += 1;
-                if (i >= ri)
-                {
-                    if (i >= size) break;
-                    ri += rows;
-                    j += a.Data.m_anr - rows;
-                }
-            }
-        }
-        return new MatVal(rret, iret, rows, size / rows);
-    }
-
-    /// <summary>
-    /// Complex matrix plus scalar. Imaginary parts that cancel to 0 leave the result real.
+    /// Matrix plus complex scalar, or complex matrix plus scalar. A real a (no m_iarr) reads as
+    /// imaginary parts of 0; imaginary parts that are or cancel to 0 leave the result real.
     /// </summary>
     internal static MatVal em(MatVal a, ref num_val b)
     {
@@ -1452,7 +1408,7 @@ internal partial class Module1
             while (true)
             {
                 double rp = arr[j] + b.rp;
-                double val = iarr[j] + b.ip;
+                double val = (iarr == null ? 0d : iarr[j]) + b.ip;
                 j += 1;
                 if (double.IsInfinity(val) || double.IsInfinity(rp))
                 {
@@ -1520,58 +1476,8 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Real a plus complex b, element-wise, walked as in ey. eq also uses it, with the operands
-    /// swapped, for complex a plus real b.
-    /// </summary>
-    internal static MatVal ev(MatVal a, MatVal b)
-    {
-        int rows = a.Data.m_rows;
-        int size = a.Data.m_cols * rows;
-        double[] rret = new double[size];
-        double[] iret = null;
-        if (size != 0)
-        {
-            double[] arr = a.m_rarr;
-            double[] barr = b.m_rarr;
-            double[] biarr = b.m_iarr;
-            int i = 0;
-            int ri = rows;
-            int j = a.m_offset;
-            int k = b.m_offset;
-            while (true)
-            {
-                double rp = arr[j] + barr[k];
-                double val = biarr[k];
-                j += 1;
-                k += 1;
-                if (double.IsInfinity(val) || double.IsInfinity(rp))
-                {
-                    AppException.Raise("floating point error");
-                }
-                rret[i] = rp;
-                if (val != 0d)
-                {
-                    if (iret == null)
-                    {
-                        iret = new double[size];
-                    }
-                    iret[i] = val;
-                }
-                i += 1;
-                if (i >= ri)
-                {
-                    if (i >= size) break;
-                    ri += rows;
-                    j += a.Data.m_anr - rows;
-                    k += b.Data.m_anr - rows;
-                }
-            }
-        }
-        return new MatVal(rret, iret, rows, size / rows);
-    }
-
-    /// <summary>
-    /// Complex plus complex, element-wise, walked as in ey.
+    /// Element-wise sum where at least one side is complex, walked as in ey. A side with no m_iarr
+    /// reads as imaginary parts of 0.
     /// </summary>
     internal static MatVal ex(MatVal a, MatVal b)
     {
@@ -1592,7 +1498,7 @@ internal partial class Module1
             while (true)
             {
                 double rp = arr[j] + barr[k];
-                double val = iarr[j] + biarr[k];
+                double val = (iarr == null ? 0d : iarr[j]) + (biarr == null ? 0d : biarr[k]);
                 j += 1;
                 k += 1;
                 if (double.IsInfinity(val) || double.IsInfinity(rp))

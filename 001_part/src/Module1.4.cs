@@ -767,7 +767,7 @@ internal partial class Module1
         {
             z = b.Data.ip == 0.0
                 ? air(a, ref b.Data)
-                : ail(a, ref b.Data);
+                : aim(a, ref b.Data);
         }
         else
         {
@@ -792,7 +792,7 @@ internal partial class Module1
         {
             z = b.Data.ip == 0.0
                 ? ais(a, ref b.Data)
-                : aio(a, ref b.Data);
+                : aip(a, ref b.Data);
         }
         else
         {
@@ -928,8 +928,8 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Flat arrays pick one of four loops by which operands carry an imaginary array. If either
-    /// array is nested, the element-wise walk in aiu is used instead.
+    /// Flat arrays take the real loop when neither operand carries an imaginary array, else the
+    /// complex one. If either array is nested, the element-wise walk in aiu is used instead.
     /// </summary>
     internal static MatVal aiq(MatVal a, MatVal b)
     {
@@ -943,13 +943,11 @@ internal partial class Module1
             {
                 z = b.m_iarr == null
                     ? aiy(a, b)
-                    : aiv(a, b);
+                    : aix(a, b);
             }
             else
             {
-                z = b.m_iarr == null
-                    ? aiw(a, b)
-                    : aix(a, b);
+                z = aix(a, b);
             }
             z.m_dim = d;
             return z;
@@ -1127,47 +1125,6 @@ internal partial class Module1
         return new MatVal(z, null, m, l / m);
     }
 
-    internal static MatVal ail(MatVal a, ref num_val b)
-    {
-        int m = a.Data.m_rows;
-        int l = a.Data.m_cols * m;
-        var z = new double[l];
-        double[] zi = null;
-        if (l != 0)
-        {
-            var ra = a.m_rarr;
-            int c = 0;
-            int d = m;
-            num_val u = new num_val(), w = new num_val();
-            for (int p = a.m_offset;;)
-            {
-                u.rp = ra[p++];
-                aif(ref w, ref u, ref b);
-                if (double.IsInfinity(w.ip) || double.IsInfinity(w.rp))
-                {
-                    AppException.Raise("floating point error");
-                }
-                z[c] = w.rp;
-                double i = w.ip;
-                if (i != 0.0)
-                {
-                    if (zi == null) zi = new double[l];
-                    zi[c] = i;
-                }
-                if (++c >= d)
-                {
-                    if (c >= l)
-                    {
-                        break;
-                    }
-                    d += m;
-                    p += a.Data.m_anr - m;
-                }
-            }
-        }
-        return new MatVal(z, zi, m, l / m);
-    }
-
     internal static MatVal aim(MatVal a, ref num_val b)
     {
         int m = a.Data.m_rows;
@@ -1184,7 +1141,8 @@ internal partial class Module1
             for (int p = a.m_offset;;)
             {
                 u.rp = ra[p];
-                u.ip = ia[p++];
+                u.ip = ia == null ? 0.0 : ia[p];
+                p++;
                 aif(ref w, ref u, ref b);
                 if (double.IsInfinity(w.ip) || double.IsInfinity(w.rp))
                 {
@@ -1244,47 +1202,6 @@ internal partial class Module1
         return new MatVal(z, null, m, l / m);
     }
 
-    internal static MatVal aio(MatVal a, ref num_val b)
-    {
-        int m = a.Data.m_rows;
-        int l = a.Data.m_cols * m;
-        var z = new double[l];
-        double[] zi = null;
-        if (l != 0)
-        {
-            var ra = a.m_rarr;
-            int c = 0;
-            int d = m;
-            num_val u = new num_val(), w = new num_val();
-            for (int p = a.m_offset;;)
-            {
-                u.rp = ra[p++];
-                aif(ref w, ref b, ref u);
-                if (double.IsInfinity(w.ip) || double.IsInfinity(w.rp))
-                {
-                    AppException.Raise("floating point error");
-                }
-                z[c] = w.rp;
-                double i = w.ip;
-                if (i != 0.0)
-                {
-                    if (zi == null) zi = new double[l];
-                    zi[c] = i;
-                }
-                if (++c >= d)
-                {
-                    if (c >= l)
-                    {
-                        break;
-                    }
-                    d += m;
-                    p += a.Data.m_anr - m;
-                }
-            }
-        }
-        return new MatVal(z, zi, m, l / m);
-    }
-
     internal static MatVal aip(MatVal a, ref num_val b)
     {
         int m = a.Data.m_rows;
@@ -1301,7 +1218,8 @@ internal partial class Module1
             for (int p = a.m_offset;;)
             {
                 u.rp = ra[p];
-                u.ip = ia[p++];
+                u.ip = ia == null ? 0.0 : ia[p];
+                p++;
                 aif(ref w, ref b, ref u);
                 if (double.IsInfinity(w.ip) || double.IsInfinity(w.rp))
                 {
@@ -1365,98 +1283,6 @@ internal partial class Module1
         return new MatVal(z, null, m, l / m);
     }
 
-    internal static MatVal aiv(MatVal a, MatVal b)
-    {
-        int m = a.Data.m_rows;
-        int l = a.Data.m_cols * m;
-        var z = new double[l];
-        double[] zi = null;
-        if (l != 0)
-        {
-            var ra = a.m_rarr;
-            var rb = b.m_rarr;
-            var ib = b.m_iarr;
-            int c = 0;
-            int d = m;
-            num_val u = new num_val(), v = new num_val(), w = new num_val();
-            for (int p = a.m_offset, q = b.m_offset;;)
-            {
-                u.rp = ra[p++];
-                v.rp = rb[q];
-                v.ip = ib[q++];
-                aif(ref w, ref u, ref v);
-                if (double.IsInfinity(w.ip) || double.IsInfinity(w.rp))
-                {
-                    AppException.Raise("floating point error");
-                }
-                z[c] = w.rp;
-                double i = w.ip;
-                if (i != 0.0)
-                {
-                    if (zi == null) zi = new double[l];
-                    zi[c] = i;
-                }
-                if (++c >= d)
-                {
-                    if (c >= l)
-                    {
-                        break;
-                    }
-                    d += m;
-                    p += a.Data.m_anr - m;
-                    q += b.Data.m_anr - m;
-                }
-            }
-        }
-        return new MatVal(z, zi, m, l / m);
-    }
-
-    internal static MatVal aiw(MatVal a, MatVal b)
-    {
-        int m = a.Data.m_rows;
-        int l = a.Data.m_cols * m;
-        var z = new double[l];
-        double[] zi = null;
-        if (l != 0)
-        {
-            var ra = a.m_rarr;
-            var ia = a.m_iarr;
-            var rb = b.m_rarr;
-            int c = 0;
-            int d = m;
-            num_val u = new num_val(), v = new num_val(), w = new num_val();
-            for (int p = a.m_offset, q = b.m_offset;;)
-            {
-                u.rp = ra[p];
-                u.ip = ia[p++];
-                v.rp = rb[q++];
-                aif(ref w, ref u, ref v);
-                if (double.IsInfinity(w.ip) || double.IsInfinity(w.rp))
-                {
-                    AppException.Raise("floating point error");
-                }
-                z[c] = w.rp;
-                double i = w.ip;
-                if (i != 0.0)
-                {
-                    if (zi == null) zi = new double[l];
-                    zi[c] = i;
-                }
-                if (++c >= d)
-                {
-                    if (c >= l)
-                    {
-                        break;
-                    }
-                    d += m;
-                    p += a.Data.m_anr - m;
-                    q += b.Data.m_anr - m;
-                }
-            }
-        }
-        return new MatVal(z, zi, m, l / m);
-    }
-
     internal static MatVal aix(MatVal a, MatVal b)
     {
         int m = a.Data.m_rows;
@@ -1475,9 +1301,11 @@ internal partial class Module1
             for (int p = a.m_offset, q = b.m_offset;;)
             {
                 u.rp = ra[p];
-                u.ip = ia[p++];
+                u.ip = ia == null ? 0.0 : ia[p];
+                p++;
                 v.rp = rb[q];
-                v.ip = ib[q++];
+                v.ip = ib == null ? 0.0 : ib[q];
+                q++;
                 aif(ref w, ref u, ref v);
                 if (double.IsInfinity(w.ip) || double.IsInfinity(w.rp))
                 {

@@ -67,7 +67,7 @@ internal partial class Module1 {
         }
         if (a.m_iarr == null) {
             // A scalar with a zero imaginary part takes the real-only kernel when a is also real.
-            returnvalue = b.Data.ip == (double)0 ? amc(a, ref b.Data) : alf(a, ref b.Data);
+            returnvalue = b.Data.ip == (double)0 ? amc(a, ref b.Data) : alg(a, ref b.Data);
         }
         else {
             returnvalue = alg(a, ref b.Data);
@@ -95,7 +95,7 @@ internal partial class Module1 {
             dim3 = Mcd.Dim.Eq(dim, dim2);
         }
         if (a.m_iarr == null) {
-            returnvalue = b.Data.ip == (double)0 ? amg(a, ref b.Data) : ali(a, ref b.Data);
+            returnvalue = b.Data.ip == (double)0 ? amg(a, ref b.Data) : alj(a, ref b.Data);
         }
         else {
             returnvalue = alj(a, ref b.Data);
@@ -122,10 +122,10 @@ internal partial class Module1 {
                 dim3 = Mcd.Dim.Eq(dim, dim2);
             }
             if (a.m_iarr == null) {
-                returnvalue = b.m_iarr == null ? amb(a, b) : all(a, b);
+                returnvalue = b.m_iarr == null ? amb(a, b) : aln(a, b);
             }
             else {
-                returnvalue = b.m_iarr == null ? alm(a, b) : aln(a, b);
+                returnvalue = aln(a, b);
             }
             returnvalue.m_dim = dim3;
             return returnvalue;
@@ -177,7 +177,7 @@ internal partial class Module1 {
             dim3 = Mcd.Dim.Eq(dim, dim2);
         }
         if (a.m_iarr == null) {
-            returnvalue = b.Data.ip == (double)0 ? amf(a, ref b.Data) : alr(a, ref b.Data);
+            returnvalue = b.Data.ip == (double)0 ? amf(a, ref b.Data) : als(a, ref b.Data);
         }
         else {
             returnvalue = als(a, ref b.Data);
@@ -204,7 +204,7 @@ internal partial class Module1 {
             dim3 = Mcd.Dim.Eq(dim, dim2);
         }
         if (a.m_iarr == null) {
-            returnvalue = b.Data.ip == (double)0 ? amh(a, ref b.Data) : alu(a, ref b.Data);
+            returnvalue = b.Data.ip == (double)0 ? amh(a, ref b.Data) : alv(a, ref b.Data);
         }
         else {
             returnvalue = alv(a, ref b.Data);
@@ -215,7 +215,7 @@ internal partial class Module1 {
 
     /// <summary>
     /// Element-wise truncation of matrix a by matrix b. Nested arrays go to alw; flat arrays pick
-    /// one of four kernels depending on which operands carry an imaginary array.
+    /// the real kernel when neither operand carries an imaginary array, else the complex one.
     /// </summary>
     internal static Mcd.MatVal alb(Mcd.MatVal a, Mcd.MatVal b)
     {
@@ -236,10 +236,10 @@ internal partial class Module1 {
                 dim3 = Mcd.Dim.Eq(dim, dim2);
             }
             if (a.m_iarr == null) {
-                returnvalue = b.m_iarr == null ? ame(a, b) : alx(a, b);
+                returnvalue = b.m_iarr == null ? ame(a, b) : alz(a, b);
             }
             else {
-                returnvalue = b.m_iarr == null ? aly(a, b) : alz(a, b);
+                returnvalue = alz(a, b);
             }
             // The kernels build their result without units, so the combined unit is set afterwards
             // on every flat path.
@@ -1236,26 +1236,6 @@ internal partial class Module1 {
         return mcTruncRealScalar(a, b.rp, false, true);
     }
 
-    internal static Mcd.MatVal alf(Mcd.MatVal a, ref Mcd.num_val b)
-    {
-        return mcTruncRealCplxScalar(a, ref b, Mcd.RuntimeOptions.strict_comparisons, false);
-    }
-
-    internal static Mcd.MatVal ali(Mcd.MatVal a, ref Mcd.num_val b)
-    {
-        return mcTruncRealCplxScalar(a, ref b, Mcd.RuntimeOptions.strict_comparisons, true);
-    }
-
-    internal static Mcd.MatVal alr(Mcd.MatVal a, ref Mcd.num_val b)
-    {
-        return mcTruncRealCplxScalar(a, ref b, false, false);
-    }
-
-    internal static Mcd.MatVal alu(Mcd.MatVal a, ref Mcd.num_val b)
-    {
-        return mcTruncRealCplxScalar(a, ref b, false, true);
-    }
-
     internal static Mcd.MatVal alg(Mcd.MatVal a, ref Mcd.num_val b)
     {
         return mcTruncCplxScalar(a, ref b, Mcd.RuntimeOptions.strict_comparisons, false);
@@ -1284,26 +1264,6 @@ internal partial class Module1 {
     internal static Mcd.MatVal ame(Mcd.MatVal a, Mcd.MatVal b)
     {
         return mcTruncRealReal(a, b, false);
-    }
-
-    internal static Mcd.MatVal all(Mcd.MatVal a, Mcd.MatVal b)
-    {
-        return mcTruncRealCplx(a, b, Mcd.RuntimeOptions.strict_comparisons);
-    }
-
-    internal static Mcd.MatVal alx(Mcd.MatVal a, Mcd.MatVal b)
-    {
-        return mcTruncRealCplx(a, b, false);
-    }
-
-    internal static Mcd.MatVal alm(Mcd.MatVal a, Mcd.MatVal b)
-    {
-        return mcTruncCplxReal(a, b, Mcd.RuntimeOptions.strict_comparisons);
-    }
-
-    internal static Mcd.MatVal aly(Mcd.MatVal a, Mcd.MatVal b)
-    {
-        return mcTruncCplxReal(a, b, false);
     }
 
     internal static Mcd.MatVal aln(Mcd.MatVal a, Mcd.MatVal b)
@@ -1355,59 +1315,8 @@ internal partial class Module1 {
     }
 
     /// <summary>
-    /// Strided walk like ald over real a with complex scalar b: trunc(a_ij, b), or trunc(b, a_ij)
-    /// when swap is set.
-    /// </summary>
-    private static Mcd.MatVal mcTruncRealCplxScalar(Mcd.MatVal a, ref Mcd.num_val b, bool strict, bool swap)
-    {
-        int rows = a.Data.m_rows;
-        int cols = a.Data.m_cols;
-        int num = cols * rows;
-        double[] array = new double[num];
-        double[] array2 = null;
-        if (num != 0) {
-            double[] rarr = a.m_rarr;
-            int i = 0;
-            int num2 = rows;
-            int num3 = a.m_offset;
-            Mcd.num_val x = new Mcd.num_val();
-            Mcd.num_val res = new Mcd.num_val();
-            for (; ; ) {
-                x.rp = rarr[num3];
-                num3++;
-                if (swap) {
-                    mcTruncBy(ref res, ref b, ref x, strict);
-                }
-                else {
-                    mcTruncBy(ref res, ref x, ref b, strict);
-                }
-                if (double.IsInfinity(res.ip) || 
-                    double.IsInfinity(res.rp)) {
-                    Mpl.Run.AppException.Raise("floating point error");
-                }
-                array[i] = res.rp;
-                if (res.ip != (double)0) {
-                    if (array2 == null) {
-                        array2 = new double[num];
-                    }
-                    array2[i] = res.ip;
-                }
-                i++;
-                if (i >= num2) {
-                    if (i >= num) {
-                        break;
-                    }
-                    num2 = num2 + rows;
-                    num3 = num3 + (a.Data.m_anr - rows);
-                }
-            }
-        }
-        return new Mcd.MatVal(array, array2, rows, num / rows);
-    }
-
-    /// <summary>
-    /// Strided walk like ald over complex a with scalar b: trunc(a_ij, b), or trunc(b, a_ij) when
-    /// swap is set.
+    /// Strided walk like ald over a with scalar b: trunc(a_ij, b), or trunc(b, a_ij) when swap is
+    /// set. A real a (no imaginary array) reads as imaginary parts of 0.
     /// </summary>
     private static Mcd.MatVal mcTruncCplxScalar(Mcd.MatVal a, ref Mcd.num_val b, bool strict, bool swap)
     {
@@ -1426,7 +1335,7 @@ internal partial class Module1 {
             Mcd.num_val res = new Mcd.num_val();
             for (; ; ) {
                 x.rp = rarr[num3];
-                x.ip = iarr[num3];
+                x.ip = iarr == null ? 0.0 : iarr[num3];
                 num3++;
                 if (swap) {
                     mcTruncBy(ref res, ref b, ref x, strict);
@@ -1498,113 +1407,8 @@ internal partial class Module1 {
     }
 
     /// <summary>
-    /// Element-wise trunc(a_ij, b_ij) of real a and complex b.
-    /// </summary>
-    private static Mcd.MatVal mcTruncRealCplx(Mcd.MatVal a, Mcd.MatVal b, bool strict)
-    {
-        int rows = a.Data.m_rows;
-        int cols = a.Data.m_cols;
-        int num = cols * rows;
-        double[] array = new double[num];
-        double[] array2 = null;
-        if (num != 0) {
-            double[] rarr = a.m_rarr;
-            double[] rarr2 = b.m_rarr;
-            double[] iarr2 = b.m_iarr;
-            int i = 0;
-            int num2 = rows;
-            int num3 = a.m_offset;
-            int num4 = b.m_offset;
-            Mcd.num_val x = new Mcd.num_val();
-            Mcd.num_val y = new Mcd.num_val();
-            Mcd.num_val res = new Mcd.num_val();
-            for (; ; ) {
-                x.rp = rarr[num3];
-                y.rp = rarr2[num4];
-                y.ip = iarr2[num4];
-                num3++;
-                num4++;
-                mcTruncBy(ref res, ref x, ref y, strict);
-                if (double.IsInfinity(res.ip) || 
-                    double.IsInfinity(res.rp)) {
-                    Mpl.Run.AppException.Raise("floating point error");
-                }
-                array[i] = res.rp;
-                if (res.ip != (double)0) {
-                    if (array2 == null) {
-                        array2 = new double[num];
-                    }
-                    array2[i] = res.ip;
-                }
-                i++;
-                if (i >= num2) {
-                    if (i >= num) {
-                        break;
-                    }
-                    num2 = num2 + rows;
-                    num3 = num3 + (a.Data.m_anr - rows);
-                    num4 = num4 + (b.Data.m_anr - rows);
-                }
-            }
-        }
-        return new Mcd.MatVal(array, array2, rows, num / rows);
-    }
-
-    /// <summary>
-    /// Element-wise trunc(a_ij, b_ij) of complex a and real b.
-    /// </summary>
-    private static Mcd.MatVal mcTruncCplxReal(Mcd.MatVal a, Mcd.MatVal b, bool strict)
-    {
-        int rows = a.Data.m_rows;
-        int cols = a.Data.m_cols;
-        int num = cols * rows;
-        double[] array = new double[num];
-        double[] array2 = null;
-        if (num != 0) {
-            double[] rarr = a.m_rarr;
-            double[] iarr = a.m_iarr;
-            double[] rarr2 = b.m_rarr;
-            int i = 0;
-            int num2 = rows;
-            int num3 = a.m_offset;
-            int num4 = b.m_offset;
-            Mcd.num_val x = new Mcd.num_val();
-            Mcd.num_val y = new Mcd.num_val();
-            Mcd.num_val res = new Mcd.num_val();
-            for (; ; ) {
-                x.rp = rarr[num3];
-                x.ip = iarr[num3];
-                y.rp = rarr2[num4];
-                num3++;
-                num4++;
-                mcTruncBy(ref res, ref x, ref y, strict);
-                if (double.IsInfinity(res.ip) || 
-                    double.IsInfinity(res.rp)) {
-                    Mpl.Run.AppException.Raise("floating point error");
-                }
-                array[i] = res.rp;
-                if (res.ip != (double)0) {
-                    if (array2 == null) {
-                        array2 = new double[num];
-                    }
-                    array2[i] = res.ip;
-                }
-                i++;
-                if (i >= num2) {
-                    if (i >= num) {
-                        break;
-                    }
-                    num2 = num2 + rows;
-                    num3 = num3 + (a.Data.m_anr - rows);
-                    num4 = num4 + (b.Data.m_anr - rows);
-                }
-            }
-        }
-        return new Mcd.MatVal(array, array2, rows, num / rows);
-    }
-
-    /// <summary>
-    /// Element-wise trunc(a_ij, b_ij) of complex matrices.
+    /// Element-wise trunc(a_ij, b_ij) of matrices at least one of which is complex; each operand
+    /// keeps its own m_offset and m_anr, and a missing imaginary array reads as zeros.
     /// </summary>
     private static Mcd.MatVal mcTruncCplxCplx(Mcd.MatVal a, Mcd.MatVal b, bool strict)
     {
@@ -1627,9 +1431,9 @@ internal partial class Module1 {
             Mcd.num_val res = new Mcd.num_val();
             for (; ; ) {
                 x.rp = rarr[num3];
-                x.ip = iarr[num3];
+                x.ip = iarr == null ? 0.0 : iarr[num3];
                 y.rp = rarr2[num4];
-                y.ip = iarr2[num4];
+                y.ip = iarr2 == null ? 0.0 : iarr2[num4];
                 num3++;
                 num4++;
                 mcTruncBy(ref res, ref x, ref y, strict);
