@@ -222,7 +222,7 @@ internal partial class Module1
 			if (global::System.Math.Abs(denominator) < 0.25)
 			{
 				double quotient = rp / 3.141592653589793;
-				int nearest = ((!(quotient >= 0.0)) ? ((int)(quotient - 0.5)) : ((int)(quotient + 0.5)));
+				long nearest = ((!(quotient >= 0.0)) ? ((long)(quotient - 0.5)) : ((long)(quotient + 0.5)));
 				double fourImagSquared = ip * 4.0 * ip;
 				double imagPower = fourImagSquared;
 				double multiple = (double)nearest;

@@ -311,7 +311,7 @@ internal partial class Module1
     /// <summary>
     /// Delay function. It sleeps for the real part in seconds, truncated to whole milliseconds
     /// (0.0015 becomes 1 ms), and then returns the input value unchanged, with the imaginary part
-    /// ignored for timing.
+    /// ignored for timing. A negative or NaN delay does not wait.
     /// </summary>
     internal static NumVal ahu(NumVal a)
     {
@@ -319,7 +319,7 @@ internal partial class Module1
         var d = a.m_dim;
         z.m_dim = d == Dim.identity ? d : Dim.Id(d, 1u);
         ref readonly var v = ref a.Data;
-        System.Threading.Thread.Sleep((int)(1000 * v.rp));
+        System.Threading.Thread.Sleep(Math.Max(0, (int)(1000 * v.rp)));
         ref var v0 = ref z.Data;
         v0.rp = v.rp;
         v0.ip = v.ip;
@@ -408,7 +408,7 @@ internal partial class Module1
                 b.ip = ri[off++];
                 // The sleep runs before the value is copied, so each element waits before it is
                 // stored.
-                System.Threading.Thread.Sleep((int)(1000 * b.rp));
+                System.Threading.Thread.Sleep(Math.Max(0, (int)(1000 * b.rp)));
                 a = b;
                 double i = a.ip;
                 if (((double.IsInfinity(i) ? 1 : 0) | (double.IsInfinity(z[c] = a.rp) ? 1 : 0)) != 0)
@@ -453,7 +453,7 @@ internal partial class Module1
             {
                 double v = rr[off++], r;
                 a.rp = v;
-                System.Threading.Thread.Sleep((int)(1000 * v));
+                System.Threading.Thread.Sleep(Math.Max(0, (int)(1000 * v)));
                 r = a.rp;
                 if (double.IsInfinity(r))
                 {
