@@ -8,7 +8,7 @@ namespace Elveno.Numerics
     {
         /// <summary>
         /// Builds an inverse-power pseudo-spectrum from the FFTs of the last count columns of X_;
-        /// the result has cols/2 + 1 bins.
+        /// the result has rows/2 + 1 bins.
         /// </summary>
         public static Object music(Object X_, Object Y_)
         {
@@ -37,9 +37,9 @@ namespace Elveno.Numerics
                 cols = matrix.Cols;
                 if (count > cols - 1)
                     Mpl.Run.AppException.Raise("integer too large", 2U);
-                // Only bins 0..half are kept; for cols = 8 that is 5 bins, read from each column's
+                // Only bins 0..half are kept; for rows = 8 that is 5 bins, read from each column's
                 // transform.
-                half = cols / 2;
+                half = matrix.Rows / 2;
                 spectrum = new double[half + 1];
                 transforms = new Mcd.MatVal[count];
                 rows = matrix.Rows;
@@ -55,8 +55,7 @@ namespace Elveno.Numerics
                     {
                         Mcd.num_val absValue = default(Mcd.num_val);
                         const string errNotScalar = "must be scalar";
-                        // Bins are indexed by column count, so each transformed column needs at
-                        // least half + 1 rows or the read goes past its length.
+                        // Each transform has rows bins, so bin half is always within it.
                         element = transforms[j].get___n6b86b273ff34fce19d6b804e(l) as Mcd.NumVal;
                         if (element == null)
                             Mpl.Run.AppException.Raise(errNotScalar, 0xffffffffU);
@@ -117,8 +116,8 @@ namespace Elveno.Numerics
                 Mpl.Run.AppException.Raise(errNotScalarMatrix, 1U);
             order = (int)Module1.hc(Y_, 2U);
             pairs = matrix.Cols / 2;
-            // Transforms use 2 * order points, so each convolution must have at most that many
-            // rows or the writes exceed length.
+            // Transforms use 2 * order points, so a convolution with more rows than that is
+            // refused.
             length = (int)order * 2;
             delays = new Mcd.MatVal(length);
             padded = new Mcd.MatVal(length);
@@ -135,6 +134,8 @@ namespace Elveno.Numerics
                     reversed = Matrix.reverse(second) as Mcd.MatVal;
                     // Convolving a column with the reversed next column correlates the pair.
                     product = convol(first, reversed) as Mcd.MatVal;
+                    if (product.Rows > length)
+                        Mpl.Run.AppException.Raise("integer too small", 2U);
 
                     i = 0;
                     while (i < product.Rows)

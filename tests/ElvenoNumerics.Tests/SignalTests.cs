@@ -40,9 +40,11 @@ public class SignalTests
     public void MusicInvertsThePowerOfTheLastColumnsTransforms()
     {
         // Columns 2 and 1 are transformed: fft([1,1,1,1]) = [4,0,0,0], fft([1,0,0,0]) = [1,1,1,1].
-        // Divided by 4 rows and squared: bin 0 sums 1 + 1/16, bin 1 sums 0 + 1/16.
+        // Divided by 4 rows and squared: bin 0 sums 1 + 1/16, bins 1 and 2 sum 0 + 1/16.
         MatVal x = Mat(4, 3, 5, 6, 7, 8, 1, 0, 0, 0, 1, 1, 1, 1);
-        Close(new[] { 16.0 / 17.0, 16.0 }, Signal.music(x, Num(2)));
+        Close(new[] { 16.0 / 17.0, 16.0, 16.0 }, Signal.music(x, Num(2)));
+        // A wide matrix has rows / 2 + 1 bins: fft([1,1]) = [2,0], fft([1,0]) = [1,1], over 2 rows.
+        Close(new[] { 0.8, 4.0 }, Signal.music(Mat(2, 4, 1, 2, 3, 4, 1, 0, 1, 1), Num(2)));
     }
 
     [Fact]
@@ -75,6 +77,9 @@ public class SignalTests
         Assert.Equal(("integer too large", 2u), (e.Message, e.Argument));
         e = Assert.Throws<AppException>(() => Signal.music(Num(1), Num(1)));
         Assert.Equal(("must be scalar matrix", 1u), (e.Message, e.Argument));
+        // The 3-row convolution of 2-row columns does not fit in 2 * 1 points.
+        e = Assert.Throws<AppException>(() => Signal.grpdelay(x, Num(1)));
+        Assert.Equal(("integer too small", 2u), (e.Message, e.Argument));
         MatVal nested = Mat(2, 2, 1, 2, 3, 4);
         nested.set___nd4735e3a265e16eee03f5971(0, 0, Mat(1, 1, 5));
         e = Assert.Throws<AppException>(() => Signal.grpdelay(nested, Num(2)));
