@@ -1007,7 +1007,7 @@ internal partial class Module1
 	{
 		if (mx.HasPtrs)
 		{
-			return dm(mx);
+			return AcotNested(mx);
 		}
 		MatVal matVal;
 		Dim m_dim = mx.m_dim;
@@ -1022,11 +1022,11 @@ internal partial class Module1
 		}
 		if (mx.m_iarr == null)
 		{
-			matVal = dp(mx);
+			matVal = AcotReal(mx);
 		}
 		else
 		{
-			matVal = dn(mx);
+			matVal = AcotComplex(mx);
 		}
 		matVal.m_dim = m_dim2;
 		return matVal;
@@ -1036,7 +1036,7 @@ internal partial class Module1
 	/// Reads an integer argument: the value of a real scalar that is a whole number. Anything else,
 	/// a matrix, a complex or a fractional value, raises against argument arg.
 	/// </summary>
-	internal static double hc(object v, uint arg)
+	internal static double IntegerArgument(object v, uint arg)
 	{
 		NumVal numVal = v as NumVal;
 		if ((object)numVal == null || numVal.Data.ip != 0.0 || Math.Floor(numVal.Data.rp) != numVal.Data.rp)

@@ -8,7 +8,7 @@ internal partial class Module1
     /// Walks a nested matrix column by column, mapping scalars through AcotScalar and column vectors
     /// through AcotMatrix. Cells of any other kind raise an error.
     /// </summary>
-    internal static MatVal dm(MatVal x)
+    internal static MatVal AcotNested(MatVal x)
     {
         int i;
         int j;
@@ -62,9 +62,9 @@ internal partial class Module1
 
     /// <summary>
     /// Complex-element loop over a strided buffer using AcotValue. It has the same column skip and the
-    /// same lazy imaginary array as dt.
+    /// same lazy imaginary array as AcothComplex.
     /// </summary>
-    internal static MatVal dn(MatVal x)
+    internal static MatVal AcotComplex(MatVal x)
     {
         int rows = x.Data.m_rows;
         int size = x.Data.m_cols * rows;
@@ -115,7 +115,7 @@ internal partial class Module1
     /// Real-input loop using AcotValue that keeps only the real part of each result. The output never has
     /// an imaginary array, and only an infinite real part is checked.
     /// </summary>
-    internal static MatVal dp(MatVal x)
+    internal static MatVal AcotReal(MatVal x)
     {
         int rows = x.Data.m_rows;
         int size = x.Data.m_cols * rows;
@@ -241,7 +241,7 @@ internal partial class Module1
     /// the identity dimension, which is reused by reference. An infinite part in the result raises
     /// "floating point error".
     /// </summary>
-    internal static NumVal dq(NumVal a)
+    internal static NumVal AcothScalar(NumVal a)
     {
         NumVal tmp = new NumVal();
         Dim dim = ((DimVal)a).m_dim;
@@ -264,14 +264,14 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Matrix acoth. Nested matrices go through ds element by element. Flat matrices pick the
-    /// real-only loop (du) or the complex loop (dt) depending on whether an imaginary array exists.
+    /// Matrix acoth. Nested matrices go through AcothNested element by element. Flat matrices pick the
+    /// real-only loop (AcothReal) or the complex loop (AcothComplex) depending on whether an imaginary array exists.
     /// </summary>
-    internal static MatVal dr(MatVal mx)
+    internal static MatVal AcothMatrix(MatVal mx)
     {
         if (mx.HasPtrs)
         {
-            return ds(mx);
+            return AcothNested(mx);
         }
         MatVal tmp;
         Dim dim = ((DimVal)mx).m_dim;
@@ -286,22 +286,22 @@ internal partial class Module1
         }
         if (mx.m_iarr == null)
         {
-            tmp = du(mx);
+            tmp = AcothReal(mx);
         }
         else
         {
-            tmp = dt(mx);
+            tmp = AcothComplex(mx);
         }
         ((DimVal)tmp).m_dim = dim2;
         return tmp;
     }
 
     /// <summary>
-    /// Applies acoth to each cell of a nested matrix, column by column. Scalars go to dq and column
-    /// vectors recurse through dr. Any other cell raises an error, and the partly filled result is
+    /// Applies acoth to each cell of a nested matrix, column by column. Scalars go to AcothScalar and column
+    /// vectors recurse through AcothMatrix. Any other cell raises an error, and the partly filled result is
     /// returned if Raise comes back.
     /// </summary>
-    internal static MatVal ds(MatVal x)
+    internal static MatVal AcothNested(MatVal x)
     {
         int i;
         int j;
@@ -326,7 +326,7 @@ internal partial class Module1
                         retXnv = tmp2 as NumVal;
                         if (retXnv != null)
                         {
-                            tmp = dq(retXnv);
+                            tmp = AcothScalar(retXnv);
                         }
                         else
                         {
@@ -341,7 +341,7 @@ internal partial class Module1
                                 AppException.Raise("must be vector", 1u);
                                 return retnv;
                             }
-                            tmp = dr(ret);
+                            tmp = AcothMatrix(ret);
                         }
                         retnv.set___nd4735e3a265e16eee03f5971(i, j, tmp);
                         i += 1;
@@ -358,7 +358,7 @@ internal partial class Module1
     /// m_offset. After each column of `rows` elements, j skips m_anr - rows slots to reach the next
     /// column. For example rows = 2, m_anr = 5 skips 3 slots.
     /// </summary>
-    internal static MatVal dt(MatVal x)
+    internal static MatVal AcothComplex(MatVal x)
     {
         int rows = x.Data.m_rows;
         int size = x.Data.m_cols * rows;
@@ -411,9 +411,9 @@ internal partial class Module1
 
     /// <summary>
     /// Real-input loop. The output can still be complex, because acoth of a real x with |x| &lt; 1
-    /// has a nonzero imaginary part, so the imaginary array is allocated lazily as in dt.
+    /// has a nonzero imaginary part, so the imaginary array is allocated lazily as in AcothComplex.
     /// </summary>
-    internal static MatVal du(MatVal x)
+    internal static MatVal AcothReal(MatVal x)
     {
         int rows = x.Data.m_rows;
         int size = x.Data.m_cols * rows;
@@ -474,7 +474,7 @@ internal partial class Module1
         mcasin(ref res, ref tmp);
     }
 
-    internal static NumVal dv(NumVal a)
+    internal static NumVal AcscScalar(NumVal a)
     {
         NumVal tmp = new NumVal();
         Dim dim = ((DimVal)a).m_dim;
@@ -497,14 +497,14 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Matrix acsc. This follows the same dispatch as dr: nested matrices go to dx, real-only
-    /// matrices to dz, complex matrices to dy.
+    /// Matrix acsc. This follows the same dispatch as AcothMatrix: nested matrices go to AcscNested, real-only
+    /// matrices to AcscReal, complex matrices to AcscComplex.
     /// </summary>
-    internal static MatVal dw(MatVal mx)
+    internal static MatVal AcscMatrix(MatVal mx)
     {
         if (mx.HasPtrs)
         {
-            return dx(mx);
+            return AcscNested(mx);
         }
         MatVal tmp;
         Dim dim = ((DimVal)mx).m_dim;
@@ -519,17 +519,17 @@ internal partial class Module1
         }
         if (mx.m_iarr == null)
         {
-            tmp = dz(mx);
+            tmp = AcscReal(mx);
         }
         else
         {
-            tmp = dy(mx);
+            tmp = AcscComplex(mx);
         }
         ((DimVal)tmp).m_dim = dim2;
         return tmp;
     }
 
-    internal static MatVal dx(MatVal x)
+    internal static MatVal AcscNested(MatVal x)
     {
         int i;
         int j;
@@ -554,7 +554,7 @@ internal partial class Module1
                         retXnv = tmp2 as NumVal;
                         if (retXnv != null)
                         {
-                            tmp = dv(retXnv);
+                            tmp = AcscScalar(retXnv);
                         }
                         else
                         {
@@ -569,7 +569,7 @@ internal partial class Module1
                                 AppException.Raise("must be vector", 1u);
                                 return retnv;
                             }
-                            tmp = dw(ret);
+                            tmp = AcscMatrix(ret);
                         }
                         retnv.set___nd4735e3a265e16eee03f5971(i, j, tmp);
                         i += 1;
@@ -581,7 +581,7 @@ internal partial class Module1
         return retnv;
     }
 
-    internal static MatVal dy(MatVal x)
+    internal static MatVal AcscComplex(MatVal x)
     {
         int rows = x.Data.m_rows;
         int size = x.Data.m_cols * rows;
@@ -642,7 +642,7 @@ internal partial class Module1
     /// Real-input acsc. Values in (-1, 1) give 1/x outside [-1, 1], so asin can return a complex
     /// result; the imaginary array is therefore allocated lazily.
     /// </summary>
-    internal static MatVal dz(MatVal x)
+    internal static MatVal AcscReal(MatVal x)
     {
         int rows = x.Data.m_rows;
         int size = x.Data.m_cols * rows;
@@ -711,7 +711,7 @@ internal partial class Module1
         mcasinh(ref res, ref tmp);
     }
 
-    internal static NumVal ea(NumVal a)
+    internal static NumVal AcschScalar(NumVal a)
     {
         NumVal tmp = new NumVal();
         Dim dim = ((DimVal)a).m_dim;
@@ -734,13 +734,13 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Matrix acsch. Nested matrices go to ec, real-only matrices to ee, complex matrices to ed.
+    /// Matrix acsch. Nested matrices go to AcschNested, real-only matrices to AcschReal, complex matrices to AcschComplex.
     /// </summary>
-    internal static MatVal eb(MatVal mx)
+    internal static MatVal AcschMatrix(MatVal mx)
     {
         if (mx.HasPtrs)
         {
-            return ec(mx);
+            return AcschNested(mx);
         }
         MatVal tmp;
         Dim dim = ((DimVal)mx).m_dim;
@@ -755,17 +755,17 @@ internal partial class Module1
         }
         if (mx.m_iarr == null)
         {
-            tmp = ee(mx);
+            tmp = AcschReal(mx);
         }
         else
         {
-            tmp = ed(mx);
+            tmp = AcschComplex(mx);
         }
         ((DimVal)tmp).m_dim = dim2;
         return tmp;
     }
 
-    internal static MatVal ec(MatVal x)
+    internal static MatVal AcschNested(MatVal x)
     {
         int i;
         int j;
@@ -790,7 +790,7 @@ internal partial class Module1
                         retXnv = tmp2 as NumVal;
                         if (retXnv != null)
                         {
-                            tmp = ea(retXnv);
+                            tmp = AcschScalar(retXnv);
                         }
                         else
                         {
@@ -805,7 +805,7 @@ internal partial class Module1
                                 AppException.Raise("must be vector", 1u);
                                 return retnv;
                             }
-                            tmp = eb(ret);
+                            tmp = AcschMatrix(ret);
                         }
                         retnv.set___nd4735e3a265e16eee03f5971(i, j, tmp);
                         i += 1;
@@ -817,7 +817,7 @@ internal partial class Module1
         return retnv;
     }
 
-    internal static MatVal ed(MatVal x)
+    internal static MatVal AcschComplex(MatVal x)
     {
         int rows = x.Data.m_rows;
         int size = x.Data.m_cols * rows;
@@ -874,7 +874,7 @@ internal partial class Module1
         return new MatVal(rret, iret, rows, size / rows);
     }
 
-    internal static MatVal ee(MatVal x)
+    internal static MatVal AcschReal(MatVal x)
     {
         int rows = x.Data.m_rows;
         int size = x.Data.m_cols * rows;
@@ -934,7 +934,7 @@ internal partial class Module1
         res.ip = a.ip + b.ip;
     }
 
-    internal static void ef(ref num_val r, ref num_val a, ref num_val b)
+    internal static void AddValue(ref num_val r, ref num_val a, ref num_val b)
     {
         r.rp = a.rp + b.rp;
         r.ip = a.ip + b.ip;
@@ -945,7 +945,7 @@ internal partial class Module1
     /// object; otherwise Dim.Eq combines them. An infinite part in the sum, including from
     /// overflow, raises "floating point error".
     /// </summary>
-    internal static NumVal eg(NumVal a, NumVal b)
+    internal static NumVal AddScalars(NumVal a, NumVal b)
     {
         NumVal tmp = new NumVal();
         Dim dim = ((DimVal)a).m_dim;
@@ -971,15 +971,15 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Matrix plus scalar. This chooses a loop by operand shape: nested matrices go to ek; a real
-    /// matrix with a real scalar uses er so the result stays real-only; a complex scalar or a
-    /// complex matrix uses em.
+    /// Matrix plus scalar. This chooses a loop by operand shape: nested matrices go to AddMatrixScalarNested; a real
+    /// matrix with a real scalar uses AddMatrixScalarReal so the result stays real-only; a complex scalar or a
+    /// complex matrix uses AddMatrixScalarComplex.
     /// </summary>
-    internal static MatVal eh(MatVal a, NumVal b)
+    internal static MatVal AddMatrixScalar(MatVal a, NumVal b)
     {
         if (a.HasPtrs)
         {
-            return ek(a, b);
+            return AddMatrixScalarNested(a, b);
         }
         MatVal tmp;
         Dim dim = ((DimVal)a).m_dim;
@@ -997,30 +997,30 @@ internal partial class Module1
         {
             if (b.Data.ip == 0d)
             {
-                tmp = er(a, ref b.Data);
+                tmp = AddMatrixScalarReal(a, ref b.Data);
             }
             else
             {
-                tmp = em(a, ref b.Data);
+                tmp = AddMatrixScalarComplex(a, ref b.Data);
             }
         }
         else
         {
-            tmp = em(a, ref b.Data);
+            tmp = AddMatrixScalarComplex(a, ref b.Data);
         }
         ((DimVal)tmp).m_dim = dim3;
         return tmp;
     }
 
     /// <summary>
-    /// The same dispatch as eh, for the operand order where the scalar is the other side. Dim.Eq
+    /// The same dispatch as AddMatrixScalar, for the operand order where the scalar is the other side. Dim.Eq
     /// receives the scalar's unit first.
     /// </summary>
-    internal static MatVal ei(MatVal a, NumVal b)
+    internal static MatVal AddScalarMatrix(MatVal a, NumVal b)
     {
         if (a.HasPtrs)
         {
-            return en(a, b);
+            return AddScalarMatrixNested(a, b);
         }
         MatVal tmp;
         Dim dim = ((DimVal)b).m_dim;
@@ -1038,16 +1038,16 @@ internal partial class Module1
         {
             if (b.Data.ip == 0d)
             {
-                tmp = er(a, ref b.Data);
+                tmp = AddMatrixScalarReal(a, ref b.Data);
             }
             else
             {
-                tmp = em(a, ref b.Data);
+                tmp = AddMatrixScalarComplex(a, ref b.Data);
             }
         }
         else
         {
-            tmp = em(a, ref b.Data);
+            tmp = AddMatrixScalarComplex(a, ref b.Data);
         }
         ((DimVal)tmp).m_dim = dim3;
         return tmp;
@@ -1057,21 +1057,21 @@ internal partial class Module1
     /// Element-wise matrix addition. The sizes must match exactly; otherwise this raises "array
     /// size mismatch" and returns null if Raise comes back.
     /// </summary>
-    internal static MatVal ej(MatVal a, MatVal b)
+    internal static MatVal AddMatrices(MatVal a, MatVal b)
     {
         if (a.Data.m_rows == b.Data.m_rows && a.Data.m_cols == b.Data.m_cols)
         {
-            return eq(a, b);
+            return AddSameSize(a, b);
         }
         AppException.Raise("array size mismatch", uint.MaxValue);
         return null;
     }
 
     /// <summary>
-    /// Adds a scalar to every cell of a nested matrix. Each cell may itself be a scalar (eg) or a
-    /// matrix (ej). A cell that is neither raises an error tagged as argument 1.
+    /// Adds a scalar to every cell of a nested matrix. Each cell may itself be a scalar (AddScalars) or a
+    /// matrix (AddMatrices). A cell that is neither raises an error tagged as argument 1.
     /// </summary>
-    internal static MatVal ek(MatVal a, NumVal b)
+    internal static MatVal AddMatrixScalarNested(MatVal a, NumVal b)
     {
         int i;
         int j;
@@ -1103,7 +1103,7 @@ internal partial class Module1
                             XnvtmpB = b as NumVal;
                             if (XnvtmpB != null)
                             {
-                                val = eg(val2, XnvtmpB);
+                                val = AddScalars(val2, XnvtmpB);
                             }
                             else
                             {
@@ -1113,7 +1113,7 @@ internal partial class Module1
                                     AppException.Raise("must be a scalar or a matrix", 2u);
                                     return retmv;
                                 }
-                                val = ei(tmpMv, val2);
+                                val = AddScalarMatrix(tmpMv, val2);
                             }
                         }
                         else
@@ -1127,7 +1127,7 @@ internal partial class Module1
                             XnvtmpA = b as NumVal;
                             if (XnvtmpA != null)
                             {
-                                val = eh(elemMv, XnvtmpA);
+                                val = AddMatrixScalar(elemMv, XnvtmpA);
                             }
                             else
                             {
@@ -1137,7 +1137,7 @@ internal partial class Module1
                                     AppException.Raise("must be a scalar or a matrix", 2u);
                                     return retmv;
                                 }
-                                val = ej(elemMv, bMv);
+                                val = AddMatrices(elemMv, bMv);
                             }
                         }
                         retmv.set___nd4735e3a265e16eee03f5971(i, j, val);
@@ -1151,10 +1151,10 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// This is the nested counterpart used by ei. Scalar cells use eg(b, a), and matrix cells recurse
-    /// through ei, so the argument numbers in the errors are swapped relative to ek.
+    /// This is the nested counterpart used by AddScalarMatrix. Scalar cells use AddScalars(b, a), and matrix cells recurse
+    /// through AddScalarMatrix, so the argument numbers in the errors are swapped relative to AddMatrixScalarNested.
     /// </summary>
-    internal static MatVal en(MatVal a, NumVal b)
+    internal static MatVal AddScalarMatrixNested(MatVal a, NumVal b)
     {
         int i;
         int j;
@@ -1186,7 +1186,7 @@ internal partial class Module1
                             XnvtmpB = b as NumVal;
                             if (XnvtmpB != null)
                             {
-                                val = eg(XnvtmpB, val2);
+                                val = AddScalars(XnvtmpB, val2);
                             }
                             else
                             {
@@ -1196,7 +1196,7 @@ internal partial class Module1
                                     AppException.Raise("must be a scalar or a matrix", 1u);
                                     return retmv;
                                 }
-                                val = eh(tmpMv, val2);
+                                val = AddMatrixScalar(tmpMv, val2);
                             }
                         }
                         else
@@ -1210,7 +1210,7 @@ internal partial class Module1
                             XnvtmpA = b as NumVal;
                             if (XnvtmpA != null)
                             {
-                                val = ei(elemMv, XnvtmpA);
+                                val = AddScalarMatrix(elemMv, XnvtmpA);
                             }
                             else
                             {
@@ -1220,7 +1220,7 @@ internal partial class Module1
                                     AppException.Raise("must be a scalar or a matrix", 1u);
                                     return retmv;
                                 }
-                                val = ej(bMv, elemMv);
+                                val = AddMatrices(bMv, elemMv);
                             }
                         }
                         retmv.set___nd4735e3a265e16eee03f5971(i, j, val);
@@ -1235,9 +1235,9 @@ internal partial class Module1
 
     /// <summary>
     /// Equal-size matrix addition. Only when neither side is nested are the flat kernels chosen by
-    /// which sides have imaginary parts. Otherwise eu walks the cells.
+    /// which sides have imaginary parts. Otherwise AddMatricesNested walks the cells.
     /// </summary>
-    internal static MatVal eq(MatVal a, MatVal b)
+    internal static MatVal AddSameSize(MatVal a, MatVal b)
     {
         if (!a.HasPtrs && !b.HasPtrs)
         {
@@ -1257,24 +1257,24 @@ internal partial class Module1
             {
                 if (b.m_iarr == null)
                 {
-                    tmp = ey(a, b);
+                    tmp = AddMatricesReal(a, b);
                 }
                 else
                 {
-                    tmp = ex(a, b);
+                    tmp = AddMatricesComplex(a, b);
                 }
             }
             else
             {
-                tmp = ex(a, b);
+                tmp = AddMatricesComplex(a, b);
             }
             ((DimVal)tmp).m_dim = dim3;
             return tmp;
         }
-        return eu(a, b);
+        return AddMatricesNested(a, b);
     }
 
-    internal static void et(ref num_val res, ref num_val x, ref num_val y)
+    internal static void AddSwappedValue(ref num_val res, ref num_val x, ref num_val y)
     {
         res.rp = x.rp + y.rp;
         res.ip = x.ip + y.ip;
@@ -1356,7 +1356,7 @@ internal partial class Module1
     /// Real matrix plus real scalar. The result has no imaginary array; an infinite sum raises
     /// "floating point error".
     /// </summary>
-    internal static MatVal er(MatVal a, ref num_val b)
+    internal static MatVal AddMatrixScalarReal(MatVal a, ref num_val b)
     {
         int rows = a.Data.m_rows;
         int size = a.Data.m_cols * rows;
@@ -1392,7 +1392,7 @@ internal partial class Module1
     /// Matrix plus complex scalar, or complex matrix plus scalar. A real a (no m_iarr) reads as
     /// imaginary parts of 0; imaginary parts that are or cancel to 0 leave the result real.
     /// </summary>
-    internal static MatVal em(MatVal a, ref num_val b)
+    internal static MatVal AddMatrixScalarComplex(MatVal a, ref num_val b)
     {
         int rows = a.Data.m_rows;
         int size = a.Data.m_cols * rows;
@@ -1439,7 +1439,7 @@ internal partial class Module1
     /// Real plus real, element-wise. j walks a and k walks b, each with its own offset and
     /// column stride. The result has no imaginary array.
     /// </summary>
-    internal static MatVal ey(MatVal a, MatVal b)
+    internal static MatVal AddMatricesReal(MatVal a, MatVal b)
     {
         int rows = a.Data.m_rows;
         int size = a.Data.m_cols * rows;
@@ -1476,10 +1476,10 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Element-wise sum where at least one side is complex, walked as in ey. A side with no m_iarr
+    /// Element-wise sum where at least one side is complex, walked as in AddMatricesReal. A side with no m_iarr
     /// reads as imaginary parts of 0.
     /// </summary>
-    internal static MatVal ex(MatVal a, MatVal b)
+    internal static MatVal AddMatricesComplex(MatVal a, MatVal b)
     {
         int rows = a.Data.m_rows;
         int size = a.Data.m_cols * rows;
@@ -1529,9 +1529,9 @@ internal partial class Module1
 
     /// <summary>
     /// Adds two equal-size matrices cell by cell when either is nested. A scalar cell of a meeting a
-    /// matrix cell of b goes through ei, so the result stays a + b with a's unit first.
+    /// matrix cell of b goes through AddScalarMatrix, so the result stays a + b with a's unit first.
     /// </summary>
-    internal static MatVal eu(MatVal a, MatVal b)
+    internal static MatVal AddMatricesNested(MatVal a, MatVal b)
     {
         int i;
         int j;
@@ -1563,7 +1563,7 @@ internal partial class Module1
                             bNv = tmp2 as NumVal;
                             if (bNv != null)
                             {
-                                val = eg(aNv, bNv);
+                                val = AddScalars(aNv, bNv);
                             }
                             else
                             {
@@ -1573,7 +1573,7 @@ internal partial class Module1
                                     AppException.Raise("must be a scalar or a matrix", 2u);
                                     return retmv;
                                 }
-                                val = ei(bMv, aNv);
+                                val = AddScalarMatrix(bMv, aNv);
                             }
                         }
                         else
@@ -1587,7 +1587,7 @@ internal partial class Module1
                             bNv = tmp2 as NumVal;
                             if (bNv != null)
                             {
-                                val = eh(aMv, bNv);
+                                val = AddMatrixScalar(aMv, bNv);
                             }
                             else
                             {
@@ -1597,7 +1597,7 @@ internal partial class Module1
                                     AppException.Raise("must be a scalar or a matrix", 2u);
                                     return retmv;
                                 }
-                                val = ej(aMv, bMv);
+                                val = AddMatrices(aMv, bMv);
                             }
                         }
                         retmv.set___nd4735e3a265e16eee03f5971(i, j, val);

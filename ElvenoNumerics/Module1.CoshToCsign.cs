@@ -28,11 +28,7 @@ internal partial class Module1
 			res.ip = 0.0;
 		}
 	}
-	internal static double pa(double x)
-	{
-		return global::System.Math.Cosh(x);
-	}
-	internal static Mcd.NumVal pb(Mcd.NumVal a)
+	internal static Mcd.NumVal CoshScalar(Mcd.NumVal a)
 	{
 		Mcd.NumVal result = new Mcd.NumVal();
 		Mcd.Dim dim = ((Mcd.DimVal)a).m_dim;
@@ -48,21 +44,21 @@ internal partial class Module1
 		}
 		return result;
 	}
-	internal static Mcd.MatVal pc(Mcd.MatVal mx)
+	internal static Mcd.MatVal CoshMatrix(Mcd.MatVal mx)
 	{
 		// Matrices that hold references to nested values take the per-element path. Flat numeric
 		// storage is split by whether an imaginary array exists.
 		if (mx.HasPtrs)
 		{
-			return Module1.pd(mx);
+			return Module1.CoshNested(mx);
 		}
 		Mcd.Dim dim = ((Mcd.DimVal)mx).m_dim;
 		Mcd.Dim resultDim = (((object)dim != (object)Mcd.Dim.identity) ? Mcd.Dim.Id(dim, 1u) : dim);
-		Mcd.MatVal result = ((mx.m_iarr == null) ? Module1.pf(mx) : Module1.pe(mx));
+		Mcd.MatVal result = ((mx.m_iarr == null) ? Module1.CoshReal(mx) : Module1.CoshComplex(mx));
 		((Mcd.DimVal)result).m_dim = resultDim;
 		return result;
 	}
-	internal static Mcd.MatVal pd(Mcd.MatVal x)
+	internal static Mcd.MatVal CoshNested(Mcd.MatVal x)
 	{
 		int rows = x.Data.m_rows;
 		int cols = x.Data.m_cols;
@@ -79,7 +75,7 @@ internal partial class Module1
 				Mcd.NumVal scalar = element as Mcd.NumVal;
 				if ((object)scalar != null)
 				{
-					value = Module1.pb(scalar);
+					value = Module1.CoshScalar(scalar);
 				}
 				else
 				{
@@ -95,14 +91,14 @@ internal partial class Module1
 						return result;
 					}
 					// Recursion, so a nested vector may itself hold further nested values.
-					value = Module1.pc(vector);
+					value = Module1.CoshMatrix(vector);
 				}
 				result.set___nd4735e3a265e16eee03f5971(row, col, value);
 			}
 		}
 		return result;
 	}
-	internal static Mcd.MatVal pe(Mcd.MatVal x)
+	internal static Mcd.MatVal CoshComplex(Mcd.MatVal x)
 	{
 		int rows = x.Data.m_rows;
 		// The storage is column-major with a leading dimension of m_anr. At the end of each column
@@ -158,7 +154,7 @@ internal partial class Module1
 		// When count is 0, rows may also be 0, and then this division throws.
 		return new Mcd.MatVal(realValues, imagValues, rows, count / rows);
 	}
-	internal static Mcd.MatVal pf(Mcd.MatVal x)
+	internal static Mcd.MatVal CoshReal(Mcd.MatVal x)
 	{
 		int rows = x.Data.m_rows;
 		int count = x.Data.m_cols * rows;
@@ -173,7 +169,7 @@ internal partial class Module1
 			{
 				double input = source[offset];
 				offset++;
-				double output = Module1.pa(input);
+				double output = global::System.Math.Cosh(input);
 				if (double.IsInfinity(output))
 				{
 					global::Mpl.Run.AppException.Raise("floating point error");
@@ -282,7 +278,7 @@ internal partial class Module1
 		}
 		return global::System.Math.Cos(x) / sine;
 	}
-	internal static Mcd.NumVal pg(Mcd.NumVal a)
+	internal static Mcd.NumVal CotScalar(Mcd.NumVal a)
 	{
 		Mcd.NumVal result = new Mcd.NumVal();
 		Mcd.Dim dim = ((Mcd.DimVal)a).m_dim;
@@ -295,19 +291,19 @@ internal partial class Module1
 		}
 		return result;
 	}
-	internal static Mcd.MatVal ph(Mcd.MatVal mx)
+	internal static Mcd.MatVal CotMatrix(Mcd.MatVal mx)
 	{
 		if (mx.HasPtrs)
 		{
-			return Module1.pi(mx);
+			return Module1.CotNested(mx);
 		}
 		Mcd.Dim dim = ((Mcd.DimVal)mx).m_dim;
 		Mcd.Dim resultDim = (((object)dim != (object)Mcd.Dim.identity) ? Mcd.Dim.Id(dim, 1u) : dim);
-		Mcd.MatVal result = ((mx.m_iarr == null) ? Module1.pk(mx) : Module1.pj(mx));
+		Mcd.MatVal result = ((mx.m_iarr == null) ? Module1.CotReal(mx) : Module1.CotComplex(mx));
 		((Mcd.DimVal)result).m_dim = resultDim;
 		return result;
 	}
-	internal static Mcd.MatVal pi(Mcd.MatVal x)
+	internal static Mcd.MatVal CotNested(Mcd.MatVal x)
 	{
 		int rows = x.Data.m_rows;
 		int cols = x.Data.m_cols;
@@ -321,7 +317,7 @@ internal partial class Module1
 				Mcd.NumVal scalar = element as Mcd.NumVal;
 				if ((object)scalar != null)
 				{
-					value = Module1.pg(scalar);
+					value = Module1.CotScalar(scalar);
 				}
 				else
 				{
@@ -336,14 +332,14 @@ internal partial class Module1
 						global::Mpl.Run.AppException.Raise("must be vector", 1u);
 						return result;
 					}
-					value = Module1.ph(vector);
+					value = Module1.CotMatrix(vector);
 				}
 				result.set___nd4735e3a265e16eee03f5971(row, col, value);
 			}
 		}
 		return result;
 	}
-	internal static Mcd.MatVal pj(Mcd.MatVal x)
+	internal static Mcd.MatVal CotComplex(Mcd.MatVal x)
 	{
 		int rows = x.Data.m_rows;
 		int count = x.Data.m_cols * rows;
@@ -393,7 +389,7 @@ internal partial class Module1
 		}
 		return new Mcd.MatVal(realValues, imagValues, rows, count / rows);
 	}
-	internal static Mcd.MatVal pk(Mcd.MatVal x)
+	internal static Mcd.MatVal CotReal(Mcd.MatVal x)
 	{
 		int rows = x.Data.m_rows;
 		int count = x.Data.m_cols * rows;
@@ -470,7 +466,7 @@ internal partial class Module1
 		res.rp = real;
 		res.ip = imag;
 	}
-	internal static Mcd.NumVal pl(Mcd.NumVal a)
+	internal static Mcd.NumVal CothScalar(Mcd.NumVal a)
 	{
 		Mcd.NumVal result = new Mcd.NumVal();
 		Mcd.Dim dim = ((Mcd.DimVal)a).m_dim;
@@ -483,19 +479,19 @@ internal partial class Module1
 		}
 		return result;
 	}
-	internal static Mcd.MatVal pm(Mcd.MatVal mx)
+	internal static Mcd.MatVal CothMatrix(Mcd.MatVal mx)
 	{
 		if (mx.HasPtrs)
 		{
-			return Module1.pn(mx);
+			return Module1.CothNested(mx);
 		}
 		Mcd.Dim dim = ((Mcd.DimVal)mx).m_dim;
 		Mcd.Dim resultDim = (((object)dim != (object)Mcd.Dim.identity) ? Mcd.Dim.Id(dim, 1u) : dim);
-		Mcd.MatVal result = ((mx.m_iarr == null) ? Module1.pp(mx) : Module1.po(mx));
+		Mcd.MatVal result = ((mx.m_iarr == null) ? Module1.CothReal(mx) : Module1.CothComplex(mx));
 		((Mcd.DimVal)result).m_dim = resultDim;
 		return result;
 	}
-	internal static Mcd.MatVal pn(Mcd.MatVal x)
+	internal static Mcd.MatVal CothNested(Mcd.MatVal x)
 	{
 		int rows = x.Data.m_rows;
 		int cols = x.Data.m_cols;
@@ -509,7 +505,7 @@ internal partial class Module1
 				Mcd.NumVal scalar = element as Mcd.NumVal;
 				if ((object)scalar != null)
 				{
-					value = Module1.pl(scalar);
+					value = Module1.CothScalar(scalar);
 				}
 				else
 				{
@@ -524,14 +520,14 @@ internal partial class Module1
 						global::Mpl.Run.AppException.Raise("must be vector", 1u);
 						return result;
 					}
-					value = Module1.pm(vector);
+					value = Module1.CothMatrix(vector);
 				}
 				result.set___nd4735e3a265e16eee03f5971(row, col, value);
 			}
 		}
 		return result;
 	}
-	internal static Mcd.MatVal po(Mcd.MatVal x)
+	internal static Mcd.MatVal CothComplex(Mcd.MatVal x)
 	{
 		int rows = x.Data.m_rows;
 		int count = x.Data.m_cols * rows;
@@ -581,7 +577,7 @@ internal partial class Module1
 		}
 		return new Mcd.MatVal(realValues, imagValues, rows, count / rows);
 	}
-	internal static Mcd.MatVal pp(Mcd.MatVal x)
+	internal static Mcd.MatVal CothReal(Mcd.MatVal x)
 	{
 		int rows = x.Data.m_rows;
 		int count = x.Data.m_cols * rows;
@@ -665,7 +661,7 @@ internal partial class Module1
 			res.ip = 0.0;
 		}
 	}
-	internal static Mcd.NumVal pq(Mcd.NumVal a)
+	internal static Mcd.NumVal CscScalar(Mcd.NumVal a)
 	{
 		Mcd.NumVal result = new Mcd.NumVal();
 		Mcd.Dim dim = ((Mcd.DimVal)a).m_dim;
@@ -678,19 +674,19 @@ internal partial class Module1
 		}
 		return result;
 	}
-	internal static Mcd.MatVal pr(Mcd.MatVal mx)
+	internal static Mcd.MatVal CscMatrix(Mcd.MatVal mx)
 	{
 		if (mx.HasPtrs)
 		{
-			return Module1.ps(mx);
+			return Module1.CscNested(mx);
 		}
 		Mcd.Dim dim = ((Mcd.DimVal)mx).m_dim;
 		Mcd.Dim resultDim = (((object)dim != (object)Mcd.Dim.identity) ? Mcd.Dim.Id(dim, 1u) : dim);
-		Mcd.MatVal result = ((mx.m_iarr == null) ? Module1.pu(mx) : Module1.pt(mx));
+		Mcd.MatVal result = ((mx.m_iarr == null) ? Module1.CscReal(mx) : Module1.CscComplex(mx));
 		((Mcd.DimVal)result).m_dim = resultDim;
 		return result;
 	}
-	internal static Mcd.MatVal ps(Mcd.MatVal x)
+	internal static Mcd.MatVal CscNested(Mcd.MatVal x)
 	{
 		int rows = x.Data.m_rows;
 		int cols = x.Data.m_cols;
@@ -704,7 +700,7 @@ internal partial class Module1
 				Mcd.NumVal scalar = element as Mcd.NumVal;
 				if ((object)scalar != null)
 				{
-					value = Module1.pq(scalar);
+					value = Module1.CscScalar(scalar);
 				}
 				else
 				{
@@ -719,14 +715,14 @@ internal partial class Module1
 						global::Mpl.Run.AppException.Raise("must be vector", 1u);
 						return result;
 					}
-					value = Module1.pr(vector);
+					value = Module1.CscMatrix(vector);
 				}
 				result.set___nd4735e3a265e16eee03f5971(row, col, value);
 			}
 		}
 		return result;
 	}
-	internal static Mcd.MatVal pt(Mcd.MatVal x)
+	internal static Mcd.MatVal CscComplex(Mcd.MatVal x)
 	{
 		int rows = x.Data.m_rows;
 		int count = x.Data.m_cols * rows;
@@ -776,7 +772,7 @@ internal partial class Module1
 		}
 		return new Mcd.MatVal(realValues, imagValues, rows, count / rows);
 	}
-	internal static Mcd.MatVal pu(Mcd.MatVal x)
+	internal static Mcd.MatVal CscReal(Mcd.MatVal x)
 	{
 		int rows = x.Data.m_rows;
 		int count = x.Data.m_cols * rows;
@@ -870,7 +866,7 @@ internal partial class Module1
 		res.rp = real;
 		res.ip = imag;
 	}
-	internal static double pv(double y)
+	internal static double mccsch(double y)
 	{
 		if (y == 0.0)
 		{
@@ -878,7 +874,7 @@ internal partial class Module1
 		}
 		return 1.0 / Module1.sinh(y);
 	}
-	internal static Mcd.NumVal pw(Mcd.NumVal a)
+	internal static Mcd.NumVal CschScalar(Mcd.NumVal a)
 	{
 		Mcd.NumVal result = new Mcd.NumVal();
 		Mcd.Dim dim = ((Mcd.DimVal)a).m_dim;
@@ -891,19 +887,19 @@ internal partial class Module1
 		}
 		return result;
 	}
-	internal static Mcd.MatVal px(Mcd.MatVal mx)
+	internal static Mcd.MatVal CschMatrix(Mcd.MatVal mx)
 	{
 		if (mx.HasPtrs)
 		{
-			return Module1.py(mx);
+			return Module1.CschNested(mx);
 		}
 		Mcd.Dim dim = ((Mcd.DimVal)mx).m_dim;
 		Mcd.Dim resultDim = (((object)dim != (object)Mcd.Dim.identity) ? Mcd.Dim.Id(dim, 1u) : dim);
-		Mcd.MatVal result = ((mx.m_iarr == null) ? Module1.qa(mx) : Module1.pz(mx));
+		Mcd.MatVal result = ((mx.m_iarr == null) ? Module1.CschReal(mx) : Module1.CschComplex(mx));
 		((Mcd.DimVal)result).m_dim = resultDim;
 		return result;
 	}
-	internal static Mcd.MatVal py(Mcd.MatVal x)
+	internal static Mcd.MatVal CschNested(Mcd.MatVal x)
 	{
 		int rows = x.Data.m_rows;
 		int cols = x.Data.m_cols;
@@ -917,7 +913,7 @@ internal partial class Module1
 				Mcd.NumVal scalar = element as Mcd.NumVal;
 				if ((object)scalar != null)
 				{
-					value = Module1.pw(scalar);
+					value = Module1.CschScalar(scalar);
 				}
 				else
 				{
@@ -932,14 +928,14 @@ internal partial class Module1
 						global::Mpl.Run.AppException.Raise("must be vector", 1u);
 						return result;
 					}
-					value = Module1.px(vector);
+					value = Module1.CschMatrix(vector);
 				}
 				result.set___nd4735e3a265e16eee03f5971(row, col, value);
 			}
 		}
 		return result;
 	}
-	internal static Mcd.MatVal pz(Mcd.MatVal x)
+	internal static Mcd.MatVal CschComplex(Mcd.MatVal x)
 	{
 		int rows = x.Data.m_rows;
 		int count = x.Data.m_cols * rows;
@@ -989,7 +985,7 @@ internal partial class Module1
 		}
 		return new Mcd.MatVal(realValues, imagValues, rows, count / rows);
 	}
-	internal static Mcd.MatVal qa(Mcd.MatVal x)
+	internal static Mcd.MatVal CschReal(Mcd.MatVal x)
 	{
 		int rows = x.Data.m_rows;
 		int count = x.Data.m_cols * rows;
@@ -1004,7 +1000,7 @@ internal partial class Module1
 			{
 				double input = source[offset];
 				offset++;
-				double output = Module1.pv(input);
+				double output = Module1.mccsch(input);
 				if (double.IsInfinity(output))
 				{
 					global::Mpl.Run.AppException.Raise("floating point error");
@@ -1043,7 +1039,7 @@ internal partial class Module1
 			res.rp = -1.0;
 		}
 	}
-	internal static Mcd.NumVal qb(Mcd.NumVal a)
+	internal static Mcd.NumVal CsignScalar(Mcd.NumVal a)
 	{
 		Mcd.NumVal result = new Mcd.NumVal();
 		// A sign has no unit, so the result is always dimensionless whatever the argument carries.
@@ -1056,18 +1052,18 @@ internal partial class Module1
 		}
 		return result;
 	}
-	internal static Mcd.MatVal qc(Mcd.MatVal mx)
+	internal static Mcd.MatVal CsignMatrix(Mcd.MatVal mx)
 	{
 		if (mx.HasPtrs)
 		{
-			return Module1.qd(mx);
+			return Module1.CsignNested(mx);
 		}
 		Mcd.Dim dim = Mcd.Dim.identity;
-		Mcd.MatVal result = ((mx.m_iarr == null) ? Module1.qf(mx) : Module1.qe(mx));
+		Mcd.MatVal result = ((mx.m_iarr == null) ? Module1.CsignReal(mx) : Module1.CsignComplex(mx));
 		((Mcd.DimVal)result).m_dim = dim;
 		return result;
 	}
-	internal static Mcd.MatVal qd(Mcd.MatVal x)
+	internal static Mcd.MatVal CsignNested(Mcd.MatVal x)
 	{
 		int rows = x.Data.m_rows;
 		int cols = x.Data.m_cols;
@@ -1081,7 +1077,7 @@ internal partial class Module1
 				Mcd.NumVal scalar = element as Mcd.NumVal;
 				if ((object)scalar != null)
 				{
-					value = Module1.qb(scalar);
+					value = Module1.CsignScalar(scalar);
 				}
 				else
 				{
@@ -1096,14 +1092,14 @@ internal partial class Module1
 						global::Mpl.Run.AppException.Raise("must be vector", 1u);
 						return result;
 					}
-					value = Module1.qc(vector);
+					value = Module1.CsignMatrix(vector);
 				}
 				result.set___nd4735e3a265e16eee03f5971(row, col, value);
 			}
 		}
 		return result;
 	}
-	internal static Mcd.MatVal qe(Mcd.MatVal x)
+	internal static Mcd.MatVal CsignComplex(Mcd.MatVal x)
 	{
 		int rows = x.Data.m_rows;
 		int count = x.Data.m_cols * rows;
@@ -1139,7 +1135,7 @@ internal partial class Module1
 		}
 		return new Mcd.MatVal(values, (double[])null, rows, count / rows);
 	}
-	internal static Mcd.MatVal qf(Mcd.MatVal x)
+	internal static Mcd.MatVal CsignReal(Mcd.MatVal x)
 	{
 		int rows = x.Data.m_rows;
 		int count = x.Data.m_cols * rows;

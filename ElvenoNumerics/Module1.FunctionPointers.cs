@@ -3,14 +3,14 @@ using System;
 internal partial class Module1
 {
     /// <summary>
-    /// Resolves a metadata method token from the module returned by apz into a native entry point
+    /// Resolves a metadata method token from the module returned by ThisModuleHandle into a native entry point
     /// callable without reflection.
     /// </summary>
     [System.Diagnostics.DebuggerStepThrough()]
     [System.Security.SecurityCritical]
     internal static unsafe delegate*<void*> GetFunctionPointerFromToken(delegate*<void*> methodToken)
     {
-        var accessorHandle = Module1.apz();            
+        var accessorHandle = Module1.ThisModuleHandle();            
         // The token travels in the pointer's bits; narrowing to int keeps only the low 32 bits,
         // where a metadata token fits.
         var accessorMethodHandle = accessorHandle.ResolveMethodHandle((int)(nint)methodToken);            
@@ -22,7 +22,7 @@ internal partial class Module1
     /// <summary>
     /// The module whose tokens GetFunctionPointerFromToken resolves: this assembly's own.
     /// </summary>
-    internal static ModuleHandle apz()
+    internal static ModuleHandle ThisModuleHandle()
     {
         return typeof(Module1).Module.ModuleHandle;
     }

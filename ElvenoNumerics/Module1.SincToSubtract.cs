@@ -8,7 +8,7 @@ internal partial class Module1
     /// Computes sin(v)/v for every element of a complex matrix. The result is column-major with m
     /// rows, and the imaginary array is created only when some result has a nonzero imaginary part.
     /// </summary>
-    internal static MatVal ahn(MatVal x)
+    internal static MatVal SincComplex(MatVal x)
     {
         int m = x.Data.m_rows;
         // l is the element count (rows times columns). When l is 0 the loop is skipped and an
@@ -78,10 +78,10 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Real-only counterpart of the loop above: each element goes through ahj, with the same column
+    /// Real-only counterpart of the loop above: each element goes through mcsinc, with the same column
     /// stride and infinity check. The result has no imaginary part.
     /// </summary>
-    internal static MatVal aho(MatVal x)
+    internal static MatVal SincReal(MatVal x)
     {
         int m = x.Data.m_rows;
         int l = x.Data.m_cols * m;
@@ -94,7 +94,7 @@ internal partial class Module1
             for (int off = x.m_offset;;)
             {
                 var v = rr[off++];
-                var y = ahj(v);
+                var y = mcsinc(v);
                 if (double.IsInfinity(y))
                 {
                     AppException.Raise("floating point error");
@@ -151,7 +151,7 @@ internal partial class Module1
     /// Scalar sinh. An identity dimension is kept as is; any other dimension goes through Dim.Id
     /// with argument index 1.
     /// </summary>
-    internal static NumVal ahp(NumVal a)
+    internal static NumVal SinhScalar(NumVal a)
     {
         var b = new NumVal();
         var d = a.m_dim;
@@ -169,29 +169,29 @@ internal partial class Module1
     /// real or complex loop depending on whether an imaginary array exists. The dimension is set on
     /// the result afterwards.
     /// </summary>
-    internal static MatVal ahq(MatVal mx)
+    internal static MatVal SinhMatrix(MatVal mx)
     {
-        if (mx.HasPtrs) return ahr(mx);
+        if (mx.HasPtrs) return SinhNested(mx);
         MatVal z;
         var d = mx.m_dim;
         var e = d == Dim.identity ? d : Dim.Id(d, 1u);
         if (mx.m_iarr == null)
         {
-            z = aht(mx);
+            z = SinhReal(mx);
         }
         else
         {
-            z = ahs(mx);
+            z = SinhComplex(mx);
         }
         z.m_dim = e;
         return z;
     }
 
     /// <summary>
-    /// Walks a nested array column by column. Scalars are mapped with ahp and inner column vectors
-    /// recurse through ahq; anything else raises an error tagged with argument 1.
+    /// Walks a nested array column by column. Scalars are mapped with SinhScalar and inner column vectors
+    /// recurse through SinhMatrix; anything else raises an error tagged with argument 1.
     /// </summary>
-    internal static MatVal ahr(MatVal x)
+    internal static MatVal SinhNested(MatVal x)
     {
         int m = x.Data.m_rows;
         int n = x.Data.m_cols;
@@ -204,7 +204,7 @@ internal partial class Module1
                 var a = e as NumVal;
                 if (a != null)
                 {
-                    t = ahp(a);
+                    t = SinhScalar(a);
                 }
                 else
                 {
@@ -221,7 +221,7 @@ internal partial class Module1
                         AppException.Raise("must be vector", 1u);
                         return z;
                     }
-                    t = ahq(b);
+                    t = SinhMatrix(b);
                 }
                 z.set___nd4735e3a265e16eee03f5971(i, j, t);
             }
@@ -229,7 +229,7 @@ internal partial class Module1
         return z;
     }
 
-    internal static MatVal ahs(MatVal x)
+    internal static MatVal SinhComplex(MatVal x)
     {
         int m = x.Data.m_rows;
         int n = x.Data.m_cols;
@@ -274,7 +274,7 @@ internal partial class Module1
         return new MatVal(z, zi, m, l / m);
     }
 
-    internal static MatVal aht(MatVal x)
+    internal static MatVal SinhReal(MatVal x)
     {
         int m = x.Data.m_rows;
         int n = x.Data.m_cols;
@@ -313,7 +313,7 @@ internal partial class Module1
     /// (0.0015 becomes 1 ms), and then returns the input value unchanged, with the imaginary part
     /// ignored for timing. A negative or NaN delay does not wait.
     /// </summary>
-    internal static NumVal ahu(NumVal a)
+    internal static NumVal SleepScalar(NumVal a)
     {
         var z = new NumVal();
         var d = a.m_dim;
@@ -334,25 +334,25 @@ internal partial class Module1
     /// Array form of the delay. Every element sleeps in turn, so the total wait is the sum of the
     /// element delays, and the values themselves pass through.
     /// </summary>
-    internal static MatVal ahv(MatVal mx)
+    internal static MatVal SleepMatrix(MatVal mx)
     {
-        if (mx.HasPtrs) return ahw(mx);
+        if (mx.HasPtrs) return SleepNested(mx);
         MatVal z;
         var d = mx.m_dim;
         var e = d == Dim.identity ? d : Dim.Id(d, 1u);
         if (mx.m_iarr == null)
         {
-            z = ahy(mx);
+            z = SleepReal(mx);
         }
         else
         {
-            z = ahx(mx);
+            z = SleepComplex(mx);
         }
         z.m_dim = e;
         return z;
     }
 
-    internal static MatVal ahw(MatVal x)
+    internal static MatVal SleepNested(MatVal x)
     {
         int m = x.Data.m_rows;
         int n = x.Data.m_cols;
@@ -365,7 +365,7 @@ internal partial class Module1
                 var a = e as NumVal;
                 if (a != null)
                 {
-                    t = ahu(a);
+                    t = SleepScalar(a);
                 }
                 else
                 {
@@ -380,7 +380,7 @@ internal partial class Module1
                         AppException.Raise("must be vector", 1u);
                         return z;
                     }
-                    t = ahv(b);
+                    t = SleepMatrix(b);
                 }
                 z.set___nd4735e3a265e16eee03f5971(i, j, t);
             }
@@ -388,7 +388,7 @@ internal partial class Module1
         return z;
     }
 
-    internal static MatVal ahx(MatVal x)
+    internal static MatVal SleepComplex(MatVal x)
     {
         int m = x.Data.m_rows;
         int n = x.Data.m_cols;
@@ -434,7 +434,7 @@ internal partial class Module1
         return new MatVal(z, zi, m, l / m);
     }
 
-    internal static MatVal ahy(MatVal x)
+    internal static MatVal SleepReal(MatVal x)
     {
         int m = x.Data.m_rows;
         int n = x.Data.m_cols;
@@ -486,11 +486,11 @@ internal partial class Module1
             if (a.rp != 0.0)
             {
                 // The modulus comes from mcabs, and its square root is the result's modulus. h is
-                // half of the angle hk gives for the absolute parts, so the working result lies in
-                // the first quadrant.
+                // half of the angle of the absolute parts, so the working result lies in the first
+                // quadrant.
                 mcabs(ref res, ref a);
                 double r = Math.Sqrt(res.rp);
-                double h = hk(Math.Abs(a.ip), Math.Abs(a.rp)) * 0.5;
+                double h = Math.Atan2(Math.Abs(a.ip), Math.Abs(a.rp)) * 0.5;
                 bool swap = a.rp < 0.0;
                 bool neg = a.ip < 0.0;
                 res.rp = Math.Cos(h) * r;
@@ -540,7 +540,7 @@ internal partial class Module1
     /// Scalar square root. The unit dimension is raised to the power 0.5, so a squared length
     /// yields a length.
     /// </summary>
-    internal static NumVal ahz(NumVal a)
+    internal static NumVal SqrtScalar(NumVal a)
     {
         var b = new NumVal();
         var d = a.m_dim;
@@ -558,25 +558,25 @@ internal partial class Module1
     /// Array square root. The dimension is halved in the same way and applied after the element
     /// loop.
     /// </summary>
-    internal static MatVal aia(MatVal mx)
+    internal static MatVal SqrtMatrix(MatVal mx)
     {
-        if (mx.HasPtrs) return aib(mx);
+        if (mx.HasPtrs) return SqrtNested(mx);
         MatVal z;
         var d = mx.m_dim;
         var e = Dim.Pwr(d, 0.5);
         if (mx.m_iarr == null)
         {
-            z = aid(mx);
+            z = SqrtReal(mx);
         }
         else
         {
-            z = aic(mx);
+            z = SqrtComplex(mx);
         }
         z.m_dim = e;
         return z;
     }
 
-    internal static MatVal aib(MatVal x)
+    internal static MatVal SqrtNested(MatVal x)
     {
         int m = x.Data.m_rows;
         int n = x.Data.m_cols;
@@ -589,7 +589,7 @@ internal partial class Module1
                 var a = e as NumVal;
                 if (a != null)
                 {
-                    t = ahz(a);
+                    t = SqrtScalar(a);
                 }
                 else
                 {
@@ -604,7 +604,7 @@ internal partial class Module1
                         AppException.Raise("must be vector", 1u);
                         return z;
                     }
-                    t = aia(b);
+                    t = SqrtMatrix(b);
                 }
                 z.set___nd4735e3a265e16eee03f5971(i, j, t);
             }
@@ -612,7 +612,7 @@ internal partial class Module1
         return z;
     }
 
-    internal static MatVal aic(MatVal x)
+    internal static MatVal SqrtComplex(MatVal x)
     {
         int m = x.Data.m_rows;
         int n = x.Data.m_cols;
@@ -655,7 +655,7 @@ internal partial class Module1
         return new MatVal(z, zi, m, l / m);
     }
 
-    internal static MatVal aid(MatVal x)
+    internal static MatVal SqrtReal(MatVal x)
     {
         int m = x.Data.m_rows;
         int n = x.Data.m_cols;
@@ -704,7 +704,7 @@ internal partial class Module1
     /// Returns v as text, either directly as a string or through the IsString of a DimVal. Null or
     /// non-text input raises msg, tagged with the argument index in param.
     /// </summary>
-    internal static string aie(object v, uint param, string msg)
+    internal static string StringArgument(object v, uint param, string msg)
     {
         string a = null;
         if (v != null)
@@ -723,7 +723,7 @@ internal partial class Module1
         return a;
     }
 
-    internal static void aif(ref num_val r, ref num_val a, ref num_val b)
+    internal static void SubtractValue(ref num_val r, ref num_val a, ref num_val b)
     {
         r.rp = a.rp - b.rp;
         r.ip = a.ip - b.ip;
@@ -733,7 +733,7 @@ internal partial class Module1
     /// Scalar subtraction that computes a - b. Units are kept when identical and otherwise checked
     /// through Dim.Eq. An infinite part raises a floating point error.
     /// </summary>
-    internal static NumVal aig(NumVal a, NumVal b)
+    internal static NumVal SubtractScalars(NumVal a, NumVal b)
     {
         var c = new NumVal();
         var p = b.m_dim;
@@ -756,9 +756,9 @@ internal partial class Module1
     /// Subtracts scalar b from array a. Nested arrays go element by element; a real array paired
     /// with a real scalar takes the all-real path.
     /// </summary>
-    internal static MatVal aih(MatVal a, NumVal b)
+    internal static MatVal SubtractMatrixScalar(MatVal a, NumVal b)
     {
-        if (a.HasPtrs) return aik(a, b);
+        if (a.HasPtrs) return SubtractMatrixScalarNested(a, b);
         MatVal z;
         var p = b.m_dim;
         var q = a.m_dim;
@@ -766,24 +766,24 @@ internal partial class Module1
         if (a.m_iarr == null)
         {
             z = b.Data.ip == 0.0
-                ? air(a, ref b.Data)
-                : aim(a, ref b.Data);
+                ? SubtractMatrixScalarReal(a, ref b.Data)
+                : SubtractMatrixScalarComplex(a, ref b.Data);
         }
         else
         {
-            z = aim(a, ref b.Data);
+            z = SubtractMatrixScalarComplex(a, ref b.Data);
         }
         z.m_dim = d;
         return z;
     }
 
     /// <summary>
-    /// Same dispatch as aih, but with the operands swapped. In the nested walks it is called when
+    /// Same dispatch as SubtractMatrixScalar, but with the operands swapped. In the nested walks it is called when
     /// the scalar belongs to the left operand, so the scalar is the minuend.
     /// </summary>
-    internal static MatVal aii(MatVal a, NumVal b)
+    internal static MatVal SubtractScalarMatrix(MatVal a, NumVal b)
     {
-        if (a.HasPtrs) return ain(a, b);
+        if (a.HasPtrs) return SubtractScalarMatrixNested(a, b);
         MatVal z;
         var d = b.m_dim;
         var p = a.m_dim;
@@ -791,12 +791,12 @@ internal partial class Module1
         if (a.m_iarr == null)
         {
             z = b.Data.ip == 0.0
-                ? ais(a, ref b.Data)
-                : aip(a, ref b.Data);
+                ? SubtractScalarMatrixReal(a, ref b.Data)
+                : SubtractScalarMatrixComplex(a, ref b.Data);
         }
         else
         {
-            z = aip(a, ref b.Data);
+            z = SubtractScalarMatrixComplex(a, ref b.Data);
         }
         z.m_dim = q;
         return z;
@@ -805,17 +805,17 @@ internal partial class Module1
     /// <summary>
     /// Array minus array requires the same number of rows and columns. No broadcasting is done.
     /// </summary>
-    internal static MatVal aij(MatVal a, MatVal b)
+    internal static MatVal SubtractMatrices(MatVal a, MatVal b)
     {
         if (a.Data.m_rows == b.Data.m_rows && a.Data.m_cols == b.Data.m_cols)
         {
-            return aiq(a, b);
+            return SubtractSameSize(a, b);
         }
         AppException.Raise("array size mismatch", uint.MaxValue);
         return null;
     }
 
-    internal static MatVal aik(MatVal a, NumVal b)
+    internal static MatVal SubtractMatrixScalarNested(MatVal a, NumVal b)
     {
         var m = a.Data.m_rows;
         var n = a.Data.m_cols;
@@ -831,7 +831,7 @@ internal partial class Module1
                     // The scalar b is tested as both NumVal and MatVal. Only the NumVal branch can
                     // succeed here; the MatVal branch leads to the argument 2 error.
                     var q = (object)b as NumVal;
-                    if (q != null) z = aig(p, q);
+                    if (q != null) z = SubtractScalars(p, q);
                     else
                     {
                         var r = (object)b as MatVal;
@@ -840,7 +840,7 @@ internal partial class Module1
                             AppException.Raise("must be a scalar or a matrix", 2u);
                             return c;
                         }
-                        z = aii(r, p);
+                        z = SubtractScalarMatrix(r, p);
                     }
                 }
                 else
@@ -852,7 +852,7 @@ internal partial class Module1
                         return c;
                     }
                     var t = (object)b as NumVal;
-                    if (t != null) z = aih(s, t);
+                    if (t != null) z = SubtractMatrixScalar(s, t);
                     else
                     {
                         var u = (object)b as MatVal;
@@ -861,7 +861,7 @@ internal partial class Module1
                             AppException.Raise("must be a scalar or a matrix", 2u);
                             return c;
                         }
-                        z = aij(s, u);
+                        z = SubtractMatrices(s, u);
                     }
                 }
                 c.set___nd4735e3a265e16eee03f5971(i, j, z);
@@ -871,10 +871,10 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Mirror of aik for the swapped operand order. Error tags 1 and 2 are exchanged accordingly,
-    /// and aiz and aih are used in place of aig and aii.
+    /// Mirror of SubtractMatrixScalarNested for the swapped operand order. Error tags 1 and 2 are exchanged accordingly,
+    /// and SubtractScalarsSwapped and SubtractMatrixScalar are used in place of SubtractScalars and SubtractScalarMatrix.
     /// </summary>
-    internal static MatVal ain(MatVal a, NumVal b)
+    internal static MatVal SubtractScalarMatrixNested(MatVal a, NumVal b)
     {
         var m = a.Data.m_rows;
         var n = a.Data.m_cols;
@@ -888,7 +888,7 @@ internal partial class Module1
                 if (p != null)
                 {
                     var q = (object)b as NumVal;
-                    if (q != null) z = aiz(p, q);
+                    if (q != null) z = SubtractScalarsSwapped(p, q);
                     else
                     {
                         var r = (object)b as MatVal;
@@ -897,7 +897,7 @@ internal partial class Module1
                             AppException.Raise("must be a scalar or a matrix", 1u);
                             return c;
                         }
-                        z = aih(r, p);
+                        z = SubtractMatrixScalar(r, p);
                     }
                 }
                 else
@@ -909,7 +909,7 @@ internal partial class Module1
                         return c;
                     }
                     var t = (object)b as NumVal;
-                    if (t != null) z = aii(s, t);
+                    if (t != null) z = SubtractScalarMatrix(s, t);
                     else
                     {
                         var u = (object)b as MatVal;
@@ -918,7 +918,7 @@ internal partial class Module1
                             AppException.Raise("must be a scalar or a matrix", 1u);
                             return c;
                         }
-                        z = aij(u, s);
+                        z = SubtractMatrices(u, s);
                     }
                 }
                 c.set___nd4735e3a265e16eee03f5971(i, j, z);
@@ -929,9 +929,9 @@ internal partial class Module1
 
     /// <summary>
     /// Flat arrays take the real loop when neither operand carries an imaginary array, else the
-    /// complex one. If either array is nested, the element-wise walk in aiu is used instead.
+    /// complex one. If either array is nested, the element-wise walk in SubtractMatricesNested is used instead.
     /// </summary>
-    internal static MatVal aiq(MatVal a, MatVal b)
+    internal static MatVal SubtractSameSize(MatVal a, MatVal b)
     {
         if (!a.HasPtrs && !b.HasPtrs)
         {
@@ -942,26 +942,26 @@ internal partial class Module1
             if (a.m_iarr == null)
             {
                 z = b.m_iarr == null
-                    ? aiy(a, b)
-                    : aix(a, b);
+                    ? SubtractMatricesReal(a, b)
+                    : SubtractMatricesComplex(a, b);
             }
             else
             {
-                z = aix(a, b);
+                z = SubtractMatricesComplex(a, b);
             }
             z.m_dim = d;
             return z;
         }
-        return aiu(a, b);
+        return SubtractMatricesNested(a, b);
     }
 
-    internal static void ait(ref num_val res, ref num_val x, ref num_val y)
+    internal static void SubtractSwappedValue(ref num_val res, ref num_val x, ref num_val y)
     {
         res.rp = y.rp - x.rp;
         res.ip = y.ip - x.ip;
     }
 
-    internal static MatVal aiu(MatVal a, MatVal b)
+    internal static MatVal SubtractMatricesNested(MatVal a, MatVal b)
     {
         var m = a.Data.m_rows;
         var n = a.Data.m_cols;
@@ -971,14 +971,14 @@ internal partial class Module1
             for (int i = 0; i < m; ++i)
             {
                 // b's element at the same position is paired with a's. The shapes were already
-                // checked as equal in aij.
+                // checked as equal in SubtractMatrices.
                 var y = b.get___nd4735e3a265e16eee03f5971(i, j);
                 object o = a.get___nd4735e3a265e16eee03f5971(i, j), z;
                 var x = o as NumVal;
                 if (x != null)
                 {
                     var w = y as NumVal;
-                    if (w != null) z = aig(x, w);
+                    if (w != null) z = SubtractScalars(x, w);
                     else
                     {
                         var v = y as MatVal;
@@ -987,9 +987,9 @@ internal partial class Module1
                             AppException.Raise("must be a scalar or a matrix", 2u);
                             return c;
                         }
-                        // The scalar comes from a and the matrix from b, so the swapped-order aii
+                        // The scalar comes from a and the matrix from b, so the swapped-order SubtractScalarMatrix
                         // keeps the result equal to a - b.
-                        z = aii(v, x);
+                        z = SubtractScalarMatrix(v, x);
                     }
                 }
                 else
@@ -1001,7 +1001,7 @@ internal partial class Module1
                         return c;
                     }
                     var t = y as NumVal;
-                    if (t != null) z = aih(u, t);
+                    if (t != null) z = SubtractMatrixScalar(u, t);
                     else
                     {
                         var s = y as MatVal;
@@ -1010,7 +1010,7 @@ internal partial class Module1
                             AppException.Raise("must be a scalar or a matrix", 2u);
                             return c;
                         }
-                        z = aij(u, s);
+                        z = SubtractMatrices(u, s);
                     }
                 }
                 c.set___nd4735e3a265e16eee03f5971(i, j, z);
@@ -1020,9 +1020,9 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Reverse scalar subtraction: this returns b - a, unlike aig, which returns a - b.
+    /// Reverse scalar subtraction: this returns b - a, unlike SubtractScalars, which returns a - b.
     /// </summary>
-    internal static NumVal aiz(NumVal a, NumVal b)
+    internal static NumVal SubtractScalarsSwapped(NumVal a, NumVal b)
     {
         var c = new NumVal();
         var p = b.m_dim;
@@ -1044,7 +1044,7 @@ internal partial class Module1
     /// <summary>
     /// Real sin(x)/x. Within 1e-12 of zero the limit 1 is returned instead of dividing.
     /// </summary>
-    internal static double ahj(double x)
+    internal static double mcsinc(double x)
     {
         if (x > -1e-12 && x < 1e-12)
         {
@@ -1082,17 +1082,9 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// The angle of the point (x, y), in (-pi, pi].
+    /// Loops of SubtractMatrixScalar (a - b) and SubtractScalarMatrix (b - a) for a flat array a and a scalar b.
     /// </summary>
-    internal static double hk(double y, double x)
-    {
-        return Math.Atan2(y, x);
-    }
-
-    /// <summary>
-    /// Loops of aih (a - b) and aii (b - a) for a flat array a and a scalar b.
-    /// </summary>
-    internal static MatVal air(MatVal a, ref num_val b)
+    internal static MatVal SubtractMatrixScalarReal(MatVal a, ref num_val b)
     {
         int m = a.Data.m_rows;
         int l = a.Data.m_cols * m;
@@ -1125,7 +1117,7 @@ internal partial class Module1
         return new MatVal(z, null, m, l / m);
     }
 
-    internal static MatVal aim(MatVal a, ref num_val b)
+    internal static MatVal SubtractMatrixScalarComplex(MatVal a, ref num_val b)
     {
         int m = a.Data.m_rows;
         int l = a.Data.m_cols * m;
@@ -1143,7 +1135,7 @@ internal partial class Module1
                 u.rp = ra[p];
                 u.ip = ia == null ? 0.0 : ia[p];
                 p++;
-                aif(ref w, ref u, ref b);
+                SubtractValue(ref w, ref u, ref b);
                 if (double.IsInfinity(w.ip) || double.IsInfinity(w.rp))
                 {
                     AppException.Raise("floating point error");
@@ -1169,7 +1161,7 @@ internal partial class Module1
         return new MatVal(z, zi, m, l / m);
     }
 
-    internal static MatVal ais(MatVal a, ref num_val b)
+    internal static MatVal SubtractScalarMatrixReal(MatVal a, ref num_val b)
     {
         int m = a.Data.m_rows;
         int l = a.Data.m_cols * m;
@@ -1202,7 +1194,7 @@ internal partial class Module1
         return new MatVal(z, null, m, l / m);
     }
 
-    internal static MatVal aip(MatVal a, ref num_val b)
+    internal static MatVal SubtractScalarMatrixComplex(MatVal a, ref num_val b)
     {
         int m = a.Data.m_rows;
         int l = a.Data.m_cols * m;
@@ -1220,7 +1212,7 @@ internal partial class Module1
                 u.rp = ra[p];
                 u.ip = ia == null ? 0.0 : ia[p];
                 p++;
-                aif(ref w, ref b, ref u);
+                SubtractValue(ref w, ref b, ref u);
                 if (double.IsInfinity(w.ip) || double.IsInfinity(w.rp))
                 {
                     AppException.Raise("floating point error");
@@ -1247,9 +1239,9 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Loops of aiq: a - b for flat arrays of equal size, each walked with its own offset and stride.
+    /// Loops of SubtractSameSize: a - b for flat arrays of equal size, each walked with its own offset and stride.
     /// </summary>
-    internal static MatVal aiy(MatVal a, MatVal b)
+    internal static MatVal SubtractMatricesReal(MatVal a, MatVal b)
     {
         int m = a.Data.m_rows;
         int l = a.Data.m_cols * m;
@@ -1283,7 +1275,7 @@ internal partial class Module1
         return new MatVal(z, null, m, l / m);
     }
 
-    internal static MatVal aix(MatVal a, MatVal b)
+    internal static MatVal SubtractMatricesComplex(MatVal a, MatVal b)
     {
         int m = a.Data.m_rows;
         int l = a.Data.m_cols * m;
@@ -1306,7 +1298,7 @@ internal partial class Module1
                 v.rp = rb[q];
                 v.ip = ib == null ? 0.0 : ib[q];
                 q++;
-                aif(ref w, ref u, ref v);
+                SubtractValue(ref w, ref u, ref v);
                 if (double.IsInfinity(w.ip) || double.IsInfinity(w.rp))
                 {
                     AppException.Raise("floating point error");

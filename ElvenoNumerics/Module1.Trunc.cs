@@ -6,7 +6,7 @@ internal partial class Module1 {
     /// error code names the failing argument (1 or 2), and uint.MaxValue marks a size mismatch that
     /// belongs to neither argument alone.
     /// </summary>
-    internal static Mcd.MatVal akt(Mcd.MatVal a, Mcd.MatVal b)
+    internal static Mcd.MatVal TruncFuzzyVectors(Mcd.MatVal a, Mcd.MatVal b)
     {
         if (a.Data.m_cols != 1) 
             Mpl.Run.AppException.Raise("must be vector", 1);
@@ -14,17 +14,17 @@ internal partial class Module1 {
             Mpl.Run.AppException.Raise("must be vector", 2);
         if (a.Data.m_rows != b.Data.m_rows) 
             Mpl.Run.AppException.Raise("array size mismatch", uint.MaxValue);
-        return alb(a, b);
+        return TruncFuzzyMatrices(a, b);
     }
 
     /// <summary>
-    /// Unary truncation of a matrix. A matrix with nested elements goes to alc, which recurses
+    /// Unary truncation of a matrix. A matrix with nested elements goes to TruncNested, which recurses
     /// element by element.
     /// </summary>
-    internal static Mcd.MatVal aku(Mcd.MatVal mx)
+    internal static Mcd.MatVal TruncMatrix(Mcd.MatVal mx)
     {
         if (mx.HasPtrs) 
-            return alc(mx);
+            return TruncNested(mx);
         Mcd.MatVal returnvalue;
         Mcd.Dim dim = mx.m_dim;
         Mcd.Dim dim2;
@@ -39,10 +39,10 @@ internal partial class Module1 {
         // A null imaginary array means the matrix is purely real, so the cheaper real-only kernel
         // is used.
         if (mx.m_iarr == null) {
-            returnvalue = ama(mx);
+            returnvalue = TruncReal(mx);
         }
         else {
-            returnvalue = ald(mx);
+            returnvalue = TruncComplex(mx);
         }
         returnvalue.m_dim = dim2;
         return returnvalue;
@@ -51,10 +51,10 @@ internal partial class Module1 {
     /// <summary>
     /// Truncation of matrix a by scalar b. The units of a and b must agree through Mcd.Dim.Eq.
     /// </summary>
-    internal static Mcd.MatVal akv(Mcd.MatVal a, Mcd.NumVal b)
+    internal static Mcd.MatVal TruncMatrixScalar(Mcd.MatVal a, Mcd.NumVal b)
     {
         if (a.HasPtrs) 
-            return ale(a, b);
+            return TruncMatrixScalarNested(a, b);
         Mcd.MatVal returnvalue;
         Mcd.Dim dim = a.m_dim;
         Mcd.Dim dim2 = b.m_dim;
@@ -67,23 +67,23 @@ internal partial class Module1 {
         }
         if (a.m_iarr == null) {
             // A scalar with a zero imaginary part takes the real-only kernel when a is also real.
-            returnvalue = b.Data.ip == (double)0 ? amc(a, ref b.Data) : alg(a, ref b.Data);
+            returnvalue = b.Data.ip == (double)0 ? TruncMatrixScalarReal(a, ref b.Data) : TruncMatrixScalarComplex(a, ref b.Data);
         }
         else {
-            returnvalue = alg(a, ref b.Data);
+            returnvalue = TruncMatrixScalarComplex(a, ref b.Data);
         }
         returnvalue.m_dim = dim3;
         return returnvalue;
     }
 
     /// <summary>
-    /// Mirror of akv with the operand roles swapped for the unit check and the kernels. The
+    /// Mirror of TruncMatrixScalar with the operand roles swapped for the unit check and the kernels. The
     /// scalar's Dim is taken as the first argument.
     /// </summary>
-    internal static Mcd.MatVal akw(Mcd.MatVal a, Mcd.NumVal b)
+    internal static Mcd.MatVal TruncScalarMatrix(Mcd.MatVal a, Mcd.NumVal b)
     {
         if (a.HasPtrs) 
-            return alh(a, b);
+            return TruncScalarMatrixNested(a, b);
         Mcd.MatVal returnvalue;
         Mcd.Dim dim = b.m_dim;
         Mcd.Dim dim2 = a.m_dim;
@@ -95,19 +95,19 @@ internal partial class Module1 {
             dim3 = Mcd.Dim.Eq(dim, dim2);
         }
         if (a.m_iarr == null) {
-            returnvalue = b.Data.ip == (double)0 ? amg(a, ref b.Data) : alj(a, ref b.Data);
+            returnvalue = b.Data.ip == (double)0 ? TruncScalarMatrixReal(a, ref b.Data) : TruncScalarMatrixComplex(a, ref b.Data);
         }
         else {
-            returnvalue = alj(a, ref b.Data);
+            returnvalue = TruncScalarMatrixComplex(a, ref b.Data);
         }
         returnvalue.m_dim = dim3;
         return returnvalue;
     }
 
     /// <summary>
-    /// Matrix-by-matrix variant like alb that uses the other kernel set.
+    /// Matrix-by-matrix variant like TruncFuzzyMatrices that uses the other kernel set.
     /// </summary>
-    internal static Mcd.MatVal akx(Mcd.MatVal a, Mcd.MatVal b)
+    internal static Mcd.MatVal TruncMatrices(Mcd.MatVal a, Mcd.MatVal b)
     {
         if (!a.HasPtrs && 
             !b.HasPtrs) {
@@ -122,24 +122,24 @@ internal partial class Module1 {
                 dim3 = Mcd.Dim.Eq(dim, dim2);
             }
             if (a.m_iarr == null) {
-                returnvalue = b.m_iarr == null ? amb(a, b) : aln(a, b);
+                returnvalue = b.m_iarr == null ? TruncMatricesReal(a, b) : TruncMatricesComplex(a, b);
             }
             else {
-                returnvalue = aln(a, b);
+                returnvalue = TruncMatricesComplex(a, b);
             }
             returnvalue.m_dim = dim3;
             return returnvalue;
         }
-        return alk(a, b);
+        return TruncMatricesNested(a, b);
     }
 
     /// <summary>
-    /// Unary variant like aku, but its kernels always use the fuzzy truncation.
+    /// Unary variant like TruncMatrix, but its kernels always use the fuzzy truncation.
     /// </summary>
-    internal static Mcd.MatVal aky(Mcd.MatVal mx)
+    internal static Mcd.MatVal TruncFuzzyMatrix(Mcd.MatVal mx)
     {
         if (mx.HasPtrs) 
-            return alo(mx);
+            return TruncFuzzyNested(mx);
         Mcd.MatVal returnvalue;
         Mcd.Dim dim = mx.m_dim;
         Mcd.Dim dim2;
@@ -150,22 +150,22 @@ internal partial class Module1 {
             dim2 = Mcd.Dim.Id(dim, 1);
         }
         if (mx.m_iarr == null) {
-            returnvalue = amd(mx);
+            returnvalue = TruncFuzzyReal(mx);
         }
         else {
-            returnvalue = alp(mx);
+            returnvalue = TruncFuzzyComplex(mx);
         }
         returnvalue.m_dim = dim2;
         return returnvalue;
     }
 
     /// <summary>
-    /// Scalar variant like akv that routes to the always-fuzzy kernels.
+    /// Scalar variant like TruncMatrixScalar that routes to the always-fuzzy kernels.
     /// </summary>
-    internal static Mcd.MatVal akz(Mcd.MatVal a, Mcd.NumVal b)
+    internal static Mcd.MatVal TruncFuzzyMatrixScalar(Mcd.MatVal a, Mcd.NumVal b)
     {
         if (a.HasPtrs) 
-            return alq(a, b);
+            return TruncFuzzyMatrixScalarNested(a, b);
         Mcd.MatVal returnvalue;
         Mcd.Dim dim = a.m_dim;
         Mcd.Dim dim2 = b.m_dim;
@@ -177,22 +177,22 @@ internal partial class Module1 {
             dim3 = Mcd.Dim.Eq(dim, dim2);
         }
         if (a.m_iarr == null) {
-            returnvalue = b.Data.ip == (double)0 ? amf(a, ref b.Data) : als(a, ref b.Data);
+            returnvalue = b.Data.ip == (double)0 ? TruncFuzzyMatrixScalarReal(a, ref b.Data) : TruncFuzzyMatrixScalarComplex(a, ref b.Data);
         }
         else {
-            returnvalue = als(a, ref b.Data);
+            returnvalue = TruncFuzzyMatrixScalarComplex(a, ref b.Data);
         }
         returnvalue.m_dim = dim3;
         return returnvalue;
     }
 
     /// <summary>
-    /// Swapped-role scalar variant like akw, using the always-fuzzy kernels.
+    /// Swapped-role scalar variant like TruncScalarMatrix, using the always-fuzzy kernels.
     /// </summary>
-    internal static Mcd.MatVal ala(Mcd.MatVal a, Mcd.NumVal b)
+    internal static Mcd.MatVal TruncFuzzyScalarMatrix(Mcd.MatVal a, Mcd.NumVal b)
     {
         if (a.HasPtrs) 
-            return alt(a, b);
+            return TruncFuzzyScalarMatrixNested(a, b);
         Mcd.MatVal returnvalue;
         Mcd.Dim dim = b.m_dim;
         Mcd.Dim dim2 = a.m_dim;
@@ -204,20 +204,20 @@ internal partial class Module1 {
             dim3 = Mcd.Dim.Eq(dim, dim2);
         }
         if (a.m_iarr == null) {
-            returnvalue = b.Data.ip == (double)0 ? amh(a, ref b.Data) : alv(a, ref b.Data);
+            returnvalue = b.Data.ip == (double)0 ? TruncFuzzyScalarMatrixReal(a, ref b.Data) : TruncFuzzyScalarMatrixComplex(a, ref b.Data);
         }
         else {
-            returnvalue = alv(a, ref b.Data);
+            returnvalue = TruncFuzzyScalarMatrixComplex(a, ref b.Data);
         }
         returnvalue.m_dim = dim3;
         return returnvalue;
     }
 
     /// <summary>
-    /// Element-wise truncation of matrix a by matrix b. Nested arrays go to alw; flat arrays pick
+    /// Element-wise truncation of matrix a by matrix b. Nested arrays go to TruncFuzzyMatricesNested; flat arrays pick
     /// the real kernel when neither operand carries an imaginary array, else the complex one.
     /// </summary>
-    internal static Mcd.MatVal alb(Mcd.MatVal a, Mcd.MatVal b)
+    internal static Mcd.MatVal TruncFuzzyMatrices(Mcd.MatVal a, Mcd.MatVal b)
     {
         // The flat path is taken only when neither operand holds nested elements. A nested element
         // in either one sends the whole pair to the element-by-element walk.
@@ -236,25 +236,25 @@ internal partial class Module1 {
                 dim3 = Mcd.Dim.Eq(dim, dim2);
             }
             if (a.m_iarr == null) {
-                returnvalue = b.m_iarr == null ? ame(a, b) : alz(a, b);
+                returnvalue = b.m_iarr == null ? TruncFuzzyMatricesReal(a, b) : TruncFuzzyMatricesComplex(a, b);
             }
             else {
-                returnvalue = alz(a, b);
+                returnvalue = TruncFuzzyMatricesComplex(a, b);
             }
             // The kernels build their result without units, so the combined unit is set afterwards
             // on every flat path.
             returnvalue.m_dim = dim3;
             return returnvalue;
         }
-        return alw(a, b);
+        return TruncFuzzyMatricesNested(a, b);
     }
 
     /// <summary>
     /// Walks a nested matrix cell by cell. A scalar cell is truncated directly and a vector cell
-    /// recurses into aku. Any other cell, or a matrix with more than one column, raises an error,
+    /// recurses into TruncMatrix. Any other cell, or a matrix with more than one column, raises an error,
     /// and the partly filled result is returned.
     /// </summary>
-    internal static Mcd.MatVal alc(Mcd.MatVal x)
+    internal static Mcd.MatVal TruncNested(Mcd.MatVal x)
     {
         int rows = x.Data.m_rows;
         int cols = x.Data.m_cols;
@@ -266,7 +266,7 @@ internal partial class Module1 {
                 Mcd.NumVal _num53 = GetPtr as Mcd.NumVal;
                 object _tmps4735e3a265e16eee03f5971;
                 if (_num53 != null) {
-                    _tmps4735e3a265e16eee03f5971 = akk(_num53);
+                    _tmps4735e3a265e16eee03f5971 = TruncScalar(_num53);
                 }
                 else {
                     Mcd.MatVal _mat54 = GetPtr as Mcd.MatVal;
@@ -278,7 +278,7 @@ internal partial class Module1 {
                         Mpl.Run.AppException.Raise("must be vector", 1);
                         return returnvalue;
                     }
-                    _tmps4735e3a265e16eee03f5971 = aku(_mat54);
+                    _tmps4735e3a265e16eee03f5971 = TruncMatrix(_mat54);
                 }
                 returnvalue.set___nd4735e3a265e16eee03f5971(row, col, _tmps4735e3a265e16eee03f5971);
             }
@@ -286,7 +286,7 @@ internal partial class Module1 {
         return returnvalue;
     }
 
-    internal static Mcd.MatVal ald(Mcd.MatVal x)
+    internal static Mcd.MatVal TruncComplex(Mcd.MatVal x)
     {
         int rows = x.Data.m_rows;
         int cols = x.Data.m_cols;
@@ -367,7 +367,7 @@ internal partial class Module1 {
     /// Nested walk over a against scalar b. Each cell is dispatched on whether it is a scalar or a
     /// matrix.
     /// </summary>
-    internal static Mcd.MatVal ale(Mcd.MatVal a, Mcd.NumVal b)
+    internal static Mcd.MatVal TruncMatrixScalarNested(Mcd.MatVal a, Mcd.NumVal b)
     {
         int rows = a.Data.m_rows;
         int cols = a.Data.m_cols;
@@ -380,7 +380,7 @@ internal partial class Module1 {
                 if (_num48 != null) {
                     Mcd.NumVal _num49 = b as Mcd.NumVal;
                     if (_num49 != null) {
-                        _tmps4735e3a265e16eee03f5971 = aml(_num49, _num48);
+                        _tmps4735e3a265e16eee03f5971 = TruncScalarsSwapped(_num49, _num48);
                     }
                     else {
                         // b is typed as NumVal, so the matrix branch is reached only if the cast
@@ -390,7 +390,7 @@ internal partial class Module1 {
                             Mpl.Run.AppException.Raise("must be a scalar or a vector", 2);
                             return returnvalue;
                         }
-                        _tmps4735e3a265e16eee03f5971 = akn(_mat51, _num48);
+                        _tmps4735e3a265e16eee03f5971 = TruncScalarVector(_mat51, _num48);
                     }
                 }
                 else {
@@ -401,7 +401,7 @@ internal partial class Module1 {
                     }
                     Mcd.NumVal _num52 = b as Mcd.NumVal;
                     if (_num52 != null) {
-                        _tmps4735e3a265e16eee03f5971 = akm(_mat50, _num52);
+                        _tmps4735e3a265e16eee03f5971 = TruncVectorScalar(_mat50, _num52);
                     }
                     else {
                         Mcd.MatVal _mat53 = (object)b as Mcd.MatVal;
@@ -409,7 +409,7 @@ internal partial class Module1 {
                             Mpl.Run.AppException.Raise("must be a scalar or a vector", 2);
                             return returnvalue;
                         }
-                        _tmps4735e3a265e16eee03f5971 = ako(_mat50, _mat53);
+                        _tmps4735e3a265e16eee03f5971 = TruncVectors(_mat50, _mat53);
                     }
                 }
                 returnvalue.set___nd4735e3a265e16eee03f5971(row, col, _tmps4735e3a265e16eee03f5971);
@@ -422,7 +422,7 @@ internal partial class Module1 {
     /// Nested walk for the swapped-role variant. Here a matrix b must also be a single-column
     /// vector.
     /// </summary>
-    internal static Mcd.MatVal alh(Mcd.MatVal a, Mcd.NumVal b)
+    internal static Mcd.MatVal TruncScalarMatrixNested(Mcd.MatVal a, Mcd.NumVal b)
     {
         int rows = a.Data.m_rows;
         int cols = a.Data.m_cols;
@@ -435,7 +435,7 @@ internal partial class Module1 {
                 if (_num50 != null) {
                     Mcd.NumVal _num51 = b as Mcd.NumVal;
                     if (_num51 != null) {
-                        _tmps4735e3a265e16eee03f5971 = aml(_num50, _num51);
+                        _tmps4735e3a265e16eee03f5971 = TruncScalarsSwapped(_num50, _num51);
                     }
                     else {
                         Mcd.MatVal _mat53 = (object)b as Mcd.MatVal;
@@ -447,7 +447,7 @@ internal partial class Module1 {
                             Mpl.Run.AppException.Raise("must be vector", 2);
                             return returnvalue;
                         }
-                        _tmps4735e3a265e16eee03f5971 = akv(_mat53, _num50);
+                        _tmps4735e3a265e16eee03f5971 = TruncMatrixScalar(_mat53, _num50);
                     }
                 }
                 else {
@@ -458,7 +458,7 @@ internal partial class Module1 {
                     }
                     Mcd.NumVal _num52 = b as Mcd.NumVal;
                     if (_num52 != null) {
-                        _tmps4735e3a265e16eee03f5971 = akn(_mat52, _num52);
+                        _tmps4735e3a265e16eee03f5971 = TruncScalarVector(_mat52, _num52);
                     }
                     else {
                         Mcd.MatVal _mat54 = (object)b as Mcd.MatVal;
@@ -466,7 +466,7 @@ internal partial class Module1 {
                             Mpl.Run.AppException.Raise("must be a scalar or a vector", 1);
                             return returnvalue;
                         }
-                        _tmps4735e3a265e16eee03f5971 = amn(_mat52, _mat54);
+                        _tmps4735e3a265e16eee03f5971 = TruncVectorsSwapped(_mat52, _mat54);
                     }
                 }
                 returnvalue.set___nd4735e3a265e16eee03f5971(row, col, _tmps4735e3a265e16eee03f5971);
@@ -479,7 +479,7 @@ internal partial class Module1 {
     /// Pairs the cells of a and b at the same position. Each scalar/vector combination goes to its
     /// own routine, and the vector side must have a single column.
     /// </summary>
-    internal static Mcd.MatVal alk(Mcd.MatVal a, Mcd.MatVal b)
+    internal static Mcd.MatVal TruncMatricesNested(Mcd.MatVal a, Mcd.MatVal b)
     {
         int rows = a.Data.m_rows;
         int cols = a.Data.m_cols;
@@ -495,7 +495,7 @@ internal partial class Module1 {
                 if (_num58 != null) {
                     Mcd.NumVal _num59 = GetPtr as Mcd.NumVal;
                     if (_num59 != null) {
-                        _tmps4735e3a265e16eee03f5971 = aml(_num59, _num58);
+                        _tmps4735e3a265e16eee03f5971 = TruncScalarsSwapped(_num59, _num58);
                     }
                     else {
                         Mcd.MatVal _mat55 = GetPtr as Mcd.MatVal;
@@ -507,7 +507,7 @@ internal partial class Module1 {
                             Mpl.Run.AppException.Raise("must be vector", 2);
                             return returnvalue;
                         }
-                        _tmps4735e3a265e16eee03f5971 = akw(_mat55, _num58);
+                        _tmps4735e3a265e16eee03f5971 = TruncScalarMatrix(_mat55, _num58);
                     }
                 }
                 else {
@@ -522,7 +522,7 @@ internal partial class Module1 {
                             Mpl.Run.AppException.Raise("must be vector", 1);
                             return returnvalue;
                         }
-                        _tmps4735e3a265e16eee03f5971 = akv(matVal, _num60);
+                        _tmps4735e3a265e16eee03f5971 = TruncMatrixScalar(matVal, _num60);
                     }
                     else {
                         Mcd.MatVal _mat58 = GetPtr as Mcd.MatVal;
@@ -530,7 +530,7 @@ internal partial class Module1 {
                             Mpl.Run.AppException.Raise("must be a scalar or a vector", 2);
                             return returnvalue;
                         }
-                        _tmps4735e3a265e16eee03f5971 = ako(matVal, _mat58);
+                        _tmps4735e3a265e16eee03f5971 = TruncVectors(matVal, _mat58);
                     }
                 }
                 returnvalue.set___nd4735e3a265e16eee03f5971(row, col, _tmps4735e3a265e16eee03f5971);
@@ -540,9 +540,9 @@ internal partial class Module1 {
     }
 
     /// <summary>
-    /// Nested walk like alc that recurses into aky, the fuzzy unary variant.
+    /// Nested walk like TruncNested that recurses into TruncFuzzyMatrix, the fuzzy unary variant.
     /// </summary>
-    internal static Mcd.MatVal alo(Mcd.MatVal x)
+    internal static Mcd.MatVal TruncFuzzyNested(Mcd.MatVal x)
     {
         int rows = x.Data.m_rows;
         int cols = x.Data.m_cols;
@@ -553,7 +553,7 @@ internal partial class Module1 {
                 Mcd.NumVal _num46 = GetPtr as Mcd.NumVal;
                 object _tmps4735e3a265e16eee03f5971;
                 if (_num46 != null) {
-                    _tmps4735e3a265e16eee03f5971 = akp(_num46);
+                    _tmps4735e3a265e16eee03f5971 = TruncFuzzyScalar(_num46);
                 }
                 else {
                     Mcd.MatVal _mat47 = GetPtr as Mcd.MatVal;
@@ -565,7 +565,7 @@ internal partial class Module1 {
                         Mpl.Run.AppException.Raise("must be vector", 1);
                         return returnvalue;
                     }
-                    _tmps4735e3a265e16eee03f5971 = aky(_mat47);
+                    _tmps4735e3a265e16eee03f5971 = TruncFuzzyMatrix(_mat47);
                 }
                 returnvalue.set___nd4735e3a265e16eee03f5971(row, col, _tmps4735e3a265e16eee03f5971);
             }
@@ -573,9 +573,9 @@ internal partial class Module1 {
         return returnvalue;
     }
 
-    internal static Mcd.MatVal alp(Mcd.MatVal x)
+    internal static Mcd.MatVal TruncFuzzyComplex(Mcd.MatVal x)
     {
-        // This is the same strided walk as ald, but it always uses mctruncFuzzy and ignores
+        // This is the same strided walk as TruncComplex, but it always uses mctruncFuzzy and ignores
         // strict_comparisons.
         int rows = x.Data.m_rows;
         int cols = x.Data.m_cols;
@@ -621,10 +621,10 @@ internal partial class Module1 {
     }
 
     /// <summary>
-    /// Nested walk like ale for the fuzzy scalar variant. A matrix-matrix cell goes through akt's
+    /// Nested walk like TruncMatrixScalarNested for the fuzzy scalar variant. A matrix-matrix cell goes through TruncFuzzyVectors's
     /// vector checks.
     /// </summary>
-    internal static Mcd.MatVal alq(Mcd.MatVal a, Mcd.NumVal b)
+    internal static Mcd.MatVal TruncFuzzyMatrixScalarNested(Mcd.MatVal a, Mcd.NumVal b)
     {
         int rows = a.Data.m_rows;
         int cols = a.Data.m_cols;
@@ -637,7 +637,7 @@ internal partial class Module1 {
                 if (_num44 != null) {
                     Mcd.NumVal _num45 = b as Mcd.NumVal;
                     if (_num45 != null) {
-                        _tmps4735e3a265e16eee03f5971 = amo(_num45, _num44);
+                        _tmps4735e3a265e16eee03f5971 = TruncFuzzyScalarsSwapped(_num45, _num44);
                     }
                     else {
                         Mcd.MatVal _mat47 = (object)b as Mcd.MatVal;
@@ -645,7 +645,7 @@ internal partial class Module1 {
                             Mpl.Run.AppException.Raise("must be a scalar or a vector", 2);
                             return returnvalue;
                         }
-                        _tmps4735e3a265e16eee03f5971 = aks(_mat47, _num44);
+                        _tmps4735e3a265e16eee03f5971 = TruncFuzzyScalarVector(_mat47, _num44);
                     }
                 }
                 else {
@@ -656,7 +656,7 @@ internal partial class Module1 {
                     }
                     Mcd.NumVal _num46 = b as Mcd.NumVal;
                     if (_num46 != null) {
-                        _tmps4735e3a265e16eee03f5971 = akr(_mat46, _num46);
+                        _tmps4735e3a265e16eee03f5971 = TruncFuzzyVectorScalar(_mat46, _num46);
                     }
                     else {
                         Mcd.MatVal _mat48 = (object)b as Mcd.MatVal;
@@ -664,7 +664,7 @@ internal partial class Module1 {
                             Mpl.Run.AppException.Raise("must be a scalar or a vector", 2);
                             return returnvalue;
                         }
-                        _tmps4735e3a265e16eee03f5971 = akt(_mat46, _mat48);
+                        _tmps4735e3a265e16eee03f5971 = TruncFuzzyVectors(_mat46, _mat48);
                     }
                 }
                 returnvalue.set___nd4735e3a265e16eee03f5971(row, col, _tmps4735e3a265e16eee03f5971);
@@ -674,9 +674,9 @@ internal partial class Module1 {
     }
 
     /// <summary>
-    /// Nested walk like alh for the fuzzy swapped-role variant.
+    /// Nested walk like TruncScalarMatrixNested for the fuzzy swapped-role variant.
     /// </summary>
-    internal static Mcd.MatVal alt(Mcd.MatVal a, Mcd.NumVal b)
+    internal static Mcd.MatVal TruncFuzzyScalarMatrixNested(Mcd.MatVal a, Mcd.NumVal b)
     {
         int rows = a.Data.m_rows;
         int cols = a.Data.m_cols;
@@ -689,7 +689,7 @@ internal partial class Module1 {
                 if (_num42 != null) {
                     Mcd.NumVal _num43 = b as Mcd.NumVal;
                     if (_num43 != null) {
-                        _tmps4735e3a265e16eee03f5971 = amo(_num42, _num43);
+                        _tmps4735e3a265e16eee03f5971 = TruncFuzzyScalarsSwapped(_num42, _num43);
                     }
                     else {
                         Mcd.MatVal _mat45 = (object)b as Mcd.MatVal;
@@ -701,7 +701,7 @@ internal partial class Module1 {
                             Mpl.Run.AppException.Raise("must be vector", 2);
                             return returnvalue;
                         }
-                        _tmps4735e3a265e16eee03f5971 = akz(_mat45, _num42);
+                        _tmps4735e3a265e16eee03f5971 = TruncFuzzyMatrixScalar(_mat45, _num42);
                     }
                 }
                 else {
@@ -712,7 +712,7 @@ internal partial class Module1 {
                     }
                     Mcd.NumVal _num44 = b as Mcd.NumVal;
                     if (_num44 != null) {
-                        _tmps4735e3a265e16eee03f5971 = aks(_mat44, _num44);
+                        _tmps4735e3a265e16eee03f5971 = TruncFuzzyScalarVector(_mat44, _num44);
                     }
                     else {
                         Mcd.MatVal _mat46 = (object)b as Mcd.MatVal;
@@ -720,7 +720,7 @@ internal partial class Module1 {
                             Mpl.Run.AppException.Raise("must be a scalar or a vector", 1);
                             return returnvalue;
                         }
-                        _tmps4735e3a265e16eee03f5971 = amq(_mat44, _mat46);
+                        _tmps4735e3a265e16eee03f5971 = TruncFuzzyVectorsSwapped(_mat44, _mat46);
                     }
                 }
                 returnvalue.set___nd4735e3a265e16eee03f5971(row, col, _tmps4735e3a265e16eee03f5971);
@@ -730,17 +730,17 @@ internal partial class Module1 {
     }
 
     /// <summary>
-    /// Nested pairwise walk like alk for the fuzzy matrix variant. A vector-vector cell is
-    /// validated by akt.
+    /// Nested pairwise walk like TruncMatricesNested for the fuzzy matrix variant. A vector-vector cell is
+    /// validated by TruncFuzzyVectors.
     /// </summary>
-    internal static Mcd.MatVal alw(Mcd.MatVal a, Mcd.MatVal b)
+    internal static Mcd.MatVal TruncFuzzyMatricesNested(Mcd.MatVal a, Mcd.MatVal b)
     {
         int rows = a.Data.m_rows;
         int cols = a.Data.m_cols;
         Mcd.MatVal returnvalue = new Mcd.MatVal(rows, cols);
         for (int col = 0; col < cols; col++) {
             for (int row = 0; row < rows; row++) {
-                // b's cell is read first, as in alk, so b must cover a's shape.
+                // b's cell is read first, as in TruncMatricesNested, so b must cover a's shape.
                 object GetPtr = b.get___nd4735e3a265e16eee03f5971(row, col);
                 object GetPtr2 = a.get___nd4735e3a265e16eee03f5971(row, col);
                 Mcd.NumVal _num49 = GetPtr2 as Mcd.NumVal;
@@ -748,7 +748,7 @@ internal partial class Module1 {
                 if (_num49 != null) {
                     Mcd.NumVal _num50 = GetPtr as Mcd.NumVal;
                     if (_num50 != null) {
-                        _tmps4735e3a265e16eee03f5971 = amo(_num50, _num49);
+                        _tmps4735e3a265e16eee03f5971 = TruncFuzzyScalarsSwapped(_num50, _num49);
                     }
                     else {
                         Mcd.MatVal _mat49 = GetPtr as Mcd.MatVal;
@@ -760,7 +760,7 @@ internal partial class Module1 {
                             Mpl.Run.AppException.Raise("must be vector", 2);
                             return returnvalue;
                         }
-                        _tmps4735e3a265e16eee03f5971 = ala(_mat49, _num49);
+                        _tmps4735e3a265e16eee03f5971 = TruncFuzzyScalarMatrix(_mat49, _num49);
                     }
                 }
                 else {
@@ -775,7 +775,7 @@ internal partial class Module1 {
                             Mpl.Run.AppException.Raise("must be vector", 1);
                             return returnvalue;
                         }
-                        _tmps4735e3a265e16eee03f5971 = akz(_mat46, _num51);
+                        _tmps4735e3a265e16eee03f5971 = TruncFuzzyMatrixScalar(_mat46, _num51);
                     }
                     else {
                         Mcd.MatVal _mat48 = GetPtr as Mcd.MatVal;
@@ -783,7 +783,7 @@ internal partial class Module1 {
                             Mpl.Run.AppException.Raise("must be a scalar or a vector", 2);
                             return returnvalue;
                         }
-                        _tmps4735e3a265e16eee03f5971 = akt(_mat46, _mat48);
+                        _tmps4735e3a265e16eee03f5971 = TruncFuzzyVectors(_mat46, _mat48);
                     }
                 }
                 returnvalue.set___nd4735e3a265e16eee03f5971(row, col, _tmps4735e3a265e16eee03f5971);
@@ -792,9 +792,9 @@ internal partial class Module1 {
         return returnvalue;
     }
 
-    internal static Mcd.MatVal ama(Mcd.MatVal x)
+    internal static Mcd.MatVal TruncReal(Mcd.MatVal x)
     {
-        // Real-only counterpart of ald: it reads one array with the same m_offset/m_anr stride,
+        // Real-only counterpart of TruncComplex: it reads one array with the same m_offset/m_anr stride,
         // and the result never has an imaginary part.
         int rows = x.Data.m_rows;
         int cols = x.Data.m_cols;
@@ -808,8 +808,8 @@ internal partial class Module1 {
             for (; ; ) {
                 double num4 = rarr[num3];
                 num3++;
-                // akc does the per-element truncation here.
-                double num5 = akc(num4);
+                // mctrunc does the per-element truncation here.
+                double num5 = mctrunc(num4);
                 if (double.IsInfinity(num5)) {
                     Mpl.Run.AppException.Raise("floating point error");
                 }
@@ -827,9 +827,9 @@ internal partial class Module1 {
         return new Mcd.MatVal(array, null, rows, num / rows);
     }
 
-    internal static Mcd.MatVal amd(Mcd.MatVal x)
+    internal static Mcd.MatVal TruncFuzzyReal(Mcd.MatVal x)
     {
-        // Real-only strided walk like ama, but it calls mctruncFuzzy directly, so strict mode has
+        // Real-only strided walk like TruncReal, but it calls mctruncFuzzy directly, so strict mode has
         // no effect here.
         int rows = x.Data.m_rows;
         int cols = x.Data.m_cols;
@@ -865,7 +865,7 @@ internal partial class Module1 {
     /// mcFloor is applied to the magnitude and the sign is put back, so a negative y is handled as
     /// -mcFloor(-y, x). For y = -7 this is -mcFloor(7, x), which mirrors the positive case.
     /// </summary>
-    internal static double ami(double x, double y)
+    internal static double TruncSwappedStrict(double x, double y)
     {
         double result;
         if (y < (double)0) {
@@ -881,7 +881,7 @@ internal partial class Module1 {
     /// The operands are passed to the truncation helpers as (y, x), in the reverse order of the
     /// parameters. Changing this order changes which operand is the value and which is the step.
     /// </summary>
-    internal static void amj(ref Mcd.num_val res, ref Mcd.num_val x, ref Mcd.num_val y)
+    internal static void TruncSwapped(ref Mcd.num_val res, ref Mcd.num_val x, ref Mcd.num_val y)
     {
         if (Mcd.RuntimeOptions.strict_comparisons) {
             mcTruncStrict(ref res, ref y, ref x);
@@ -892,9 +892,9 @@ internal partial class Module1 {
     }
 
     /// <summary>
-    /// Same sign mirroring as ami, using the fuzzy floor.
+    /// Same sign mirroring as TruncSwappedStrict, using the fuzzy floor.
     /// </summary>
-    internal static double amk(double x, double y)
+    internal static double TruncSwappedFuzzy(double x, double y)
     {
         double result;
         if (y < (double)0) {
@@ -910,7 +910,7 @@ internal partial class Module1 {
     /// Scalar truncation that honours strict_comparisons. The units of a and b must agree through
     /// Mcd.Dim.Eq, and that unit is given to the result.
     /// </summary>
-    internal static Mcd.NumVal aml(Mcd.NumVal a, Mcd.NumVal b)
+    internal static Mcd.NumVal TruncScalarsSwapped(Mcd.NumVal a, Mcd.NumVal b)
     {
         Mcd.NumVal numVal = new Mcd.NumVal();
         Mcd.Dim dim = b.m_dim;
@@ -941,22 +941,22 @@ internal partial class Module1 {
     }
 
     /// <summary>
-    /// Checks that a is single-column and then delegates to akv. The error is reported against
+    /// Checks that a is single-column and then delegates to TruncMatrixScalar. The error is reported against
     /// argument 2.
     /// </summary>
-    internal static Mcd.MatVal amm(Mcd.MatVal a, Mcd.NumVal b)
+    internal static Mcd.MatVal TruncScalarVectorSwapped(Mcd.MatVal a, Mcd.NumVal b)
     {
         if (a.Data.m_cols != 1) {
             Mpl.Run.AppException.Raise("must be vector", 2);
         }
-        return akv(a, b);
+        return TruncMatrixScalar(a, b);
     }
 
     /// <summary>
-    /// Both arguments must be single-column vectors with matching row counts; then akx gives
+    /// Both arguments must be single-column vectors with matching row counts; then TruncMatrices gives
     /// trunc(b_ij, a_ij).
     /// </summary>
-    internal static Mcd.MatVal amn(Mcd.MatVal a, Mcd.MatVal b)
+    internal static Mcd.MatVal TruncVectorsSwapped(Mcd.MatVal a, Mcd.MatVal b)
     {
         if (a.Data.m_cols != 1) {
             Mpl.Run.AppException.Raise("must be vector", 1);
@@ -967,13 +967,13 @@ internal partial class Module1 {
         if (a.Data.m_rows != b.Data.m_rows) {
             Mpl.Run.AppException.Raise("array size mismatch", uint.MaxValue);
         }
-        return akx(b, a);
+        return TruncMatrices(b, a);
     }
 
     /// <summary>
-    /// Same as aml, but it always uses the fuzzy comparison whatever strict_comparisons says.
+    /// Same as TruncScalarsSwapped, but it always uses the fuzzy comparison whatever strict_comparisons says.
     /// </summary>
-    internal static Mcd.NumVal amo(Mcd.NumVal a, Mcd.NumVal b)
+    internal static Mcd.NumVal TruncFuzzyScalarsSwapped(Mcd.NumVal a, Mcd.NumVal b)
     {
         Mcd.NumVal numVal = new Mcd.NumVal();
         Mcd.Dim dim = b.m_dim;
@@ -997,20 +997,20 @@ internal partial class Module1 {
     }
 
     /// <summary>
-    /// Checks that a is single-column and then delegates to akz, reporting argument 2.
+    /// Checks that a is single-column and then delegates to TruncFuzzyMatrixScalar, reporting argument 2.
     /// </summary>
-    internal static Mcd.MatVal amp(Mcd.MatVal a, Mcd.NumVal b)
+    internal static Mcd.MatVal TruncFuzzyScalarVectorSwapped(Mcd.MatVal a, Mcd.NumVal b)
     {
         if (a.Data.m_cols != 1) {
             Mpl.Run.AppException.Raise("must be vector", 2);
         }
-        return akz(a, b);
+        return TruncFuzzyMatrixScalar(a, b);
     }
 
     /// <summary>
-    /// Same validation as amn, then alb gives the fuzzy trunc(b_ij, a_ij).
+    /// Same validation as TruncVectorsSwapped, then TruncFuzzyMatrices gives the fuzzy trunc(b_ij, a_ij).
     /// </summary>
-    internal static Mcd.MatVal amq(Mcd.MatVal a, Mcd.MatVal b)
+    internal static Mcd.MatVal TruncFuzzyVectorsSwapped(Mcd.MatVal a, Mcd.MatVal b)
     {
         if (a.Data.m_cols != 1) {
             Mpl.Run.AppException.Raise("must be vector", 1);
@@ -1021,35 +1021,35 @@ internal partial class Module1 {
         if (a.Data.m_rows != b.Data.m_rows) {
             Mpl.Run.AppException.Raise("array size mismatch", uint.MaxValue);
         }
-        return alb(b, a);
+        return TruncFuzzyMatrices(b, a);
     }
 
     /// <summary>
-    /// Vector check on a (argument 1), then akv.
+    /// Vector check on a (argument 1), then TruncMatrixScalar.
     /// </summary>
-    internal static Mcd.MatVal akm(Mcd.MatVal a, Mcd.NumVal b)
+    internal static Mcd.MatVal TruncVectorScalar(Mcd.MatVal a, Mcd.NumVal b)
     {
         if (a.Data.m_cols != 1) {
             Mpl.Run.AppException.Raise("must be vector", 1);
         }
-        return akv(a, b);
+        return TruncMatrixScalar(a, b);
     }
 
     /// <summary>
-    /// Vector check on a (argument 2), then akw.
+    /// Vector check on a (argument 2), then TruncScalarMatrix.
     /// </summary>
-    internal static Mcd.MatVal akn(Mcd.MatVal a, Mcd.NumVal b)
+    internal static Mcd.MatVal TruncScalarVector(Mcd.MatVal a, Mcd.NumVal b)
     {
         if (a.Data.m_cols != 1) {
             Mpl.Run.AppException.Raise("must be vector", 2);
         }
-        return akw(a, b);
+        return TruncScalarMatrix(a, b);
     }
 
     /// <summary>
-    /// The checks of akt, then akx.
+    /// The checks of TruncFuzzyVectors, then TruncMatrices.
     /// </summary>
-    internal static Mcd.MatVal ako(Mcd.MatVal a, Mcd.MatVal b)
+    internal static Mcd.MatVal TruncVectors(Mcd.MatVal a, Mcd.MatVal b)
     {
         if (a.Data.m_cols != 1) {
             Mpl.Run.AppException.Raise("must be vector", 1);
@@ -1060,36 +1060,36 @@ internal partial class Module1 {
         if (a.Data.m_rows != b.Data.m_rows) {
             Mpl.Run.AppException.Raise("array size mismatch", uint.MaxValue);
         }
-        return akx(a, b);
+        return TruncMatrices(a, b);
     }
 
     /// <summary>
-    /// Vector check on a (argument 1), then akz.
+    /// Vector check on a (argument 1), then TruncFuzzyMatrixScalar.
     /// </summary>
-    internal static Mcd.MatVal akr(Mcd.MatVal a, Mcd.NumVal b)
+    internal static Mcd.MatVal TruncFuzzyVectorScalar(Mcd.MatVal a, Mcd.NumVal b)
     {
         if (a.Data.m_cols != 1) {
             Mpl.Run.AppException.Raise("must be vector", 1);
         }
-        return akz(a, b);
+        return TruncFuzzyMatrixScalar(a, b);
     }
 
     /// <summary>
-    /// Vector check on a (argument 2), then ala.
+    /// Vector check on a (argument 2), then TruncFuzzyScalarMatrix.
     /// </summary>
-    internal static Mcd.MatVal aks(Mcd.MatVal a, Mcd.NumVal b)
+    internal static Mcd.MatVal TruncFuzzyScalarVector(Mcd.MatVal a, Mcd.NumVal b)
     {
         if (a.Data.m_cols != 1) {
             Mpl.Run.AppException.Raise("must be vector", 2);
         }
-        return ala(a, b);
+        return TruncFuzzyScalarMatrix(a, b);
     }
 
     /// <summary>
-    /// Scalar truncation of each part, strict or fuzzy by strict_comparisons (akc). The unit is
-    /// passed on as aku does.
+    /// Scalar truncation of each part, strict or fuzzy by strict_comparisons (mctrunc). The unit is
+    /// passed on as TruncMatrix does.
     /// </summary>
-    internal static Mcd.NumVal akk(Mcd.NumVal a)
+    internal static Mcd.NumVal TruncScalar(Mcd.NumVal a)
     {
         Mcd.NumVal numVal = new Mcd.NumVal();
         Mcd.Dim dim = a.m_dim;
@@ -1099,8 +1099,8 @@ internal partial class Module1 {
         else {
             numVal.m_dim = Mcd.Dim.Id(dim, 1);
         }
-        numVal.Data.rp = akc(a.Data.rp);
-        numVal.Data.ip = akc(a.Data.ip);
+        numVal.Data.rp = mctrunc(a.Data.rp);
+        numVal.Data.ip = mctrunc(a.Data.ip);
         if (double.IsInfinity(numVal.Data.ip) || 
             double.IsInfinity(numVal.Data.rp)) {
             Mpl.Run.AppException.Raise("floating point error");
@@ -1109,9 +1109,9 @@ internal partial class Module1 {
     }
 
     /// <summary>
-    /// Same as akk, but always fuzzy.
+    /// Same as TruncScalar, but always fuzzy.
     /// </summary>
-    internal static Mcd.NumVal akp(Mcd.NumVal a)
+    internal static Mcd.NumVal TruncFuzzyScalar(Mcd.NumVal a)
     {
         Mcd.NumVal numVal = new Mcd.NumVal();
         Mcd.Dim dim = a.m_dim;
@@ -1144,9 +1144,9 @@ internal partial class Module1 {
     }
 
     /// <summary>
-    /// Truncation of one real, strict or fuzzy by strict_comparisons, as ald does per part.
+    /// Truncation of one real, strict or fuzzy by strict_comparisons, as TruncComplex does per part.
     /// </summary>
-    internal static double akc(double x)
+    internal static double mctrunc(double x)
     {
         if (Mcd.RuntimeOptions.strict_comparisons) {
             return x < (double)0 ? Math.Ceiling(x) : Math.Floor(x);
@@ -1192,7 +1192,7 @@ internal partial class Module1 {
     /// <summary>
     /// res = step * trunc(v / step), each part of the quotient cut strictly or fuzzily. The
     /// quotient comes from mcdiv, so for a real step and a real v it is exactly v.rp / step.rp: the
-    /// result equals ami's or amk's, with an imaginary part of 0. A zero step gives 0, as in mcFloor.
+    /// result equals TruncSwappedStrict's or TruncSwappedFuzzy's, with an imaginary part of 0. A zero step gives 0, as in mcFloor.
     /// </summary>
     private static void mcTruncBy(ref Mcd.num_val res, ref Mcd.num_val v, ref Mcd.num_val step, bool strict)
     {
@@ -1216,69 +1216,69 @@ internal partial class Module1 {
         res.ip = c * qi + d * qr;
     }
 
-    internal static Mcd.MatVal amc(Mcd.MatVal a, ref Mcd.num_val b)
+    internal static Mcd.MatVal TruncMatrixScalarReal(Mcd.MatVal a, ref Mcd.num_val b)
     {
         return mcTruncRealScalar(a, b.rp, Mcd.RuntimeOptions.strict_comparisons, false);
     }
 
-    internal static Mcd.MatVal amg(Mcd.MatVal a, ref Mcd.num_val b)
+    internal static Mcd.MatVal TruncScalarMatrixReal(Mcd.MatVal a, ref Mcd.num_val b)
     {
         return mcTruncRealScalar(a, b.rp, Mcd.RuntimeOptions.strict_comparisons, true);
     }
 
-    internal static Mcd.MatVal amf(Mcd.MatVal a, ref Mcd.num_val b)
+    internal static Mcd.MatVal TruncFuzzyMatrixScalarReal(Mcd.MatVal a, ref Mcd.num_val b)
     {
         return mcTruncRealScalar(a, b.rp, false, false);
     }
 
-    internal static Mcd.MatVal amh(Mcd.MatVal a, ref Mcd.num_val b)
+    internal static Mcd.MatVal TruncFuzzyScalarMatrixReal(Mcd.MatVal a, ref Mcd.num_val b)
     {
         return mcTruncRealScalar(a, b.rp, false, true);
     }
 
-    internal static Mcd.MatVal alg(Mcd.MatVal a, ref Mcd.num_val b)
+    internal static Mcd.MatVal TruncMatrixScalarComplex(Mcd.MatVal a, ref Mcd.num_val b)
     {
         return mcTruncCplxScalar(a, ref b, Mcd.RuntimeOptions.strict_comparisons, false);
     }
 
-    internal static Mcd.MatVal alj(Mcd.MatVal a, ref Mcd.num_val b)
+    internal static Mcd.MatVal TruncScalarMatrixComplex(Mcd.MatVal a, ref Mcd.num_val b)
     {
         return mcTruncCplxScalar(a, ref b, Mcd.RuntimeOptions.strict_comparisons, true);
     }
 
-    internal static Mcd.MatVal als(Mcd.MatVal a, ref Mcd.num_val b)
+    internal static Mcd.MatVal TruncFuzzyMatrixScalarComplex(Mcd.MatVal a, ref Mcd.num_val b)
     {
         return mcTruncCplxScalar(a, ref b, false, false);
     }
 
-    internal static Mcd.MatVal alv(Mcd.MatVal a, ref Mcd.num_val b)
+    internal static Mcd.MatVal TruncFuzzyScalarMatrixComplex(Mcd.MatVal a, ref Mcd.num_val b)
     {
         return mcTruncCplxScalar(a, ref b, false, true);
     }
 
-    internal static Mcd.MatVal amb(Mcd.MatVal a, Mcd.MatVal b)
+    internal static Mcd.MatVal TruncMatricesReal(Mcd.MatVal a, Mcd.MatVal b)
     {
         return mcTruncRealReal(a, b, Mcd.RuntimeOptions.strict_comparisons);
     }
 
-    internal static Mcd.MatVal ame(Mcd.MatVal a, Mcd.MatVal b)
+    internal static Mcd.MatVal TruncFuzzyMatricesReal(Mcd.MatVal a, Mcd.MatVal b)
     {
         return mcTruncRealReal(a, b, false);
     }
 
-    internal static Mcd.MatVal aln(Mcd.MatVal a, Mcd.MatVal b)
+    internal static Mcd.MatVal TruncMatricesComplex(Mcd.MatVal a, Mcd.MatVal b)
     {
         return mcTruncCplxCplx(a, b, Mcd.RuntimeOptions.strict_comparisons);
     }
 
-    internal static Mcd.MatVal alz(Mcd.MatVal a, Mcd.MatVal b)
+    internal static Mcd.MatVal TruncFuzzyMatricesComplex(Mcd.MatVal a, Mcd.MatVal b)
     {
         return mcTruncCplxCplx(a, b, false);
     }
 
     /// <summary>
-    /// Strided walk like ama over real a with real scalar b: trunc(a_ij, b), or trunc(b, a_ij)
-    /// when swap is set. strict picks ami, otherwise amk (both take the step first).
+    /// Strided walk like TruncReal over real a with real scalar b: trunc(a_ij, b), or trunc(b, a_ij)
+    /// when swap is set. strict picks TruncSwappedStrict, otherwise TruncSwappedFuzzy (both take the step first).
     /// </summary>
     private static Mcd.MatVal mcTruncRealScalar(Mcd.MatVal a, double b, bool strict, bool swap)
     {
@@ -1296,7 +1296,7 @@ internal partial class Module1 {
                 num3++;
                 double x = swap ? num4 : b;
                 double y = swap ? b : num4;
-                double num5 = strict ? ami(x, y) : amk(x, y);
+                double num5 = strict ? TruncSwappedStrict(x, y) : TruncSwappedFuzzy(x, y);
                 if (double.IsInfinity(num5)) {
                     Mpl.Run.AppException.Raise("floating point error");
                 }
@@ -1315,7 +1315,7 @@ internal partial class Module1 {
     }
 
     /// <summary>
-    /// Strided walk like ald over a with scalar b: trunc(a_ij, b), or trunc(b, a_ij) when swap is
+    /// Strided walk like TruncComplex over a with scalar b: trunc(a_ij, b), or trunc(b, a_ij) when swap is
     /// set. A real a (no imaginary array) reads as imaginary parts of 0.
     /// </summary>
     private static Mcd.MatVal mcTruncCplxScalar(Mcd.MatVal a, ref Mcd.num_val b, bool strict, bool swap)
@@ -1369,7 +1369,7 @@ internal partial class Module1 {
 
     /// <summary>
     /// Element-wise trunc(a_ij, b_ij) of real matrices; each operand keeps its own m_offset and
-    /// m_anr. strict picks ami, otherwise amk.
+    /// m_anr. strict picks TruncSwappedStrict, otherwise TruncSwappedFuzzy.
     /// </summary>
     private static Mcd.MatVal mcTruncRealReal(Mcd.MatVal a, Mcd.MatVal b, bool strict)
     {
@@ -1385,7 +1385,7 @@ internal partial class Module1 {
             int num3 = a.m_offset;
             int num4 = b.m_offset;
             for (; ; ) {
-                double num5 = strict ? ami(rarr2[num4], rarr[num3]) : amk(rarr2[num4], rarr[num3]);
+                double num5 = strict ? TruncSwappedStrict(rarr2[num4], rarr[num3]) : TruncSwappedFuzzy(rarr2[num4], rarr[num3]);
                 num3++;
                 num4++;
                 if (double.IsInfinity(num5)) {

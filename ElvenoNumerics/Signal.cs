@@ -33,7 +33,7 @@ namespace Elveno.Numerics
                     Mpl.Run.AppException.Raise(errNotScalarMatrix, 1U);
                 // Requires count <= cols - 1, so at least the first column is never transformed;
                 // count of zero gives every bin the 1/1E-08 value.
-                count = (int)Module1.hc(Y_, 2u);
+                count = (int)Module1.IntegerArgument(Y_, 2u);
                 cols = matrix.Cols;
                 if (count > cols - 1)
                     Mpl.Run.AppException.Raise("integer too large", 2U);
@@ -114,7 +114,7 @@ namespace Elveno.Numerics
             matrix = X_ as Mcd.MatVal;
             if ((matrix == null) || !matrix.IsUniformScalar)
                 Mpl.Run.AppException.Raise(errNotScalarMatrix, 1U);
-            order = (int)Module1.hc(Y_, 2U);
+            order = (int)Module1.IntegerArgument(Y_, 2U);
             pairs = matrix.Cols / 2;
             // Transforms use 2 * order points, so a convolution with more rows than that is
             // refused.

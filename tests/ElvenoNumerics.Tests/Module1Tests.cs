@@ -5,12 +5,12 @@ using Xunit;
 public class Module1Tests
 {
     [Fact]
-    public void HcTakesOnlyAWholeRealScalar()
+    public void IntegerArgumentTakesOnlyAWholeRealScalar()
     {
-        Assert.Equal(3.0, Module1.hc(SignalTests.Num(3), 2u));
+        Assert.Equal(3.0, Module1.IntegerArgument(SignalTests.Num(3), 2u));
         foreach (object bad in new object[] { SignalTests.Num(2.5), SignalTests.Num(2, 1), new MatVal(1, 1), null })
         {
-            AppException e = Assert.Throws<AppException>(() => Module1.hc(bad, 2u));
+            AppException e = Assert.Throws<AppException>(() => Module1.IntegerArgument(bad, 2u));
             Assert.Equal(2u, e.Argument);
         }
     }
