@@ -3,20 +3,20 @@ using System;
 internal partial class Module1
 {
     /// <summary>
-    /// Resolves a metadata method token from the module returned by ThisModuleHandle into a native entry point
-    /// callable without reflection.
+    /// Resolves a metadata method token from the module returned by ThisModuleHandle into a native
+    /// entry point callable without reflection.
     /// </summary>
     [System.Diagnostics.DebuggerStepThrough()]
     [System.Security.SecurityCritical]
     internal static unsafe delegate*<void*> GetFunctionPointerFromToken(delegate*<void*> methodToken)
     {
-        var accessorHandle = Module1.ThisModuleHandle();            
+        var moduleHandle = Module1.ThisModuleHandle();
         // The token travels in the pointer's bits; narrowing to int keeps only the low 32 bits,
         // where a metadata token fits.
-        var accessorMethodHandle = accessorHandle.ResolveMethodHandle((int)(nint)methodToken);            
-        IntPtr accessorMethodPtr = accessorMethodHandle.GetFunctionPointer();
-        
-        return (delegate*<void*>)accessorMethodPtr.ToPointer();
+        var methodHandle = moduleHandle.ResolveMethodHandle((int)(nint)methodToken);
+        IntPtr functionPointer = methodHandle.GetFunctionPointer();
+
+        return (delegate*<void*>)functionPointer.ToPointer();
     }
 
     /// <summary>

@@ -13,7 +13,7 @@ namespace Elveno.Numerics
         public static Object music(Object X_, Object Y_)
         {
             int count;
-            int l, n;
+            int bin, column;
             double sum;
             int j;
             uint exponent;
@@ -27,66 +27,64 @@ namespace Elveno.Numerics
             int rows;
             const string errNotScalarMatrix = "must be scalar matrix";
 
+            matrix = X_ as Mcd.MatVal;
+            if (matrix == null || !matrix.IsUniformScalar)
+                Mpl.Run.AppException.Raise(errNotScalarMatrix, 1U);
+            // Requires count <= cols - 1, so at least the first column is never transformed;
+            // count of zero gives every bin the 1/1E-08 value.
+            count = (int)Module1.IntegerArgument(Y_, 2u);
+            cols = matrix.Cols;
+            if (count > cols - 1)
+                Mpl.Run.AppException.Raise("integer too large", 2U);
+            // Only bins 0..half are kept; for rows = 8 that is 5 bins, read from each column's
+            // transform.
+            half = matrix.Rows / 2;
+            spectrum = new double[half + 1];
+            transforms = new Mcd.MatVal[count];
+            rows = matrix.Rows;
+            for (j = 0; j < count; j++)
             {
-                matrix = X_ as Mcd.MatVal;
-                if (matrix == null || !(matrix.IsUniformScalar))
-                    Mpl.Run.AppException.Raise(errNotScalarMatrix, 1U);
-                // Requires count <= cols - 1, so at least the first column is never transformed;
-                // count of zero gives every bin the 1/1E-08 value.
-                count = (int)Module1.IntegerArgument(Y_, 2u);
-                cols = matrix.Cols;
-                if (count > cols - 1)
-                    Mpl.Run.AppException.Raise("integer too large", 2U);
-                // Only bins 0..half are kept; for rows = 8 that is 5 bins, read from each column's
-                // transform.
-                half = matrix.Rows / 2;
-                spectrum = new double[half + 1];
-                transforms = new Mcd.MatVal[count];
-                rows = matrix.Rows;
+                column = cols - 1 - j;
+                transforms[j] = MKLFourier.fft(matrix.Column(column)) as Mcd.MatVal;
+            }
+            for (bin = 0; bin <= half; bin++)
+            {
+                sum = 0.0;
                 for (j = 0; j < count; j++)
                 {
-                    n = cols - 1 - j;
-                    transforms[j] = MKLFourier.fft(matrix.Column(n)) as Mcd.MatVal;
-                }
-                for (l = 0; l <= half; l++)
-                {
-                    sum = 0.0;
-                    for (j = 0; j < count; j++)
+                    Mcd.num_val absValue = default(Mcd.num_val);
+                    const string errNotScalar = "must be scalar";
+                    // Each transform has rows bins, so bin half is always within it.
+                    element = transforms[j].get___n6b86b273ff34fce19d6b804e(bin) as Mcd.NumVal;
+                    if (element == null)
+                        Mpl.Run.AppException.Raise(errNotScalar, uint.MaxValue);
+                    Module1.mcabs(ref absValue, ref element.Data);
+                    // Dividing by rows scales the transform magnitude before it is squared.
+                    magnitude = absValue.rp / rows;
+                    // Square-and-multiply with exponent 2 leaves power equal to magnitude
+                    // squared; a magnitude of 3 gives 9.
+                    exponent = 2U;
+                    power = 1.0;
+                    while (true)
                     {
-                        Mcd.num_val absValue = default(Mcd.num_val);
-                        const string errNotScalar = "must be scalar";
-                        // Each transform has rows bins, so bin half is always within it.
-                        element = transforms[j].get___n6b86b273ff34fce19d6b804e(l) as Mcd.NumVal;
-                        if (element == null)
-                            Mpl.Run.AppException.Raise(errNotScalar, 0xffffffffU);
-                        Module1.mcabs(ref absValue, ref element.Data);
-                        // Dividing by rows scales the transform magnitude before it is squared.
-                        magnitude = (double)(absValue.rp) / (double)(rows);
-                        // Square-and-multiply with exponent 2 leaves power equal to magnitude
-                        // squared; a magnitude of 3 gives 9.
-                        exponent = (uint)(2U);
-                        power = (double)(1.0);
-                        while (true)
-                        {
-                            if ((exponent & (uint)1U) != 0U)
-                                power = power * magnitude;
-                            exponent = exponent >> 1;
-                            if (exponent == 0U)
-                                break;
-                            magnitude = magnitude * magnitude;
-                        }
-                        sum = power + sum;
+                        if ((exponent & 1U) != 0U)
+                            power = power * magnitude;
+                        exponent = exponent >> 1;
+                        if (exponent == 0U)
+                            break;
+                        magnitude = magnitude * magnitude;
                     }
-                    // An all-zero sum is replaced by 1E-08 so the bin becomes 1E+08 instead of
-                    // dividing by zero.
-                    if (sum != 0.0)
-                        divisor = sum;
-                    else
-                        divisor = (double)(1E-08);
-                    spectrum[l] = 1.0 / divisor;
+                    sum = power + sum;
                 }
-                return new Mcd.MatVal(spectrum);
+                // An all-zero sum is replaced by 1E-08 so the bin becomes 1E+08 instead of
+                // dividing by zero.
+                if (sum != 0.0)
+                    divisor = sum;
+                else
+                    divisor = 1E-08;
+                spectrum[bin] = 1.0 / divisor;
             }
+            return new Mcd.MatVal(spectrum);
         }
 
         /// <summary>
@@ -118,7 +116,7 @@ namespace Elveno.Numerics
             pairs = matrix.Cols / 2;
             // Transforms use 2 * order points, so a convolution with more rows than that is
             // refused.
-            length = (int)order * 2;
+            length = order * 2;
             delays = new Mcd.MatVal(length);
             padded = new Mcd.MatVal(length);
             weighted = new Mcd.MatVal(length);
@@ -161,7 +159,7 @@ namespace Elveno.Numerics
                         weighted.set___n6b86b273ff34fce19d6b804e(j, 0d);
                         j++;
                     }
- 
+
                     weightedSpectrum = MKLFourier.fft(weighted) as Mcd.MatVal;
                     paddedSpectrum = MKLFourier.fft(padded) as Mcd.MatVal;
                     // Subtracting rows - 1 removes the shift introduced by reversing the second
@@ -176,7 +174,7 @@ namespace Elveno.Numerics
                         quotient = Matrix.div(numerator, denominator) as Mcd.NumVal;
                         accumulated = delays.get___n6b86b273ff34fce19d6b804e(k) as Mcd.NumVal;
                         // Only the real part of the quotient is accumulated into delays.
-                        difference = quotient.Real - (double)(delay);
+                        difference = quotient.Real - delay;
                         accumulated.Data.rp = accumulated.Data.rp + difference;
                         delays.set___n6b86b273ff34fce19d6b804e(k, accumulated);
 
