@@ -126,7 +126,7 @@ internal partial class Module1
 	/// </summary>
 	internal static void mcabs(ref num_val r, ref num_val a)
 	{
-		double num6;
+		double absImag;
 		// The modulus is real, so the imaginary part is always cleared. This happens first, before
 		// either early return.
 		r.ip = 0.0;
@@ -144,45 +144,45 @@ internal partial class Module1
 			r.rp = Math.Abs(ip);
 			return;
 		}
-		double num;
-		double num2 = Math.Abs(rp);
-		num6 = Math.Abs(ip);
-		if (num2 > num6)
+		double realOverImag;
+		double absReal = Math.Abs(rp);
+		absImag = Math.Abs(ip);
+		if (absReal > absImag)
 		{
-			double num3 = ip / rp;
-			r.rp = Math.Sqrt(1.0 + num3 * num3) * num2;
+			double imagOverReal = ip / rp;
+			r.rp = Math.Sqrt(1.0 + imagOverReal * imagOverReal) * absReal;
 		}
 		else
 		{
-			num = rp / ip;
-			r.rp = Math.Sqrt(1.0 + num * num) * num6;
+			realOverImag = rp / ip;
+			r.rp = Math.Sqrt(1.0 + realOverImag * realOverImag) * absImag;
 		}
 	}
 
 	internal static NumVal AbsScalar(NumVal a)
 	{
-		NumVal numVal = new NumVal();
-		Dim m_dim = a.m_dim;
-		Dim m_dim2;
+		NumVal result = new NumVal();
+		Dim dim = a.m_dim;
+		Dim resultDim;
 		// A dimensionless value keeps the shared identity instance. Otherwise Dim.Id builds the
 		// result's dimension from the operand's with argument 1u.
-		if ((object)m_dim == (object)Dim.identity)
+		if ((object)dim == (object)Dim.identity)
 		{
-			m_dim2 = m_dim;
+			resultDim = dim;
 		}
 		else
 		{
-			m_dim2 = Dim.Id(m_dim, 1u);
+			resultDim = Dim.Id(dim, 1u);
 		}
-		numVal.m_dim = m_dim2;
-		mcabs(ref numVal.Data, ref a.Data);
+		result.m_dim = resultDim;
+		mcabs(ref result.Data, ref a.Data);
 		// Any infinite component in the result is reported as a floating point error rather than
 		// returned.
-		if (double.IsInfinity(numVal.Data.ip) || double.IsInfinity(numVal.Data.rp))
+		if (double.IsInfinity(result.Data.ip) || double.IsInfinity(result.Data.rp))
 		{
 			AppException.Raise("floating point error");
 		}
-		return numVal;
+		return result;
 	}
 
 	internal static MatVal AbsMatrix(MatVal mx)
@@ -193,178 +193,177 @@ internal partial class Module1
 		{
 			return AbsNested(mx);
 		}
-		MatVal matVal;
-		Dim m_dim = mx.m_dim;
-		Dim m_dim2;
-		if ((object)m_dim == (object)Dim.identity)
+		MatVal result;
+		Dim dim = mx.m_dim;
+		Dim resultDim;
+		if ((object)dim == (object)Dim.identity)
 		{
-			m_dim2 = m_dim;
+			resultDim = dim;
 		}
 		else
 		{
-			m_dim2 = Dim.Id(m_dim, 1u);
+			resultDim = Dim.Id(dim, 1u);
 		}
 		// A missing imaginary array marks purely real data, which takes the cheaper real path.
 		if (mx.m_iarr == null)
 		{
-			matVal = AbsReal(mx);
+			result = AbsReal(mx);
 		}
 		else
 		{
-			matVal = AbsComplex(mx);
+			result = AbsComplex(mx);
 		}
 		// The dimension is attached after the element work, so the element routines never see
 		// units.
-		matVal.m_dim = m_dim2;
-		return matVal;
+		result.m_dim = resultDim;
+		return result;
 	}
 
 	internal static MatVal AbsNested(MatVal x)
 	{
-		int num3 = x.Data.m_rows;
-		int num2 = x.Data.m_cols;
+		int rows = x.Data.m_rows;
+		int cols = x.Data.m_cols;
 		// The result has the same shape. Each cell holds either a processed scalar or a processed
 		// column vector.
-		MatVal rhs = new MatVal(num3, num2);
-		for (int j = 0; j < num2; j++)
+		MatVal result = new MatVal(rows, cols);
+		for (int col = 0; col < cols; col++)
 		{
-			for (int i = 0; i < num3; i++)
+			for (int row = 0; row < rows; row++)
 			{
-				object obj = x.get___nd4735e3a265e16eee03f5971(i, j);
-				object t;
-				NumVal rhs2 = obj as NumVal;
-				if ((object)rhs2 != null)
+				object element = x.get___nd4735e3a265e16eee03f5971(row, col);
+				object value;
+				NumVal scalar = element as NumVal;
+				if ((object)scalar != null)
 				{
-					t = AbsScalar(rhs2);
+					value = AbsScalar(scalar);
 				}
 				else
 				{
-					MatVal retVal = obj as MatVal;
-					if ((object)retVal == null)
+					MatVal vector = element as MatVal;
+					if ((object)vector == null)
 					{
 						AppException.Raise("must be a scalar or a vector", 1u);
-						return rhs;
+						return result;
 					}
 					// Nested entries must be column vectors. Anything wider raises instead of
 					// recursing.
-					if (retVal.Data.m_cols != 1)
+					if (vector.Data.m_cols != 1)
 					{
 						AppException.Raise("must be vector", 1u);
 						AppException.Raise("must be a scalar or a vector", 1u);
-						return rhs;
+						return result;
 					}
 					// Recursing through AbsMatrix lets a column vector that itself holds nested
 					// entries be walked in turn.
-					t = AbsMatrix(retVal);
+					value = AbsMatrix(vector);
 				}
-				rhs.set___nd4735e3a265e16eee03f5971(i, j, t);
+				result.set___nd4735e3a265e16eee03f5971(row, col, value);
 			}
 		}
-		return rhs;
+		return result;
 	}
 
 	internal static MatVal AbsComplex(MatVal x)
 	{
-		int num = x.Data.m_rows;
-		// num2 is the element count. An empty matrix skips the loop and yields empty arrays of the
-		// same shape. Note that num2 / num would divide by zero if m_rows were 0.
-		int num2 = x.Data.m_cols * num;
-		double[] array = null;
-		double[] s = new double[num2];
-		// Elements are read column by column starting at m_offset. After each column, j jumps by
-		// m_anr - num to reach the next column's start. Example: with m_rows = 2 and m_anr = 5,
-		// the columns start at offsets 0, 5 and 10.
-		if (num2 != 0)
+		int rows = x.Data.m_rows;
+		// count is the element count. An empty matrix skips the loop and yields empty arrays of
+		// the same shape. Note that count / rows would divide by zero if m_rows were 0.
+		int count = x.Data.m_cols * rows;
+		double[] imagValues = null;
+		double[] realValues = new double[count];
+		// Elements are read column by column starting at m_offset. After each column, offset
+		// jumps by m_anr - rows to reach the next column's start. Example: with m_rows = 2 and
+		// m_anr = 5, the columns start at offsets 0, 5 and 10.
+		if (count != 0)
 		{
-			double[] rhs_ = x.m_rarr;
-			double[] array2 = x.m_iarr;
-			int k = 0;
-			int num3 = num;
-			int j = x.m_offset;
-			num_val rhs = default(num_val);
-			num_val rhs2 = default(num_val);
+			double[] sourceReal = x.m_rarr;
+			double[] sourceImag = x.m_iarr;
+			int index = 0;
+			int columnEnd = rows;
+			int offset = x.m_offset;
+			num_val input = default(num_val);
+			num_val output = default(num_val);
 			while (true)
 			{
-				rhs.rp = rhs_[j];
-				rhs.ip = array2[j];
-				j++;
-				mcabs(ref rhs2, ref rhs);
-				double num4 = rhs2.ip;
-				double rp = rhs2.rp;
-				if (double.IsInfinity(num4) || double.IsInfinity(rp))
+				input.rp = sourceReal[offset];
+				input.ip = sourceImag[offset];
+				offset++;
+				mcabs(ref output, ref input);
+				double ip = output.ip;
+				double rp = output.rp;
+				if (double.IsInfinity(ip) || double.IsInfinity(rp))
 				{
 					AppException.Raise("floating point error");
 				}
-				s[k] = rp;
+				realValues[index] = rp;
 				// The imaginary output array is only created once some element has a nonzero
 				// imaginary part. An all-real result therefore stays a real matrix, with a null
 				// imaginary array.
-				if (num4 != 0.0)
+				if (ip != 0.0)
 				{
-					if (array == null)
+					if (imagValues == null)
 					{
-						array = new double[num2];
+						imagValues = new double[count];
 					}
-					array[k] = num4;
+					imagValues[index] = ip;
 				}
-				k++;
-				if (k < num3)
+				index++;
+				if (index < columnEnd)
 				{
 					continue;
 				}
-				if (k >= num2)
+				if (index >= count)
 				{
 					break;
 				}
-				num3 += num;
-				j += x.Data.m_anr - num;
+				columnEnd += rows;
+				offset += x.Data.m_anr - rows;
 			}
 		}
-		return new MatVal(s, array, num, num2 / num);
+		return new MatVal(realValues, imagValues, rows, count / rows);
 	}
 
 	internal static MatVal AbsReal(MatVal x)
 	{
-		int i;
-		int num = x.Data.m_rows;
-		int j;
-		int num2 = x.Data.m_cols * num;
-		double[] array = null;
-		int num3;
-		double num4;
-		double[] s = new double[num2];
-		if (num2 != 0)
+		int offset;
+		int rows = x.Data.m_rows;
+		int index;
+		int count = x.Data.m_cols * rows;
+		int columnEnd;
+		double output;
+		double[] values = new double[count];
+		if (count != 0)
 		{
-			double[] rhs_ = x.m_rarr;
-			j = 0;
-			num3 = num;
-			i = x.m_offset;
+			double[] source = x.m_rarr;
+			index = 0;
+			columnEnd = rows;
+			offset = x.m_offset;
 			while (true)
 			{
-				double rhs_2 = rhs_[i];
-				i++;
+				double input = source[offset];
+				offset++;
 				// Math.Abs of a finite double is finite, so only an infinite input trips this
 				// check.
-				num4 = Math.Abs(rhs_2);
-				if (double.IsInfinity(num4))
+				output = Math.Abs(input);
+				if (double.IsInfinity(output))
 				{
 					AppException.Raise("floating point error");
 				}
-				s[j] = num4;
-				j++;
-				if (j < num3)
+				values[index] = output;
+				index++;
+				if (index < columnEnd)
 				{
 					continue;
 				}
-				if (j >= num2)
+				if (index >= count)
 				{
 					break;
 				}
-				num3 += num;
-				i += x.Data.m_anr - num;
+				columnEnd += rows;
+				offset += x.Data.m_anr - rows;
 			}
 		}
-		return new MatVal(s, array, num, num2 / num);
+		return new MatVal(values, null, rows, count / rows);
 	}
 
 	internal static void mcacos(ref num_val r, ref num_val a)
@@ -372,42 +371,39 @@ internal partial class Module1
 		mcasin(ref r, ref a);
 		// acos(z) = pi/2 - asin(z), and the imaginary part negates along with it. For z = 0 the
 		// result is pi/2.
-		r.rp = 1.5707963267948966 - r.rp;
+		r.rp = Math.PI / 2 - r.rp;
 		r.ip = -r.ip;
 	}
 
 	internal static void AcosValue(ref num_val r, ref num_val a)
 	{
 		mcasin(ref r, ref a);
-		r.rp = 1.5707963267948966 - r.rp;
+		r.rp = Math.PI / 2 - r.rp;
 		r.ip = -r.ip;
 	}
 
 	internal static NumVal AcosScalar(NumVal a)
 	{
-		NumVal numVal = new NumVal();
-		Dim m_dim = a.m_dim;
-		double val_;
-		Dim m_dim2;
-		if ((object)m_dim == (object)Dim.identity)
+		NumVal result = new NumVal();
+		Dim dim = a.m_dim;
+		Dim resultDim;
+		if ((object)dim == (object)Dim.identity)
 		{
-			m_dim2 = m_dim;
+			resultDim = dim;
 		}
 		else
 		{
-			m_dim2 = Dim.Id(m_dim, 1u);
+			resultDim = Dim.Id(dim, 1u);
 		}
-		numVal.m_dim = m_dim2;
-		mcasin(ref numVal.Data, ref a.Data);
-		numVal.Data.rp = 1.5707963267948966 - numVal.Data.rp;
-		// The negated imaginary part is kept in val_ so the overflow test can read it without
-		// another field access.
-		val_ = (numVal.Data.ip = -numVal.Data.ip);
-		if (double.IsInfinity(val_) || double.IsInfinity(numVal.Data.rp))
+		result.m_dim = resultDim;
+		mcasin(ref result.Data, ref a.Data);
+		result.Data.rp = Math.PI / 2 - result.Data.rp;
+		result.Data.ip = -result.Data.ip;
+		if (double.IsInfinity(result.Data.ip) || double.IsInfinity(result.Data.rp))
 		{
 			AppException.Raise("floating point error");
 		}
-		return numVal;
+		return result;
 	}
 
 	internal static MatVal AcosMatrix(MatVal mx)
@@ -416,182 +412,182 @@ internal partial class Module1
 		{
 			return AcosNested(mx);
 		}
-		MatVal matVal;
-		Dim m_dim = mx.m_dim;
-		Dim m_dim2;
-		if ((object)m_dim == (object)Dim.identity)
+		MatVal result;
+		Dim dim = mx.m_dim;
+		Dim resultDim;
+		if ((object)dim == (object)Dim.identity)
 		{
-			m_dim2 = m_dim;
+			resultDim = dim;
 		}
 		else
 		{
-			m_dim2 = Dim.Id(m_dim, 1u);
+			resultDim = Dim.Id(dim, 1u);
 		}
 		if (mx.m_iarr == null)
 		{
-			matVal = AcosReal(mx);
+			result = AcosReal(mx);
 		}
 		else
 		{
-			matVal = AcosComplex(mx);
+			result = AcosComplex(mx);
 		}
-		matVal.m_dim = m_dim2;
-		return matVal;
+		result.m_dim = resultDim;
+		return result;
 	}
 
 	internal static MatVal AcosNested(MatVal x)
 	{
-		int num3 = x.Data.m_rows;
-		int num2 = x.Data.m_cols;
-		MatVal rhs = new MatVal(num3, num2);
-		for (int j = 0; j < num2; j++)
+		int rows = x.Data.m_rows;
+		int cols = x.Data.m_cols;
+		MatVal result = new MatVal(rows, cols);
+		for (int col = 0; col < cols; col++)
 		{
-			for (int i = 0; i < num3; i++)
+			for (int row = 0; row < rows; row++)
 			{
-				object obj = x.get___nd4735e3a265e16eee03f5971(i, j);
-				object t;
-				NumVal rhs2 = obj as NumVal;
-				if ((object)rhs2 != null)
+				object element = x.get___nd4735e3a265e16eee03f5971(row, col);
+				object value;
+				NumVal scalar = element as NumVal;
+				if ((object)scalar != null)
 				{
-					t = AcosScalar(rhs2);
+					value = AcosScalar(scalar);
 				}
 				else
 				{
-					MatVal retVal = obj as MatVal;
-					if ((object)retVal == null)
+					MatVal vector = element as MatVal;
+					if ((object)vector == null)
 					{
 						AppException.Raise("must be a scalar or a vector", 1u);
-						return rhs;
+						return result;
 					}
-					if (retVal.Data.m_cols != 1)
+					if (vector.Data.m_cols != 1)
 					{
 						AppException.Raise("must be vector", 1u);
 						AppException.Raise("must be a scalar or a vector", 1u);
-						return rhs;
+						return result;
 					}
-					t = AcosMatrix(retVal);
+					value = AcosMatrix(vector);
 				}
-				rhs.set___nd4735e3a265e16eee03f5971(i, j, t);
+				result.set___nd4735e3a265e16eee03f5971(row, col, value);
 			}
 		}
-		return rhs;
+		return result;
 	}
 
 	internal static MatVal AcosComplex(MatVal x)
 	{
-		int num = x.Data.m_rows;
-		int num2 = x.Data.m_cols * num;
-		double[] array = null;
-		double[] array2 = new double[num2];
-		if (num2 != 0)
+		int rows = x.Data.m_rows;
+		int count = x.Data.m_cols * rows;
+		double[] imagValues = null;
+		double[] realValues = new double[count];
+		if (count != 0)
 		{
-			double[] rhs_ = x.m_rarr;
-			double[] array3 = x.m_iarr;
-			int k = 0;
-			int num3 = num;
-			int j = x.m_offset;
-			num_val rhs = default(num_val);
-			num_val rhs2 = default(num_val);
+			double[] sourceReal = x.m_rarr;
+			double[] sourceImag = x.m_iarr;
+			int index = 0;
+			int columnEnd = rows;
+			int offset = x.m_offset;
+			num_val input = default(num_val);
+			num_val output = default(num_val);
 			while (true)
 			{
-				rhs.rp = rhs_[j];
-				rhs.ip = array3[j];
-				j++;
-				AcosValue(ref rhs2, ref rhs);
-				if (double.IsInfinity(rhs2.ip) || double.IsInfinity(rhs2.rp))
+				input.rp = sourceReal[offset];
+				input.ip = sourceImag[offset];
+				offset++;
+				AcosValue(ref output, ref input);
+				if (double.IsInfinity(output.ip) || double.IsInfinity(output.rp))
 				{
 					AppException.Raise("floating point error");
 				}
-				array2[k] = rhs2.rp;
-				double num4 = rhs2.ip;
-				if (num4 != 0.0)
+				realValues[index] = output.rp;
+				double ip = output.ip;
+				if (ip != 0.0)
 				{
-					if (array == null)
+					if (imagValues == null)
 					{
-						array = new double[num2];
+						imagValues = new double[count];
 					}
-					array[k] = num4;
+					imagValues[index] = ip;
 				}
-				k++;
-				if (k < num3)
+				index++;
+				if (index < columnEnd)
 				{
 					continue;
 				}
-				if (k >= num2)
+				if (index >= count)
 				{
 					break;
 				}
-				num3 += num;
-				j += x.Data.m_anr - num;
+				columnEnd += rows;
+				offset += x.Data.m_anr - rows;
 			}
 		}
-		return new MatVal(array2, array, num, num2 / num);
+		return new MatVal(realValues, imagValues, rows, count / rows);
 	}
 
 	internal static MatVal AcosReal(MatVal x)
 	{
-		int i;
-		int num = x.Data.m_rows;
-		int j;
-		int num2 = x.Data.m_cols * num;
-		double[] array = null;
-		int num3;
-		double num4;
-		double[] array2 = new double[num2];
-		if (num2 != 0)
+		int offset;
+		int rows = x.Data.m_rows;
+		int index;
+		int count = x.Data.m_cols * rows;
+		double[] imagValues = null;
+		int columnEnd;
+		double ip;
+		double[] realValues = new double[count];
+		if (count != 0)
 		{
-			double[] rhs_ = x.m_rarr;
-			j = 0;
-			num3 = num;
-			i = x.m_offset;
-			num_val rhs = default(num_val);
-			num_val rhs2 = default(num_val);
+			double[] source = x.m_rarr;
+			index = 0;
+			columnEnd = rows;
+			offset = x.m_offset;
+			num_val input = default(num_val);
+			num_val output = default(num_val);
 			// Real input carries a zero imaginary part into the complex routine. The output can
 			// still be complex, for example when |x| > 1.
-			rhs.ip = 0.0;
+			input.ip = 0.0;
 			while (true)
 			{
-				rhs.rp = rhs_[i];
-				i++;
-				AcosValue(ref rhs2, ref rhs);
-				if (double.IsInfinity(rhs2.ip) || double.IsInfinity(rhs2.rp))
+				input.rp = source[offset];
+				offset++;
+				AcosValue(ref output, ref input);
+				if (double.IsInfinity(output.ip) || double.IsInfinity(output.rp))
 				{
 					AppException.Raise("floating point error");
 				}
-				array2[j] = rhs2.rp;
-				num4 = rhs2.ip;
+				realValues[index] = output.rp;
+				ip = output.ip;
 				// Entries with |x| <= 1 give real results here, so the imaginary array appears
 				// only if some element falls outside that range.
-				if (num4 != 0.0)
+				if (ip != 0.0)
 				{
-					if (array == null)
+					if (imagValues == null)
 					{
-						array = new double[num2];
+						imagValues = new double[count];
 					}
-					array[j] = num4;
+					imagValues[index] = ip;
 				}
-				j++;
-				if (j < num3)
+				index++;
+				if (index < columnEnd)
 				{
 					continue;
 				}
-				if (j >= num2)
+				if (index >= count)
 				{
 					break;
 				}
-				num3 += num;
-				i += x.Data.m_anr - num;
+				columnEnd += rows;
+				offset += x.Data.m_anr - rows;
 			}
 		}
-		return new MatVal(array2, array, num, num2 / num);
+		return new MatVal(realValues, imagValues, rows, count / rows);
 	}
 
 	internal static void mcacosh(ref num_val res, ref num_val a)
 	{
-		double num6;
+		double imagPart;
 		double rp = a.rp;
 		double ip = a.ip;
-		double num2;
+		double realPart;
 		if (ip == 0.0)
 		{
 			if (rp < -1.0)
@@ -599,33 +595,32 @@ internal partial class Module1
 				// Below -1E+153, rp*rp would overflow, so acosh(|x|) is taken as ln(2|x|) (ln 2 =
 				// 0.6931471805599453). For x = -2 the exact branch gives ln(sqrt(3) + 2) ≈ 1.317,
 				// with imaginary part pi.
-				num2 = ((!(rp > -1E+153)) ? (Math.Log(0.0 - rp) + 0.6931471805599453) : Math.Log(Math.Sqrt(rp * rp - 1.0) - rp));
-				num6 = 3.141592653589793;
+				realPart = ((!(rp > -1E+153)) ? (Math.Log(0.0 - rp) + 0.6931471805599453) : Math.Log(Math.Sqrt(rp * rp - 1.0) - rp));
+				imagPart = Math.PI;
 			}
 			else if (rp >= -1.0 && rp < 1.0)
 			{
-				num2 = 0.0;
+				realPart = 0.0;
 				// For -1 <= rp < 1 the result is purely imaginary, i*acos(rp). SignOf(1 - rp, 0)
 				// is +1 across this whole range, so acos keeps its sign. For rp = 0 this gives
 				// i*pi/2.
-				num6 = SignOf(1.0 - rp, 0.0) * Math.Acos(rp);
+				imagPart = SignOf(1.0 - rp, 0.0) * Math.Acos(rp);
 			}
 			else
 			{
 				// At or above 1E+153, squaring rp would overflow, so ln(2*rp) is used. The two
 				// forms agree to double precision long before this bound. rp = 1 gives exactly 0.
-				num2 = ((!(rp < 1E+153)) ? (Math.Log(rp) + 0.6931471805599453) : Math.Log(Math.Sqrt(rp * rp - 1.0) + rp));
-				num6 = 0.0;
+				realPart = ((!(rp < 1E+153)) ? (Math.Log(rp) + 0.6931471805599453) : Math.Log(Math.Sqrt(rp * rp - 1.0) + rp));
+				imagPart = 0.0;
 			}
 		}
 		else
 		{
-			double num3;
-			double num4;
-			double num5;
-			double local15;
-			double num11;
-			double num13;
+			double distPlus;
+			double distMinus;
+			double negImag;
+			double halfPlus;
+			double halfMinus;
 			if (rp == 0.0)
 			{
 				// A purely imaginary argument iy gives acosh = asinh(|y|) + i*(pi/2)*sign(y).
@@ -633,144 +628,144 @@ internal partial class Module1
 				// real branches.
 				if (ip > 1E+153)
 				{
-					num2 = Math.Log(ip) + 0.6931471805599453;
-					num6 = 1.5707963267948966;
+					realPart = Math.Log(ip) + 0.6931471805599453;
+					imagPart = Math.PI / 2;
 				}
 				else if (ip < -1E+153)
 				{
-					num5 = 0.0 - ip;
-					num2 = Math.Log(num5) + 0.6931471805599453;
-					num6 = -1.5707963267948966;
+					negImag = 0.0 - ip;
+					realPart = Math.Log(negImag) + 0.6931471805599453;
+					imagPart = -Math.PI / 2;
 				}
 				else
 				{
-					double sgn_ = Math.Sqrt(ip * ip + 1.0);
-					num5 = 0.0 - ip;
-					double num9;
-					num9 = SignOf(ip, 1.0);
-					// sgn_ is sqrt(y^2 + 1), so ln(sqrt(sgn_^2 - 1) + sgn_) is asinh(|y|) written
-					// through the acosh formula. The sign product makes the real part non-negative
-					// for y != 0. For y = 1: sgn_ ≈ 1.414 and the real part is ln(1 + 1.414) ≈
-					// 0.881.
-					num2 = -(Math.Log(Math.Sqrt(sgn_ * sgn_ - 1.0) + sgn_) * (SignOf(num5, 0.0) * num9));
-					num6 = num9 * 1.5707963267948966;
+					double imagHypot = Math.Sqrt(ip * ip + 1.0);
+					negImag = 0.0 - ip;
+					double imagSign;
+					imagSign = SignOf(ip, 1.0);
+					// imagHypot is sqrt(y^2 + 1), so ln(sqrt(imagHypot^2 - 1) + imagHypot) is
+					// asinh(|y|) written through the acosh formula. The sign product makes the real
+					// part non-negative for y != 0. For y = 1: imagHypot ≈ 1.414 and the real part
+					// is ln(1 + 1.414) ≈ 0.881.
+					realPart = -(Math.Log(Math.Sqrt(imagHypot * imagHypot - 1.0) + imagHypot) * (SignOf(negImag, 0.0) * imagSign));
+					imagPart = imagSign * (Math.PI / 2);
 				}
 			}
 			else
 			{
-				double num7 = Math.Abs(rp);
-				if (!(num7 > 1E+153) && !(Math.Abs(ip) > 1E+153))
+				double absReal = Math.Abs(rp);
+				if (!(absReal > 1E+153) && !(Math.Abs(ip) > 1E+153))
 				{
-					// num3 and num4 are the distances from (rp, ip) to +1 and to -1. Half their
-					// sum, num12, is at least 1 in exact arithmetic and gives the real part as
-					// acosh(num12). Half their difference, num17, gives the imaginary part as
-					// acos(num17).
-					double num8 = rp + 1.0;
-					local15 = ip * ip;
-					num3 = Math.Sqrt(num8 * num8 + local15);
-					num8 = rp - 1.0;
-					num4 = Math.Sqrt(num8 * num8 + local15);
-					num13 = num4 * 0.5;
-					num11 = num3 * 0.5;
-					double num12 = num11 + num13;
+					// distPlus and distMinus are the distances from (rp, ip) to -1 and to +1. Half
+					// their sum, halfSum, is at least 1 in exact arithmetic and gives the real part
+					// as acosh(halfSum). Half their difference, halfDiff, gives the imaginary part
+					// as acos(halfDiff).
+					double shiftedReal = rp + 1.0;
+					double imagSquared = ip * ip;
+					distPlus = Math.Sqrt(shiftedReal * shiftedReal + imagSquared);
+					shiftedReal = rp - 1.0;
+					distMinus = Math.Sqrt(shiftedReal * shiftedReal + imagSquared);
+					halfMinus = distMinus * 0.5;
+					halfPlus = distPlus * 0.5;
+					double halfSum = halfPlus + halfMinus;
 					// Rounding can push the half-sum just below 1, which would give sqrt of a
 					// negative number. Clamping to 1 keeps the real part at 0 instead of NaN.
-					if (num12 < 1.0)
+					if (halfSum < 1.0)
 					{
-						num12 = 1.0;
+						halfSum = 1.0;
 					}
-					num5 = 0.0 - ip;
-					num2 = -(Math.Log(Math.Sqrt(num12 * num12 - 1.0) + num12) * (SignOf(ip, 1.0 - rp) * SignOf(num5, rp)));
+					negImag = 0.0 - ip;
+					realPart = -(Math.Log(Math.Sqrt(halfSum * halfSum - 1.0) + halfSum) * (SignOf(ip, 1.0 - rp) * SignOf(negImag, rp)));
 				}
 				else
 				{
-					double num14 = Math.Abs(ip);
-					double num15;
-					double num16;
+					double absImag = Math.Abs(ip);
+					double plusRatio;
+					double minusRatio;
 					// For huge operands each distance is rescaled by the larger of |rp| and |ip|,
-					// so no intermediate square overflows. Example: rp = 1E+200, ip = 1 gives num3
-					// ≈ num4 ≈ 1E+200, and the real part becomes ln(1E+200) + ln 2.
-					if (num7 > num14)
+					// so no intermediate square overflows. Example: rp = 1E+200, ip = 1 gives
+					// distPlus ≈ distMinus ≈ 1E+200, and the real part becomes ln(1E+200) + ln 2.
+					if (absReal > absImag)
 					{
-						num15 = (rp + 1.0) / rp;
-						local15 = ip / rp;
-						num16 = (rp - 1.0) / rp;
-						double num18 = local15 * local15;
-						num3 = Math.Sqrt(num15 * num15 + num18) * num7;
-						num4 = Math.Sqrt(num16 * num16 + num18) * num7;
+						plusRatio = (rp + 1.0) / rp;
+						double imagOverReal = ip / rp;
+						minusRatio = (rp - 1.0) / rp;
+						double imagOverRealSquared = imagOverReal * imagOverReal;
+						distPlus = Math.Sqrt(plusRatio * plusRatio + imagOverRealSquared) * absReal;
+						distMinus = Math.Sqrt(minusRatio * minusRatio + imagOverRealSquared) * absReal;
 					}
 					else
 					{
-						num15 = (rp + 1.0) / ip;
-						num16 = (rp - 1.0) / ip;
-						num3 = Math.Sqrt(num15 * num15 + 1.0) * num14;
-						num4 = Math.Sqrt(num16 * num16 + 1.0) * num14;
+						plusRatio = (rp + 1.0) / ip;
+						minusRatio = (rp - 1.0) / ip;
+						distPlus = Math.Sqrt(plusRatio * plusRatio + 1.0) * absImag;
+						distMinus = Math.Sqrt(minusRatio * minusRatio + 1.0) * absImag;
 					}
-					double rp2 = ((ip >= 0.0) ? 1 : (-1));
-					num5 = 0.0 - ip;
-					int ip2;
-					if (num5 == 0.0)
+					double ipSign = ((ip >= 0.0) ? 1 : (-1));
+					negImag = 0.0 - ip;
+					int negImagSign;
+					if (negImag == 0.0)
 					{
-						ip2 = ((rp >= 0.0) ? 1 : (-1));
+						negImagSign = ((rp >= 0.0) ? 1 : (-1));
 					}
 					else
 					{
-						ip2 = ((num5 >= 0.0) ? 1 : (-1));
+						negImagSign = ((negImag >= 0.0) ? 1 : (-1));
 					}
-					num13 = num4 * 0.5;
-					num11 = num3 * 0.5;
+					halfMinus = distMinus * 0.5;
+					halfPlus = distPlus * 0.5;
 					// The ln 2 term stands for the factor 2 dropped by approximating acosh(t) as
 					// ln(2t) when t is huge.
-					num2 = -((Math.Log(num11 + num13) + 0.6931471805599453) * ((double)ip2 * rp2));
+					realPart = -((Math.Log(halfPlus + halfMinus) + 0.6931471805599453) * (negImagSign * ipSign));
 				}
-				double num17 = num11 - num13;
-				// When the two distances are equal or very close, the difference num11 - num13
-				// loses everything to cancellation. It is then recomputed as 2*rp/(num3 + num4),
-				// which is algebraically the same value.
-				if (num17 == 0.0)
+				double halfDiff = halfPlus - halfMinus;
+				// When the two distances are equal or very close, the difference halfPlus -
+				// halfMinus loses everything to cancellation. It is then recomputed as
+				// 2*rp/(distPlus + distMinus), which is algebraically the same value.
+				if (halfDiff == 0.0)
 				{
-					num17 = rp * 2.0 / (num4 + num3);
+					halfDiff = rp * 2.0 / (distMinus + distPlus);
 				}
-				// Rounding can leave num17 slightly outside [-1, 1], where Math.Acos returns NaN.
-				// So it is clamped first.
-				if (num17 > 1.0)
+				// Rounding can leave halfDiff slightly outside [-1, 1], where Math.Acos returns
+				// NaN. So it is clamped first.
+				if (halfDiff > 1.0)
 				{
-					num17 = 1.0;
+					halfDiff = 1.0;
 				}
-				else if (num17 < -1.0)
+				else if (halfDiff < -1.0)
 				{
-					num17 = -1.0;
+					halfDiff = -1.0;
 				}
-				double sgn_ = ((ip >= 0.0) ? 1 : (-1));
+				double imagSign = ((ip >= 0.0) ? 1 : (-1));
 				// The imaginary part takes the sign of ip, so conjugate inputs give conjugate
 				// results.
-				num6 = Math.Acos(num17) * sgn_;
+				imagPart = Math.Acos(halfDiff) * imagSign;
 			}
 		}
-		res.rp = num2;
-		res.ip = num6;
+		res.rp = realPart;
+		res.ip = imagPart;
 	}
 
 	internal static NumVal AcoshScalar(NumVal a)
 	{
-		NumVal numVal = new NumVal();
-		Dim m_dim = a.m_dim;
-		Dim m_dim2;
-		if ((object)m_dim == (object)Dim.identity)
+		NumVal result = new NumVal();
+		Dim dim = a.m_dim;
+		Dim resultDim;
+		if ((object)dim == (object)Dim.identity)
 		{
-			m_dim2 = m_dim;
+			resultDim = dim;
 		}
 		else
 		{
-			m_dim2 = Dim.Id(m_dim, 1u);
+			resultDim = Dim.Id(dim, 1u);
 		}
-		numVal.m_dim = m_dim2;
-		mcacosh(ref numVal.Data, ref a.Data);
-		if (double.IsInfinity(numVal.Data.ip) || double.IsInfinity(numVal.Data.rp))
+		result.m_dim = resultDim;
+		mcacosh(ref result.Data, ref a.Data);
+		if (double.IsInfinity(result.Data.ip) || double.IsInfinity(result.Data.rp))
 		{
 			AppException.Raise("floating point error");
 		}
-		return numVal;
+		return result;
 	}
 
 	internal static MatVal AcoshMatrix(MatVal mx)
@@ -779,174 +774,174 @@ internal partial class Module1
 		{
 			return AcoshNested(mx);
 		}
-		MatVal matVal;
-		Dim m_dim = mx.m_dim;
-		Dim m_dim2;
-		if ((object)m_dim == (object)Dim.identity)
+		MatVal result;
+		Dim dim = mx.m_dim;
+		Dim resultDim;
+		if ((object)dim == (object)Dim.identity)
 		{
-			m_dim2 = m_dim;
+			resultDim = dim;
 		}
 		else
 		{
-			m_dim2 = Dim.Id(m_dim, 1u);
+			resultDim = Dim.Id(dim, 1u);
 		}
 		if (mx.m_iarr == null)
 		{
-			matVal = AcoshReal(mx);
+			result = AcoshReal(mx);
 		}
 		else
 		{
-			matVal = AcoshComplex(mx);
+			result = AcoshComplex(mx);
 		}
-		matVal.m_dim = m_dim2;
-		return matVal;
+		result.m_dim = resultDim;
+		return result;
 	}
 
 	internal static MatVal AcoshNested(MatVal x)
 	{
-		int num3 = x.Data.m_rows;
-		int num2 = x.Data.m_cols;
-		MatVal rhs = new MatVal(num3, num2);
-		for (int j = 0; j < num2; j++)
+		int rows = x.Data.m_rows;
+		int cols = x.Data.m_cols;
+		MatVal result = new MatVal(rows, cols);
+		for (int col = 0; col < cols; col++)
 		{
-			for (int i = 0; i < num3; i++)
+			for (int row = 0; row < rows; row++)
 			{
-				object obj = x.get___nd4735e3a265e16eee03f5971(i, j);
-				object t;
-				NumVal rhs2 = obj as NumVal;
-				if ((object)rhs2 != null)
+				object element = x.get___nd4735e3a265e16eee03f5971(row, col);
+				object value;
+				NumVal scalar = element as NumVal;
+				if ((object)scalar != null)
 				{
-					t = AcoshScalar(rhs2);
+					value = AcoshScalar(scalar);
 				}
 				else
 				{
-					MatVal retVal = obj as MatVal;
-					if ((object)retVal == null)
+					MatVal vector = element as MatVal;
+					if ((object)vector == null)
 					{
 						AppException.Raise("must be a scalar or a vector", 1u);
-						return rhs;
+						return result;
 					}
-					if (retVal.Data.m_cols != 1)
+					if (vector.Data.m_cols != 1)
 					{
 						AppException.Raise("must be vector", 1u);
 						AppException.Raise("must be a scalar or a vector", 1u);
-						return rhs;
+						return result;
 					}
-					t = AcoshMatrix(retVal);
+					value = AcoshMatrix(vector);
 				}
-				rhs.set___nd4735e3a265e16eee03f5971(i, j, t);
+				result.set___nd4735e3a265e16eee03f5971(row, col, value);
 			}
 		}
-		return rhs;
+		return result;
 	}
 
 	internal static MatVal AcoshComplex(MatVal x)
 	{
-		int num = x.Data.m_rows;
-		int num2 = x.Data.m_cols * num;
-		double[] array = null;
-		double[] array2 = new double[num2];
-		if (num2 != 0)
+		int rows = x.Data.m_rows;
+		int count = x.Data.m_cols * rows;
+		double[] imagValues = null;
+		double[] realValues = new double[count];
+		if (count != 0)
 		{
-			double[] rhs_ = x.m_rarr;
-			double[] array3 = x.m_iarr;
-			int k = 0;
-			int num3 = num;
-			int j = x.m_offset;
-			num_val rhs = default(num_val);
-			num_val rhs2 = default(num_val);
+			double[] sourceReal = x.m_rarr;
+			double[] sourceImag = x.m_iarr;
+			int index = 0;
+			int columnEnd = rows;
+			int offset = x.m_offset;
+			num_val input = default(num_val);
+			num_val output = default(num_val);
 			while (true)
 			{
-				rhs.rp = rhs_[j];
-				rhs.ip = array3[j];
-				j++;
-				mcacosh(ref rhs2, ref rhs);
-				double num4 = rhs2.ip;
-				double rp = rhs2.rp;
-				if (double.IsInfinity(num4) || double.IsInfinity(rp))
+				input.rp = sourceReal[offset];
+				input.ip = sourceImag[offset];
+				offset++;
+				mcacosh(ref output, ref input);
+				double ip = output.ip;
+				double rp = output.rp;
+				if (double.IsInfinity(ip) || double.IsInfinity(rp))
 				{
 					AppException.Raise("floating point error");
 				}
-				array2[k] = rp;
-				if (num4 != 0.0)
+				realValues[index] = rp;
+				if (ip != 0.0)
 				{
-					if (array == null)
+					if (imagValues == null)
 					{
-						array = new double[num2];
+						imagValues = new double[count];
 					}
-					array[k] = num4;
+					imagValues[index] = ip;
 				}
-				k++;
-				if (k < num3)
+				index++;
+				if (index < columnEnd)
 				{
 					continue;
 				}
-				if (k >= num2)
+				if (index >= count)
 				{
 					break;
 				}
-				num3 += num;
-				j += x.Data.m_anr - num;
+				columnEnd += rows;
+				offset += x.Data.m_anr - rows;
 			}
 		}
-		return new MatVal(array2, array, num, num2 / num);
+		return new MatVal(realValues, imagValues, rows, count / rows);
 	}
 
 	internal static MatVal AcoshReal(MatVal x)
 	{
-		int i;
-		int num = x.Data.m_rows;
-		int j;
-		int num2 = x.Data.m_cols * num;
-		double[] array = null;
-		int num3;
-		double num4;
-		double[] array2 = new double[num2];
-		if (num2 != 0)
+		int offset;
+		int rows = x.Data.m_rows;
+		int index;
+		int count = x.Data.m_cols * rows;
+		double[] imagValues = null;
+		int columnEnd;
+		double ip;
+		double[] realValues = new double[count];
+		if (count != 0)
 		{
-			double[] rhs_ = x.m_rarr;
-			j = 0;
-			num3 = num;
-			i = x.m_offset;
-			num_val rhs = default(num_val);
-			num_val rhs2 = default(num_val);
+			double[] source = x.m_rarr;
+			index = 0;
+			columnEnd = rows;
+			offset = x.m_offset;
+			num_val input = default(num_val);
+			num_val output = default(num_val);
 			// Real inputs below 1 give imaginary or complex results, so the imaginary output array
 			// is created lazily, as in the complex path.
-			rhs.ip = 0.0;
+			input.ip = 0.0;
 			while (true)
 			{
-				rhs.rp = rhs_[i];
-				i++;
-				mcacosh(ref rhs2, ref rhs);
-				double rp = rhs2.rp;
-				num4 = rhs2.ip;
-				if (double.IsInfinity(rp) || double.IsInfinity(num4))
+				input.rp = source[offset];
+				offset++;
+				mcacosh(ref output, ref input);
+				double rp = output.rp;
+				ip = output.ip;
+				if (double.IsInfinity(rp) || double.IsInfinity(ip))
 				{
 					AppException.Raise("floating point error");
 				}
-				array2[j] = rp;
-				if (num4 != 0.0)
+				realValues[index] = rp;
+				if (ip != 0.0)
 				{
-					if (array == null)
+					if (imagValues == null)
 					{
-						array = new double[num2];
+						imagValues = new double[count];
 					}
-					array[j] = num4;
+					imagValues[index] = ip;
 				}
-				j++;
-				if (j < num3)
+				index++;
+				if (index < columnEnd)
 				{
 					continue;
 				}
-				if (j >= num2)
+				if (index >= count)
 				{
 					break;
 				}
-				num3 += num;
-				i += x.Data.m_anr - num;
+				columnEnd += rows;
+				offset += x.Data.m_anr - rows;
 			}
 		}
-		return new MatVal(array2, array, num, num2 / num);
+		return new MatVal(realValues, imagValues, rows, count / rows);
 	}
 
 	/// <summary>
@@ -974,33 +969,32 @@ internal partial class Module1
 	{
 		mcatan(ref r, ref a);
 		// acot(z) = pi/2 - atan(z). Example: z = 1 gives pi/2 - pi/4 = pi/4.
-		r.rp = 1.5707963267948966 - r.rp;
+		r.rp = Math.PI / 2 - r.rp;
 		r.ip = -r.ip;
 	}
 
 	internal static NumVal AcotScalar(NumVal a)
 	{
-		NumVal numVal = new NumVal();
-		Dim m_dim = a.m_dim;
-		double val_;
-		Dim m_dim2;
-		if ((object)m_dim == (object)Dim.identity)
+		NumVal result = new NumVal();
+		Dim dim = a.m_dim;
+		Dim resultDim;
+		if ((object)dim == (object)Dim.identity)
 		{
-			m_dim2 = m_dim;
+			resultDim = dim;
 		}
 		else
 		{
-			m_dim2 = Dim.Id(m_dim, 1u);
+			resultDim = Dim.Id(dim, 1u);
 		}
-		numVal.m_dim = m_dim2;
-		mcatan(ref numVal.Data, ref a.Data);
-		numVal.Data.rp = 1.5707963267948966 - numVal.Data.rp;
-		val_ = (numVal.Data.ip = -numVal.Data.ip);
-		if (double.IsInfinity(val_) || double.IsInfinity(numVal.Data.rp))
+		result.m_dim = resultDim;
+		mcatan(ref result.Data, ref a.Data);
+		result.Data.rp = Math.PI / 2 - result.Data.rp;
+		result.Data.ip = -result.Data.ip;
+		if (double.IsInfinity(result.Data.ip) || double.IsInfinity(result.Data.rp))
 		{
 			AppException.Raise("floating point error");
 		}
-		return numVal;
+		return result;
 	}
 
 	internal static MatVal AcotMatrix(MatVal mx)
@@ -1009,27 +1003,27 @@ internal partial class Module1
 		{
 			return AcotNested(mx);
 		}
-		MatVal matVal;
-		Dim m_dim = mx.m_dim;
-		Dim m_dim2;
-		if ((object)m_dim == (object)Dim.identity)
+		MatVal result;
+		Dim dim = mx.m_dim;
+		Dim resultDim;
+		if ((object)dim == (object)Dim.identity)
 		{
-			m_dim2 = m_dim;
+			resultDim = dim;
 		}
 		else
 		{
-			m_dim2 = Dim.Id(m_dim, 1u);
+			resultDim = Dim.Id(dim, 1u);
 		}
 		if (mx.m_iarr == null)
 		{
-			matVal = AcotReal(mx);
+			result = AcotReal(mx);
 		}
 		else
 		{
-			matVal = AcotComplex(mx);
+			result = AcotComplex(mx);
 		}
-		matVal.m_dim = m_dim2;
-		return matVal;
+		result.m_dim = resultDim;
+		return result;
 	}
 
 	/// <summary>
@@ -1038,12 +1032,12 @@ internal partial class Module1
 	/// </summary>
 	internal static double IntegerArgument(object v, uint arg)
 	{
-		NumVal numVal = v as NumVal;
-		if ((object)numVal == null || numVal.Data.ip != 0.0 || Math.Floor(numVal.Data.rp) != numVal.Data.rp)
+		NumVal scalar = v as NumVal;
+		if ((object)scalar == null || scalar.Data.ip != 0.0 || Math.Floor(scalar.Data.rp) != scalar.Data.rp)
 		{
 			AppException.Raise("must be integer", arg);
 		}
-		return numVal.Data.rp;
+		return scalar.Data.rp;
 	}
 
 	/// <summary>
@@ -1058,9 +1052,9 @@ internal partial class Module1
 			r.ip = 0.0;
 			return;
 		}
-		System.Numerics.Complex z = System.Numerics.Complex.Asin(new System.Numerics.Complex(a.rp, a.ip));
-		r.rp = z.Real;
-		r.ip = z.Imaginary;
+		System.Numerics.Complex asin = System.Numerics.Complex.Asin(new System.Numerics.Complex(a.rp, a.ip));
+		r.rp = asin.Real;
+		r.ip = asin.Imaginary;
 	}
 
 	/// <summary>
@@ -1075,8 +1069,8 @@ internal partial class Module1
 			r.ip = 0.0;
 			return;
 		}
-		System.Numerics.Complex z = System.Numerics.Complex.Atan(new System.Numerics.Complex(a.rp, a.ip));
-		r.rp = z.Real;
-		r.ip = z.Imaginary;
+		System.Numerics.Complex atan = System.Numerics.Complex.Atan(new System.Numerics.Complex(a.rp, a.ip));
+		r.rp = atan.Real;
+		r.ip = atan.Imaginary;
 	}
 }
