@@ -10,54 +10,54 @@ internal partial class Module1
     /// </summary>
     internal static MatVal AcotNested(MatVal x)
     {
-        int i;
-        int j;
-        MatVal ret;
+        int row;
+        int col;
+        MatVal vector;
         int rows = x.Data.m_rows;
         int cols = x.Data.m_cols;
-        object tmp;
-        NumVal retXnv;
-        object tmp2;
-        MatVal retnv = new MatVal(rows, cols);
-        j = 0;
+        object value;
+        NumVal scalar;
+        object element;
+        MatVal result = new MatVal(rows, cols);
+        col = 0;
         if (0 < cols)
         {
             do
             {
-                i = 0;
+                row = 0;
                 if (0 < rows)
                 {
                     do
                     {
-                        tmp2 = x.get___nd4735e3a265e16eee03f5971(i, j);
-                        retXnv = tmp2 as NumVal;
-                        if (retXnv != null)
+                        element = x.get___nd4735e3a265e16eee03f5971(row, col);
+                        scalar = element as NumVal;
+                        if (scalar != null)
                         {
-                            tmp = AcotScalar(retXnv);
+                            value = AcotScalar(scalar);
                         }
                         else
                         {
-                            ret = tmp2 as MatVal;
-                            if (ret == null)
+                            vector = element as MatVal;
+                            if (vector == null)
                             {
                                 AppException.Raise("must be a scalar or a vector", 1u);
-                                return retnv;
+                                return result;
                             }
-                            if (ret.Data.m_cols != 1)
+                            if (vector.Data.m_cols != 1)
                             {
                                 AppException.Raise("must be vector", 1u);
-                                return retnv;
+                                return result;
                             }
-                            tmp = AcotMatrix(ret);
+                            value = AcotMatrix(vector);
                         }
-                        retnv.set___nd4735e3a265e16eee03f5971(i, j, tmp);
-                        i += 1;
-                    } while (i < rows);
+                        result.set___nd4735e3a265e16eee03f5971(row, col, value);
+                        row += 1;
+                    } while (row < rows);
                 }
-                j += 1;
-            } while (j < cols);
+                col += 1;
+            } while (col < cols);
         }
-        return retnv;
+        return result;
     }
 
     /// <summary>
@@ -67,48 +67,48 @@ internal partial class Module1
     internal static MatVal AcotComplex(MatVal x)
     {
         int rows = x.Data.m_rows;
-        int size = x.Data.m_cols * rows;
-        double[] rret = new double[size];
-        double[] iret = null;
-        if (size != 0)
+        int count = x.Data.m_cols * rows;
+        double[] realValues = new double[count];
+        double[] imagValues = null;
+        if (count != 0)
         {
-            double[] arr = x.m_rarr;
-            double[] iarr = x.m_iarr;
-            int i = 0;
-            int ri = rows;
-            int j = x.m_offset;
-            num_val tarr = default(num_val);
-            num_val retarr = default(num_val);
+            double[] sourceReal = x.m_rarr;
+            double[] sourceImag = x.m_iarr;
+            int index = 0;
+            int columnEnd = rows;
+            int offset = x.m_offset;
+            num_val input = default(num_val);
+            num_val output = default(num_val);
             while (true)
             {
-                tarr.rp = arr[j];
-                tarr.ip = iarr[j];
-                j += 1;
-                AcotValue(ref retarr, ref tarr);
-                if (double.IsInfinity(retarr.ip) || double.IsInfinity(retarr.rp))
+                input.rp = sourceReal[offset];
+                input.ip = sourceImag[offset];
+                offset += 1;
+                AcotValue(ref output, ref input);
+                if (double.IsInfinity(output.ip) || double.IsInfinity(output.rp))
                 {
                     AppException.Raise("floating point error");
                 }
-                rret[i] = retarr.rp;
-                double val = retarr.ip;
-                if (val != 0d)
+                realValues[index] = output.rp;
+                double ip = output.ip;
+                if (ip != 0d)
                 {
-                    if (iret == null)
+                    if (imagValues == null)
                     {
-                        iret = new double[size];
+                        imagValues = new double[count];
                     }
-                    iret[i] = val;
+                    imagValues[index] = ip;
                 }
-                i += 1;
-                if (i >= ri)
+                index += 1;
+                if (index >= columnEnd)
                 {
-                    if (i >= size) break;
-                    ri += rows;
-                    j += x.Data.m_anr - rows;
+                    if (index >= count) break;
+                    columnEnd += rows;
+                    offset += x.Data.m_anr - rows;
                 }
             }
         }
-        return new MatVal(rret, iret, rows, size / rows);
+        return new MatVal(realValues, imagValues, rows, count / rows);
     }
 
     /// <summary>
@@ -118,37 +118,37 @@ internal partial class Module1
     internal static MatVal AcotReal(MatVal x)
     {
         int rows = x.Data.m_rows;
-        int size = x.Data.m_cols * rows;
-        double[] rret = new double[size];
-        if (size != 0)
+        int count = x.Data.m_cols * rows;
+        double[] values = new double[count];
+        if (count != 0)
         {
-            double[] arr = x.m_rarr;
-            int i = 0;
-            int rrows = rows;
-            int j = x.m_offset;
-            num_val tarr = default(num_val);
-            num_val retarr = default(num_val);
-            tarr.ip = 0d;
+            double[] source = x.m_rarr;
+            int index = 0;
+            int columnEnd = rows;
+            int offset = x.m_offset;
+            num_val input = default(num_val);
+            num_val output = default(num_val);
+            input.ip = 0d;
             while (true)
             {
-                tarr.rp = arr[j];
-                j += 1;
-                AcotValue(ref retarr, ref tarr);
-                if (double.IsInfinity(retarr.rp))
+                input.rp = source[offset];
+                offset += 1;
+                AcotValue(ref output, ref input);
+                if (double.IsInfinity(output.rp))
                 {
                     AppException.Raise("floating point error");
                 }
-                rret[i] = retarr.rp;
-                i += 1;
-                if (i >= rrows)
+                values[index] = output.rp;
+                index += 1;
+                if (index >= columnEnd)
                 {
-                    if (i >= size) break;
-                    rrows += rows;
-                    j += x.Data.m_anr - rows;
+                    if (index >= count) break;
+                    columnEnd += rows;
+                    offset += x.Data.m_anr - rows;
                 }
             }
         }
-        return new MatVal(rret, (double[])null, rows, size / rows);
+        return new MatVal(values, null, rows, count / rows);
     }
 
     /// <summary>
@@ -157,82 +157,82 @@ internal partial class Module1
     /// </summary>
     internal static void mcacoth(ref num_val res, ref num_val a)
     {
-        double t;
-        double c;
-        num_val den = default(num_val);
-        num_val num = default(num_val);
-        double rpt;
-        double ipt;
-        double ipt2;
-        double denRp;
-        double numRp;
-        double ipSq;
-        ipt = a.ip;
+        double divisor;
+        double realNumerator;
+        num_val aMinusOne = default(num_val);
+        num_val aPlusOne = default(num_val);
+        double x;
+        double imagPart;
+        double y;
+        double xMinusOne;
+        double xPlusOne;
+        double ySquared;
+        imagPart = a.ip;
         // For real a with |a| > 1 the result is real and equals atanh(1/a). For example a = 2
         // gives atanh(0.5), about 0.5493, so no complex log is needed.
-        if (ipt == 0d)
+        if (imagPart == 0d)
         {
             if (Math.Abs(a.rp) > 1d)
             {
-                num_val atmp = default(num_val);
-                atmp.rp = 1d / a.rp;
-                atmp.ip = 0d;
-                mcatanh(ref res, ref atmp);
+                num_val reciprocal = default(num_val);
+                reciprocal.rp = 1d / a.rp;
+                reciprocal.ip = 0d;
+                mcatanh(ref res, ref reciprocal);
                 return;
             }
         }
         // This case and the next both return 0, the limit of acoth at infinity. Squaring a part
-        // above 1E+153 would exceed double range in t and c, so the quotient is never formed for
-        // such inputs.
-        if (a.rp == 0d && Math.Abs(ipt) > 1E+153)
+        // above 1E+153 would exceed double range in divisor and realNumerator, so the quotient is
+        // never formed for such inputs.
+        if (a.rp == 0d && Math.Abs(imagPart) > 1E+153)
         {
             res.rp = 0d;
             res.ip = 0d;
         }
-        else if (Math.Abs(a.rp) > 1E+153 || Math.Abs(ipt) > 1E+153)
+        else if (Math.Abs(a.rp) > 1E+153 || Math.Abs(imagPart) > 1E+153)
         {
             res.rp = 0d;
             res.ip = 0d;
         }
         else
         {
-            rpt = a.rp;
-            ipt2 = ipt;
-            if (ipt2 == 0d)
+            x = a.rp;
+            y = imagPart;
+            if (y == 0d)
             {
-                if (rpt == 1d || rpt == -1d)
+                if (x == 1d || x == -1d)
                 {
                     AppException.Raise("singularity", uint.MaxValue);
                 }
             }
-            num.rp = rpt + 1d;
-            num.ip = ipt2;
-            den.rp = rpt - 1d;
-            den.ip = ipt2;
-            denRp = den.rp;
-            // The quotient (a+1)/(a-1) is formed as (a+1)*conj(a-1)/|a-1|^2. Writing a = x+iy, t =
-            // (x-1)^2 + y^2, the real numerator is c = (x+1)(x-1) + y^2 and the imaginary
-            // numerator is -2y.
-            ipSq = ipt2 * ipt2;
-            t = denRp * denRp + ipSq;
-            numRp = num.rp;
-            c = numRp * denRp + ipSq;
-            // This equals (x-1)y - (x+1)y = -2y. It overwrites ipt2 only after ipSq has already
+            aPlusOne.rp = x + 1d;
+            aPlusOne.ip = y;
+            aMinusOne.rp = x - 1d;
+            aMinusOne.ip = y;
+            xMinusOne = aMinusOne.rp;
+            // The quotient (a+1)/(a-1) is formed as (a+1)*conj(a-1)/|a-1|^2. Writing a = x+iy,
+            // divisor = (x-1)^2 + y^2, the real numerator is realNumerator = (x+1)(x-1) + y^2 and
+            // the imaginary numerator is -2y.
+            ySquared = y * y;
+            divisor = xMinusOne * xMinusOne + ySquared;
+            xPlusOne = aPlusOne.rp;
+            realNumerator = xPlusOne * xMinusOne + ySquared;
+            // This equals (x-1)y - (x+1)y = -2y. It overwrites y only after ySquared has already
             // captured y^2.
-            ipt2 = denRp * ipt2 - numRp * ipt2;
-            // t is zero only when a = 1 exactly. The earlier check already covers that; this one
-            // still guards the division.
-            if (t == 0d)
+            y = xMinusOne * y - xPlusOne * y;
+            // divisor is zero only when a = 1 exactly. The earlier check already covers that; this
+            // one still guards the division.
+            if (divisor == 0d)
             {
                 AppException.Raise("singularity", uint.MaxValue);
             }
-            num.rp = c / t;
-            num.ip = ipt2 / t;
-            mclog(ref den, ref num);
-            // Halving the log finishes the formula. For example a = 3 gives num = 2, and log 2 / 2
-            // is about 0.3466.
-            res.rp = den.rp * 0.5;
-            res.ip = den.ip * 0.5;
+            aPlusOne.rp = realNumerator / divisor;
+            aPlusOne.ip = y / divisor;
+            mclog(ref aMinusOne, ref aPlusOne);
+            // aPlusOne now holds the quotient and aMinusOne its log. Halving the log finishes the
+            // formula. For example a = 3 gives a quotient of 2, and log 2 / 2 is about 0.3466.
+            res.rp = aMinusOne.rp * 0.5;
+            res.ip = aMinusOne.ip * 0.5;
         }
     }
 
@@ -243,24 +243,24 @@ internal partial class Module1
     /// </summary>
     internal static NumVal AcothScalar(NumVal a)
     {
-        NumVal tmp = new NumVal();
-        Dim dim = ((DimVal)a).m_dim;
-        Dim dim2;
+        NumVal result = new NumVal();
+        Dim dim = a.m_dim;
+        Dim resultDim;
         if (object.ReferenceEquals(dim, Dim.identity))
         {
-            dim2 = dim;
+            resultDim = dim;
         }
         else
         {
-            dim2 = Dim.Id(dim, 1u);
+            resultDim = Dim.Id(dim, 1u);
         }
-        ((DimVal)tmp).m_dim = dim2;
-        mcacoth(ref tmp.Data, ref a.Data);
-        if (double.IsInfinity(tmp.Data.ip) || double.IsInfinity(tmp.Data.rp))
+        result.m_dim = resultDim;
+        mcacoth(ref result.Data, ref a.Data);
+        if (double.IsInfinity(result.Data.ip) || double.IsInfinity(result.Data.rp))
         {
             AppException.Raise("floating point error");
         }
-        return tmp;
+        return result;
     }
 
     /// <summary>
@@ -273,27 +273,27 @@ internal partial class Module1
         {
             return AcothNested(mx);
         }
-        MatVal tmp;
-        Dim dim = ((DimVal)mx).m_dim;
-        Dim dim2;
+        MatVal result;
+        Dim dim = mx.m_dim;
+        Dim resultDim;
         if (object.ReferenceEquals(dim, Dim.identity))
         {
-            dim2 = dim;
+            resultDim = dim;
         }
         else
         {
-            dim2 = Dim.Id(dim, 1u);
+            resultDim = Dim.Id(dim, 1u);
         }
         if (mx.m_iarr == null)
         {
-            tmp = AcothReal(mx);
+            result = AcothReal(mx);
         }
         else
         {
-            tmp = AcothComplex(mx);
+            result = AcothComplex(mx);
         }
-        ((DimVal)tmp).m_dim = dim2;
-        return tmp;
+        result.m_dim = resultDim;
+        return result;
     }
 
     /// <summary>
@@ -303,110 +303,110 @@ internal partial class Module1
     /// </summary>
     internal static MatVal AcothNested(MatVal x)
     {
-        int i;
-        int j;
-        MatVal ret;
+        int row;
+        int col;
+        MatVal vector;
         int rows = x.Data.m_rows;
         int cols = x.Data.m_cols;
-        object tmp;
-        NumVal retXnv;
-        object tmp2;
-        MatVal retnv = new MatVal(rows, cols);
-        j = 0;
+        object value;
+        NumVal scalar;
+        object element;
+        MatVal result = new MatVal(rows, cols);
+        col = 0;
         if (0 < cols)
         {
             do
             {
-                i = 0;
+                row = 0;
                 if (0 < rows)
                 {
                     do
                     {
-                        tmp2 = x.get___nd4735e3a265e16eee03f5971(i, j);
-                        retXnv = tmp2 as NumVal;
-                        if (retXnv != null)
+                        element = x.get___nd4735e3a265e16eee03f5971(row, col);
+                        scalar = element as NumVal;
+                        if (scalar != null)
                         {
-                            tmp = AcothScalar(retXnv);
+                            value = AcothScalar(scalar);
                         }
                         else
                         {
-                            ret = tmp2 as MatVal;
-                            if (ret == null)
+                            vector = element as MatVal;
+                            if (vector == null)
                             {
                                 AppException.Raise("must be a scalar or a vector", 1u);
-                                return retnv;
+                                return result;
                             }
-                            if (ret.Data.m_cols != 1)
+                            if (vector.Data.m_cols != 1)
                             {
                                 AppException.Raise("must be vector", 1u);
-                                return retnv;
+                                return result;
                             }
-                            tmp = AcothMatrix(ret);
+                            value = AcothMatrix(vector);
                         }
-                        retnv.set___nd4735e3a265e16eee03f5971(i, j, tmp);
-                        i += 1;
-                    } while (i < rows);
+                        result.set___nd4735e3a265e16eee03f5971(row, col, value);
+                        row += 1;
+                    } while (row < rows);
                 }
-                j += 1;
-            } while (j < cols);
+                col += 1;
+            } while (col < cols);
         }
-        return retnv;
+        return result;
     }
 
     /// <summary>
     /// Complex-element loop. Elements are read from a possibly strided buffer that starts at
-    /// m_offset. After each column of `rows` elements, j skips m_anr - rows slots to reach the next
-    /// column. For example rows = 2, m_anr = 5 skips 3 slots.
+    /// m_offset. After each column of `rows` elements, offset skips m_anr - rows slots to reach the
+    /// next column. For example rows = 2, m_anr = 5 skips 3 slots.
     /// </summary>
     internal static MatVal AcothComplex(MatVal x)
     {
         int rows = x.Data.m_rows;
-        int size = x.Data.m_cols * rows;
-        double[] rret = new double[size];
+        int count = x.Data.m_cols * rows;
+        double[] realValues = new double[count];
         // The imaginary array is created only when the first nonzero imaginary result appears, so
         // a result that is entirely real stays real-only. Earlier entries keep the default 0.
-        double[] iret = null;
-        if (size != 0)
+        double[] imagValues = null;
+        if (count != 0)
         {
-            double[] arr = x.m_rarr;
-            double[] iarr = x.m_iarr;
-            int i = 0;
-            int ri = rows;
-            int j = x.m_offset;
-            num_val tarr = default(num_val);
-            num_val retarr = default(num_val);
+            double[] sourceReal = x.m_rarr;
+            double[] sourceImag = x.m_iarr;
+            int index = 0;
+            int columnEnd = rows;
+            int offset = x.m_offset;
+            num_val input = default(num_val);
+            num_val output = default(num_val);
             while (true)
             {
-                tarr.rp = arr[j];
-                tarr.ip = iarr[j];
-                j += 1;
-                mcacoth(ref retarr, ref tarr);
-                if (double.IsInfinity(retarr.ip) || double.IsInfinity(retarr.rp))
+                input.rp = sourceReal[offset];
+                input.ip = sourceImag[offset];
+                offset += 1;
+                mcacoth(ref output, ref input);
+                if (double.IsInfinity(output.ip) || double.IsInfinity(output.rp))
                 {
                     AppException.Raise("floating point error");
                 }
-                rret[i] = retarr.rp;
-                double val = retarr.ip;
-                if (val != 0d)
+                realValues[index] = output.rp;
+                double ip = output.ip;
+                if (ip != 0d)
                 {
-                    if (iret == null)
+                    if (imagValues == null)
                     {
-                        iret = new double[size];
+                        imagValues = new double[count];
                     }
-                    iret[i] = val;
+                    imagValues[index] = ip;
                 }
-                i += 1;
-                if (i >= ri)
+                index += 1;
+                if (index >= columnEnd)
                 {
-                    if (i >= size) break;
-                    ri += rows;
-                    j += x.Data.m_anr - rows;
+                    if (index >= count) break;
+                    columnEnd += rows;
+                    offset += x.Data.m_anr - rows;
                 }
             }
         }
-        // size / rows recovers the column count. It is reached only when size is nonzero, or when
+        // count / rows recovers the column count. It is reached only when count is nonzero, or when
         // the division is 0/rows with rows nonzero.
-        return new MatVal(rret, iret, rows, size / rows);
+        return new MatVal(realValues, imagValues, rows, count / rows);
     }
 
     /// <summary>
@@ -416,47 +416,47 @@ internal partial class Module1
     internal static MatVal AcothReal(MatVal x)
     {
         int rows = x.Data.m_rows;
-        int size = x.Data.m_cols * rows;
-        double[] rret = new double[size];
-        double[] iret = null;
-        if (size != 0)
+        int count = x.Data.m_cols * rows;
+        double[] realValues = new double[count];
+        double[] imagValues = null;
+        if (count != 0)
         {
-            double[] arr = x.m_rarr;
-            int i = 0;
-            int ri = rows;
-            int j = x.m_offset;
-            num_val tarr = default(num_val);
-            num_val retarr = default(num_val);
-            tarr.ip = 0d;
+            double[] source = x.m_rarr;
+            int index = 0;
+            int columnEnd = rows;
+            int offset = x.m_offset;
+            num_val input = default(num_val);
+            num_val output = default(num_val);
+            input.ip = 0d;
             while (true)
             {
-                tarr.rp = arr[j];
-                j += 1;
-                mcacoth(ref retarr, ref tarr);
-                if (double.IsInfinity(retarr.rp) || double.IsInfinity(retarr.ip))
+                input.rp = source[offset];
+                offset += 1;
+                mcacoth(ref output, ref input);
+                if (double.IsInfinity(output.rp) || double.IsInfinity(output.ip))
                 {
                     AppException.Raise("floating point error");
                 }
-                rret[i] = retarr.rp;
-                double val = retarr.ip;
-                if (val != 0d)
+                realValues[index] = output.rp;
+                double ip = output.ip;
+                if (ip != 0d)
                 {
-                    if (iret == null)
+                    if (imagValues == null)
                     {
-                        iret = new double[size];
+                        imagValues = new double[count];
                     }
-                    iret[i] = val;
+                    imagValues[index] = ip;
                 }
-                i += 1;
-                if (i >= ri)
+                index += 1;
+                if (index >= columnEnd)
                 {
-                    if (i >= size) break;
-                    ri += rows;
-                    j += x.Data.m_anr - rows;
+                    if (index >= count) break;
+                    columnEnd += rows;
+                    offset += x.Data.m_anr - rows;
                 }
             }
         }
-        return new MatVal(rret, iret, rows, size / rows);
+        return new MatVal(realValues, imagValues, rows, count / rows);
     }
 
     /// <summary>
@@ -464,36 +464,36 @@ internal partial class Module1
     /// </summary>
     internal static void mcacsc(ref num_val res, ref num_val a)
     {
-        num_val tmp = default(num_val);
+        num_val reciprocal = default(num_val);
         if (a.ip == 0d && a.rp == 0d)
         {
             AppException.Raise("singularity", uint.MaxValue);
         }
-        num_val tmp2 = new num_val(1d);
-        mcdiv(ref tmp, ref tmp2, ref a);
-        mcasin(ref res, ref tmp);
+        num_val one = new num_val(1d);
+        mcdiv(ref reciprocal, ref one, ref a);
+        mcasin(ref res, ref reciprocal);
     }
 
     internal static NumVal AcscScalar(NumVal a)
     {
-        NumVal tmp = new NumVal();
-        Dim dim = ((DimVal)a).m_dim;
-        Dim dim2;
+        NumVal result = new NumVal();
+        Dim dim = a.m_dim;
+        Dim resultDim;
         if (object.ReferenceEquals(dim, Dim.identity))
         {
-            dim2 = dim;
+            resultDim = dim;
         }
         else
         {
-            dim2 = Dim.Id(dim, 1u);
+            resultDim = Dim.Id(dim, 1u);
         }
-        ((DimVal)tmp).m_dim = dim2;
-        mcacsc(ref tmp.Data, ref a.Data);
-        if (double.IsInfinity(tmp.Data.ip) || double.IsInfinity(tmp.Data.rp))
+        result.m_dim = resultDim;
+        mcacsc(ref result.Data, ref a.Data);
+        if (double.IsInfinity(result.Data.ip) || double.IsInfinity(result.Data.rp))
         {
             AppException.Raise("floating point error");
         }
-        return tmp;
+        return result;
     }
 
     /// <summary>
@@ -506,136 +506,136 @@ internal partial class Module1
         {
             return AcscNested(mx);
         }
-        MatVal tmp;
-        Dim dim = ((DimVal)mx).m_dim;
-        Dim dim2;
+        MatVal result;
+        Dim dim = mx.m_dim;
+        Dim resultDim;
         if (object.ReferenceEquals(dim, Dim.identity))
         {
-            dim2 = dim;
+            resultDim = dim;
         }
         else
         {
-            dim2 = Dim.Id(dim, 1u);
+            resultDim = Dim.Id(dim, 1u);
         }
         if (mx.m_iarr == null)
         {
-            tmp = AcscReal(mx);
+            result = AcscReal(mx);
         }
         else
         {
-            tmp = AcscComplex(mx);
+            result = AcscComplex(mx);
         }
-        ((DimVal)tmp).m_dim = dim2;
-        return tmp;
+        result.m_dim = resultDim;
+        return result;
     }
 
     internal static MatVal AcscNested(MatVal x)
     {
-        int i;
-        int j;
-        MatVal ret;
+        int row;
+        int col;
+        MatVal vector;
         int rows = x.Data.m_rows;
         int cols = x.Data.m_cols;
-        object tmp;
-        NumVal retXnv;
-        object tmp2;
-        MatVal retnv = new MatVal(rows, cols);
-        j = 0;
+        object value;
+        NumVal scalar;
+        object element;
+        MatVal result = new MatVal(rows, cols);
+        col = 0;
         if (0 < cols)
         {
             do
             {
-                i = 0;
+                row = 0;
                 if (0 < rows)
                 {
                     do
                     {
-                        tmp2 = x.get___nd4735e3a265e16eee03f5971(i, j);
-                        retXnv = tmp2 as NumVal;
-                        if (retXnv != null)
+                        element = x.get___nd4735e3a265e16eee03f5971(row, col);
+                        scalar = element as NumVal;
+                        if (scalar != null)
                         {
-                            tmp = AcscScalar(retXnv);
+                            value = AcscScalar(scalar);
                         }
                         else
                         {
-                            ret = tmp2 as MatVal;
-                            if (ret == null)
+                            vector = element as MatVal;
+                            if (vector == null)
                             {
                                 AppException.Raise("must be a scalar or a vector", 1u);
-                                return retnv;
+                                return result;
                             }
-                            if (ret.Data.m_cols != 1)
+                            if (vector.Data.m_cols != 1)
                             {
                                 AppException.Raise("must be vector", 1u);
-                                return retnv;
+                                return result;
                             }
-                            tmp = AcscMatrix(ret);
+                            value = AcscMatrix(vector);
                         }
-                        retnv.set___nd4735e3a265e16eee03f5971(i, j, tmp);
-                        i += 1;
-                    } while (i < rows);
+                        result.set___nd4735e3a265e16eee03f5971(row, col, value);
+                        row += 1;
+                    } while (row < rows);
                 }
-                j += 1;
-            } while (j < cols);
+                col += 1;
+            } while (col < cols);
         }
-        return retnv;
+        return result;
     }
 
     internal static MatVal AcscComplex(MatVal x)
     {
         int rows = x.Data.m_rows;
-        int size = x.Data.m_cols * rows;
-        double[] rret = new double[size];
-        double[] iret = null;
-        if (size != 0)
+        int count = x.Data.m_cols * rows;
+        double[] realValues = new double[count];
+        double[] imagValues = null;
+        if (count != 0)
         {
-            double[] arr = x.m_rarr;
-            double[] iarr = x.m_iarr;
-            int i = 0;
-            int ri = rows;
-            int j = x.m_offset;
-            num_val tarr = default(num_val);
-            num_val retarr = default(num_val);
+            double[] sourceReal = x.m_rarr;
+            double[] sourceImag = x.m_iarr;
+            int index = 0;
+            int columnEnd = rows;
+            int offset = x.m_offset;
+            num_val input = default(num_val);
+            num_val output = default(num_val);
             while (true)
             {
-                tarr.rp = arr[j];
-                tarr.ip = iarr[j];
-                j += 1;
+                input.rp = sourceReal[offset];
+                input.ip = sourceImag[offset];
+                offset += 1;
                 // This is mcacsc inlined per element. A zero element raises "singularity", and the
                 // break ends the loop if Raise returns.
-                num_val quot = default(num_val);
-                if (tarr.ip == 0d && tarr.rp == 0d)
+                num_val reciprocal = default(num_val);
+                if (input.ip == 0d && input.rp == 0d)
                 {
                     AppException.Raise("singularity", uint.MaxValue);
                     break;
                 }
                 num_val one = new num_val(1d);
-                mcdiv(ref quot, ref one, ref tarr);
-                mcasin(ref retarr, ref quot);
-                if (double.IsInfinity(retarr.ip) || double.IsInfinity(retarr.rp))
+                mcdiv(ref reciprocal, ref one, ref input);
+                mcasin(ref output, ref reciprocal);
+                if (double.IsInfinity(output.ip) || double.IsInfinity(output.rp))
                 {
                     AppException.Raise("floating point error");
                 }
-                rret[i] = retarr.rp;
-                double val = retarr.ip;
-                if (val != 0d)
+                realValues[index] = output.rp;
+                double ip = output.ip;
+                if (ip != 0d)
                 {
-                    if (iret == null)
+                    if (imagValues == null)
                     {
-                        iret = new double[size];
+                        imagValues = new double[count];
                     }
-                    iret[i] = val;
+                    imagValues[index] = ip;
                 }
-                i += 1;
-                if (i >= ri)
+                index += 1;
+                if (index >= columnEnd)
                 {
-                    if (i >= size) break;
-                    ri += rows;
-                    j += x.Data.m_anr - rows;
+                    if (index >= count) break;
+                    columnEnd += rows;
+                    offset += x.Data.m_anr - rows;
                 }
             }
         }
-        return new MatVal(rret, iret, rows, size / rows);
+        return new MatVal(realValues, imagValues, rows, count / rows);
     }
 
     /// <summary>
@@ -645,55 +645,55 @@ internal partial class Module1
     internal static MatVal AcscReal(MatVal x)
     {
         int rows = x.Data.m_rows;
-        int size = x.Data.m_cols * rows;
-        double[] rret = new double[size];
-        double[] iret = null;
-        if (size != 0)
+        int count = x.Data.m_cols * rows;
+        double[] realValues = new double[count];
+        double[] imagValues = null;
+        if (count != 0)
         {
-            double[] arr = x.m_rarr;
-            int i = 0;
-            int ri = rows;
-            int j = x.m_offset;
-            num_val tarr = default(num_val);
-            num_val retarr = default(num_val);
-            tarr.ip = 0d;
+            double[] source = x.m_rarr;
+            int index = 0;
+            int columnEnd = rows;
+            int offset = x.m_offset;
+            num_val input = default(num_val);
+            num_val output = default(num_val);
+            input.ip = 0d;
             while (true)
             {
-                tarr.rp = arr[j];
-                j += 1;
-                num_val quot = default(num_val);
-                if (tarr.ip == 0d && tarr.rp == 0d)
+                input.rp = source[offset];
+                offset += 1;
+                num_val reciprocal = default(num_val);
+                if (input.ip == 0d && input.rp == 0d)
                 {
                     AppException.Raise("singularity", uint.MaxValue);
                     break;
                 }
                 num_val one = new num_val(1d);
-                mcdiv(ref quot, ref one, ref tarr);
-                mcasin(ref retarr, ref quot);
-                if (double.IsInfinity(retarr.rp) || double.IsInfinity(retarr.ip))
+                mcdiv(ref reciprocal, ref one, ref input);
+                mcasin(ref output, ref reciprocal);
+                if (double.IsInfinity(output.rp) || double.IsInfinity(output.ip))
                 {
                     AppException.Raise("floating point error");
                 }
-                rret[i] = retarr.rp;
-                double val = retarr.ip;
-                if (val != 0d)
+                realValues[index] = output.rp;
+                double ip = output.ip;
+                if (ip != 0d)
                 {
-                    if (iret == null)
+                    if (imagValues == null)
                     {
-                        iret = new double[size];
+                        imagValues = new double[count];
                     }
-                    iret[i] = val;
+                    imagValues[index] = ip;
                 }
-                i += 1;
-                if (i >= ri)
+                index += 1;
+                if (index >= columnEnd)
                 {
-                    if (i >= size) break;
-                    ri += rows;
-                    j += x.Data.m_anr - rows;
+                    if (index >= count) break;
+                    columnEnd += rows;
+                    offset += x.Data.m_anr - rows;
                 }
             }
         }
-        return new MatVal(rret, iret, rows, size / rows);
+        return new MatVal(realValues, imagValues, rows, count / rows);
     }
 
     /// <summary>
@@ -701,36 +701,36 @@ internal partial class Module1
     /// </summary>
     internal static void mcacsch(ref num_val res, ref num_val a)
     {
-        num_val tmp = default(num_val);
+        num_val reciprocal = default(num_val);
         if (a.ip == 0d && a.rp == 0d)
         {
             AppException.Raise("singularity", uint.MaxValue);
         }
-        num_val tmp2 = new num_val(1d);
-        mcdiv(ref tmp, ref tmp2, ref a);
-        mcasinh(ref res, ref tmp);
+        num_val one = new num_val(1d);
+        mcdiv(ref reciprocal, ref one, ref a);
+        mcasinh(ref res, ref reciprocal);
     }
 
     internal static NumVal AcschScalar(NumVal a)
     {
-        NumVal tmp = new NumVal();
-        Dim dim = ((DimVal)a).m_dim;
-        Dim dim2;
+        NumVal result = new NumVal();
+        Dim dim = a.m_dim;
+        Dim resultDim;
         if (object.ReferenceEquals(dim, Dim.identity))
         {
-            dim2 = dim;
+            resultDim = dim;
         }
         else
         {
-            dim2 = Dim.Id(dim, 1u);
+            resultDim = Dim.Id(dim, 1u);
         }
-        ((DimVal)tmp).m_dim = dim2;
-        mcacsch(ref tmp.Data, ref a.Data);
-        if (double.IsInfinity(tmp.Data.ip) || double.IsInfinity(tmp.Data.rp))
+        result.m_dim = resultDim;
+        mcacsch(ref result.Data, ref a.Data);
+        if (double.IsInfinity(result.Data.ip) || double.IsInfinity(result.Data.rp))
         {
             AppException.Raise("floating point error");
         }
-        return tmp;
+        return result;
     }
 
     /// <summary>
@@ -742,190 +742,190 @@ internal partial class Module1
         {
             return AcschNested(mx);
         }
-        MatVal tmp;
-        Dim dim = ((DimVal)mx).m_dim;
-        Dim dim2;
+        MatVal result;
+        Dim dim = mx.m_dim;
+        Dim resultDim;
         if (object.ReferenceEquals(dim, Dim.identity))
         {
-            dim2 = dim;
+            resultDim = dim;
         }
         else
         {
-            dim2 = Dim.Id(dim, 1u);
+            resultDim = Dim.Id(dim, 1u);
         }
         if (mx.m_iarr == null)
         {
-            tmp = AcschReal(mx);
+            result = AcschReal(mx);
         }
         else
         {
-            tmp = AcschComplex(mx);
+            result = AcschComplex(mx);
         }
-        ((DimVal)tmp).m_dim = dim2;
-        return tmp;
+        result.m_dim = resultDim;
+        return result;
     }
 
     internal static MatVal AcschNested(MatVal x)
     {
-        int i;
-        int j;
-        MatVal ret;
+        int row;
+        int col;
+        MatVal vector;
         int rows = x.Data.m_rows;
         int cols = x.Data.m_cols;
-        object tmp;
-        NumVal retXnv;
-        object tmp2;
-        MatVal retnv = new MatVal(rows, cols);
-        j = 0;
+        object value;
+        NumVal scalar;
+        object element;
+        MatVal result = new MatVal(rows, cols);
+        col = 0;
         if (0 < cols)
         {
             do
             {
-                i = 0;
+                row = 0;
                 if (0 < rows)
                 {
                     do
                     {
-                        tmp2 = x.get___nd4735e3a265e16eee03f5971(i, j);
-                        retXnv = tmp2 as NumVal;
-                        if (retXnv != null)
+                        element = x.get___nd4735e3a265e16eee03f5971(row, col);
+                        scalar = element as NumVal;
+                        if (scalar != null)
                         {
-                            tmp = AcschScalar(retXnv);
+                            value = AcschScalar(scalar);
                         }
                         else
                         {
-                            ret = tmp2 as MatVal;
-                            if (ret == null)
+                            vector = element as MatVal;
+                            if (vector == null)
                             {
                                 AppException.Raise("must be a scalar or a vector", 1u);
-                                return retnv;
+                                return result;
                             }
-                            if (ret.Data.m_cols != 1)
+                            if (vector.Data.m_cols != 1)
                             {
                                 AppException.Raise("must be vector", 1u);
-                                return retnv;
+                                return result;
                             }
-                            tmp = AcschMatrix(ret);
+                            value = AcschMatrix(vector);
                         }
-                        retnv.set___nd4735e3a265e16eee03f5971(i, j, tmp);
-                        i += 1;
-                    } while (i < rows);
+                        result.set___nd4735e3a265e16eee03f5971(row, col, value);
+                        row += 1;
+                    } while (row < rows);
                 }
-                j += 1;
-            } while (j < cols);
+                col += 1;
+            } while (col < cols);
         }
-        return retnv;
+        return result;
     }
 
     internal static MatVal AcschComplex(MatVal x)
     {
         int rows = x.Data.m_rows;
-        int size = x.Data.m_cols * rows;
-        double[] rret = new double[size];
-        double[] iret = null;
-        if (size != 0)
+        int count = x.Data.m_cols * rows;
+        double[] realValues = new double[count];
+        double[] imagValues = null;
+        if (count != 0)
         {
-            double[] arr = x.m_rarr;
-            double[] iarr = x.m_iarr;
-            int i = 0;
-            int ri = rows;
-            int j = x.m_offset;
-            num_val tarr = default(num_val);
-            num_val retarr = default(num_val);
+            double[] sourceReal = x.m_rarr;
+            double[] sourceImag = x.m_iarr;
+            int index = 0;
+            int columnEnd = rows;
+            int offset = x.m_offset;
+            num_val input = default(num_val);
+            num_val output = default(num_val);
             while (true)
             {
-                tarr.rp = arr[j];
-                tarr.ip = iarr[j];
-                j += 1;
+                input.rp = sourceReal[offset];
+                input.ip = sourceImag[offset];
+                offset += 1;
                 // This is mcacsch inlined per element. A zero element raises "singularity" before
                 // 1/x is formed.
-                num_val quot = default(num_val);
-                if (tarr.ip == 0d && tarr.rp == 0d)
+                num_val reciprocal = default(num_val);
+                if (input.ip == 0d && input.rp == 0d)
                 {
                     AppException.Raise("singularity", uint.MaxValue);
                     break;
                 }
                 num_val one = new num_val(1d);
-                mcdiv(ref quot, ref one, ref tarr);
-                mcasinh(ref retarr, ref quot);
-                if (double.IsInfinity(retarr.ip) || double.IsInfinity(retarr.rp))
+                mcdiv(ref reciprocal, ref one, ref input);
+                mcasinh(ref output, ref reciprocal);
+                if (double.IsInfinity(output.ip) || double.IsInfinity(output.rp))
                 {
                     AppException.Raise("floating point error");
                 }
-                rret[i] = retarr.rp;
-                double val = retarr.ip;
-                if (val != 0d)
+                realValues[index] = output.rp;
+                double ip = output.ip;
+                if (ip != 0d)
                 {
-                    if (iret == null)
+                    if (imagValues == null)
                     {
-                        iret = new double[size];
+                        imagValues = new double[count];
                     }
-                    iret[i] = val;
+                    imagValues[index] = ip;
                 }
-                i += 1;
-                if (i >= ri)
+                index += 1;
+                if (index >= columnEnd)
                 {
-                    if (i >= size) break;
-                    ri += rows;
-                    j += x.Data.m_anr - rows;
+                    if (index >= count) break;
+                    columnEnd += rows;
+                    offset += x.Data.m_anr - rows;
                 }
             }
         }
-        return new MatVal(rret, iret, rows, size / rows);
+        return new MatVal(realValues, imagValues, rows, count / rows);
     }
 
     internal static MatVal AcschReal(MatVal x)
     {
         int rows = x.Data.m_rows;
-        int size = x.Data.m_cols * rows;
-        double[] rret = new double[size];
-        double[] iret = null;
-        if (size != 0)
+        int count = x.Data.m_cols * rows;
+        double[] realValues = new double[count];
+        double[] imagValues = null;
+        if (count != 0)
         {
-            double[] arr = x.m_rarr;
-            int i = 0;
-            int ri = rows;
-            int j = x.m_offset;
-            num_val tarr = default(num_val);
-            num_val retarr = default(num_val);
-            tarr.ip = 0d;
+            double[] source = x.m_rarr;
+            int index = 0;
+            int columnEnd = rows;
+            int offset = x.m_offset;
+            num_val input = default(num_val);
+            num_val output = default(num_val);
+            input.ip = 0d;
             while (true)
             {
-                tarr.rp = arr[j];
-                j += 1;
-                num_val quot = default(num_val);
-                if (tarr.ip == 0d && tarr.rp == 0d)
+                input.rp = source[offset];
+                offset += 1;
+                num_val reciprocal = default(num_val);
+                if (input.ip == 0d && input.rp == 0d)
                 {
                     AppException.Raise("singularity", uint.MaxValue);
                     break;
                 }
                 num_val one = new num_val(1d);
-                mcdiv(ref quot, ref one, ref tarr);
-                mcasinh(ref retarr, ref quot);
-                if (double.IsInfinity(retarr.rp) || double.IsInfinity(retarr.ip))
+                mcdiv(ref reciprocal, ref one, ref input);
+                mcasinh(ref output, ref reciprocal);
+                if (double.IsInfinity(output.rp) || double.IsInfinity(output.ip))
                 {
                     AppException.Raise("floating point error");
                 }
-                rret[i] = retarr.rp;
-                double val = retarr.ip;
-                if (val != 0d)
+                realValues[index] = output.rp;
+                double ip = output.ip;
+                if (ip != 0d)
                 {
-                    if (iret == null)
+                    if (imagValues == null)
                     {
-                        iret = new double[size];
+                        imagValues = new double[count];
                     }
-                    iret[i] = val;
+                    imagValues[index] = ip;
                 }
-                i += 1;
-                if (i >= ri)
+                index += 1;
+                if (index >= columnEnd)
                 {
-                    if (i >= size) break;
-                    ri += rows;
-                    j += x.Data.m_anr - rows;
+                    if (index >= count) break;
+                    columnEnd += rows;
+                    offset += x.Data.m_anr - rows;
                 }
             }
         }
-        return new MatVal(rret, iret, rows, size / rows);
+        return new MatVal(realValues, imagValues, rows, count / rows);
     }
 
     internal static void mcadd(ref num_val res, ref num_val a, ref num_val b)
@@ -947,27 +947,27 @@ internal partial class Module1
     /// </summary>
     internal static NumVal AddScalars(NumVal a, NumVal b)
     {
-        NumVal tmp = new NumVal();
-        Dim dim = ((DimVal)a).m_dim;
-        Dim dim2 = ((DimVal)b).m_dim;
-        Dim dim3;
-        if (object.ReferenceEquals(dim, dim2))
+        NumVal result = new NumVal();
+        Dim dimA = a.m_dim;
+        Dim dimB = b.m_dim;
+        Dim resultDim;
+        if (object.ReferenceEquals(dimA, dimB))
         {
-            dim3 = dim;
+            resultDim = dimA;
         }
         else
         {
-            dim3 = Dim.Eq(dim, dim2);
+            resultDim = Dim.Eq(dimA, dimB);
         }
-        ((DimVal)tmp).m_dim = dim3;
-        tmp.Data.rp = a.Data.rp + b.Data.rp;
-        double numTmp1 = a.Data.ip + b.Data.ip;
-        tmp.Data.ip = numTmp1;
-        if (double.IsInfinity(numTmp1) || double.IsInfinity(tmp.Data.rp))
+        result.m_dim = resultDim;
+        result.Data.rp = a.Data.rp + b.Data.rp;
+        double ip = a.Data.ip + b.Data.ip;
+        result.Data.ip = ip;
+        if (double.IsInfinity(ip) || double.IsInfinity(result.Data.rp))
         {
             AppException.Raise("floating point error");
         }
-        return tmp;
+        return result;
     }
 
     /// <summary>
@@ -981,35 +981,35 @@ internal partial class Module1
         {
             return AddMatrixScalarNested(a, b);
         }
-        MatVal tmp;
-        Dim dim = ((DimVal)a).m_dim;
-        Dim dim2 = ((DimVal)b).m_dim;
-        Dim dim3;
-        if (object.ReferenceEquals(dim, dim2))
+        MatVal result;
+        Dim dimA = a.m_dim;
+        Dim dimB = b.m_dim;
+        Dim resultDim;
+        if (object.ReferenceEquals(dimA, dimB))
         {
-            dim3 = dim;
+            resultDim = dimA;
         }
         else
         {
-            dim3 = Dim.Eq(dim, dim2);
+            resultDim = Dim.Eq(dimA, dimB);
         }
         if (a.m_iarr == null)
         {
             if (b.Data.ip == 0d)
             {
-                tmp = AddMatrixScalarReal(a, ref b.Data);
+                result = AddMatrixScalarReal(a, ref b.Data);
             }
             else
             {
-                tmp = AddMatrixScalarComplex(a, ref b.Data);
+                result = AddMatrixScalarComplex(a, ref b.Data);
             }
         }
         else
         {
-            tmp = AddMatrixScalarComplex(a, ref b.Data);
+            result = AddMatrixScalarComplex(a, ref b.Data);
         }
-        ((DimVal)tmp).m_dim = dim3;
-        return tmp;
+        result.m_dim = resultDim;
+        return result;
     }
 
     /// <summary>
@@ -1022,35 +1022,35 @@ internal partial class Module1
         {
             return AddScalarMatrixNested(a, b);
         }
-        MatVal tmp;
-        Dim dim = ((DimVal)b).m_dim;
-        Dim dim2 = ((DimVal)a).m_dim;
-        Dim dim3;
-        if (object.ReferenceEquals(dim, dim2))
+        MatVal result;
+        Dim dimB = b.m_dim;
+        Dim dimA = a.m_dim;
+        Dim resultDim;
+        if (object.ReferenceEquals(dimB, dimA))
         {
-            dim3 = dim;
+            resultDim = dimB;
         }
         else
         {
-            dim3 = Dim.Eq(dim, dim2);
+            resultDim = Dim.Eq(dimB, dimA);
         }
         if (a.m_iarr == null)
         {
             if (b.Data.ip == 0d)
             {
-                tmp = AddMatrixScalarReal(a, ref b.Data);
+                result = AddMatrixScalarReal(a, ref b.Data);
             }
             else
             {
-                tmp = AddMatrixScalarComplex(a, ref b.Data);
+                result = AddMatrixScalarComplex(a, ref b.Data);
             }
         }
         else
         {
-            tmp = AddMatrixScalarComplex(a, ref b.Data);
+            result = AddMatrixScalarComplex(a, ref b.Data);
         }
-        ((DimVal)tmp).m_dim = dim3;
-        return tmp;
+        result.m_dim = resultDim;
+        return result;
     }
 
     /// <summary>
@@ -1073,81 +1073,79 @@ internal partial class Module1
     /// </summary>
     internal static MatVal AddMatrixScalarNested(MatVal a, NumVal b)
     {
-        int i;
-        int j;
-        object val;
-        NumVal XnvtmpB;
+        int row;
+        int col;
+        object value;
+        NumVal scalarB;
         int rows = a.Data.m_rows;
         int cols = a.Data.m_cols;
-        NumVal val2;
-        MatVal elemMv;
-        MatVal bMv;
-        MatVal tmpMv;
-        NumVal XnvtmpA;
-        object tmp;
-        MatVal retmv = new MatVal(rows, cols);
-        j = 0;
+        NumVal scalar;
+        MatVal matrix;
+        MatVal matrixB;
+        object element;
+        MatVal result = new MatVal(rows, cols);
+        col = 0;
         if (0 < cols)
         {
             do
             {
-                i = 0;
+                row = 0;
                 if (0 < rows)
                 {
                     do
                     {
-                        tmp = a.get___nd4735e3a265e16eee03f5971(i, j);
-                        val2 = tmp as NumVal;
-                        if (val2 != null)
+                        element = a.get___nd4735e3a265e16eee03f5971(row, col);
+                        scalar = element as NumVal;
+                        if (scalar != null)
                         {
-                            XnvtmpB = b as NumVal;
-                            if (XnvtmpB != null)
+                            scalarB = b as NumVal;
+                            if (scalarB != null)
                             {
-                                val = AddScalars(val2, XnvtmpB);
+                                value = AddScalars(scalar, scalarB);
                             }
                             else
                             {
-                                tmpMv = (object)b as MatVal;
-                                if (tmpMv == null)
+                                matrixB = (object)b as MatVal;
+                                if (matrixB == null)
                                 {
                                     AppException.Raise("must be a scalar or a matrix", 2u);
-                                    return retmv;
+                                    return result;
                                 }
-                                val = AddScalarMatrix(tmpMv, val2);
+                                value = AddScalarMatrix(matrixB, scalar);
                             }
                         }
                         else
                         {
-                            elemMv = tmp as MatVal;
-                            if (elemMv == null)
+                            matrix = element as MatVal;
+                            if (matrix == null)
                             {
                                 AppException.Raise("must be a scalar or a matrix", 1u);
-                                return retmv;
+                                return result;
                             }
-                            XnvtmpA = b as NumVal;
-                            if (XnvtmpA != null)
+                            scalarB = b as NumVal;
+                            if (scalarB != null)
                             {
-                                val = AddMatrixScalar(elemMv, XnvtmpA);
+                                value = AddMatrixScalar(matrix, scalarB);
                             }
                             else
                             {
-                                bMv = (object)b as MatVal;
-                                if (bMv == null)
+                                matrixB = (object)b as MatVal;
+                                if (matrixB == null)
                                 {
                                     AppException.Raise("must be a scalar or a matrix", 2u);
-                                    return retmv;
+                                    return result;
                                 }
-                                val = AddMatrices(elemMv, bMv);
+                                value = AddMatrices(matrix, matrixB);
                             }
                         }
-                        retmv.set___nd4735e3a265e16eee03f5971(i, j, val);
-                        i += 1;
-                    } while (i < rows);
+                        result.set___nd4735e3a265e16eee03f5971(row, col, value);
+                        row += 1;
+                    } while (row < rows);
                 }
-                j += 1;
-            } while (j < cols);
+                col += 1;
+            } while (col < cols);
         }
-        return retmv;
+        return result;
     }
 
     /// <summary>
@@ -1156,81 +1154,79 @@ internal partial class Module1
     /// </summary>
     internal static MatVal AddScalarMatrixNested(MatVal a, NumVal b)
     {
-        int i;
-        int j;
-        object val;
-        NumVal XnvtmpA;
+        int row;
+        int col;
+        object value;
+        NumVal scalarB;
         int rows = a.Data.m_rows;
         int cols = a.Data.m_cols;
-        NumVal val2;
-        MatVal elemMv;
-        MatVal bMv;
-        MatVal tmpMv;
-        NumVal XnvtmpB;
-        object tmp2;
-        MatVal retmv = new MatVal(rows, cols);
-        j = 0;
+        NumVal scalar;
+        MatVal matrix;
+        MatVal matrixB;
+        object element;
+        MatVal result = new MatVal(rows, cols);
+        col = 0;
         if (0 < cols)
         {
             do
             {
-                i = 0;
+                row = 0;
                 if (0 < rows)
                 {
                     do
                     {
-                        tmp2 = a.get___nd4735e3a265e16eee03f5971(i, j);
-                        val2 = tmp2 as NumVal;
-                        if (val2 != null)
+                        element = a.get___nd4735e3a265e16eee03f5971(row, col);
+                        scalar = element as NumVal;
+                        if (scalar != null)
                         {
-                            XnvtmpB = b as NumVal;
-                            if (XnvtmpB != null)
+                            scalarB = b as NumVal;
+                            if (scalarB != null)
                             {
-                                val = AddScalars(XnvtmpB, val2);
+                                value = AddScalars(scalarB, scalar);
                             }
                             else
                             {
-                                tmpMv = (object)b as MatVal;
-                                if (tmpMv == null)
+                                matrixB = (object)b as MatVal;
+                                if (matrixB == null)
                                 {
                                     AppException.Raise("must be a scalar or a matrix", 1u);
-                                    return retmv;
+                                    return result;
                                 }
-                                val = AddMatrixScalar(tmpMv, val2);
+                                value = AddMatrixScalar(matrixB, scalar);
                             }
                         }
                         else
                         {
-                            elemMv = tmp2 as MatVal;
-                            if (elemMv == null)
+                            matrix = element as MatVal;
+                            if (matrix == null)
                             {
                                 AppException.Raise("must be a scalar or a matrix", 2u);
-                                return retmv;
+                                return result;
                             }
-                            XnvtmpA = b as NumVal;
-                            if (XnvtmpA != null)
+                            scalarB = b as NumVal;
+                            if (scalarB != null)
                             {
-                                val = AddScalarMatrix(elemMv, XnvtmpA);
+                                value = AddScalarMatrix(matrix, scalarB);
                             }
                             else
                             {
-                                bMv = (object)b as MatVal;
-                                if (bMv == null)
+                                matrixB = (object)b as MatVal;
+                                if (matrixB == null)
                                 {
                                     AppException.Raise("must be a scalar or a matrix", 1u);
-                                    return retmv;
+                                    return result;
                                 }
-                                val = AddMatrices(bMv, elemMv);
+                                value = AddMatrices(matrixB, matrix);
                             }
                         }
-                        retmv.set___nd4735e3a265e16eee03f5971(i, j, val);
-                        i += 1;
-                    } while (i < rows);
+                        result.set___nd4735e3a265e16eee03f5971(row, col, value);
+                        row += 1;
+                    } while (row < rows);
                 }
-                j += 1;
-            } while (j < cols);
+                col += 1;
+            } while (col < cols);
         }
-        return retmv;
+        return result;
     }
 
     /// <summary>
@@ -1241,35 +1237,35 @@ internal partial class Module1
     {
         if (!a.HasPtrs && !b.HasPtrs)
         {
-            MatVal tmp;
-            Dim dim = ((DimVal)a).m_dim;
-            Dim dim2 = ((DimVal)b).m_dim;
-            Dim dim3;
-            if (object.ReferenceEquals(dim, dim2))
+            MatVal result;
+            Dim dimA = a.m_dim;
+            Dim dimB = b.m_dim;
+            Dim resultDim;
+            if (object.ReferenceEquals(dimA, dimB))
             {
-                dim3 = dim;
+                resultDim = dimA;
             }
             else
             {
-                dim3 = Dim.Eq(dim, dim2);
+                resultDim = Dim.Eq(dimA, dimB);
             }
             if (a.m_iarr == null)
             {
                 if (b.m_iarr == null)
                 {
-                    tmp = AddMatricesReal(a, b);
+                    result = AddMatricesReal(a, b);
                 }
                 else
                 {
-                    tmp = AddMatricesComplex(a, b);
+                    result = AddMatricesComplex(a, b);
                 }
             }
             else
             {
-                tmp = AddMatricesComplex(a, b);
+                result = AddMatricesComplex(a, b);
             }
-            ((DimVal)tmp).m_dim = dim3;
-            return tmp;
+            result.m_dim = resultDim;
+            return result;
         }
         return AddMatricesNested(a, b);
     }
@@ -1303,9 +1299,9 @@ internal partial class Module1
     /// </summary>
     internal static void mcasinh(ref num_val r, ref num_val a)
     {
-        System.Numerics.Complex z = System.Numerics.Complex.Asin(new System.Numerics.Complex(-a.ip, a.rp));
-        r.rp = z.Imaginary;
-        r.ip = -z.Real;
+        System.Numerics.Complex asinOfIa = System.Numerics.Complex.Asin(new System.Numerics.Complex(-a.ip, a.rp));
+        r.rp = asinOfIa.Imaginary;
+        r.ip = -asinOfIa.Real;
     }
 
     /// <summary>
@@ -1329,8 +1325,8 @@ internal partial class Module1
         double ai = a.ip;
         double br = b.rp;
         double bi = b.ip;
-        double q;
-        double d;
+        double ratio;
+        double denominator;
         if (bi == 0d)
         {
             r.rp = ar / br;
@@ -1338,17 +1334,17 @@ internal partial class Module1
         }
         else if (Math.Abs(br) >= Math.Abs(bi))
         {
-            q = bi / br;
-            d = br + bi * q;
-            r.rp = (ar + ai * q) / d;
-            r.ip = (ai - ar * q) / d;
+            ratio = bi / br;
+            denominator = br + bi * ratio;
+            r.rp = (ar + ai * ratio) / denominator;
+            r.ip = (ai - ar * ratio) / denominator;
         }
         else
         {
-            q = br / bi;
-            d = br * q + bi;
-            r.rp = (ar * q + ai) / d;
-            r.ip = (ai * q - ar) / d;
+            ratio = br / bi;
+            denominator = br * ratio + bi;
+            r.rp = (ar * ratio + ai) / denominator;
+            r.ip = (ai * ratio - ar) / denominator;
         }
     }
 
@@ -1359,33 +1355,33 @@ internal partial class Module1
     internal static MatVal AddMatrixScalarReal(MatVal a, ref num_val b)
     {
         int rows = a.Data.m_rows;
-        int size = a.Data.m_cols * rows;
-        double[] rret = new double[size];
-        if (size != 0)
+        int count = a.Data.m_cols * rows;
+        double[] values = new double[count];
+        if (count != 0)
         {
-            double[] arr = a.m_rarr;
-            int i = 0;
-            int ri = rows;
-            int j = a.m_offset;
+            double[] source = a.m_rarr;
+            int index = 0;
+            int columnEnd = rows;
+            int offset = a.m_offset;
             while (true)
             {
-                double rp = arr[j] + b.rp;
-                j += 1;
+                double rp = source[offset] + b.rp;
+                offset += 1;
                 if (double.IsInfinity(rp))
                 {
                     AppException.Raise("floating point error");
                 }
-                rret[i] = rp;
-                i += 1;
-                if (i >= ri)
+                values[index] = rp;
+                index += 1;
+                if (index >= columnEnd)
                 {
-                    if (i >= size) break;
-                    ri += rows;
-                    j += a.Data.m_anr - rows;
+                    if (index >= count) break;
+                    columnEnd += rows;
+                    offset += a.Data.m_anr - rows;
                 }
             }
         }
-        return new MatVal(rret, (double[])null, rows, size / rows);
+        return new MatVal(values, null, rows, count / rows);
     }
 
     /// <summary>
@@ -1395,84 +1391,84 @@ internal partial class Module1
     internal static MatVal AddMatrixScalarComplex(MatVal a, ref num_val b)
     {
         int rows = a.Data.m_rows;
-        int size = a.Data.m_cols * rows;
-        double[] rret = new double[size];
-        double[] iret = null;
-        if (size != 0)
+        int count = a.Data.m_cols * rows;
+        double[] realValues = new double[count];
+        double[] imagValues = null;
+        if (count != 0)
         {
-            double[] arr = a.m_rarr;
-            double[] iarr = a.m_iarr;
-            int i = 0;
-            int ri = rows;
-            int j = a.m_offset;
+            double[] sourceReal = a.m_rarr;
+            double[] sourceImag = a.m_iarr;
+            int index = 0;
+            int columnEnd = rows;
+            int offset = a.m_offset;
             while (true)
             {
-                double rp = arr[j] + b.rp;
-                double val = (iarr == null ? 0d : iarr[j]) + b.ip;
-                j += 1;
-                if (double.IsInfinity(val) || double.IsInfinity(rp))
+                double rp = sourceReal[offset] + b.rp;
+                double ip = (sourceImag == null ? 0d : sourceImag[offset]) + b.ip;
+                offset += 1;
+                if (double.IsInfinity(ip) || double.IsInfinity(rp))
                 {
                     AppException.Raise("floating point error");
                 }
-                rret[i] = rp;
-                if (val != 0d)
+                realValues[index] = rp;
+                if (ip != 0d)
                 {
-                    if (iret == null)
+                    if (imagValues == null)
                     {
-                        iret = new double[size];
+                        imagValues = new double[count];
                     }
-                    iret[i] = val;
+                    imagValues[index] = ip;
                 }
-                i += 1;
-                if (i >= ri)
+                index += 1;
+                if (index >= columnEnd)
                 {
-                    if (i >= size) break;
-                    ri += rows;
-                    j += a.Data.m_anr - rows;
+                    if (index >= count) break;
+                    columnEnd += rows;
+                    offset += a.Data.m_anr - rows;
                 }
             }
         }
-        return new MatVal(rret, iret, rows, size / rows);
+        return new MatVal(realValues, imagValues, rows, count / rows);
     }
 
     /// <summary>
-    /// Real plus real, element-wise. j walks a and k walks b, each with its own offset and
-    /// column stride. The result has no imaginary array.
+    /// Real plus real, element-wise. offset walks a and offsetB walks b, each with its own start
+    /// and column stride. The result has no imaginary array.
     /// </summary>
     internal static MatVal AddMatricesReal(MatVal a, MatVal b)
     {
         int rows = a.Data.m_rows;
-        int size = a.Data.m_cols * rows;
-        double[] rret = new double[size];
-        if (size != 0)
+        int count = a.Data.m_cols * rows;
+        double[] values = new double[count];
+        if (count != 0)
         {
-            double[] arr = a.m_rarr;
-            double[] barr = b.m_rarr;
-            int i = 0;
-            int ri = rows;
-            int j = a.m_offset;
-            int k = b.m_offset;
+            double[] sourceReal = a.m_rarr;
+            double[] sourceRealB = b.m_rarr;
+            int index = 0;
+            int columnEnd = rows;
+            int offset = a.m_offset;
+            int offsetB = b.m_offset;
             while (true)
             {
-                double rp = arr[j] + barr[k];
-                j += 1;
-                k += 1;
+                double rp = sourceReal[offset] + sourceRealB[offsetB];
+                offset += 1;
+                offsetB += 1;
                 if (double.IsInfinity(rp))
                 {
                     AppException.Raise("floating point error");
                 }
-                rret[i] = rp;
-                i += 1;
-                if (i >= ri)
+                values[index] = rp;
+                index += 1;
+                if (index >= columnEnd)
                 {
-                    if (i >= size) break;
-                    ri += rows;
-                    j += a.Data.m_anr - rows;
-                    k += b.Data.m_anr - rows;
+                    if (index >= count) break;
+                    columnEnd += rows;
+                    offset += a.Data.m_anr - rows;
+                    offsetB += b.Data.m_anr - rows;
                 }
             }
         }
-        return new MatVal(rret, (double[])null, rows, size / rows);
+        return new MatVal(values, null, rows, count / rows);
     }
 
     /// <summary>
@@ -1482,49 +1478,49 @@ internal partial class Module1
     internal static MatVal AddMatricesComplex(MatVal a, MatVal b)
     {
         int rows = a.Data.m_rows;
-        int size = a.Data.m_cols * rows;
-        double[] rret = new double[size];
-        double[] iret = null;
-        if (size != 0)
+        int count = a.Data.m_cols * rows;
+        double[] realValues = new double[count];
+        double[] imagValues = null;
+        if (count != 0)
         {
-            double[] arr = a.m_rarr;
-            double[] iarr = a.m_iarr;
-            double[] barr = b.m_rarr;
-            double[] biarr = b.m_iarr;
-            int i = 0;
-            int ri = rows;
-            int j = a.m_offset;
-            int k = b.m_offset;
+            double[] sourceReal = a.m_rarr;
+            double[] sourceImag = a.m_iarr;
+            double[] sourceRealB = b.m_rarr;
+            double[] sourceImagB = b.m_iarr;
+            int index = 0;
+            int columnEnd = rows;
+            int offset = a.m_offset;
+            int offsetB = b.m_offset;
             while (true)
             {
-                double rp = arr[j] + barr[k];
-                double val = (iarr == null ? 0d : iarr[j]) + (biarr == null ? 0d : biarr[k]);
-                j += 1;
-                k += 1;
-                if (double.IsInfinity(val) || double.IsInfinity(rp))
+                double rp = sourceReal[offset] + sourceRealB[offsetB];
+                double ip = (sourceImag == null ? 0d : sourceImag[offset]) + (sourceImagB == null ? 0d : sourceImagB[offsetB]);
+                offset += 1;
+                offsetB += 1;
+                if (double.IsInfinity(ip) || double.IsInfinity(rp))
                 {
                     AppException.Raise("floating point error");
                 }
-                rret[i] = rp;
-                if (val != 0d)
+                realValues[index] = rp;
+                if (ip != 0d)
                 {
-                    if (iret == null)
+                    if (imagValues == null)
                     {
-                        iret = new double[size];
+                        imagValues = new double[count];
                     }
-                    iret[i] = val;
+                    imagValues[index] = ip;
                 }
-                i += 1;
-                if (i >= ri)
+                index += 1;
+                if (index >= columnEnd)
                 {
-                    if (i >= size) break;
-                    ri += rows;
-                    j += a.Data.m_anr - rows;
-                    k += b.Data.m_anr - rows;
+                    if (index >= count) break;
+                    columnEnd += rows;
+                    offset += a.Data.m_anr - rows;
+                    offsetB += b.Data.m_anr - rows;
                 }
             }
         }
-        return new MatVal(rret, iret, rows, size / rows);
+        return new MatVal(realValues, imagValues, rows, count / rows);
     }
 
     /// <summary>
@@ -1533,80 +1529,80 @@ internal partial class Module1
     /// </summary>
     internal static MatVal AddMatricesNested(MatVal a, MatVal b)
     {
-        int i;
-        int j;
-        object val;
-        NumVal aNv;
-        NumVal bNv;
-        MatVal aMv;
-        MatVal bMv;
-        object tmp;
-        object tmp2;
+        int row;
+        int col;
+        object value;
+        NumVal scalar;
+        NumVal scalarB;
+        MatVal matrix;
+        MatVal matrixB;
+        object element;
+        object elementB;
         int rows = a.Data.m_rows;
         int cols = a.Data.m_cols;
-        MatVal retmv = new MatVal(rows, cols);
-        j = 0;
+        MatVal result = new MatVal(rows, cols);
+        col = 0;
         if (0 < cols)
         {
             do
             {
-                i = 0;
+                row = 0;
                 if (0 < rows)
                 {
                     do
                     {
-                        tmp2 = b.get___nd4735e3a265e16eee03f5971(i, j);
-                        tmp = a.get___nd4735e3a265e16eee03f5971(i, j);
-                        aNv = tmp as NumVal;
-                        if (aNv != null)
+                        elementB = b.get___nd4735e3a265e16eee03f5971(row, col);
+                        element = a.get___nd4735e3a265e16eee03f5971(row, col);
+                        scalar = element as NumVal;
+                        if (scalar != null)
                         {
-                            bNv = tmp2 as NumVal;
-                            if (bNv != null)
+                            scalarB = elementB as NumVal;
+                            if (scalarB != null)
                             {
-                                val = AddScalars(aNv, bNv);
+                                value = AddScalars(scalar, scalarB);
                             }
                             else
                             {
-                                bMv = tmp2 as MatVal;
-                                if (bMv == null)
+                                matrixB = elementB as MatVal;
+                                if (matrixB == null)
                                 {
                                     AppException.Raise("must be a scalar or a matrix", 2u);
-                                    return retmv;
+                                    return result;
                                 }
-                                val = AddScalarMatrix(bMv, aNv);
+                                value = AddScalarMatrix(matrixB, scalar);
                             }
                         }
                         else
                         {
-                            aMv = tmp as MatVal;
-                            if (aMv == null)
+                            matrix = element as MatVal;
+                            if (matrix == null)
                             {
                                 AppException.Raise("must be a scalar or a matrix", 1u);
-                                return retmv;
+                                return result;
                             }
-                            bNv = tmp2 as NumVal;
-                            if (bNv != null)
+                            scalarB = elementB as NumVal;
+                            if (scalarB != null)
                             {
-                                val = AddMatrixScalar(aMv, bNv);
+                                value = AddMatrixScalar(matrix, scalarB);
                             }
                             else
                             {
-                                bMv = tmp2 as MatVal;
-                                if (bMv == null)
+                                matrixB = elementB as MatVal;
+                                if (matrixB == null)
                                 {
                                     AppException.Raise("must be a scalar or a matrix", 2u);
-                                    return retmv;
+                                    return result;
                                 }
-                                val = AddMatrices(aMv, bMv);
+                                value = AddMatrices(matrix, matrixB);
                             }
                         }
-                        retmv.set___nd4735e3a265e16eee03f5971(i, j, val);
-                        i += 1;
-                    } while (i < rows);
+                        result.set___nd4735e3a265e16eee03f5971(row, col, value);
+                        row += 1;
+                    } while (row < rows);
                 }
-                j += 1;
-            } while (j < cols);
+                col += 1;
+            } while (col < cols);
         }
-        return retmv;
+        return result;
     }
 }
