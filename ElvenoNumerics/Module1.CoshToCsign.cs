@@ -1,9 +1,11 @@
+using System;
+
 internal partial class Module1
 {
 	internal static void mccosh(ref Mcd.num_val res, ref Mcd.num_val a)
 	{
 		double rp = a.rp;
-		if (global::System.Math.Abs(rp) > 1000000000000.0)
+		if (Math.Abs(rp) > 1000000000000.0)
 		{
 			global::Mpl.Run.AppException.Raise("overflow", uint.MaxValue);
 		}
@@ -13,32 +15,32 @@ internal partial class Module1
 			// Uses cosh(x+iy) = cosh x cos y + i sinh x sin y; a zero real part leaves cos y.
 			if (rp != 0.0)
 			{
-				res.rp = global::System.Math.Cos(ip) * global::System.Math.Cosh(rp);
-				res.ip = global::System.Math.Sin(ip) * global::System.Math.Sinh(rp);
+				res.rp = Math.Cos(ip) * Math.Cosh(rp);
+				res.ip = Math.Sin(ip) * Math.Sinh(rp);
 			}
 			else
 			{
-				res.rp = global::System.Math.Cos(ip);
+				res.rp = Math.Cos(ip);
 				res.ip = 0.0;
 			}
 		}
 		else
 		{
-			res.rp = global::System.Math.Cosh(rp);
+			res.rp = Math.Cosh(rp);
 			res.ip = 0.0;
 		}
 	}
 	internal static Mcd.NumVal CoshScalar(Mcd.NumVal a)
 	{
 		Mcd.NumVal result = new Mcd.NumVal();
-		Mcd.Dim dim = ((Mcd.DimVal)a).m_dim;
+		Mcd.Dim dim = a.m_dim;
 		// The dimensionless identity is passed through as is. Any other dimension goes through
 		// Dim.Id(dim, 1u), which these unit-carrying functions apply to every argument.
 		Mcd.Dim resultDim = (((object)dim != (object)Mcd.Dim.identity) ? Mcd.Dim.Id(dim, 1u) : dim);
-		((Mcd.DimVal)result).m_dim = resultDim;
+		result.m_dim = resultDim;
 		Module1.mccosh(ref result.Data, ref a.Data);
 		// An infinite part is reported here; a NaN result is not caught by this test.
-		if (global::System.Double.IsInfinity(result.Data.ip) || global::System.Double.IsInfinity(result.Data.rp))
+		if (double.IsInfinity(result.Data.ip) || double.IsInfinity(result.Data.rp))
 		{
 			global::Mpl.Run.AppException.Raise("floating point error");
 		}
@@ -52,10 +54,10 @@ internal partial class Module1
 		{
 			return Module1.CoshNested(mx);
 		}
-		Mcd.Dim dim = ((Mcd.DimVal)mx).m_dim;
+		Mcd.Dim dim = mx.m_dim;
 		Mcd.Dim resultDim = (((object)dim != (object)Mcd.Dim.identity) ? Mcd.Dim.Id(dim, 1u) : dim);
 		Mcd.MatVal result = ((mx.m_iarr == null) ? Module1.CoshReal(mx) : Module1.CoshComplex(mx));
-		((Mcd.DimVal)result).m_dim = resultDim;
+		result.m_dim = resultDim;
 		return result;
 	}
 	internal static Mcd.MatVal CoshNested(Mcd.MatVal x)
@@ -124,7 +126,7 @@ internal partial class Module1
 				Module1.mccosh(ref output, ref input);
 				double ip = output.ip;
 				double rp = output.rp;
-				if (global::System.Double.IsInfinity(ip) || global::System.Double.IsInfinity(rp))
+				if (double.IsInfinity(ip) || double.IsInfinity(rp))
 				{
 					global::Mpl.Run.AppException.Raise("floating point error");
 				}
@@ -169,7 +171,7 @@ internal partial class Module1
 			{
 				double input = source[offset];
 				offset++;
-				double output = global::System.Math.Cosh(input);
+				double output = Math.Cosh(input);
 				if (double.IsInfinity(output))
 				{
 					global::Mpl.Run.AppException.Raise("floating point error");
@@ -187,14 +189,14 @@ internal partial class Module1
 				}
 			}
 		}
-		return new Mcd.MatVal(values, (double[])null, rows, count / rows);
+		return new Mcd.MatVal(values, null, rows, count / rows);
 	}
 	internal static void mccot(ref Mcd.num_val res, ref Mcd.num_val a)
 	{
 		double rp = a.rp;
 		// When |x| is above 1e12 the spacing between doubles is large compared with pi, so the
 		// angle reduction done inside Sin and Cos has no meaning left.
-		if (global::System.Math.Abs(rp) > 1000000000000.0)
+		if (Math.Abs(rp) > 1000000000000.0)
 		{
 			global::Mpl.Run.AppException.Raise("significance lost", uint.MaxValue);
 		}
@@ -209,15 +211,15 @@ internal partial class Module1
 			// Uses cot(x+iy) = (sin 2x - i sinh 2y) / (cosh 2y - cos 2x).
 			double twiceImag = ip * 2.0;
 			double twiceReal = rp * 2.0;
-			double denominator = Module1.cosh(twiceImag) - global::System.Math.Cos(twiceReal);
-			double sine = global::System.Math.Sin(twiceReal);
+			double denominator = Module1.cosh(twiceImag) - Math.Cos(twiceReal);
+			double sine = Math.Sin(twiceReal);
 			double negativeSinh = -Module1.sinh(twiceImag);
 			// Below 0.25 the plain difference is dominated by rounding, so the series takes over.
 			// For example, at x = pi + 1e-9 and y = 1e-9 the true value is about 4e-18, which a
 			// direct subtraction would lose completely.
-			if (global::System.Math.Abs(denominator) < 0.25)
+			if (Math.Abs(denominator) < 0.25)
 			{
-				double quotient = rp / 3.141592653589793;
+				double quotient = rp / Math.PI;
 				long nearest = ((!(quotient >= 0.0)) ? ((long)(quotient - 0.5)) : ((long)(quotient + 0.5)));
 				double fourImagSquared = ip * 4.0 * ip;
 				double imagPower = fourImagSquared;
@@ -267,25 +269,25 @@ internal partial class Module1
 	{
 		// The same real-axis limits as the complex form: too few digits above 1e12, and an exact
 		// pole (x = 0) is reported instead of dividing.
-		if (global::System.Math.Abs(x) > 1000000000000.0)
+		if (Math.Abs(x) > 1000000000000.0)
 		{
 			global::Mpl.Run.AppException.Raise("significance lost", uint.MaxValue);
 		}
-		double sine = global::System.Math.Sin(x);
+		double sine = Math.Sin(x);
 		if (sine == 0.0)
 		{
 			global::Mpl.Run.AppException.Raise("overflow", uint.MaxValue);
 		}
-		return global::System.Math.Cos(x) / sine;
+		return Math.Cos(x) / sine;
 	}
 	internal static Mcd.NumVal CotScalar(Mcd.NumVal a)
 	{
 		Mcd.NumVal result = new Mcd.NumVal();
-		Mcd.Dim dim = ((Mcd.DimVal)a).m_dim;
+		Mcd.Dim dim = a.m_dim;
 		Mcd.Dim resultDim = (((object)dim != (object)Mcd.Dim.identity) ? Mcd.Dim.Id(dim, 1u) : dim);
-		((Mcd.DimVal)result).m_dim = resultDim;
+		result.m_dim = resultDim;
 		Module1.mccot(ref result.Data, ref a.Data);
-		if (global::System.Double.IsInfinity(result.Data.ip) || global::System.Double.IsInfinity(result.Data.rp))
+		if (double.IsInfinity(result.Data.ip) || double.IsInfinity(result.Data.rp))
 		{
 			global::Mpl.Run.AppException.Raise("floating point error");
 		}
@@ -297,10 +299,10 @@ internal partial class Module1
 		{
 			return Module1.CotNested(mx);
 		}
-		Mcd.Dim dim = ((Mcd.DimVal)mx).m_dim;
+		Mcd.Dim dim = mx.m_dim;
 		Mcd.Dim resultDim = (((object)dim != (object)Mcd.Dim.identity) ? Mcd.Dim.Id(dim, 1u) : dim);
 		Mcd.MatVal result = ((mx.m_iarr == null) ? Module1.CotReal(mx) : Module1.CotComplex(mx));
-		((Mcd.DimVal)result).m_dim = resultDim;
+		result.m_dim = resultDim;
 		return result;
 	}
 	internal static Mcd.MatVal CotNested(Mcd.MatVal x)
@@ -362,7 +364,7 @@ internal partial class Module1
 				Module1.mccot(ref output, ref input);
 				double ip = output.ip;
 				double rp = output.rp;
-				if (global::System.Double.IsInfinity(ip) || global::System.Double.IsInfinity(rp))
+				if (double.IsInfinity(ip) || double.IsInfinity(rp))
 				{
 					global::Mpl.Run.AppException.Raise("floating point error");
 				}
@@ -422,7 +424,7 @@ internal partial class Module1
 				}
 			}
 		}
-		return new Mcd.MatVal(values, (double[])null, rows, count / rows);
+		return new Mcd.MatVal(values, null, rows, count / rows);
 	}
 	internal static void mccoth(ref Mcd.num_val res, ref Mcd.num_val a)
 	{
@@ -434,9 +436,9 @@ internal partial class Module1
 		{
 			if (ip != 0.0)
 			{
-				double cosImag = global::System.Math.Cos(ip);
+				double cosImag = Math.Cos(ip);
 				double sinhReal = Module1.sinh(rp);
-				double sinImag = global::System.Math.Sin(ip);
+				double sinImag = Math.Sin(ip);
 				double coshReal = Module1.cosh(rp);
 				// Uses coth(x+iy) = (sinh x cosh x - i sin y cos y) / (sinh^2 x cos^2 y + cosh^2 x
 				// sin^2 y). Very large |x| can push these products to infinity or NaN, and the
@@ -454,7 +456,7 @@ internal partial class Module1
 		else if (ip != 0.0)
 		{
 			real = 0.0;
-			imag = -(global::System.Math.Cos(ip) / global::System.Math.Sin(ip));
+			imag = -(Math.Cos(ip) / Math.Sin(ip));
 		}
 		else
 		{
@@ -469,11 +471,11 @@ internal partial class Module1
 	internal static Mcd.NumVal CothScalar(Mcd.NumVal a)
 	{
 		Mcd.NumVal result = new Mcd.NumVal();
-		Mcd.Dim dim = ((Mcd.DimVal)a).m_dim;
+		Mcd.Dim dim = a.m_dim;
 		Mcd.Dim resultDim = (((object)dim != (object)Mcd.Dim.identity) ? Mcd.Dim.Id(dim, 1u) : dim);
-		((Mcd.DimVal)result).m_dim = resultDim;
+		result.m_dim = resultDim;
 		Module1.mccoth(ref result.Data, ref a.Data);
-		if (global::System.Double.IsInfinity(result.Data.ip) || global::System.Double.IsInfinity(result.Data.rp))
+		if (double.IsInfinity(result.Data.ip) || double.IsInfinity(result.Data.rp))
 		{
 			global::Mpl.Run.AppException.Raise("floating point error");
 		}
@@ -485,10 +487,10 @@ internal partial class Module1
 		{
 			return Module1.CothNested(mx);
 		}
-		Mcd.Dim dim = ((Mcd.DimVal)mx).m_dim;
+		Mcd.Dim dim = mx.m_dim;
 		Mcd.Dim resultDim = (((object)dim != (object)Mcd.Dim.identity) ? Mcd.Dim.Id(dim, 1u) : dim);
 		Mcd.MatVal result = ((mx.m_iarr == null) ? Module1.CothReal(mx) : Module1.CothComplex(mx));
-		((Mcd.DimVal)result).m_dim = resultDim;
+		result.m_dim = resultDim;
 		return result;
 	}
 	internal static Mcd.MatVal CothNested(Mcd.MatVal x)
@@ -550,7 +552,7 @@ internal partial class Module1
 				Module1.mccoth(ref output, ref input);
 				double ip = output.ip;
 				double rp = output.rp;
-				if (global::System.Double.IsInfinity(ip) || global::System.Double.IsInfinity(rp))
+				if (double.IsInfinity(ip) || double.IsInfinity(rp))
 				{
 					global::Mpl.Run.AppException.Raise("floating point error");
 				}
@@ -610,14 +612,14 @@ internal partial class Module1
 				}
 			}
 		}
-		return new Mcd.MatVal(values, (double[])null, rows, count / rows);
+		return new Mcd.MatVal(values, null, rows, count / rows);
 	}
 	internal static void mccsc(ref Mcd.num_val res, ref Mcd.num_val a)
 	{
 		double ip = a.ip;
 		// When |Im z| is above 706, cosh and sinh come close to double overflow (e^706 is about
 		// 1e306), while the true csc is within about 2e-306 of zero, so zero is returned directly.
-		if (ip != 0.0 && global::System.Math.Abs(ip) > 706.0)
+		if (ip != 0.0 && Math.Abs(ip) > 706.0)
 		{
 			res.rp = 0.0;
 			res.ip = 0.0;
@@ -626,7 +628,7 @@ internal partial class Module1
 		double rp = a.rp;
 		// A real part of exactly zero skips this test; for any other value, |x| above 1e12 leaves
 		// too few digits for sin.
-		if (rp != 0.0 && global::System.Math.Abs(rp) > 1000000000000.0)
+		if (rp != 0.0 && Math.Abs(rp) > 1000000000000.0)
 		{
 			global::Mpl.Run.AppException.Raise("significance lost", uint.MaxValue);
 		}
@@ -645,30 +647,30 @@ internal partial class Module1
 		{
 			// Uses csc(x+iy) = (sin x cosh y - i cos x sinh y) / (sin^2 x cosh^2 y + cos^2 x
 			// sinh^2 y).
-			double y = a.rp;
-			double x = ip;
-			double sinReal = global::System.Math.Sin(y);
-			double coshImag = Module1.cosh(x);
-			double cosReal = global::System.Math.Cos(y);
-			double sinhImag = Module1.sinh(x);
+			double realPart = a.rp;
+			double imagPart = ip;
+			double sinReal = Math.Sin(realPart);
+			double coshImag = Module1.cosh(imagPart);
+			double cosReal = Math.Cos(realPart);
+			double sinhImag = Module1.sinh(imagPart);
 			double denominator = cosReal * cosReal * sinhImag * sinhImag + sinReal * sinReal * coshImag * coshImag;
 			res.rp = coshImag * sinReal / denominator;
 			res.ip = -(sinhImag * cosReal) / denominator;
 		}
 		else
 		{
-			res.rp = 1.0 / global::System.Math.Sin(a.rp);
+			res.rp = 1.0 / Math.Sin(a.rp);
 			res.ip = 0.0;
 		}
 	}
 	internal static Mcd.NumVal CscScalar(Mcd.NumVal a)
 	{
 		Mcd.NumVal result = new Mcd.NumVal();
-		Mcd.Dim dim = ((Mcd.DimVal)a).m_dim;
+		Mcd.Dim dim = a.m_dim;
 		Mcd.Dim resultDim = (((object)dim != (object)Mcd.Dim.identity) ? Mcd.Dim.Id(dim, 1u) : dim);
-		((Mcd.DimVal)result).m_dim = resultDim;
+		result.m_dim = resultDim;
 		Module1.mccsc(ref result.Data, ref a.Data);
-		if (global::System.Double.IsInfinity(result.Data.ip) || global::System.Double.IsInfinity(result.Data.rp))
+		if (double.IsInfinity(result.Data.ip) || double.IsInfinity(result.Data.rp))
 		{
 			global::Mpl.Run.AppException.Raise("floating point error");
 		}
@@ -680,10 +682,10 @@ internal partial class Module1
 		{
 			return Module1.CscNested(mx);
 		}
-		Mcd.Dim dim = ((Mcd.DimVal)mx).m_dim;
+		Mcd.Dim dim = mx.m_dim;
 		Mcd.Dim resultDim = (((object)dim != (object)Mcd.Dim.identity) ? Mcd.Dim.Id(dim, 1u) : dim);
 		Mcd.MatVal result = ((mx.m_iarr == null) ? Module1.CscReal(mx) : Module1.CscComplex(mx));
-		((Mcd.DimVal)result).m_dim = resultDim;
+		result.m_dim = resultDim;
 		return result;
 	}
 	internal static Mcd.MatVal CscNested(Mcd.MatVal x)
@@ -745,7 +747,7 @@ internal partial class Module1
 				Module1.mccsc(ref output, ref input);
 				double ip = output.ip;
 				double rp = output.rp;
-				if (global::System.Double.IsInfinity(ip) || global::System.Double.IsInfinity(rp))
+				if (double.IsInfinity(ip) || double.IsInfinity(rp))
 				{
 					global::Mpl.Run.AppException.Raise("floating point error");
 				}
@@ -789,7 +791,7 @@ internal partial class Module1
 				offset++;
 				// These are the same real-axis limits as in mccsc, checked per element. After
 				// either error the loop breaks, leaving the remaining values at zero.
-				if (global::System.Math.Abs(input) > 1000000000000.0)
+				if (Math.Abs(input) > 1000000000000.0)
 				{
 					global::Mpl.Run.AppException.Raise("significance lost", uint.MaxValue);
 					break;
@@ -799,7 +801,7 @@ internal partial class Module1
 					global::Mpl.Run.AppException.Raise("singularity", uint.MaxValue);
 					break;
 				}
-				double output = 1.0 / global::System.Math.Sin(input);
+				double output = 1.0 / Math.Sin(input);
 				if (double.IsInfinity(output))
 				{
 					global::Mpl.Run.AppException.Raise("floating point error");
@@ -817,7 +819,7 @@ internal partial class Module1
 				}
 			}
 		}
-		return new Mcd.MatVal(values, (double[])null, rows, count / rows);
+		return new Mcd.MatVal(values, null, rows, count / rows);
 	}
 	internal static void mccsch(ref Mcd.num_val res, ref Mcd.num_val a)
 	{
@@ -843,7 +845,7 @@ internal partial class Module1
 		}
 		else if (rp == 0.0)
 		{
-			double sinImag = global::System.Math.Sin(ip);
+			double sinImag = Math.Sin(ip);
 			// Sin of a nonzero double is never exactly zero, so this catches only cases where the
 			// sine itself comes out as zero.
 			if (sinImag == 0.0)
@@ -855,9 +857,9 @@ internal partial class Module1
 		}
 		else
 		{
-			double cosImag = global::System.Math.Cos(ip);
+			double cosImag = Math.Cos(ip);
 			double sinhReal = Module1.sinh(rp);
-			double sinImag = global::System.Math.Sin(ip);
+			double sinImag = Math.Sin(ip);
 			double coshReal = Module1.cosh(rp);
 			double denominator = sinImag * sinImag * coshReal * coshReal + cosImag * cosImag * sinhReal * sinhReal;
 			real = cosImag * sinhReal / denominator;
@@ -877,11 +879,11 @@ internal partial class Module1
 	internal static Mcd.NumVal CschScalar(Mcd.NumVal a)
 	{
 		Mcd.NumVal result = new Mcd.NumVal();
-		Mcd.Dim dim = ((Mcd.DimVal)a).m_dim;
+		Mcd.Dim dim = a.m_dim;
 		Mcd.Dim resultDim = (((object)dim != (object)Mcd.Dim.identity) ? Mcd.Dim.Id(dim, 1u) : dim);
-		((Mcd.DimVal)result).m_dim = resultDim;
+		result.m_dim = resultDim;
 		Module1.mccsch(ref result.Data, ref a.Data);
-		if (global::System.Double.IsInfinity(result.Data.ip) || global::System.Double.IsInfinity(result.Data.rp))
+		if (double.IsInfinity(result.Data.ip) || double.IsInfinity(result.Data.rp))
 		{
 			global::Mpl.Run.AppException.Raise("floating point error");
 		}
@@ -893,10 +895,10 @@ internal partial class Module1
 		{
 			return Module1.CschNested(mx);
 		}
-		Mcd.Dim dim = ((Mcd.DimVal)mx).m_dim;
+		Mcd.Dim dim = mx.m_dim;
 		Mcd.Dim resultDim = (((object)dim != (object)Mcd.Dim.identity) ? Mcd.Dim.Id(dim, 1u) : dim);
 		Mcd.MatVal result = ((mx.m_iarr == null) ? Module1.CschReal(mx) : Module1.CschComplex(mx));
-		((Mcd.DimVal)result).m_dim = resultDim;
+		result.m_dim = resultDim;
 		return result;
 	}
 	internal static Mcd.MatVal CschNested(Mcd.MatVal x)
@@ -958,7 +960,7 @@ internal partial class Module1
 				Module1.mccsch(ref output, ref input);
 				double ip = output.ip;
 				double rp = output.rp;
-				if (global::System.Double.IsInfinity(ip) || global::System.Double.IsInfinity(rp))
+				if (double.IsInfinity(ip) || double.IsInfinity(rp))
 				{
 					global::Mpl.Run.AppException.Raise("floating point error");
 				}
@@ -1018,7 +1020,7 @@ internal partial class Module1
 				}
 			}
 		}
-		return new Mcd.MatVal(values, (double[])null, rows, count / rows);
+		return new Mcd.MatVal(values, null, rows, count / rows);
 	}
 	internal static void mccsign(ref Mcd.num_val res, ref Mcd.num_val a)
 	{
@@ -1043,10 +1045,9 @@ internal partial class Module1
 	{
 		Mcd.NumVal result = new Mcd.NumVal();
 		// A sign has no unit, so the result is always dimensionless whatever the argument carries.
-		Mcd.Dim dim = Mcd.Dim.identity;
-		((Mcd.DimVal)result).m_dim = dim;
+		result.m_dim = Mcd.Dim.identity;
 		Module1.mccsign(ref result.Data, ref a.Data);
-		if (global::System.Double.IsInfinity(result.Data.ip) || global::System.Double.IsInfinity(result.Data.rp))
+		if (double.IsInfinity(result.Data.ip) || double.IsInfinity(result.Data.rp))
 		{
 			global::Mpl.Run.AppException.Raise("floating point error");
 		}
@@ -1058,9 +1059,8 @@ internal partial class Module1
 		{
 			return Module1.CsignNested(mx);
 		}
-		Mcd.Dim dim = Mcd.Dim.identity;
 		Mcd.MatVal result = ((mx.m_iarr == null) ? Module1.CsignReal(mx) : Module1.CsignComplex(mx));
-		((Mcd.DimVal)result).m_dim = dim;
+		result.m_dim = Mcd.Dim.identity;
 		return result;
 	}
 	internal static Mcd.MatVal CsignNested(Mcd.MatVal x)
@@ -1133,7 +1133,7 @@ internal partial class Module1
 				}
 			}
 		}
-		return new Mcd.MatVal(values, (double[])null, rows, count / rows);
+		return new Mcd.MatVal(values, null, rows, count / rows);
 	}
 	internal static Mcd.MatVal CsignReal(Mcd.MatVal x)
 	{
@@ -1166,6 +1166,6 @@ internal partial class Module1
 				}
 			}
 		}
-		return new Mcd.MatVal(values, (double[])null, rows, count / rows);
+		return new Mcd.MatVal(values, null, rows, count / rows);
 	}
 }
