@@ -5,76 +5,77 @@ using Mpl.Run;
 internal partial class Module1
 {
     /// <summary>
-    /// Computes sin(v)/v for every element of a complex matrix. The result is column-major with m
-    /// rows, and the imaginary array is created only when some result has a nonzero imaginary part.
+    /// Computes sin(v)/v for every element of a complex matrix. The result is column-major with
+    /// the input's row count, and the imaginary array is created only when some result has a
+    /// nonzero imaginary part.
     /// </summary>
     internal static MatVal SincComplex(MatVal x)
     {
-        int m = x.Data.m_rows;
-        // l is the element count (rows times columns). When l is 0 the loop is skipped and an
-        // empty real matrix is returned.
-        int l = x.Data.m_cols * m;
-        var z = new double[l];
-        double[] zi = null;
-        if (l != 0)
+        int rows = x.Data.m_rows;
+        // count is the element count (rows times columns). When count is 0 the loop is skipped and
+        // an empty real matrix is returned.
+        int count = x.Data.m_cols * rows;
+        var realValues = new double[count];
+        double[] imagValues = null;
+        if (count != 0)
         {
-            // Real and imaginary parts are read from parallel arrays at the same offset, so off
+            // Real and imaginary parts are read from parallel arrays at the same offset, so offset
             // must advance once per element, after reading both.
-            var rr = x.m_rarr;
-            var ri = x.m_iarr;
-            int c = 0;
-            int d = m;
-            num_val a = new num_val(), b = new num_val();
-            for (int off = x.m_offset;;)
+            var sourceReal = x.m_rarr;
+            var sourceImag = x.m_iarr;
+            int index = 0;
+            int columnEnd = rows;
+            num_val output = new num_val(), input = new num_val();
+            for (int offset = x.m_offset;;)
             {
-                b.rp = rr[off];
-                b.ip = ri[off++];
+                input.rp = sourceReal[offset];
+                input.ip = sourceImag[offset++];
                 // Within 1e-12 of zero in both parts, the value is replaced by the limit 1 instead
-                // of dividing by a near-zero b.
-                if (b.rp > -1e-12 && b.rp < 1e-12 && b.ip > -1e-12 && b.ip < 1e-12)
+                // of dividing by a near-zero input.
+                if (input.rp > -1e-12 && input.rp < 1e-12 && input.ip > -1e-12 && input.ip < 1e-12)
                 {
-                    a.rp = 1.0;
-                    a.ip = 0.0;
+                    output.rp = 1.0;
+                    output.ip = 0.0;
                 }
                 else
                 {
-                    var s = new num_val();
-                    mcsin(ref s, ref b);
-                    mcdiv(ref a, ref s, ref b);
+                    var sine = new num_val();
+                    mcsin(ref sine, ref input);
+                    mcdiv(ref output, ref sine, ref input);
                 }
-                // Division by a tiny but nonzero b can still overflow; any infinite part is raised
-                // as an error instead of being stored.
-                if (double.IsInfinity(a.ip) || double.IsInfinity(a.rp))
+                // Division by a tiny but nonzero input can still overflow; any infinite part is
+                // raised as an error instead of being stored.
+                if (double.IsInfinity(output.ip) || double.IsInfinity(output.rp))
                 {
                     AppException.Raise("floating point error");
                 }
-                z[c] = a.rp;
-                double i = a.ip;
-                if (i != 0.0)
+                realValues[index] = output.rp;
+                double ip = output.ip;
+                if (ip != 0.0)
                 {
                     // The imaginary array is allocated on first need, so an all-real result keeps
                     // a null imaginary part and stays a real matrix.
-                    if (zi == null) zi = new double[l];
-                    zi[c] = i;
+                    if (imagValues == null) imagValues = new double[count];
+                    imagValues[index] = ip;
                 }
-                // c counts output elements and d marks the end of the current column. When a
-                // column is finished, the loop stops if all l elements are done; otherwise it
-                // moves on to the next column.
-                if (++c >= d)
+                // index counts output elements and columnEnd marks the end of the current column.
+                // When a column is finished, the loop stops if all count elements are done;
+                // otherwise it moves on to the next column.
+                if (++index >= columnEnd)
                 {
-                    if (c >= l)
+                    if (index >= count)
                     {
                         break;
                     }
-                    d += m;
-                    // Source columns are m_anr apart in storage, while only m elements were read.
-                    // For example, with m = 2 and m_anr = 3, off is at start + 2 after column 0,
-                    // and adding 1 puts it at start + 3 for column 1.
-                    off += x.Data.m_anr - m;
+                    columnEnd += rows;
+                    // Source columns are m_anr apart in storage, while only rows elements were
+                    // read. For example, with rows = 2 and m_anr = 3, offset is at start + 2 after
+                    // column 0, and adding 1 puts it at start + 3 for column 1.
+                    offset += x.Data.m_anr - rows;
                 }
             }
         }
-        return new MatVal(z, zi, m, l / m);
+        return new MatVal(realValues, imagValues, rows, count / rows);
     }
 
     /// <summary>
@@ -83,35 +84,35 @@ internal partial class Module1
     /// </summary>
     internal static MatVal SincReal(MatVal x)
     {
-        int m = x.Data.m_rows;
-        int l = x.Data.m_cols * m;
-        var z = new double[l];
-        if (l != 0)
+        int rows = x.Data.m_rows;
+        int count = x.Data.m_cols * rows;
+        var values = new double[count];
+        if (count != 0)
         {
-            var rr = x.m_rarr;
-            int c = 0;
-            int d = m;
-            for (int off = x.m_offset;;)
+            var source = x.m_rarr;
+            int index = 0;
+            int columnEnd = rows;
+            for (int offset = x.m_offset;;)
             {
-                var v = rr[off++];
-                var y = mcsinc(v);
-                if (double.IsInfinity(y))
+                var input = source[offset++];
+                var output = mcsinc(input);
+                if (double.IsInfinity(output))
                 {
                     AppException.Raise("floating point error");
                 }
-                z[c] = y;
-                if (++c >= d)
+                values[index] = output;
+                if (++index >= columnEnd)
                 {
-                    if (c >= l)
+                    if (index >= count)
                     {
                         break;
                     }
-                    d += m;
-                    off += x.Data.m_anr - m;
+                    columnEnd += rows;
+                    offset += x.Data.m_anr - rows;
                 }
             }
         }
-        return new MatVal(z, null, m, l / m);
+        return new MatVal(values, null, rows, count / rows);
     }
 
     /// <summary>
@@ -120,18 +121,18 @@ internal partial class Module1
     /// </summary>
     internal static void mcsinh(ref num_val r, ref num_val a)
     {
-        double b = a.rp;
-        if (b != 0.0 && (b > 1e12 || b < -1e12))
+        double rp = a.rp;
+        if (rp != 0.0 && (rp > 1e12 || rp < -1e12))
         {
             AppException.Raise("overflow", uint.MaxValue);
         }
-        double c = a.ip;
-        if (c != 0.0)
+        double ip = a.ip;
+        if (ip != 0.0)
         {
             // With a zero real part, sinh 0 = 0 and cosh 0 = 1, so the result reduces to i sin y.
-            if (b != 0.0)
+            if (rp != 0.0)
             {
-                r.rp = Math.Cos(c) * sinh(b);
+                r.rp = Math.Cos(ip) * sinh(rp);
                 r.ip = Math.Sin(a.ip) * cosh(a.rp);
             }
             else
@@ -142,7 +143,7 @@ internal partial class Module1
         }
         else
         {
-            r.rp = sinh(b);
+            r.rp = sinh(rp);
             r.ip = 0.0;
         }
     }
@@ -153,15 +154,15 @@ internal partial class Module1
     /// </summary>
     internal static NumVal SinhScalar(NumVal a)
     {
-        var b = new NumVal();
-        var d = a.m_dim;
-        b.m_dim = d == Dim.identity ? d : Dim.Id(d, 1u);
-        mcsinh(ref b.Data, ref a.Data);
-        if (double.IsInfinity(b.Data.ip) || double.IsInfinity(b.Data.rp))
+        var result = new NumVal();
+        var dim = a.m_dim;
+        result.m_dim = dim == Dim.identity ? dim : Dim.Id(dim, 1u);
+        mcsinh(ref result.Data, ref a.Data);
+        if (double.IsInfinity(result.Data.ip) || double.IsInfinity(result.Data.rp))
         {
             AppException.Raise("floating point error");
         }
-        return b;
+        return result;
     }
 
     /// <summary>
@@ -172,19 +173,19 @@ internal partial class Module1
     internal static MatVal SinhMatrix(MatVal mx)
     {
         if (mx.HasPtrs) return SinhNested(mx);
-        MatVal z;
-        var d = mx.m_dim;
-        var e = d == Dim.identity ? d : Dim.Id(d, 1u);
+        MatVal result;
+        var dim = mx.m_dim;
+        var resultDim = dim == Dim.identity ? dim : Dim.Id(dim, 1u);
         if (mx.m_iarr == null)
         {
-            z = SinhReal(mx);
+            result = SinhReal(mx);
         }
         else
         {
-            z = SinhComplex(mx);
+            result = SinhComplex(mx);
         }
-        z.m_dim = e;
-        return z;
+        result.m_dim = resultDim;
+        return result;
     }
 
     /// <summary>
@@ -193,119 +194,119 @@ internal partial class Module1
     /// </summary>
     internal static MatVal SinhNested(MatVal x)
     {
-        int m = x.Data.m_rows;
-        int n = x.Data.m_cols;
-        MatVal z = new MatVal(m, n);
-        for (int j = 0; j < n; ++j)
+        int rows = x.Data.m_rows;
+        int cols = x.Data.m_cols;
+        MatVal result = new MatVal(rows, cols);
+        for (int col = 0; col < cols; ++col)
         {
-            for (int i = 0; i < m; ++i)
+            for (int row = 0; row < rows; ++row)
             {
-                object e = x.get___nd4735e3a265e16eee03f5971(i, j), t;
-                var a = e as NumVal;
-                if (a != null)
+                object element = x.get___nd4735e3a265e16eee03f5971(row, col), value;
+                var scalar = element as NumVal;
+                if (scalar != null)
                 {
-                    t = SinhScalar(a);
+                    value = SinhScalar(scalar);
                 }
                 else
                 {
-                    var b = e as MatVal;
-                    if (b == null)
+                    var vector = element as MatVal;
+                    if (vector == null)
                     {
                         AppException.Raise("must be a scalar or a vector", 1u);
                         // The return stops the walk and hands back the partly filled matrix if
                         // Raise returns.
-                        return z;
+                        return result;
                     }
-                    if (b.Data.m_cols != 1)
+                    if (vector.Data.m_cols != 1)
                     {
                         AppException.Raise("must be vector", 1u);
-                        return z;
+                        return result;
                     }
-                    t = SinhMatrix(b);
+                    value = SinhMatrix(vector);
                 }
-                z.set___nd4735e3a265e16eee03f5971(i, j, t);
+                result.set___nd4735e3a265e16eee03f5971(row, col, value);
             }
         }
-        return z;
+        return result;
     }
 
     internal static MatVal SinhComplex(MatVal x)
     {
-        int m = x.Data.m_rows;
-        int n = x.Data.m_cols;
-        int l = m * n;
-        var z = new double[l];
-        double[] zi = null;
-        if (l != 0)
+        int rows = x.Data.m_rows;
+        int cols = x.Data.m_cols;
+        int count = rows * cols;
+        var realValues = new double[count];
+        double[] imagValues = null;
+        if (count != 0)
         {
-            var rp = x.m_rarr;
-            var ip = x.m_iarr;
-            int c = 0;
-            int d = m;
-            for (int off = x.m_offset;;)
+            var sourceReal = x.m_rarr;
+            var sourceImag = x.m_iarr;
+            int index = 0;
+            int columnEnd = rows;
+            for (int offset = x.m_offset;;)
             {
-                num_val a = new num_val(), b = new num_val();
-                b.rp = rp[off];
-                b.ip = ip[off++];
-                mcsinh(ref a, ref b);
-                double i = a.ip;
-                // The real part is stored into z before the test, so z[c] is written even for an
-                // infinite value that then raises.
-                if (((double.IsInfinity(i) ? 1 : 0) | (double.IsInfinity(z[c] = a.rp) ? 1 : 0)) != 0)
+                num_val output = new num_val(), input = new num_val();
+                input.rp = sourceReal[offset];
+                input.ip = sourceImag[offset++];
+                mcsinh(ref output, ref input);
+                double ip = output.ip;
+                // The real part is stored into realValues before the test, so realValues[index] is
+                // written even for an infinite value that then raises.
+                if (double.IsInfinity(ip) | double.IsInfinity(realValues[index] = output.rp))
                 {
                     AppException.Raise("floating point error");
                 }
-                if (i != 0.0)
+                if (ip != 0.0)
                 {
-                    if (zi == null) zi = new double[l];
-                    zi[c] = i;
+                    if (imagValues == null) imagValues = new double[count];
+                    imagValues[index] = ip;
                 }
-                if (++c >= d)
+                if (++index >= columnEnd)
                 {
-                    if (c >= l)
+                    if (index >= count)
                     {
                         break;
                     }
-                    d += m;
-                    off += x.Data.m_anr - m;
+                    columnEnd += rows;
+                    offset += x.Data.m_anr - rows;
                 }
             }
         }
-        return new MatVal(z, zi, m, l / m);
+        return new MatVal(realValues, imagValues, rows, count / rows);
     }
 
     internal static MatVal SinhReal(MatVal x)
     {
-        int m = x.Data.m_rows;
-        int n = x.Data.m_cols;
-        int l = m * n;
-        var z = new double[l];
-        if (l != 0)
+        int rows = x.Data.m_rows;
+        int cols = x.Data.m_cols;
+        int count = rows * cols;
+        var values = new double[count];
+        if (count != 0)
         {
-            var rr = x.m_rarr;
-            int c = 0;
-            int d = m;
-            for (int off = x.m_offset;;)
+            var source = x.m_rarr;
+            int index = 0;
+            int columnEnd = rows;
+            for (int offset = x.m_offset;;)
             {
-                var v = rr[off++];
-                var y = sinh(v);
-                if (double.IsInfinity(y))
+                var input = source[offset++];
+                var output = sinh(input);
+                if (double.IsInfinity(output))
                 {
                     AppException.Raise("floating point error");
                 }
-                z[c] = y;
-                if (++c >= d)
+                values[index] = output;
+                if (++index >= columnEnd)
                 {
-                    if (c >= l)
+                    if (index >= count)
                     {
                         break;
                     }
-                    d += m;
-                    off += x.Data.m_anr - m;
+                    columnEnd += rows;
+                    offset += x.Data.m_anr - rows;
                 }
             }
         }
-        return new MatVal(z, null, m, l / m);
+        return new MatVal(values, null, rows, count / rows);
     }
 
     /// <summary>
@@ -315,19 +316,19 @@ internal partial class Module1
     /// </summary>
     internal static NumVal SleepScalar(NumVal a)
     {
-        var z = new NumVal();
-        var d = a.m_dim;
-        z.m_dim = d == Dim.identity ? d : Dim.Id(d, 1u);
-        ref readonly var v = ref a.Data;
-        System.Threading.Thread.Sleep(Math.Max(0, (int)(1000 * v.rp)));
-        ref var v0 = ref z.Data;
-        v0.rp = v.rp;
-        v0.ip = v.ip;
-        if (((double.IsInfinity(z.Data.ip) ? 1 : 0) | (double.IsInfinity(z.Data.rp) ? 1 : 0)) != 0)
+        var result = new NumVal();
+        var dim = a.m_dim;
+        result.m_dim = dim == Dim.identity ? dim : Dim.Id(dim, 1u);
+        ref readonly var input = ref a.Data;
+        System.Threading.Thread.Sleep(Math.Max(0, (int)(1000 * input.rp)));
+        ref var output = ref result.Data;
+        output.rp = input.rp;
+        output.ip = input.ip;
+        if (double.IsInfinity(result.Data.ip) | double.IsInfinity(result.Data.rp))
         {
             AppException.Raise("floating point error");
         }
-        return z;
+        return result;
     }
 
     /// <summary>
@@ -337,141 +338,141 @@ internal partial class Module1
     internal static MatVal SleepMatrix(MatVal mx)
     {
         if (mx.HasPtrs) return SleepNested(mx);
-        MatVal z;
-        var d = mx.m_dim;
-        var e = d == Dim.identity ? d : Dim.Id(d, 1u);
+        MatVal result;
+        var dim = mx.m_dim;
+        var resultDim = dim == Dim.identity ? dim : Dim.Id(dim, 1u);
         if (mx.m_iarr == null)
         {
-            z = SleepReal(mx);
+            result = SleepReal(mx);
         }
         else
         {
-            z = SleepComplex(mx);
+            result = SleepComplex(mx);
         }
-        z.m_dim = e;
-        return z;
+        result.m_dim = resultDim;
+        return result;
     }
 
     internal static MatVal SleepNested(MatVal x)
     {
-        int m = x.Data.m_rows;
-        int n = x.Data.m_cols;
-        MatVal z = new MatVal(m, n);
-        for (int j = 0; j < n; ++j)
+        int rows = x.Data.m_rows;
+        int cols = x.Data.m_cols;
+        MatVal result = new MatVal(rows, cols);
+        for (int col = 0; col < cols; ++col)
         {
-            for (int i = 0; i < m; ++i)
+            for (int row = 0; row < rows; ++row)
             {
-                object e = x.get___nd4735e3a265e16eee03f5971(i, j), t;
-                var a = e as NumVal;
-                if (a != null)
+                object element = x.get___nd4735e3a265e16eee03f5971(row, col), value;
+                var scalar = element as NumVal;
+                if (scalar != null)
                 {
-                    t = SleepScalar(a);
+                    value = SleepScalar(scalar);
                 }
                 else
                 {
-                    var b = e as MatVal;
-                    if (b == null)
+                    var vector = element as MatVal;
+                    if (vector == null)
                     {
                         AppException.Raise("must be a scalar or a vector", 1u);
-                        return z;
+                        return result;
                     }
-                    if (b.Data.m_cols != 1)
+                    if (vector.Data.m_cols != 1)
                     {
                         AppException.Raise("must be vector", 1u);
-                        return z;
+                        return result;
                     }
-                    t = SleepMatrix(b);
+                    value = SleepMatrix(vector);
                 }
-                z.set___nd4735e3a265e16eee03f5971(i, j, t);
+                result.set___nd4735e3a265e16eee03f5971(row, col, value);
             }
         }
-        return z;
+        return result;
     }
 
     internal static MatVal SleepComplex(MatVal x)
     {
-        int m = x.Data.m_rows;
-        int n = x.Data.m_cols;
-        int l = m * n;
-        var z = new double[l];
-        double[] zi = null;
-        if (l != 0)
+        int rows = x.Data.m_rows;
+        int cols = x.Data.m_cols;
+        int count = rows * cols;
+        var realValues = new double[count];
+        double[] imagValues = null;
+        if (count != 0)
         {
-            var rr = x.m_rarr;
-            var ri = x.m_iarr;
-            int c = 0;
-            int d = m;
-            for (int off = x.m_offset;;)
+            var sourceReal = x.m_rarr;
+            var sourceImag = x.m_iarr;
+            int index = 0;
+            int columnEnd = rows;
+            for (int offset = x.m_offset;;)
             {
-                num_val a, b = new num_val();
-                b.rp = rr[off];
-                b.ip = ri[off++];
+                num_val output, input = new num_val();
+                input.rp = sourceReal[offset];
+                input.ip = sourceImag[offset++];
                 // The sleep runs before the value is copied, so each element waits before it is
                 // stored.
-                System.Threading.Thread.Sleep(Math.Max(0, (int)(1000 * b.rp)));
-                a = b;
-                double i = a.ip;
-                if (((double.IsInfinity(i) ? 1 : 0) | (double.IsInfinity(z[c] = a.rp) ? 1 : 0)) != 0)
+                System.Threading.Thread.Sleep(Math.Max(0, (int)(1000 * input.rp)));
+                output = input;
+                double ip = output.ip;
+                if (double.IsInfinity(ip) | double.IsInfinity(realValues[index] = output.rp))
                 {
                     AppException.Raise("floating point error");
                 }
-                if (i != 0.0)
+                if (ip != 0.0)
                 {
-                    if (zi == null) zi = new double[l];
-                    zi[c] = i;
+                    if (imagValues == null) imagValues = new double[count];
+                    imagValues[index] = ip;
                 }
-                if (++c >= d)
+                if (++index >= columnEnd)
                 {
-                    if (c >= l)
+                    if (index >= count)
                     {
                         break;
                     }
-                    d += m;
-                    off += x.Data.m_anr - m;
+                    columnEnd += rows;
+                    offset += x.Data.m_anr - rows;
                 }
             }
         }
-        return new MatVal(z, zi, m, l / m);
+        return new MatVal(realValues, imagValues, rows, count / rows);
     }
 
     internal static MatVal SleepReal(MatVal x)
     {
-        int m = x.Data.m_rows;
-        int n = x.Data.m_cols;
-        int l = m * n;
-        var z = new double[l];
-        if (l != 0)
+        int rows = x.Data.m_rows;
+        int cols = x.Data.m_cols;
+        int count = rows * cols;
+        var values = new double[count];
+        if (count != 0)
         {
-            var rr = x.m_rarr;
-            int c = 0;
-            int d = m;
-            num_val a = new num_val();
+            var source = x.m_rarr;
+            int index = 0;
+            int columnEnd = rows;
+            num_val input = new num_val();
             // The imaginary part is fixed at 0 once, outside the loop, because only the real part
             // changes per element.
-            a.ip = 0.0;
-            for (int off = x.m_offset;;)
+            input.ip = 0.0;
+            for (int offset = x.m_offset;;)
             {
-                double v = rr[off++], r;
-                a.rp = v;
-                System.Threading.Thread.Sleep(Math.Max(0, (int)(1000 * v)));
-                r = a.rp;
-                if (double.IsInfinity(r))
+                double seconds = source[offset++], output;
+                input.rp = seconds;
+                System.Threading.Thread.Sleep(Math.Max(0, (int)(1000 * seconds)));
+                output = input.rp;
+                if (double.IsInfinity(output))
                 {
                     AppException.Raise("floating point error");
                 }
-                z[c] = r;
-                if (++c >= d)
+                values[index] = output;
+                if (++index >= columnEnd)
                 {
-                    if (c >= l)
+                    if (index >= count)
                     {
                         break;
                     }
-                    d += m;
-                    off += x.Data.m_anr - m;
+                    columnEnd += rows;
+                    offset += x.Data.m_anr - rows;
                 }
             }
         }
-        return new MatVal(z, null, m, l / m);
+        return new MatVal(values, null, rows, count / rows);
     }
 
     /// <summary>
@@ -480,32 +481,32 @@ internal partial class Module1
     /// </summary>
     internal static void mcsqrt(ref num_val res, ref num_val a)
     {
-        double im = a.ip;
-        if (im != 0.0)
+        double ip = a.ip;
+        if (ip != 0.0)
         {
             if (a.rp != 0.0)
             {
-                // The modulus comes from mcabs, and its square root is the result's modulus. h is
-                // half of the angle of the absolute parts, so the working result lies in the first
-                // quadrant.
+                // The modulus comes from mcabs, and its square root is the result's modulus.
+                // halfAngle is half of the angle of the absolute parts, so the working result lies
+                // in the first quadrant.
                 mcabs(ref res, ref a);
-                double r = Math.Sqrt(res.rp);
-                double h = Math.Atan2(Math.Abs(a.ip), Math.Abs(a.rp)) * 0.5;
+                double rootModulus = Math.Sqrt(res.rp);
+                double halfAngle = Math.Atan2(Math.Abs(a.ip), Math.Abs(a.rp)) * 0.5;
                 bool swap = a.rp < 0.0;
-                bool neg = a.ip < 0.0;
-                res.rp = Math.Cos(h) * r;
-                double s = Math.Sin(h) * r;
-                res.ip = s;
+                bool negativeImag = a.ip < 0.0;
+                res.rp = Math.Cos(halfAngle) * rootModulus;
+                double imagRoot = Math.Sin(halfAngle) * rootModulus;
+                res.ip = imagRoot;
                 // For a negative real input, exchanging the parts moves the root to the angle that
                 // matches the left half plane while keeping the real part nonnegative.
                 if (swap)
                 {
-                    double t = res.rp;
-                    res.rp = s;
-                    res.ip = t;
+                    double realRoot = res.rp;
+                    res.rp = imagRoot;
+                    res.ip = realRoot;
                 }
                 // Mirrors the root below the real axis for inputs with a negative imaginary part.
-                if (neg)
+                if (negativeImag)
                 {
                     res.ip = -res.ip;
                 }
@@ -514,23 +515,23 @@ internal partial class Module1
             {
                 // Pure imaginary input iy has root sqrt(|y|/2)(1 ± i). For example, 8i gives 2 +
                 // 2i, and (2 + 2i)² = 8i.
-                double b = Math.Sqrt(Math.Abs(im) * 0.5);
-                res.rp = b;
-                res.ip = a.ip < 0.0 ? -b : b;
+                double rootPart = Math.Sqrt(Math.Abs(ip) * 0.5);
+                res.rp = rootPart;
+                res.ip = a.ip < 0.0 ? -rootPart : rootPart;
             }
         }
         else
         {
-            double re = a.rp;
+            double rp = a.rp;
             // A negative real number has a purely imaginary root, so sqrt(-4) gives 2i.
-            if (re < 0.0)
+            if (rp < 0.0)
             {
                 res.rp = 0.0;
                 res.ip = Math.Sqrt(-a.rp);
             }
             else
             {
-                res.rp = Math.Sqrt(re);
+                res.rp = Math.Sqrt(rp);
                 res.ip = 0.0;
             }
         }
@@ -542,16 +543,15 @@ internal partial class Module1
     /// </summary>
     internal static NumVal SqrtScalar(NumVal a)
     {
-        var b = new NumVal();
-        var d = a.m_dim;
-        var e = Dim.Pwr(d, 0.5);
-        b.m_dim = e;
-        mcsqrt(ref b.Data, ref a.Data);
-        if (((double.IsInfinity(b.Data.ip) ? 1 : 0) | (double.IsInfinity(b.Data.rp) ? 1 : 0)) != 0)
+        var result = new NumVal();
+        var dim = a.m_dim;
+        result.m_dim = Dim.Pwr(dim, 0.5);
+        mcsqrt(ref result.Data, ref a.Data);
+        if (double.IsInfinity(result.Data.ip) | double.IsInfinity(result.Data.rp))
         {
             AppException.Raise("floating point error");
         }
-        return b;
+        return result;
     }
 
     /// <summary>
@@ -561,143 +561,143 @@ internal partial class Module1
     internal static MatVal SqrtMatrix(MatVal mx)
     {
         if (mx.HasPtrs) return SqrtNested(mx);
-        MatVal z;
-        var d = mx.m_dim;
-        var e = Dim.Pwr(d, 0.5);
+        MatVal result;
+        var dim = mx.m_dim;
+        var resultDim = Dim.Pwr(dim, 0.5);
         if (mx.m_iarr == null)
         {
-            z = SqrtReal(mx);
+            result = SqrtReal(mx);
         }
         else
         {
-            z = SqrtComplex(mx);
+            result = SqrtComplex(mx);
         }
-        z.m_dim = e;
-        return z;
+        result.m_dim = resultDim;
+        return result;
     }
 
     internal static MatVal SqrtNested(MatVal x)
     {
-        int m = x.Data.m_rows;
-        int n = x.Data.m_cols;
-        MatVal z = new MatVal(m, n);
-        for (int j = 0; j < n; ++j)
+        int rows = x.Data.m_rows;
+        int cols = x.Data.m_cols;
+        MatVal result = new MatVal(rows, cols);
+        for (int col = 0; col < cols; ++col)
         {
-            for (int i = 0; i < m; ++i)
+            for (int row = 0; row < rows; ++row)
             {
-                object e = x.get___nd4735e3a265e16eee03f5971(i, j), t;
-                var a = e as NumVal;
-                if (a != null)
+                object element = x.get___nd4735e3a265e16eee03f5971(row, col), value;
+                var scalar = element as NumVal;
+                if (scalar != null)
                 {
-                    t = SqrtScalar(a);
+                    value = SqrtScalar(scalar);
                 }
                 else
                 {
-                    var b = e as MatVal;
-                    if (b == null)
+                    var vector = element as MatVal;
+                    if (vector == null)
                     {
                         AppException.Raise("must be a scalar or a vector", 1u);
-                        return z;
+                        return result;
                     }
-                    if (b.Data.m_cols != 1)
+                    if (vector.Data.m_cols != 1)
                     {
                         AppException.Raise("must be vector", 1u);
-                        return z;
+                        return result;
                     }
-                    t = SqrtMatrix(b);
+                    value = SqrtMatrix(vector);
                 }
-                z.set___nd4735e3a265e16eee03f5971(i, j, t);
+                result.set___nd4735e3a265e16eee03f5971(row, col, value);
             }
         }
-        return z;
+        return result;
     }
 
     internal static MatVal SqrtComplex(MatVal x)
     {
-        int m = x.Data.m_rows;
-        int n = x.Data.m_cols;
-        int l = m * n;
-        var z = new double[l];
-        double[] zi = null;
-        if (l != 0)
+        int rows = x.Data.m_rows;
+        int cols = x.Data.m_cols;
+        int count = rows * cols;
+        var realValues = new double[count];
+        double[] imagValues = null;
+        if (count != 0)
         {
-            var rr = x.m_rarr;
-            var ri = x.m_iarr;
-            int c = 0;
-            int d = m;
-            for (int off = x.m_offset;;)
+            var sourceReal = x.m_rarr;
+            var sourceImag = x.m_iarr;
+            int index = 0;
+            int columnEnd = rows;
+            for (int offset = x.m_offset;;)
             {
-                num_val a = new num_val(), b = new num_val();
-                b.rp = rr[off];
-                b.ip = ri[off++];
-                mcsqrt(ref a, ref b);
-                double i = a.ip;
-                if (((double.IsInfinity(i) ? 1 : 0) | (double.IsInfinity(z[c] = a.rp) ? 1 : 0)) != 0)
+                num_val output = new num_val(), input = new num_val();
+                input.rp = sourceReal[offset];
+                input.ip = sourceImag[offset++];
+                mcsqrt(ref output, ref input);
+                double ip = output.ip;
+                if (double.IsInfinity(ip) | double.IsInfinity(realValues[index] = output.rp))
                 {
                     AppException.Raise("floating point error");
                 }
-                if (i != 0.0)
+                if (ip != 0.0)
                 {
-                    if (zi == null) zi = new double[l];
-                    zi[c] = i;
+                    if (imagValues == null) imagValues = new double[count];
+                    imagValues[index] = ip;
                 }
-                if (++c >= d)
+                if (++index >= columnEnd)
                 {
-                    if (c >= l)
+                    if (index >= count)
                     {
                         break;
                     }
-                    d += m;
-                    off += x.Data.m_anr - m;
+                    columnEnd += rows;
+                    offset += x.Data.m_anr - rows;
                 }
             }
         }
-        return new MatVal(z, zi, m, l / m);
+        return new MatVal(realValues, imagValues, rows, count / rows);
     }
 
     internal static MatVal SqrtReal(MatVal x)
     {
-        int m = x.Data.m_rows;
-        int n = x.Data.m_cols;
-        int l = m * n;
-        var z = new double[l];
-        double[] zi = null;
-        if (l != 0)
+        int rows = x.Data.m_rows;
+        int cols = x.Data.m_cols;
+        int count = rows * cols;
+        var realValues = new double[count];
+        double[] imagValues = null;
+        if (count != 0)
         {
-            var rr = x.m_rarr;
-            int c = 0;
-            int d = m;
-            for (int off = x.m_offset;;)
+            var source = x.m_rarr;
+            int index = 0;
+            int columnEnd = rows;
+            for (int offset = x.m_offset;;)
             {
-                num_val a = new num_val(), b = new num_val();
-                b.rp = rr[off++];
+                num_val output = new num_val(), input = new num_val();
+                input.rp = source[offset++];
                 // Real input is widened to complex with a zero imaginary part, because negative
                 // entries give imaginary roots. That is why this real-input loop may still build
                 // an imaginary array.
-                b.ip = 0.0;
-                mcsqrt(ref a, ref b);
-                double i = a.ip;
-                if (((double.IsInfinity(i) ? 1 : 0) | (double.IsInfinity(z[c] = a.rp) ? 1 : 0)) != 0)
+                input.ip = 0.0;
+                mcsqrt(ref output, ref input);
+                double ip = output.ip;
+                if (double.IsInfinity(ip) | double.IsInfinity(realValues[index] = output.rp))
                 {
                     AppException.Raise("floating point error");
                 }
-                if (i != 0.0)
+                if (ip != 0.0)
                 {
-                    if (zi == null) zi = new double[l];
-                    zi[c] = i;
+                    if (imagValues == null) imagValues = new double[count];
+                    imagValues[index] = ip;
                 }
-                if (++c >= d)
+                if (++index >= columnEnd)
                 {
-                    if (c >= l)
+                    if (index >= count)
                     {
                         break;
                     }
-                    d += m;
-                    off += x.Data.m_anr - m;
+                    columnEnd += rows;
+                    offset += x.Data.m_anr - rows;
                 }
             }
         }
-        return new MatVal(z, zi, m, l / m);
+        return new MatVal(realValues, imagValues, rows, count / rows);
     }
 
     /// <summary>
@@ -706,21 +706,21 @@ internal partial class Module1
     /// </summary>
     internal static string StringArgument(object v, uint param, string msg)
     {
-        string a = null;
+        string text = null;
         if (v != null)
         {
-            a = v as string;
-            if (a == null)
+            text = v as string;
+            if (text == null)
             {
-                a = ((DimVal)v).IsString;
+                text = ((DimVal)v).IsString;
             }
-            if (a != null)
+            if (text != null)
             {
-                return a;
+                return text;
             }
         }
         AppException.Raise(msg, param);
-        return a;
+        return text;
     }
 
     internal static void SubtractValue(ref num_val r, ref num_val a, ref num_val b)
@@ -735,21 +735,20 @@ internal partial class Module1
     /// </summary>
     internal static NumVal SubtractScalars(NumVal a, NumVal b)
     {
-        var c = new NumVal();
-        var p = b.m_dim;
-        var q = a.m_dim;
-        c.m_dim = q == p ? q : Dim.Eq(q, p);
-        ref readonly var x = ref b.Data;
-        ref readonly var y = ref a.Data;
-        c.Data.rp = y.rp - x.rp;
-        var ip = y.ip - x.ip;
-        c.Data.ip = ip;
-        var z = double.IsInfinity(ip) ? 1 : 0;
-        if (((double.IsInfinity(c.Data.rp) ? 1 : 0) | z) != 0)
+        var result = new NumVal();
+        var dimB = b.m_dim;
+        var dimA = a.m_dim;
+        result.m_dim = dimA == dimB ? dimA : Dim.Eq(dimA, dimB);
+        ref readonly var inputB = ref b.Data;
+        ref readonly var inputA = ref a.Data;
+        result.Data.rp = inputA.rp - inputB.rp;
+        var ip = inputA.ip - inputB.ip;
+        result.Data.ip = ip;
+        if (double.IsInfinity(ip) | double.IsInfinity(result.Data.rp))
         {
             AppException.Raise("floating point error");
         }
-        return c;
+        return result;
     }
 
     /// <summary>
@@ -759,22 +758,22 @@ internal partial class Module1
     internal static MatVal SubtractMatrixScalar(MatVal a, NumVal b)
     {
         if (a.HasPtrs) return SubtractMatrixScalarNested(a, b);
-        MatVal z;
-        var p = b.m_dim;
-        var q = a.m_dim;
-        var d = q == p ? q : Dim.Eq(q, p);
+        MatVal result;
+        var dimB = b.m_dim;
+        var dimA = a.m_dim;
+        var resultDim = dimA == dimB ? dimA : Dim.Eq(dimA, dimB);
         if (a.m_iarr == null)
         {
-            z = b.Data.ip == 0.0
+            result = b.Data.ip == 0.0
                 ? SubtractMatrixScalarReal(a, ref b.Data)
                 : SubtractMatrixScalarComplex(a, ref b.Data);
         }
         else
         {
-            z = SubtractMatrixScalarComplex(a, ref b.Data);
+            result = SubtractMatrixScalarComplex(a, ref b.Data);
         }
-        z.m_dim = d;
-        return z;
+        result.m_dim = resultDim;
+        return result;
     }
 
     /// <summary>
@@ -784,22 +783,22 @@ internal partial class Module1
     internal static MatVal SubtractScalarMatrix(MatVal a, NumVal b)
     {
         if (a.HasPtrs) return SubtractScalarMatrixNested(a, b);
-        MatVal z;
-        var d = b.m_dim;
-        var p = a.m_dim;
-        var q = d == p ? d : Dim.Eq(d, p);
+        MatVal result;
+        var dimB = b.m_dim;
+        var dimA = a.m_dim;
+        var resultDim = dimB == dimA ? dimB : Dim.Eq(dimB, dimA);
         if (a.m_iarr == null)
         {
-            z = b.Data.ip == 0.0
+            result = b.Data.ip == 0.0
                 ? SubtractScalarMatrixReal(a, ref b.Data)
                 : SubtractScalarMatrixComplex(a, ref b.Data);
         }
         else
         {
-            z = SubtractScalarMatrixComplex(a, ref b.Data);
+            result = SubtractScalarMatrixComplex(a, ref b.Data);
         }
-        z.m_dim = q;
-        return z;
+        result.m_dim = resultDim;
+        return result;
     }
 
     /// <summary>
@@ -817,57 +816,57 @@ internal partial class Module1
 
     internal static MatVal SubtractMatrixScalarNested(MatVal a, NumVal b)
     {
-        var m = a.Data.m_rows;
-        var n = a.Data.m_cols;
-        var c = new MatVal(m, n);
-        for (int j = 0; j < n; ++j)
+        var rows = a.Data.m_rows;
+        var cols = a.Data.m_cols;
+        var result = new MatVal(rows, cols);
+        for (int col = 0; col < cols; ++col)
         {
-            for (int i = 0; i < m; ++i)
+            for (int row = 0; row < rows; ++row)
             {
-                object o = a.get___nd4735e3a265e16eee03f5971(i, j), z;
-                var p = o as NumVal;
-                if (p != null)
+                object element = a.get___nd4735e3a265e16eee03f5971(row, col), value;
+                var scalar = element as NumVal;
+                if (scalar != null)
                 {
                     // The scalar b is tested as both NumVal and MatVal. Only the NumVal branch can
                     // succeed here; the MatVal branch leads to the argument 2 error.
-                    var q = (object)b as NumVal;
-                    if (q != null) z = SubtractScalars(p, q);
+                    var scalarB = b as NumVal;
+                    if (scalarB != null) value = SubtractScalars(scalar, scalarB);
                     else
                     {
-                        var r = (object)b as MatVal;
-                        if (r == null)
+                        var vectorB = (object)b as MatVal;
+                        if (vectorB == null)
                         {
                             AppException.Raise("must be a scalar or a matrix", 2u);
-                            return c;
+                            return result;
                         }
-                        z = SubtractScalarMatrix(r, p);
+                        value = SubtractScalarMatrix(vectorB, scalar);
                     }
                 }
                 else
                 {
-                    var s = o as MatVal;
-                    if (s == null)
+                    var vector = element as MatVal;
+                    if (vector == null)
                     {
                         AppException.Raise("must be a scalar or a matrix", 1u);
-                        return c;
+                        return result;
                     }
-                    var t = (object)b as NumVal;
-                    if (t != null) z = SubtractMatrixScalar(s, t);
+                    var scalarB = b as NumVal;
+                    if (scalarB != null) value = SubtractMatrixScalar(vector, scalarB);
                     else
                     {
-                        var u = (object)b as MatVal;
-                        if (u == null)
+                        var vectorB = (object)b as MatVal;
+                        if (vectorB == null)
                         {
                             AppException.Raise("must be a scalar or a matrix", 2u);
-                            return c;
+                            return result;
                         }
-                        z = SubtractMatrices(s, u);
+                        value = SubtractMatrices(vector, vectorB);
                     }
                 }
-                c.set___nd4735e3a265e16eee03f5971(i, j, z);
+                result.set___nd4735e3a265e16eee03f5971(row, col, value);
             }
         }
-        return c;
+        return result;
     }
 
     /// <summary>
@@ -876,55 +875,55 @@ internal partial class Module1
     /// </summary>
     internal static MatVal SubtractScalarMatrixNested(MatVal a, NumVal b)
     {
-        var m = a.Data.m_rows;
-        var n = a.Data.m_cols;
-        var c = new MatVal(m, n);
-        for (int j = 0; j < n; ++j)
+        var rows = a.Data.m_rows;
+        var cols = a.Data.m_cols;
+        var result = new MatVal(rows, cols);
+        for (int col = 0; col < cols; ++col)
         {
-            for (int i = 0; i < m; ++i)
+            for (int row = 0; row < rows; ++row)
             {
-                object o = a.get___nd4735e3a265e16eee03f5971(i, j), z;
-                var p = o as NumVal;
-                if (p != null)
+                object element = a.get___nd4735e3a265e16eee03f5971(row, col), value;
+                var scalar = element as NumVal;
+                if (scalar != null)
                 {
-                    var q = (object)b as NumVal;
-                    if (q != null) z = SubtractScalarsSwapped(p, q);
+                    var scalarB = b as NumVal;
+                    if (scalarB != null) value = SubtractScalarsSwapped(scalar, scalarB);
                     else
                     {
-                        var r = (object)b as MatVal;
-                        if (r == null)
+                        var vectorB = (object)b as MatVal;
+                        if (vectorB == null)
                         {
                             AppException.Raise("must be a scalar or a matrix", 1u);
-                            return c;
+                            return result;
                         }
-                        z = SubtractMatrixScalar(r, p);
+                        value = SubtractMatrixScalar(vectorB, scalar);
                     }
                 }
                 else
                 {
-                    var s = o as MatVal;
-                    if (s == null)
+                    var vector = element as MatVal;
+                    if (vector == null)
                     {
                         AppException.Raise("must be a scalar or a matrix", 2u);
-                        return c;
+                        return result;
                     }
-                    var t = (object)b as NumVal;
-                    if (t != null) z = SubtractScalarMatrix(s, t);
+                    var scalarB = b as NumVal;
+                    if (scalarB != null) value = SubtractScalarMatrix(vector, scalarB);
                     else
                     {
-                        var u = (object)b as MatVal;
-                        if (u == null)
+                        var vectorB = (object)b as MatVal;
+                        if (vectorB == null)
                         {
                             AppException.Raise("must be a scalar or a matrix", 1u);
-                            return c;
+                            return result;
                         }
-                        z = SubtractMatrices(u, s);
+                        value = SubtractMatrices(vectorB, vector);
                     }
                 }
-                c.set___nd4735e3a265e16eee03f5971(i, j, z);
+                result.set___nd4735e3a265e16eee03f5971(row, col, value);
             }
         }
-        return c;
+        return result;
     }
 
     /// <summary>
@@ -935,22 +934,22 @@ internal partial class Module1
     {
         if (!a.HasPtrs && !b.HasPtrs)
         {
-            MatVal z;
-            var p = b.m_dim;
-            var q = a.m_dim;
-            var d = q == p ? q : Dim.Eq(q, p);
+            MatVal result;
+            var dimB = b.m_dim;
+            var dimA = a.m_dim;
+            var resultDim = dimA == dimB ? dimA : Dim.Eq(dimA, dimB);
             if (a.m_iarr == null)
             {
-                z = b.m_iarr == null
+                result = b.m_iarr == null
                     ? SubtractMatricesReal(a, b)
                     : SubtractMatricesComplex(a, b);
             }
             else
             {
-                z = SubtractMatricesComplex(a, b);
+                result = SubtractMatricesComplex(a, b);
             }
-            z.m_dim = d;
-            return z;
+            result.m_dim = resultDim;
+            return result;
         }
         return SubtractMatricesNested(a, b);
     }
@@ -963,60 +962,60 @@ internal partial class Module1
 
     internal static MatVal SubtractMatricesNested(MatVal a, MatVal b)
     {
-        var m = a.Data.m_rows;
-        var n = a.Data.m_cols;
-        var c = new MatVal(m, n);
-        for (int j = 0; j < n; ++j)
+        var rows = a.Data.m_rows;
+        var cols = a.Data.m_cols;
+        var result = new MatVal(rows, cols);
+        for (int col = 0; col < cols; ++col)
         {
-            for (int i = 0; i < m; ++i)
+            for (int row = 0; row < rows; ++row)
             {
                 // b's element at the same position is paired with a's. The shapes were already
                 // checked as equal in SubtractMatrices.
-                var y = b.get___nd4735e3a265e16eee03f5971(i, j);
-                object o = a.get___nd4735e3a265e16eee03f5971(i, j), z;
-                var x = o as NumVal;
-                if (x != null)
+                var elementB = b.get___nd4735e3a265e16eee03f5971(row, col);
+                object element = a.get___nd4735e3a265e16eee03f5971(row, col), value;
+                var scalar = element as NumVal;
+                if (scalar != null)
                 {
-                    var w = y as NumVal;
-                    if (w != null) z = SubtractScalars(x, w);
+                    var scalarB = elementB as NumVal;
+                    if (scalarB != null) value = SubtractScalars(scalar, scalarB);
                     else
                     {
-                        var v = y as MatVal;
-                        if (v == null)
+                        var vectorB = elementB as MatVal;
+                        if (vectorB == null)
                         {
                             AppException.Raise("must be a scalar or a matrix", 2u);
-                            return c;
+                            return result;
                         }
                         // The scalar comes from a and the matrix from b, so the swapped-order SubtractScalarMatrix
                         // keeps the result equal to a - b.
-                        z = SubtractScalarMatrix(v, x);
+                        value = SubtractScalarMatrix(vectorB, scalar);
                     }
                 }
                 else
                 {
-                    var u = o as MatVal;
-                    if (u == null)
+                    var vector = element as MatVal;
+                    if (vector == null)
                     {
                         AppException.Raise("must be a scalar or a matrix", 1u);
-                        return c;
+                        return result;
                     }
-                    var t = y as NumVal;
-                    if (t != null) z = SubtractMatrixScalar(u, t);
+                    var scalarB = elementB as NumVal;
+                    if (scalarB != null) value = SubtractMatrixScalar(vector, scalarB);
                     else
                     {
-                        var s = y as MatVal;
-                        if (s == null)
+                        var vectorB = elementB as MatVal;
+                        if (vectorB == null)
                         {
                             AppException.Raise("must be a scalar or a matrix", 2u);
-                            return c;
+                            return result;
                         }
-                        z = SubtractMatrices(u, s);
+                        value = SubtractMatrices(vector, vectorB);
                     }
                 }
-                c.set___nd4735e3a265e16eee03f5971(i, j, z);
+                result.set___nd4735e3a265e16eee03f5971(row, col, value);
             }
         }
-        return c;
+        return result;
     }
 
     /// <summary>
@@ -1024,21 +1023,20 @@ internal partial class Module1
     /// </summary>
     internal static NumVal SubtractScalarsSwapped(NumVal a, NumVal b)
     {
-        var c = new NumVal();
-        var p = b.m_dim;
-        var q = a.m_dim;
-        c.m_dim = p == q ? p : Dim.Eq(p, q);
-        ref readonly var x = ref b.Data;
-        ref readonly var y = ref a.Data;
-        c.Data.rp = x.rp - y.rp;
-        var ip = x.ip - y.ip;
-        c.Data.ip = ip;
-        var z = double.IsInfinity(ip) ? 1 : 0;
-        if (((double.IsInfinity(c.Data.rp) ? 1 : 0) | z) != 0)
+        var result = new NumVal();
+        var dimB = b.m_dim;
+        var dimA = a.m_dim;
+        result.m_dim = dimB == dimA ? dimB : Dim.Eq(dimB, dimA);
+        ref readonly var inputB = ref b.Data;
+        ref readonly var inputA = ref a.Data;
+        result.Data.rp = inputB.rp - inputA.rp;
+        var ip = inputB.ip - inputA.ip;
+        result.Data.ip = ip;
+        if (double.IsInfinity(ip) | double.IsInfinity(result.Data.rp))
         {
             AppException.Raise("floating point error");
         }
-        return c;
+        return result;
     }
 
     /// <summary>
@@ -1058,25 +1056,25 @@ internal partial class Module1
     /// </summary>
     internal static void mcsin(ref num_val r, ref num_val a)
     {
-        double b = a.rp;
-        double c = a.ip;
-        if (c != 0.0)
+        double rp = a.rp;
+        double ip = a.ip;
+        if (ip != 0.0)
         {
             // With a zero real part, sin 0 = 0 and cos 0 = 1, so the result reduces to i sinh y.
-            if (b != 0.0)
+            if (rp != 0.0)
             {
-                r.rp = Math.Sin(b) * Math.Cosh(c);
-                r.ip = Math.Cos(b) * Math.Sinh(c);
+                r.rp = Math.Sin(rp) * Math.Cosh(ip);
+                r.ip = Math.Cos(rp) * Math.Sinh(ip);
             }
             else
             {
                 r.rp = 0.0;
-                r.ip = Math.Sinh(c);
+                r.ip = Math.Sinh(ip);
             }
         }
         else
         {
-            r.rp = Math.Sin(b);
+            r.rp = Math.Sin(rp);
             r.ip = 0.0;
         }
     }
@@ -1086,156 +1084,156 @@ internal partial class Module1
     /// </summary>
     internal static MatVal SubtractMatrixScalarReal(MatVal a, ref num_val b)
     {
-        int m = a.Data.m_rows;
-        int l = a.Data.m_cols * m;
-        var z = new double[l];
-        if (l != 0)
+        int rows = a.Data.m_rows;
+        int count = a.Data.m_cols * rows;
+        var values = new double[count];
+        if (count != 0)
         {
-            var ra = a.m_rarr;
-            var s = b.rp;
-            int c = 0;
-            int d = m;
-            for (int p = a.m_offset;;)
+            var source = a.m_rarr;
+            var scalar = b.rp;
+            int index = 0;
+            int columnEnd = rows;
+            for (int offset = a.m_offset;;)
             {
-                var y = ra[p++] - s;
-                if (double.IsInfinity(y))
+                var output = source[offset++] - scalar;
+                if (double.IsInfinity(output))
                 {
                     AppException.Raise("floating point error");
                 }
-                z[c] = y;
-                if (++c >= d)
+                values[index] = output;
+                if (++index >= columnEnd)
                 {
-                    if (c >= l)
+                    if (index >= count)
                     {
                         break;
                     }
-                    d += m;
-                    p += a.Data.m_anr - m;
+                    columnEnd += rows;
+                    offset += a.Data.m_anr - rows;
                 }
             }
         }
-        return new MatVal(z, null, m, l / m);
+        return new MatVal(values, null, rows, count / rows);
     }
 
     internal static MatVal SubtractMatrixScalarComplex(MatVal a, ref num_val b)
     {
-        int m = a.Data.m_rows;
-        int l = a.Data.m_cols * m;
-        var z = new double[l];
-        double[] zi = null;
-        if (l != 0)
+        int rows = a.Data.m_rows;
+        int count = a.Data.m_cols * rows;
+        var realValues = new double[count];
+        double[] imagValues = null;
+        if (count != 0)
         {
-            var ra = a.m_rarr;
-            var ia = a.m_iarr;
-            int c = 0;
-            int d = m;
-            num_val u = new num_val(), w = new num_val();
-            for (int p = a.m_offset;;)
+            var sourceReal = a.m_rarr;
+            var sourceImag = a.m_iarr;
+            int index = 0;
+            int columnEnd = rows;
+            num_val input = new num_val(), output = new num_val();
+            for (int offset = a.m_offset;;)
             {
-                u.rp = ra[p];
-                u.ip = ia == null ? 0.0 : ia[p];
-                p++;
-                SubtractValue(ref w, ref u, ref b);
-                if (double.IsInfinity(w.ip) || double.IsInfinity(w.rp))
+                input.rp = sourceReal[offset];
+                input.ip = sourceImag == null ? 0.0 : sourceImag[offset];
+                offset++;
+                SubtractValue(ref output, ref input, ref b);
+                if (double.IsInfinity(output.ip) || double.IsInfinity(output.rp))
                 {
                     AppException.Raise("floating point error");
                 }
-                z[c] = w.rp;
-                double i = w.ip;
-                if (i != 0.0)
+                realValues[index] = output.rp;
+                double ip = output.ip;
+                if (ip != 0.0)
                 {
-                    if (zi == null) zi = new double[l];
-                    zi[c] = i;
+                    if (imagValues == null) imagValues = new double[count];
+                    imagValues[index] = ip;
                 }
-                if (++c >= d)
+                if (++index >= columnEnd)
                 {
-                    if (c >= l)
+                    if (index >= count)
                     {
                         break;
                     }
-                    d += m;
-                    p += a.Data.m_anr - m;
+                    columnEnd += rows;
+                    offset += a.Data.m_anr - rows;
                 }
             }
         }
-        return new MatVal(z, zi, m, l / m);
+        return new MatVal(realValues, imagValues, rows, count / rows);
     }
 
     internal static MatVal SubtractScalarMatrixReal(MatVal a, ref num_val b)
     {
-        int m = a.Data.m_rows;
-        int l = a.Data.m_cols * m;
-        var z = new double[l];
-        if (l != 0)
+        int rows = a.Data.m_rows;
+        int count = a.Data.m_cols * rows;
+        var values = new double[count];
+        if (count != 0)
         {
-            var ra = a.m_rarr;
-            var s = b.rp;
-            int c = 0;
-            int d = m;
-            for (int p = a.m_offset;;)
+            var source = a.m_rarr;
+            var scalar = b.rp;
+            int index = 0;
+            int columnEnd = rows;
+            for (int offset = a.m_offset;;)
             {
-                var y = s - ra[p++];
-                if (double.IsInfinity(y))
+                var output = scalar - source[offset++];
+                if (double.IsInfinity(output))
                 {
                     AppException.Raise("floating point error");
                 }
-                z[c] = y;
-                if (++c >= d)
+                values[index] = output;
+                if (++index >= columnEnd)
                 {
-                    if (c >= l)
+                    if (index >= count)
                     {
                         break;
                     }
-                    d += m;
-                    p += a.Data.m_anr - m;
+                    columnEnd += rows;
+                    offset += a.Data.m_anr - rows;
                 }
             }
         }
-        return new MatVal(z, null, m, l / m);
+        return new MatVal(values, null, rows, count / rows);
     }
 
     internal static MatVal SubtractScalarMatrixComplex(MatVal a, ref num_val b)
     {
-        int m = a.Data.m_rows;
-        int l = a.Data.m_cols * m;
-        var z = new double[l];
-        double[] zi = null;
-        if (l != 0)
+        int rows = a.Data.m_rows;
+        int count = a.Data.m_cols * rows;
+        var realValues = new double[count];
+        double[] imagValues = null;
+        if (count != 0)
         {
-            var ra = a.m_rarr;
-            var ia = a.m_iarr;
-            int c = 0;
-            int d = m;
-            num_val u = new num_val(), w = new num_val();
-            for (int p = a.m_offset;;)
+            var sourceReal = a.m_rarr;
+            var sourceImag = a.m_iarr;
+            int index = 0;
+            int columnEnd = rows;
+            num_val input = new num_val(), output = new num_val();
+            for (int offset = a.m_offset;;)
             {
-                u.rp = ra[p];
-                u.ip = ia == null ? 0.0 : ia[p];
-                p++;
-                SubtractValue(ref w, ref b, ref u);
-                if (double.IsInfinity(w.ip) || double.IsInfinity(w.rp))
+                input.rp = sourceReal[offset];
+                input.ip = sourceImag == null ? 0.0 : sourceImag[offset];
+                offset++;
+                SubtractValue(ref output, ref b, ref input);
+                if (double.IsInfinity(output.ip) || double.IsInfinity(output.rp))
                 {
                     AppException.Raise("floating point error");
                 }
-                z[c] = w.rp;
-                double i = w.ip;
-                if (i != 0.0)
+                realValues[index] = output.rp;
+                double ip = output.ip;
+                if (ip != 0.0)
                 {
-                    if (zi == null) zi = new double[l];
-                    zi[c] = i;
+                    if (imagValues == null) imagValues = new double[count];
+                    imagValues[index] = ip;
                 }
-                if (++c >= d)
+                if (++index >= columnEnd)
                 {
-                    if (c >= l)
+                    if (index >= count)
                     {
                         break;
                     }
-                    d += m;
-                    p += a.Data.m_anr - m;
+                    columnEnd += rows;
+                    offset += a.Data.m_anr - rows;
                 }
             }
         }
-        return new MatVal(z, zi, m, l / m);
+        return new MatVal(realValues, imagValues, rows, count / rows);
     }
 
     /// <summary>
@@ -1243,85 +1241,85 @@ internal partial class Module1
     /// </summary>
     internal static MatVal SubtractMatricesReal(MatVal a, MatVal b)
     {
-        int m = a.Data.m_rows;
-        int l = a.Data.m_cols * m;
-        var z = new double[l];
-        if (l != 0)
+        int rows = a.Data.m_rows;
+        int count = a.Data.m_cols * rows;
+        var values = new double[count];
+        if (count != 0)
         {
-            var ra = a.m_rarr;
-            var rb = b.m_rarr;
-            int c = 0;
-            int d = m;
-            for (int p = a.m_offset, q = b.m_offset;;)
+            var sourceReal = a.m_rarr;
+            var sourceRealB = b.m_rarr;
+            int index = 0;
+            int columnEnd = rows;
+            for (int offset = a.m_offset, offsetB = b.m_offset;;)
             {
-                var y = ra[p++] - rb[q++];
-                if (double.IsInfinity(y))
+                var output = sourceReal[offset++] - sourceRealB[offsetB++];
+                if (double.IsInfinity(output))
                 {
                     AppException.Raise("floating point error");
                 }
-                z[c] = y;
-                if (++c >= d)
+                values[index] = output;
+                if (++index >= columnEnd)
                 {
-                    if (c >= l)
+                    if (index >= count)
                     {
                         break;
                     }
-                    d += m;
-                    p += a.Data.m_anr - m;
-                    q += b.Data.m_anr - m;
+                    columnEnd += rows;
+                    offset += a.Data.m_anr - rows;
+                    offsetB += b.Data.m_anr - rows;
                 }
             }
         }
-        return new MatVal(z, null, m, l / m);
+        return new MatVal(values, null, rows, count / rows);
     }
 
     internal static MatVal SubtractMatricesComplex(MatVal a, MatVal b)
     {
-        int m = a.Data.m_rows;
-        int l = a.Data.m_cols * m;
-        var z = new double[l];
-        double[] zi = null;
-        if (l != 0)
+        int rows = a.Data.m_rows;
+        int count = a.Data.m_cols * rows;
+        var realValues = new double[count];
+        double[] imagValues = null;
+        if (count != 0)
         {
-            var ra = a.m_rarr;
-            var ia = a.m_iarr;
-            var rb = b.m_rarr;
-            var ib = b.m_iarr;
-            int c = 0;
-            int d = m;
-            num_val u = new num_val(), v = new num_val(), w = new num_val();
-            for (int p = a.m_offset, q = b.m_offset;;)
+            var sourceReal = a.m_rarr;
+            var sourceImag = a.m_iarr;
+            var sourceRealB = b.m_rarr;
+            var sourceImagB = b.m_iarr;
+            int index = 0;
+            int columnEnd = rows;
+            num_val input = new num_val(), inputB = new num_val(), output = new num_val();
+            for (int offset = a.m_offset, offsetB = b.m_offset;;)
             {
-                u.rp = ra[p];
-                u.ip = ia == null ? 0.0 : ia[p];
-                p++;
-                v.rp = rb[q];
-                v.ip = ib == null ? 0.0 : ib[q];
-                q++;
-                SubtractValue(ref w, ref u, ref v);
-                if (double.IsInfinity(w.ip) || double.IsInfinity(w.rp))
+                input.rp = sourceReal[offset];
+                input.ip = sourceImag == null ? 0.0 : sourceImag[offset];
+                offset++;
+                inputB.rp = sourceRealB[offsetB];
+                inputB.ip = sourceImagB == null ? 0.0 : sourceImagB[offsetB];
+                offsetB++;
+                SubtractValue(ref output, ref input, ref inputB);
+                if (double.IsInfinity(output.ip) || double.IsInfinity(output.rp))
                 {
                     AppException.Raise("floating point error");
                 }
-                z[c] = w.rp;
-                double i = w.ip;
-                if (i != 0.0)
+                realValues[index] = output.rp;
+                double ip = output.ip;
+                if (ip != 0.0)
                 {
-                    if (zi == null) zi = new double[l];
-                    zi[c] = i;
+                    if (imagValues == null) imagValues = new double[count];
+                    imagValues[index] = ip;
                 }
-                if (++c >= d)
+                if (++index >= columnEnd)
                 {
-                    if (c >= l)
+                    if (index >= count)
                     {
                         break;
                     }
-                    d += m;
-                    p += a.Data.m_anr - m;
-                    q += b.Data.m_anr - m;
+                    columnEnd += rows;
+                    offset += a.Data.m_anr - rows;
+                    offsetB += b.Data.m_anr - rows;
                 }
             }
         }
-        return new MatVal(z, zi, m, l / m);
+        return new MatVal(realValues, imagValues, rows, count / rows);
     }
 }
