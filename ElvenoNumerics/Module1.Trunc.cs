@@ -25,27 +25,27 @@ internal partial class Module1 {
     {
         if (mx.HasPtrs) 
             return TruncNested(mx);
-        Mcd.MatVal returnvalue;
+        Mcd.MatVal result;
         Mcd.Dim dim = mx.m_dim;
-        Mcd.Dim dim2;
+        Mcd.Dim resultDim;
         // The identity Dim is reused as it is. Any other unit is passed through Mcd.Dim.Id with 1
         // before it is stored on the result.
         if (ReferenceEquals(dim, Mcd.Dim.identity)) {
-            dim2 = dim;
+            resultDim = dim;
         }
         else {
-            dim2 = Mcd.Dim.Id(dim, 1);
+            resultDim = Mcd.Dim.Id(dim, 1);
         }
         // A null imaginary array means the matrix is purely real, so the cheaper real-only kernel
         // is used.
         if (mx.m_iarr == null) {
-            returnvalue = TruncReal(mx);
+            result = TruncReal(mx);
         }
         else {
-            returnvalue = TruncComplex(mx);
+            result = TruncComplex(mx);
         }
-        returnvalue.m_dim = dim2;
-        return returnvalue;
+        result.m_dim = resultDim;
+        return result;
     }
 
     /// <summary>
@@ -55,25 +55,25 @@ internal partial class Module1 {
     {
         if (a.HasPtrs) 
             return TruncMatrixScalarNested(a, b);
-        Mcd.MatVal returnvalue;
-        Mcd.Dim dim = a.m_dim;
-        Mcd.Dim dim2 = b.m_dim;
-        Mcd.Dim dim3;
-        if (ReferenceEquals(dim, dim2)) {
-            dim3 = dim;
+        Mcd.MatVal result;
+        Mcd.Dim dimA = a.m_dim;
+        Mcd.Dim dimB = b.m_dim;
+        Mcd.Dim resultDim;
+        if (ReferenceEquals(dimA, dimB)) {
+            resultDim = dimA;
         }
         else {
-            dim3 = Mcd.Dim.Eq(dim, dim2);
+            resultDim = Mcd.Dim.Eq(dimA, dimB);
         }
         if (a.m_iarr == null) {
             // A scalar with a zero imaginary part takes the real-only kernel when a is also real.
-            returnvalue = b.Data.ip == (double)0 ? TruncMatrixScalarReal(a, ref b.Data) : TruncMatrixScalarComplex(a, ref b.Data);
+            result = b.Data.ip == 0.0 ? TruncMatrixScalarReal(a, ref b.Data) : TruncMatrixScalarComplex(a, ref b.Data);
         }
         else {
-            returnvalue = TruncMatrixScalarComplex(a, ref b.Data);
+            result = TruncMatrixScalarComplex(a, ref b.Data);
         }
-        returnvalue.m_dim = dim3;
-        return returnvalue;
+        result.m_dim = resultDim;
+        return result;
     }
 
     /// <summary>
@@ -84,24 +84,24 @@ internal partial class Module1 {
     {
         if (a.HasPtrs) 
             return TruncScalarMatrixNested(a, b);
-        Mcd.MatVal returnvalue;
-        Mcd.Dim dim = b.m_dim;
-        Mcd.Dim dim2 = a.m_dim;
-        Mcd.Dim dim3;
-        if (ReferenceEquals(dim, dim2)) {
-            dim3 = dim;
+        Mcd.MatVal result;
+        Mcd.Dim dimB = b.m_dim;
+        Mcd.Dim dimA = a.m_dim;
+        Mcd.Dim resultDim;
+        if (ReferenceEquals(dimB, dimA)) {
+            resultDim = dimB;
         }
         else {
-            dim3 = Mcd.Dim.Eq(dim, dim2);
+            resultDim = Mcd.Dim.Eq(dimB, dimA);
         }
         if (a.m_iarr == null) {
-            returnvalue = b.Data.ip == (double)0 ? TruncScalarMatrixReal(a, ref b.Data) : TruncScalarMatrixComplex(a, ref b.Data);
+            result = b.Data.ip == 0.0 ? TruncScalarMatrixReal(a, ref b.Data) : TruncScalarMatrixComplex(a, ref b.Data);
         }
         else {
-            returnvalue = TruncScalarMatrixComplex(a, ref b.Data);
+            result = TruncScalarMatrixComplex(a, ref b.Data);
         }
-        returnvalue.m_dim = dim3;
-        return returnvalue;
+        result.m_dim = resultDim;
+        return result;
     }
 
     /// <summary>
@@ -111,24 +111,24 @@ internal partial class Module1 {
     {
         if (!a.HasPtrs && 
             !b.HasPtrs) {
-            Mcd.MatVal returnvalue;
-            Mcd.Dim dim = a.m_dim;
-            Mcd.Dim dim2 = b.m_dim;
-            Mcd.Dim dim3;
-            if (ReferenceEquals(dim, dim2)) {
-                dim3 = dim;
+            Mcd.MatVal result;
+            Mcd.Dim dimA = a.m_dim;
+            Mcd.Dim dimB = b.m_dim;
+            Mcd.Dim resultDim;
+            if (ReferenceEquals(dimA, dimB)) {
+                resultDim = dimA;
             }
             else {
-                dim3 = Mcd.Dim.Eq(dim, dim2);
+                resultDim = Mcd.Dim.Eq(dimA, dimB);
             }
             if (a.m_iarr == null) {
-                returnvalue = b.m_iarr == null ? TruncMatricesReal(a, b) : TruncMatricesComplex(a, b);
+                result = b.m_iarr == null ? TruncMatricesReal(a, b) : TruncMatricesComplex(a, b);
             }
             else {
-                returnvalue = TruncMatricesComplex(a, b);
+                result = TruncMatricesComplex(a, b);
             }
-            returnvalue.m_dim = dim3;
-            return returnvalue;
+            result.m_dim = resultDim;
+            return result;
         }
         return TruncMatricesNested(a, b);
     }
@@ -140,23 +140,23 @@ internal partial class Module1 {
     {
         if (mx.HasPtrs) 
             return TruncFuzzyNested(mx);
-        Mcd.MatVal returnvalue;
+        Mcd.MatVal result;
         Mcd.Dim dim = mx.m_dim;
-        Mcd.Dim dim2;
+        Mcd.Dim resultDim;
         if (ReferenceEquals(dim, Mcd.Dim.identity)) {
-            dim2 = dim;
+            resultDim = dim;
         }
         else {
-            dim2 = Mcd.Dim.Id(dim, 1);
+            resultDim = Mcd.Dim.Id(dim, 1);
         }
         if (mx.m_iarr == null) {
-            returnvalue = TruncFuzzyReal(mx);
+            result = TruncFuzzyReal(mx);
         }
         else {
-            returnvalue = TruncFuzzyComplex(mx);
+            result = TruncFuzzyComplex(mx);
         }
-        returnvalue.m_dim = dim2;
-        return returnvalue;
+        result.m_dim = resultDim;
+        return result;
     }
 
     /// <summary>
@@ -166,24 +166,24 @@ internal partial class Module1 {
     {
         if (a.HasPtrs) 
             return TruncFuzzyMatrixScalarNested(a, b);
-        Mcd.MatVal returnvalue;
-        Mcd.Dim dim = a.m_dim;
-        Mcd.Dim dim2 = b.m_dim;
-        Mcd.Dim dim3;
-        if (ReferenceEquals(dim, dim2)) {
-            dim3 = dim;
+        Mcd.MatVal result;
+        Mcd.Dim dimA = a.m_dim;
+        Mcd.Dim dimB = b.m_dim;
+        Mcd.Dim resultDim;
+        if (ReferenceEquals(dimA, dimB)) {
+            resultDim = dimA;
         }
         else {
-            dim3 = Mcd.Dim.Eq(dim, dim2);
+            resultDim = Mcd.Dim.Eq(dimA, dimB);
         }
         if (a.m_iarr == null) {
-            returnvalue = b.Data.ip == (double)0 ? TruncFuzzyMatrixScalarReal(a, ref b.Data) : TruncFuzzyMatrixScalarComplex(a, ref b.Data);
+            result = b.Data.ip == 0.0 ? TruncFuzzyMatrixScalarReal(a, ref b.Data) : TruncFuzzyMatrixScalarComplex(a, ref b.Data);
         }
         else {
-            returnvalue = TruncFuzzyMatrixScalarComplex(a, ref b.Data);
+            result = TruncFuzzyMatrixScalarComplex(a, ref b.Data);
         }
-        returnvalue.m_dim = dim3;
-        return returnvalue;
+        result.m_dim = resultDim;
+        return result;
     }
 
     /// <summary>
@@ -193,24 +193,24 @@ internal partial class Module1 {
     {
         if (a.HasPtrs) 
             return TruncFuzzyScalarMatrixNested(a, b);
-        Mcd.MatVal returnvalue;
-        Mcd.Dim dim = b.m_dim;
-        Mcd.Dim dim2 = a.m_dim;
-        Mcd.Dim dim3;
-        if (ReferenceEquals(dim, dim2)) {
-            dim3 = dim;
+        Mcd.MatVal result;
+        Mcd.Dim dimB = b.m_dim;
+        Mcd.Dim dimA = a.m_dim;
+        Mcd.Dim resultDim;
+        if (ReferenceEquals(dimB, dimA)) {
+            resultDim = dimB;
         }
         else {
-            dim3 = Mcd.Dim.Eq(dim, dim2);
+            resultDim = Mcd.Dim.Eq(dimB, dimA);
         }
         if (a.m_iarr == null) {
-            returnvalue = b.Data.ip == (double)0 ? TruncFuzzyScalarMatrixReal(a, ref b.Data) : TruncFuzzyScalarMatrixComplex(a, ref b.Data);
+            result = b.Data.ip == 0.0 ? TruncFuzzyScalarMatrixReal(a, ref b.Data) : TruncFuzzyScalarMatrixComplex(a, ref b.Data);
         }
         else {
-            returnvalue = TruncFuzzyScalarMatrixComplex(a, ref b.Data);
+            result = TruncFuzzyScalarMatrixComplex(a, ref b.Data);
         }
-        returnvalue.m_dim = dim3;
-        return returnvalue;
+        result.m_dim = resultDim;
+        return result;
     }
 
     /// <summary>
@@ -223,28 +223,28 @@ internal partial class Module1 {
         // in either one sends the whole pair to the element-by-element walk.
         if (!a.HasPtrs && 
             !b.HasPtrs) {
-            Mcd.MatVal returnvalue;
-            Mcd.Dim dim = a.m_dim;
-            Mcd.Dim dim2 = b.m_dim;
-            Mcd.Dim dim3;
+            Mcd.MatVal result;
+            Mcd.Dim dimA = a.m_dim;
+            Mcd.Dim dimB = b.m_dim;
+            Mcd.Dim resultDim;
             // Sharing the same Dim instance means the units already agree, so Mcd.Dim.Eq is
             // skipped.
-            if (ReferenceEquals(dim, dim2)) {
-                dim3 = dim;
+            if (ReferenceEquals(dimA, dimB)) {
+                resultDim = dimA;
             }
             else {
-                dim3 = Mcd.Dim.Eq(dim, dim2);
+                resultDim = Mcd.Dim.Eq(dimA, dimB);
             }
             if (a.m_iarr == null) {
-                returnvalue = b.m_iarr == null ? TruncFuzzyMatricesReal(a, b) : TruncFuzzyMatricesComplex(a, b);
+                result = b.m_iarr == null ? TruncFuzzyMatricesReal(a, b) : TruncFuzzyMatricesComplex(a, b);
             }
             else {
-                returnvalue = TruncFuzzyMatricesComplex(a, b);
+                result = TruncFuzzyMatricesComplex(a, b);
             }
             // The kernels build their result without units, so the combined unit is set afterwards
             // on every flat path.
-            returnvalue.m_dim = dim3;
-            return returnvalue;
+            result.m_dim = resultDim;
+            return result;
         }
         return TruncFuzzyMatricesNested(a, b);
     }
@@ -258,109 +258,109 @@ internal partial class Module1 {
     {
         int rows = x.Data.m_rows;
         int cols = x.Data.m_cols;
-        Mcd.MatVal returnvalue = new Mcd.MatVal(rows, cols);
+        Mcd.MatVal result = new Mcd.MatVal(rows, cols);
         // Cells are visited column by column, and the result has the same shape as x.
         for (int col = 0; col < cols; col++) {
             for (int row = 0; row < rows; row++) {
-                object GetPtr = x.get___nd4735e3a265e16eee03f5971(row, col);
-                Mcd.NumVal _num53 = GetPtr as Mcd.NumVal;
+                object element = x.get___nd4735e3a265e16eee03f5971(row, col);
+                Mcd.NumVal scalar = element as Mcd.NumVal;
                 object _tmps4735e3a265e16eee03f5971;
-                if (_num53 != null) {
-                    _tmps4735e3a265e16eee03f5971 = TruncScalar(_num53);
+                if (scalar != null) {
+                    _tmps4735e3a265e16eee03f5971 = TruncScalar(scalar);
                 }
                 else {
-                    Mcd.MatVal _mat54 = GetPtr as Mcd.MatVal;
-                    if (_mat54 == null) {
+                    Mcd.MatVal vector = element as Mcd.MatVal;
+                    if (vector == null) {
                         Mpl.Run.AppException.Raise("must be a scalar or a vector", 1);
-                        return returnvalue;
+                        return result;
                     }
-                    if (_mat54.Data.m_cols != 1) {
+                    if (vector.Data.m_cols != 1) {
                         Mpl.Run.AppException.Raise("must be vector", 1);
-                        return returnvalue;
+                        return result;
                     }
-                    _tmps4735e3a265e16eee03f5971 = TruncMatrix(_mat54);
+                    _tmps4735e3a265e16eee03f5971 = TruncMatrix(vector);
                 }
-                returnvalue.set___nd4735e3a265e16eee03f5971(row, col, _tmps4735e3a265e16eee03f5971);
+                result.set___nd4735e3a265e16eee03f5971(row, col, _tmps4735e3a265e16eee03f5971);
             }
         }
-        return returnvalue;
+        return result;
     }
 
     internal static Mcd.MatVal TruncComplex(Mcd.MatVal x)
     {
         int rows = x.Data.m_rows;
         int cols = x.Data.m_cols;
-        int num = cols * rows;
-        double[] array = new double[num];
-        double[] array2 = null;
-        if (num != 0) {
-            double[] rarr = x.m_rarr;
-            double[] iarr = x.m_iarr;
-            int i = 0;
-            int num2 = rows;
-            int num3 = x.m_offset;
+        int count = cols * rows;
+        double[] realValues = new double[count];
+        double[] imagValues = null;
+        if (count != 0) {
+            double[] sourceReal = x.m_rarr;
+            double[] sourceImag = x.m_iarr;
+            int index = 0;
+            int columnEnd = rows;
+            int offset = x.m_offset;
             // The source may be a window into a larger column-major buffer. m_offset is the first
             // element and m_anr is the stored column height, so the walk skips m_anr - rows slots
             // after each column. For rows=3, m_anr=5 and offset 0, it reads slots 0,1,2 and then
             // 5,6,7.
             for (; ; ) {
-                double rp = rarr[num3];
-                double ip = iarr[num3];
-                num3++;
-                double num4;
-                double num5;
+                double inputReal = sourceReal[offset];
+                double inputImag = sourceImag[offset];
+                offset++;
+                double rp;
+                double ip;
                 // Strict mode truncates toward zero by hand: negatives round up and the rest round
                 // down, so -2.7 gives -2 and 2.7 gives 2. Otherwise mctruncFuzzy decides, applying
                 // the tolerant comparison.
                 if (Mcd.RuntimeOptions.strict_comparisons) {
-                    if (rp < (double)0) {
-                        num4 = Math.Ceiling(rp);
+                    if (inputReal < 0.0) {
+                        rp = Math.Ceiling(inputReal);
                     }
                     else {
-                        num4 = Math.Floor(rp);
+                        rp = Math.Floor(inputReal);
                     }
-                    if (ip < (double)0) {
-                        num5 = Math.Ceiling(ip);
+                    if (inputImag < 0.0) {
+                        ip = Math.Ceiling(inputImag);
                     }
                     else {
-                        num5 = Math.Floor(ip);
+                        ip = Math.Floor(inputImag);
                     }
                 }
                 else {
-                    num4 = mctruncFuzzy(rp);
-                    num5 = mctruncFuzzy(ip);
+                    rp = mctruncFuzzy(inputReal);
+                    ip = mctruncFuzzy(inputImag);
                 }
                 // An infinite real or imaginary part raises "floating point error" before the
                 // value is stored.
-                if (double.IsInfinity(num5) || 
-                    double.IsInfinity(num4)) {
+                if (double.IsInfinity(ip) || 
+                    double.IsInfinity(rp)) {
                     Mpl.Run.AppException.Raise("floating point error");
                 }
-                array[i] = num4;
+                realValues[index] = rp;
                 // The imaginary array is allocated only when the first nonzero imaginary part
-                // appears. If every imaginary part truncates to zero, array2 stays null and the
+                // appears. If every imaginary part truncates to zero, imagValues stays null and the
                 // result is a real matrix.
-                if (num5 != (double)0) {
-                    if (array2 == null) {
-                        array2 = new double[num];
+                if (ip != 0.0) {
+                    if (imagValues == null) {
+                        imagValues = new double[count];
                     }
-                    array2[i] = num5;
+                    imagValues[index] = ip;
                 }
-                i++;
-                // i counts output elements in column-major order. num2 marks the end of the
-                // current column, so the source index jumps only at a column boundary, and the
-                // loop ends once all rows*cols elements are written.
-                if (i >= num2) {
-                    if (i >= num) {
+                index++;
+                // index counts output elements in column-major order. columnEnd marks the end of
+                // the current column, so offset jumps only at a column boundary, and the loop ends
+                // once all rows*cols elements are written.
+                if (index >= columnEnd) {
+                    if (index >= count) {
                         break;
                     }
-                    num2 = num2 + rows;
-                    num3 = num3 + (x.Data.m_anr - rows);
+                    columnEnd = columnEnd + rows;
+                    offset = offset + (x.Data.m_anr - rows);
                 }
             }
         }
-        // The column count is rebuilt as num / rows, which equals cols here.
-        return new Mcd.MatVal(array, array2, rows, num / rows);
+        // The column count is rebuilt as count / rows, which equals cols here.
+        return new Mcd.MatVal(realValues, imagValues, rows, count / rows);
     }
 
     /// <summary>
@@ -371,51 +371,51 @@ internal partial class Module1 {
     {
         int rows = a.Data.m_rows;
         int cols = a.Data.m_cols;
-        Mcd.MatVal returnvalue = new Mcd.MatVal(rows, cols);
+        Mcd.MatVal result = new Mcd.MatVal(rows, cols);
         for (int col = 0; col < cols; col++) {
             for (int row = 0; row < rows; row++) {
-                object GetPtr = a.get___nd4735e3a265e16eee03f5971(row, col);
-                Mcd.NumVal _num48 = GetPtr as Mcd.NumVal;
+                object element = a.get___nd4735e3a265e16eee03f5971(row, col);
+                Mcd.NumVal scalar = element as Mcd.NumVal;
                 object _tmps4735e3a265e16eee03f5971;
-                if (_num48 != null) {
-                    Mcd.NumVal _num49 = b as Mcd.NumVal;
-                    if (_num49 != null) {
-                        _tmps4735e3a265e16eee03f5971 = TruncScalarsSwapped(_num49, _num48);
+                if (scalar != null) {
+                    Mcd.NumVal scalarB = b;
+                    if (scalarB != null) {
+                        _tmps4735e3a265e16eee03f5971 = TruncScalarsSwapped(scalarB, scalar);
                     }
                     else {
                         // b is typed as NumVal, so the matrix branch is reached only if the cast
                         // to object yields a MatVal.
-                        Mcd.MatVal _mat51 = (object)b as Mcd.MatVal;
-                        if (_mat51 == null) {
+                        Mcd.MatVal vectorB = (object)b as Mcd.MatVal;
+                        if (vectorB == null) {
                             Mpl.Run.AppException.Raise("must be a scalar or a vector", 2);
-                            return returnvalue;
+                            return result;
                         }
-                        _tmps4735e3a265e16eee03f5971 = TruncScalarVector(_mat51, _num48);
+                        _tmps4735e3a265e16eee03f5971 = TruncScalarVector(vectorB, scalar);
                     }
                 }
                 else {
-                    Mcd.MatVal _mat50 = GetPtr as Mcd.MatVal;
-                    if (_mat50 == null) {
+                    Mcd.MatVal vector = element as Mcd.MatVal;
+                    if (vector == null) {
                         Mpl.Run.AppException.Raise("must be a scalar or a vector", 1);
-                        return returnvalue;
+                        return result;
                     }
-                    Mcd.NumVal _num52 = b as Mcd.NumVal;
-                    if (_num52 != null) {
-                        _tmps4735e3a265e16eee03f5971 = TruncVectorScalar(_mat50, _num52);
+                    Mcd.NumVal scalarB = b;
+                    if (scalarB != null) {
+                        _tmps4735e3a265e16eee03f5971 = TruncVectorScalar(vector, scalarB);
                     }
                     else {
-                        Mcd.MatVal _mat53 = (object)b as Mcd.MatVal;
-                        if (_mat53 == null) {
+                        Mcd.MatVal vectorB = (object)b as Mcd.MatVal;
+                        if (vectorB == null) {
                             Mpl.Run.AppException.Raise("must be a scalar or a vector", 2);
-                            return returnvalue;
+                            return result;
                         }
-                        _tmps4735e3a265e16eee03f5971 = TruncVectors(_mat50, _mat53);
+                        _tmps4735e3a265e16eee03f5971 = TruncVectors(vector, vectorB);
                     }
                 }
-                returnvalue.set___nd4735e3a265e16eee03f5971(row, col, _tmps4735e3a265e16eee03f5971);
+                result.set___nd4735e3a265e16eee03f5971(row, col, _tmps4735e3a265e16eee03f5971);
             }
         }
-        return returnvalue;
+        return result;
     }
 
     /// <summary>
@@ -426,53 +426,53 @@ internal partial class Module1 {
     {
         int rows = a.Data.m_rows;
         int cols = a.Data.m_cols;
-        Mcd.MatVal returnvalue = new Mcd.MatVal(rows, cols);
+        Mcd.MatVal result = new Mcd.MatVal(rows, cols);
         for (int col = 0; col < cols; col++) {
             for (int row = 0; row < rows; row++) {
-                object GetPtr = a.get___nd4735e3a265e16eee03f5971(row, col);
-                Mcd.NumVal _num50 = GetPtr as Mcd.NumVal;
+                object element = a.get___nd4735e3a265e16eee03f5971(row, col);
+                Mcd.NumVal scalar = element as Mcd.NumVal;
                 object _tmps4735e3a265e16eee03f5971;
-                if (_num50 != null) {
-                    Mcd.NumVal _num51 = b as Mcd.NumVal;
-                    if (_num51 != null) {
-                        _tmps4735e3a265e16eee03f5971 = TruncScalarsSwapped(_num50, _num51);
+                if (scalar != null) {
+                    Mcd.NumVal scalarB = b;
+                    if (scalarB != null) {
+                        _tmps4735e3a265e16eee03f5971 = TruncScalarsSwapped(scalar, scalarB);
                     }
                     else {
-                        Mcd.MatVal _mat53 = (object)b as Mcd.MatVal;
-                        if (_mat53 == null) {
+                        Mcd.MatVal vectorB = (object)b as Mcd.MatVal;
+                        if (vectorB == null) {
                             Mpl.Run.AppException.Raise("must be a scalar or a vector", 1);
-                            return returnvalue;
+                            return result;
                         }
-                        if (_mat53.Data.m_cols != 1) {
+                        if (vectorB.Data.m_cols != 1) {
                             Mpl.Run.AppException.Raise("must be vector", 2);
-                            return returnvalue;
+                            return result;
                         }
-                        _tmps4735e3a265e16eee03f5971 = TruncMatrixScalar(_mat53, _num50);
+                        _tmps4735e3a265e16eee03f5971 = TruncMatrixScalar(vectorB, scalar);
                     }
                 }
                 else {
-                    Mcd.MatVal _mat52 = GetPtr as Mcd.MatVal;
-                    if (_mat52 == null) {
+                    Mcd.MatVal vector = element as Mcd.MatVal;
+                    if (vector == null) {
                         Mpl.Run.AppException.Raise("must be a scalar or a vector", 2);
-                        return returnvalue;
+                        return result;
                     }
-                    Mcd.NumVal _num52 = b as Mcd.NumVal;
-                    if (_num52 != null) {
-                        _tmps4735e3a265e16eee03f5971 = TruncScalarVector(_mat52, _num52);
+                    Mcd.NumVal scalarB = b;
+                    if (scalarB != null) {
+                        _tmps4735e3a265e16eee03f5971 = TruncScalarVector(vector, scalarB);
                     }
                     else {
-                        Mcd.MatVal _mat54 = (object)b as Mcd.MatVal;
-                        if (_mat54 == null) {
+                        Mcd.MatVal vectorB = (object)b as Mcd.MatVal;
+                        if (vectorB == null) {
                             Mpl.Run.AppException.Raise("must be a scalar or a vector", 1);
-                            return returnvalue;
+                            return result;
                         }
-                        _tmps4735e3a265e16eee03f5971 = TruncVectorsSwapped(_mat52, _mat54);
+                        _tmps4735e3a265e16eee03f5971 = TruncVectorsSwapped(vector, vectorB);
                     }
                 }
-                returnvalue.set___nd4735e3a265e16eee03f5971(row, col, _tmps4735e3a265e16eee03f5971);
+                result.set___nd4735e3a265e16eee03f5971(row, col, _tmps4735e3a265e16eee03f5971);
             }
         }
-        return returnvalue;
+        return result;
     }
 
     /// <summary>
@@ -483,60 +483,60 @@ internal partial class Module1 {
     {
         int rows = a.Data.m_rows;
         int cols = a.Data.m_cols;
-        Mcd.MatVal returnvalue = new Mcd.MatVal(rows, cols);
+        Mcd.MatVal result = new Mcd.MatVal(rows, cols);
         for (int col = 0; col < cols; col++) {
             for (int row = 0; row < rows; row++) {
                 // b's cell is fetched before a's. Both must exist at (row, col), so b must be at
                 // least as large as a.
-                object GetPtr = b.get___nd4735e3a265e16eee03f5971(row, col);
-                object GetPtr2 = a.get___nd4735e3a265e16eee03f5971(row, col);
-                Mcd.NumVal _num58 = GetPtr2 as Mcd.NumVal;
+                object elementB = b.get___nd4735e3a265e16eee03f5971(row, col);
+                object element = a.get___nd4735e3a265e16eee03f5971(row, col);
+                Mcd.NumVal scalar = element as Mcd.NumVal;
                 object _tmps4735e3a265e16eee03f5971;
-                if (_num58 != null) {
-                    Mcd.NumVal _num59 = GetPtr as Mcd.NumVal;
-                    if (_num59 != null) {
-                        _tmps4735e3a265e16eee03f5971 = TruncScalarsSwapped(_num59, _num58);
+                if (scalar != null) {
+                    Mcd.NumVal scalarB = elementB as Mcd.NumVal;
+                    if (scalarB != null) {
+                        _tmps4735e3a265e16eee03f5971 = TruncScalarsSwapped(scalarB, scalar);
                     }
                     else {
-                        Mcd.MatVal _mat55 = GetPtr as Mcd.MatVal;
-                        if (_mat55 == null) {
+                        Mcd.MatVal vectorB = elementB as Mcd.MatVal;
+                        if (vectorB == null) {
                             Mpl.Run.AppException.Raise("must be a scalar or a vector", 2);
-                            return returnvalue;
+                            return result;
                         }
-                        if (_mat55.Data.m_cols != 1) {
+                        if (vectorB.Data.m_cols != 1) {
                             Mpl.Run.AppException.Raise("must be vector", 2);
-                            return returnvalue;
+                            return result;
                         }
-                        _tmps4735e3a265e16eee03f5971 = TruncScalarMatrix(_mat55, _num58);
+                        _tmps4735e3a265e16eee03f5971 = TruncScalarMatrix(vectorB, scalar);
                     }
                 }
                 else {
-                    Mcd.MatVal matVal = GetPtr2 as Mcd.MatVal;
-                    if (matVal == null) {
+                    Mcd.MatVal vector = element as Mcd.MatVal;
+                    if (vector == null) {
                         Mpl.Run.AppException.Raise("must be a scalar or a vector", 1);
-                        return returnvalue;
+                        return result;
                     }
-                    Mcd.NumVal _num60 = GetPtr as Mcd.NumVal;
-                    if (_num60 != null) {
-                        if (matVal.Data.m_cols != 1) {
+                    Mcd.NumVal scalarB = elementB as Mcd.NumVal;
+                    if (scalarB != null) {
+                        if (vector.Data.m_cols != 1) {
                             Mpl.Run.AppException.Raise("must be vector", 1);
-                            return returnvalue;
+                            return result;
                         }
-                        _tmps4735e3a265e16eee03f5971 = TruncMatrixScalar(matVal, _num60);
+                        _tmps4735e3a265e16eee03f5971 = TruncMatrixScalar(vector, scalarB);
                     }
                     else {
-                        Mcd.MatVal _mat58 = GetPtr as Mcd.MatVal;
-                        if (_mat58 == null) {
+                        Mcd.MatVal vectorB = elementB as Mcd.MatVal;
+                        if (vectorB == null) {
                             Mpl.Run.AppException.Raise("must be a scalar or a vector", 2);
-                            return returnvalue;
+                            return result;
                         }
-                        _tmps4735e3a265e16eee03f5971 = TruncVectors(matVal, _mat58);
+                        _tmps4735e3a265e16eee03f5971 = TruncVectors(vector, vectorB);
                     }
                 }
-                returnvalue.set___nd4735e3a265e16eee03f5971(row, col, _tmps4735e3a265e16eee03f5971);
+                result.set___nd4735e3a265e16eee03f5971(row, col, _tmps4735e3a265e16eee03f5971);
             }
         }
-        return returnvalue;
+        return result;
     }
 
     /// <summary>
@@ -546,31 +546,31 @@ internal partial class Module1 {
     {
         int rows = x.Data.m_rows;
         int cols = x.Data.m_cols;
-        Mcd.MatVal returnvalue = new Mcd.MatVal(rows, cols);
+        Mcd.MatVal result = new Mcd.MatVal(rows, cols);
         for (int col = 0; col < cols; col++) {
             for (int row = 0; row < rows; row++) {
-                object GetPtr = x.get___nd4735e3a265e16eee03f5971(row, col);
-                Mcd.NumVal _num46 = GetPtr as Mcd.NumVal;
+                object element = x.get___nd4735e3a265e16eee03f5971(row, col);
+                Mcd.NumVal scalar = element as Mcd.NumVal;
                 object _tmps4735e3a265e16eee03f5971;
-                if (_num46 != null) {
-                    _tmps4735e3a265e16eee03f5971 = TruncFuzzyScalar(_num46);
+                if (scalar != null) {
+                    _tmps4735e3a265e16eee03f5971 = TruncFuzzyScalar(scalar);
                 }
                 else {
-                    Mcd.MatVal _mat47 = GetPtr as Mcd.MatVal;
-                    if (_mat47 == null) {
+                    Mcd.MatVal vector = element as Mcd.MatVal;
+                    if (vector == null) {
                         Mpl.Run.AppException.Raise("must be a scalar or a vector", 1);
-                        return returnvalue;
+                        return result;
                     }
-                    if (_mat47.Data.m_cols != 1) {
+                    if (vector.Data.m_cols != 1) {
                         Mpl.Run.AppException.Raise("must be vector", 1);
-                        return returnvalue;
+                        return result;
                     }
-                    _tmps4735e3a265e16eee03f5971 = TruncFuzzyMatrix(_mat47);
+                    _tmps4735e3a265e16eee03f5971 = TruncFuzzyMatrix(vector);
                 }
-                returnvalue.set___nd4735e3a265e16eee03f5971(row, col, _tmps4735e3a265e16eee03f5971);
+                result.set___nd4735e3a265e16eee03f5971(row, col, _tmps4735e3a265e16eee03f5971);
             }
         }
-        return returnvalue;
+        return result;
     }
 
     internal static Mcd.MatVal TruncFuzzyComplex(Mcd.MatVal x)
@@ -579,45 +579,45 @@ internal partial class Module1 {
         // strict_comparisons.
         int rows = x.Data.m_rows;
         int cols = x.Data.m_cols;
-        int num = cols * rows;
-        double[] array = new double[num];
-        double[] array2 = null;
-        if (num != 0) {
-            double[] rarr = x.m_rarr;
-            double[] iarr = x.m_iarr;
-            int i = 0;
-            int num2 = rows;
-            int num3 = x.m_offset;
+        int count = cols * rows;
+        double[] realValues = new double[count];
+        double[] imagValues = null;
+        if (count != 0) {
+            double[] sourceReal = x.m_rarr;
+            double[] sourceImag = x.m_iarr;
+            int index = 0;
+            int columnEnd = rows;
+            int offset = x.m_offset;
             for (; ; ) {
-                double rp = rarr[num3];
-                double ip = iarr[num3];
-                num3++;
+                double inputReal = sourceReal[offset];
+                double inputImag = sourceImag[offset];
+                offset++;
                 // Both parts are truncated on every branch. Only the inf check and the lazy
                 // imaginary array follow.
-                double num4 = mctruncFuzzy(rp);
-                double num5 = mctruncFuzzy(ip);
-                if (double.IsInfinity(num5) || 
-                    double.IsInfinity(num4)) {
+                double rp = mctruncFuzzy(inputReal);
+                double ip = mctruncFuzzy(inputImag);
+                if (double.IsInfinity(ip) || 
+                    double.IsInfinity(rp)) {
                     Mpl.Run.AppException.Raise("floating point error");
                 }
-                array[i] = num4;
-                if (num5 != (double)0) {
-                    if (array2 == null) {
-                        array2 = new double[num];
+                realValues[index] = rp;
+                if (ip != 0.0) {
+                    if (imagValues == null) {
+                        imagValues = new double[count];
                     }
-                    array2[i] = num5;
+                    imagValues[index] = ip;
                 }
-                i++;
-                if (i >= num2) {
-                    if (i >= num) {
+                index++;
+                if (index >= columnEnd) {
+                    if (index >= count) {
                         break;
                     }
-                    num2 = num2 + rows;
-                    num3 = num3 + (x.Data.m_anr - rows);
+                    columnEnd = columnEnd + rows;
+                    offset = offset + (x.Data.m_anr - rows);
                 }
             }
         }
-        return new Mcd.MatVal(array, array2, rows, num / rows);
+        return new Mcd.MatVal(realValues, imagValues, rows, count / rows);
     }
 
     /// <summary>
@@ -628,49 +628,49 @@ internal partial class Module1 {
     {
         int rows = a.Data.m_rows;
         int cols = a.Data.m_cols;
-        Mcd.MatVal returnvalue = new Mcd.MatVal(rows, cols);
+        Mcd.MatVal result = new Mcd.MatVal(rows, cols);
         for (int col = 0; col < cols; col++) {
             for (int row = 0; row < rows; row++) {
-                object GetPtr = a.get___nd4735e3a265e16eee03f5971(row, col);
-                Mcd.NumVal _num44 = GetPtr as Mcd.NumVal;
+                object element = a.get___nd4735e3a265e16eee03f5971(row, col);
+                Mcd.NumVal scalar = element as Mcd.NumVal;
                 object _tmps4735e3a265e16eee03f5971;
-                if (_num44 != null) {
-                    Mcd.NumVal _num45 = b as Mcd.NumVal;
-                    if (_num45 != null) {
-                        _tmps4735e3a265e16eee03f5971 = TruncFuzzyScalarsSwapped(_num45, _num44);
+                if (scalar != null) {
+                    Mcd.NumVal scalarB = b;
+                    if (scalarB != null) {
+                        _tmps4735e3a265e16eee03f5971 = TruncFuzzyScalarsSwapped(scalarB, scalar);
                     }
                     else {
-                        Mcd.MatVal _mat47 = (object)b as Mcd.MatVal;
-                        if (_mat47 == null) {
+                        Mcd.MatVal vectorB = (object)b as Mcd.MatVal;
+                        if (vectorB == null) {
                             Mpl.Run.AppException.Raise("must be a scalar or a vector", 2);
-                            return returnvalue;
+                            return result;
                         }
-                        _tmps4735e3a265e16eee03f5971 = TruncFuzzyScalarVector(_mat47, _num44);
+                        _tmps4735e3a265e16eee03f5971 = TruncFuzzyScalarVector(vectorB, scalar);
                     }
                 }
                 else {
-                    Mcd.MatVal _mat46 = GetPtr as Mcd.MatVal;
-                    if (_mat46 == null) {
+                    Mcd.MatVal vector = element as Mcd.MatVal;
+                    if (vector == null) {
                         Mpl.Run.AppException.Raise("must be a scalar or a vector", 1);
-                        return returnvalue;
+                        return result;
                     }
-                    Mcd.NumVal _num46 = b as Mcd.NumVal;
-                    if (_num46 != null) {
-                        _tmps4735e3a265e16eee03f5971 = TruncFuzzyVectorScalar(_mat46, _num46);
+                    Mcd.NumVal scalarB = b;
+                    if (scalarB != null) {
+                        _tmps4735e3a265e16eee03f5971 = TruncFuzzyVectorScalar(vector, scalarB);
                     }
                     else {
-                        Mcd.MatVal _mat48 = (object)b as Mcd.MatVal;
-                        if (_mat48 == null) {
+                        Mcd.MatVal vectorB = (object)b as Mcd.MatVal;
+                        if (vectorB == null) {
                             Mpl.Run.AppException.Raise("must be a scalar or a vector", 2);
-                            return returnvalue;
+                            return result;
                         }
-                        _tmps4735e3a265e16eee03f5971 = TruncFuzzyVectors(_mat46, _mat48);
+                        _tmps4735e3a265e16eee03f5971 = TruncFuzzyVectors(vector, vectorB);
                     }
                 }
-                returnvalue.set___nd4735e3a265e16eee03f5971(row, col, _tmps4735e3a265e16eee03f5971);
+                result.set___nd4735e3a265e16eee03f5971(row, col, _tmps4735e3a265e16eee03f5971);
             }
         }
-        return returnvalue;
+        return result;
     }
 
     /// <summary>
@@ -680,53 +680,53 @@ internal partial class Module1 {
     {
         int rows = a.Data.m_rows;
         int cols = a.Data.m_cols;
-        Mcd.MatVal returnvalue = new Mcd.MatVal(rows, cols);
+        Mcd.MatVal result = new Mcd.MatVal(rows, cols);
         for (int col = 0; col < cols; col++) {
             for (int row = 0; row < rows; row++) {
-                object GetPtr = a.get___nd4735e3a265e16eee03f5971(row, col);
-                Mcd.NumVal _num42 = GetPtr as Mcd.NumVal;
+                object element = a.get___nd4735e3a265e16eee03f5971(row, col);
+                Mcd.NumVal scalar = element as Mcd.NumVal;
                 object _tmps4735e3a265e16eee03f5971;
-                if (_num42 != null) {
-                    Mcd.NumVal _num43 = b as Mcd.NumVal;
-                    if (_num43 != null) {
-                        _tmps4735e3a265e16eee03f5971 = TruncFuzzyScalarsSwapped(_num42, _num43);
+                if (scalar != null) {
+                    Mcd.NumVal scalarB = b;
+                    if (scalarB != null) {
+                        _tmps4735e3a265e16eee03f5971 = TruncFuzzyScalarsSwapped(scalar, scalarB);
                     }
                     else {
-                        Mcd.MatVal _mat45 = (object)b as Mcd.MatVal;
-                        if (_mat45 == null) {
+                        Mcd.MatVal vectorB = (object)b as Mcd.MatVal;
+                        if (vectorB == null) {
                             Mpl.Run.AppException.Raise("must be a scalar or a vector", 1);
-                            return returnvalue;
+                            return result;
                         }
-                        if (_mat45.Data.m_cols != 1) {
+                        if (vectorB.Data.m_cols != 1) {
                             Mpl.Run.AppException.Raise("must be vector", 2);
-                            return returnvalue;
+                            return result;
                         }
-                        _tmps4735e3a265e16eee03f5971 = TruncFuzzyMatrixScalar(_mat45, _num42);
+                        _tmps4735e3a265e16eee03f5971 = TruncFuzzyMatrixScalar(vectorB, scalar);
                     }
                 }
                 else {
-                    Mcd.MatVal _mat44 = GetPtr as Mcd.MatVal;
-                    if (_mat44 == null) {
+                    Mcd.MatVal vector = element as Mcd.MatVal;
+                    if (vector == null) {
                         Mpl.Run.AppException.Raise("must be a scalar or a vector", 2);
-                        return returnvalue;
+                        return result;
                     }
-                    Mcd.NumVal _num44 = b as Mcd.NumVal;
-                    if (_num44 != null) {
-                        _tmps4735e3a265e16eee03f5971 = TruncFuzzyScalarVector(_mat44, _num44);
+                    Mcd.NumVal scalarB = b;
+                    if (scalarB != null) {
+                        _tmps4735e3a265e16eee03f5971 = TruncFuzzyScalarVector(vector, scalarB);
                     }
                     else {
-                        Mcd.MatVal _mat46 = (object)b as Mcd.MatVal;
-                        if (_mat46 == null) {
+                        Mcd.MatVal vectorB = (object)b as Mcd.MatVal;
+                        if (vectorB == null) {
                             Mpl.Run.AppException.Raise("must be a scalar or a vector", 1);
-                            return returnvalue;
+                            return result;
                         }
-                        _tmps4735e3a265e16eee03f5971 = TruncFuzzyVectorsSwapped(_mat44, _mat46);
+                        _tmps4735e3a265e16eee03f5971 = TruncFuzzyVectorsSwapped(vector, vectorB);
                     }
                 }
-                returnvalue.set___nd4735e3a265e16eee03f5971(row, col, _tmps4735e3a265e16eee03f5971);
+                result.set___nd4735e3a265e16eee03f5971(row, col, _tmps4735e3a265e16eee03f5971);
             }
         }
-        return returnvalue;
+        return result;
     }
 
     /// <summary>
@@ -737,59 +737,59 @@ internal partial class Module1 {
     {
         int rows = a.Data.m_rows;
         int cols = a.Data.m_cols;
-        Mcd.MatVal returnvalue = new Mcd.MatVal(rows, cols);
+        Mcd.MatVal result = new Mcd.MatVal(rows, cols);
         for (int col = 0; col < cols; col++) {
             for (int row = 0; row < rows; row++) {
                 // b's cell is read first, as in TruncMatricesNested, so b must cover a's shape.
-                object GetPtr = b.get___nd4735e3a265e16eee03f5971(row, col);
-                object GetPtr2 = a.get___nd4735e3a265e16eee03f5971(row, col);
-                Mcd.NumVal _num49 = GetPtr2 as Mcd.NumVal;
+                object elementB = b.get___nd4735e3a265e16eee03f5971(row, col);
+                object element = a.get___nd4735e3a265e16eee03f5971(row, col);
+                Mcd.NumVal scalar = element as Mcd.NumVal;
                 object _tmps4735e3a265e16eee03f5971;
-                if (_num49 != null) {
-                    Mcd.NumVal _num50 = GetPtr as Mcd.NumVal;
-                    if (_num50 != null) {
-                        _tmps4735e3a265e16eee03f5971 = TruncFuzzyScalarsSwapped(_num50, _num49);
+                if (scalar != null) {
+                    Mcd.NumVal scalarB = elementB as Mcd.NumVal;
+                    if (scalarB != null) {
+                        _tmps4735e3a265e16eee03f5971 = TruncFuzzyScalarsSwapped(scalarB, scalar);
                     }
                     else {
-                        Mcd.MatVal _mat49 = GetPtr as Mcd.MatVal;
-                        if (_mat49 == null) {
+                        Mcd.MatVal vectorB = elementB as Mcd.MatVal;
+                        if (vectorB == null) {
                             Mpl.Run.AppException.Raise("must be a scalar or a vector", 2);
-                            return returnvalue;
+                            return result;
                         }
-                        if (_mat49.Data.m_cols != 1) {
+                        if (vectorB.Data.m_cols != 1) {
                             Mpl.Run.AppException.Raise("must be vector", 2);
-                            return returnvalue;
+                            return result;
                         }
-                        _tmps4735e3a265e16eee03f5971 = TruncFuzzyScalarMatrix(_mat49, _num49);
+                        _tmps4735e3a265e16eee03f5971 = TruncFuzzyScalarMatrix(vectorB, scalar);
                     }
                 }
                 else {
-                    Mcd.MatVal _mat46 = GetPtr2 as Mcd.MatVal;
-                    if (_mat46 == null) {
+                    Mcd.MatVal vector = element as Mcd.MatVal;
+                    if (vector == null) {
                         Mpl.Run.AppException.Raise("must be a scalar or a vector", 1);
-                        return returnvalue;
+                        return result;
                     }
-                    Mcd.NumVal _num51 = GetPtr as Mcd.NumVal;
-                    if (_num51 != null) {
-                        if (_mat46.Data.m_cols != 1) {
+                    Mcd.NumVal scalarB = elementB as Mcd.NumVal;
+                    if (scalarB != null) {
+                        if (vector.Data.m_cols != 1) {
                             Mpl.Run.AppException.Raise("must be vector", 1);
-                            return returnvalue;
+                            return result;
                         }
-                        _tmps4735e3a265e16eee03f5971 = TruncFuzzyMatrixScalar(_mat46, _num51);
+                        _tmps4735e3a265e16eee03f5971 = TruncFuzzyMatrixScalar(vector, scalarB);
                     }
                     else {
-                        Mcd.MatVal _mat48 = GetPtr as Mcd.MatVal;
-                        if (_mat48 == null) {
+                        Mcd.MatVal vectorB = elementB as Mcd.MatVal;
+                        if (vectorB == null) {
                             Mpl.Run.AppException.Raise("must be a scalar or a vector", 2);
-                            return returnvalue;
+                            return result;
                         }
-                        _tmps4735e3a265e16eee03f5971 = TruncFuzzyVectors(_mat46, _mat48);
+                        _tmps4735e3a265e16eee03f5971 = TruncFuzzyVectors(vector, vectorB);
                     }
                 }
-                returnvalue.set___nd4735e3a265e16eee03f5971(row, col, _tmps4735e3a265e16eee03f5971);
+                result.set___nd4735e3a265e16eee03f5971(row, col, _tmps4735e3a265e16eee03f5971);
             }
         }
-        return returnvalue;
+        return result;
     }
 
     internal static Mcd.MatVal TruncReal(Mcd.MatVal x)
@@ -798,33 +798,33 @@ internal partial class Module1 {
         // and the result never has an imaginary part.
         int rows = x.Data.m_rows;
         int cols = x.Data.m_cols;
-        int num = cols * rows;
-        double[] array = new double[num];
-        if (num != 0) {
-            double[] rarr = x.m_rarr;
-            int i = 0;
-            int num2 = rows;
-            int num3 = x.m_offset;
+        int count = cols * rows;
+        double[] values = new double[count];
+        if (count != 0) {
+            double[] source = x.m_rarr;
+            int index = 0;
+            int columnEnd = rows;
+            int offset = x.m_offset;
             for (; ; ) {
-                double num4 = rarr[num3];
-                num3++;
+                double input = source[offset];
+                offset++;
                 // mctrunc does the per-element truncation here.
-                double num5 = mctrunc(num4);
-                if (double.IsInfinity(num5)) {
+                double output = mctrunc(input);
+                if (double.IsInfinity(output)) {
                     Mpl.Run.AppException.Raise("floating point error");
                 }
-                array[i] = num5;
-                i++;
-                if (i >= num2) {
-                    if (i >= num) {
+                values[index] = output;
+                index++;
+                if (index >= columnEnd) {
+                    if (index >= count) {
                         break;
                     }
-                    num2 = num2 + rows;
-                    num3 = num3 + (x.Data.m_anr - rows);
+                    columnEnd = columnEnd + rows;
+                    offset = offset + (x.Data.m_anr - rows);
                 }
             }
         }
-        return new Mcd.MatVal(array, null, rows, num / rows);
+        return new Mcd.MatVal(values, null, rows, count / rows);
     }
 
     internal static Mcd.MatVal TruncFuzzyReal(Mcd.MatVal x)
@@ -833,32 +833,32 @@ internal partial class Module1 {
         // no effect here.
         int rows = x.Data.m_rows;
         int cols = x.Data.m_cols;
-        int num = cols * rows;
-        double[] array = new double[num];
-        if (num != 0) {
-            double[] rarr = x.m_rarr;
-            int i = 0;
-            int num2 = rows;
-            int num3 = x.m_offset;
+        int count = cols * rows;
+        double[] values = new double[count];
+        if (count != 0) {
+            double[] source = x.m_rarr;
+            int index = 0;
+            int columnEnd = rows;
+            int offset = x.m_offset;
             for (; ; ) {
-                double num4 = rarr[num3];
-                num3++;
-                double num5 = mctruncFuzzy(num4);
-                if (double.IsInfinity(num5)) {
+                double input = source[offset];
+                offset++;
+                double output = mctruncFuzzy(input);
+                if (double.IsInfinity(output)) {
                     Mpl.Run.AppException.Raise("floating point error");
                 }
-                array[i] = num5;
-                i++;
-                if (i >= num2) {
-                    if (i >= num) {
+                values[index] = output;
+                index++;
+                if (index >= columnEnd) {
+                    if (index >= count) {
                         break;
                     }
-                    num2 = num2 + rows;
-                    num3 = num3 + (x.Data.m_anr - rows);
+                    columnEnd = columnEnd + rows;
+                    offset = offset + (x.Data.m_anr - rows);
                 }
             }
         }
-        return new Mcd.MatVal(array, null, rows, num / rows);
+        return new Mcd.MatVal(values, null, rows, count / rows);
     }
 
     /// <summary>
@@ -868,7 +868,7 @@ internal partial class Module1 {
     internal static double TruncSwappedStrict(double x, double y)
     {
         double result;
-        if (y < (double)0) {
+        if (y < 0.0) {
             result = -mcFloor(-y, x);
         }
         else {
@@ -897,7 +897,7 @@ internal partial class Module1 {
     internal static double TruncSwappedFuzzy(double x, double y)
     {
         double result;
-        if (y < (double)0) {
+        if (y < 0.0) {
             result = -mcFloorFuzzy(-y, x);
         }
         else {
@@ -912,32 +912,32 @@ internal partial class Module1 {
     /// </summary>
     internal static Mcd.NumVal TruncScalarsSwapped(Mcd.NumVal a, Mcd.NumVal b)
     {
-        Mcd.NumVal numVal = new Mcd.NumVal();
-        Mcd.Dim dim = b.m_dim;
-        Mcd.Dim dim2 = a.m_dim;
-        Mcd.Dim dim3;
-        if (ReferenceEquals(dim, dim2)) {
-            dim3 = dim;
+        Mcd.NumVal result = new Mcd.NumVal();
+        Mcd.Dim dimB = b.m_dim;
+        Mcd.Dim dimA = a.m_dim;
+        Mcd.Dim resultDim;
+        if (ReferenceEquals(dimB, dimA)) {
+            resultDim = dimB;
         }
         else {
-            dim3 = Mcd.Dim.Eq(dim, dim2);
+            resultDim = Mcd.Dim.Eq(dimB, dimA);
         }
-        numVal.m_dim = dim3;
+        result.m_dim = resultDim;
         if (Mcd.RuntimeOptions.strict_comparisons) {
             // The runtime helpers take b before a, so keep this order.
-            mcTruncStrict(ref numVal.Data, ref b.Data, ref a.Data);
+            mcTruncStrict(ref result.Data, ref b.Data, ref a.Data);
         }
         else {
-            mcTruncFuzzy(ref numVal.Data, ref b.Data, ref a.Data);
+            mcTruncFuzzy(ref result.Data, ref b.Data, ref a.Data);
         }
-        double ip = numVal.Data.ip;
-        double rp = numVal.Data.rp;
+        double ip = result.Data.ip;
+        double rp = result.Data.rp;
         // An infinite real or imaginary part raises "floating point error".
         if (double.IsInfinity(ip) || 
             double.IsInfinity(rp)) {
             Mpl.Run.AppException.Raise("floating point error");
         }
-        return numVal;
+        return result;
     }
 
     /// <summary>
@@ -975,25 +975,25 @@ internal partial class Module1 {
     /// </summary>
     internal static Mcd.NumVal TruncFuzzyScalarsSwapped(Mcd.NumVal a, Mcd.NumVal b)
     {
-        Mcd.NumVal numVal = new Mcd.NumVal();
-        Mcd.Dim dim = b.m_dim;
-        Mcd.Dim dim2 = a.m_dim;
-        Mcd.Dim dim3;
-        if (ReferenceEquals(dim, dim2)) {
-            dim3 = dim;
+        Mcd.NumVal result = new Mcd.NumVal();
+        Mcd.Dim dimB = b.m_dim;
+        Mcd.Dim dimA = a.m_dim;
+        Mcd.Dim resultDim;
+        if (ReferenceEquals(dimB, dimA)) {
+            resultDim = dimB;
         }
         else {
-            dim3 = Mcd.Dim.Eq(dim, dim2);
+            resultDim = Mcd.Dim.Eq(dimB, dimA);
         }
-        numVal.m_dim = dim3;
-        mcTruncFuzzy(ref numVal.Data, ref b.Data, ref a.Data);
-        double ip = numVal.Data.ip;
-        double rp = numVal.Data.rp;
+        result.m_dim = resultDim;
+        mcTruncFuzzy(ref result.Data, ref b.Data, ref a.Data);
+        double ip = result.Data.ip;
+        double rp = result.Data.rp;
         if (double.IsInfinity(ip) || 
             double.IsInfinity(rp)) {
             Mpl.Run.AppException.Raise("floating point error");
         }
-        return numVal;
+        return result;
     }
 
     /// <summary>
@@ -1091,21 +1091,21 @@ internal partial class Module1 {
     /// </summary>
     internal static Mcd.NumVal TruncScalar(Mcd.NumVal a)
     {
-        Mcd.NumVal numVal = new Mcd.NumVal();
+        Mcd.NumVal result = new Mcd.NumVal();
         Mcd.Dim dim = a.m_dim;
         if (ReferenceEquals(dim, Mcd.Dim.identity)) {
-            numVal.m_dim = dim;
+            result.m_dim = dim;
         }
         else {
-            numVal.m_dim = Mcd.Dim.Id(dim, 1);
+            result.m_dim = Mcd.Dim.Id(dim, 1);
         }
-        numVal.Data.rp = mctrunc(a.Data.rp);
-        numVal.Data.ip = mctrunc(a.Data.ip);
-        if (double.IsInfinity(numVal.Data.ip) || 
-            double.IsInfinity(numVal.Data.rp)) {
+        result.Data.rp = mctrunc(a.Data.rp);
+        result.Data.ip = mctrunc(a.Data.ip);
+        if (double.IsInfinity(result.Data.ip) || 
+            double.IsInfinity(result.Data.rp)) {
             Mpl.Run.AppException.Raise("floating point error");
         }
-        return numVal;
+        return result;
     }
 
     /// <summary>
@@ -1113,21 +1113,21 @@ internal partial class Module1 {
     /// </summary>
     internal static Mcd.NumVal TruncFuzzyScalar(Mcd.NumVal a)
     {
-        Mcd.NumVal numVal = new Mcd.NumVal();
+        Mcd.NumVal result = new Mcd.NumVal();
         Mcd.Dim dim = a.m_dim;
         if (ReferenceEquals(dim, Mcd.Dim.identity)) {
-            numVal.m_dim = dim;
+            result.m_dim = dim;
         }
         else {
-            numVal.m_dim = Mcd.Dim.Id(dim, 1);
+            result.m_dim = Mcd.Dim.Id(dim, 1);
         }
-        numVal.Data.rp = mctruncFuzzy(a.Data.rp);
-        numVal.Data.ip = mctruncFuzzy(a.Data.ip);
-        if (double.IsInfinity(numVal.Data.ip) || 
-            double.IsInfinity(numVal.Data.rp)) {
+        result.Data.rp = mctruncFuzzy(a.Data.rp);
+        result.Data.ip = mctruncFuzzy(a.Data.ip);
+        if (double.IsInfinity(result.Data.ip) || 
+            double.IsInfinity(result.Data.rp)) {
             Mpl.Run.AppException.Raise("floating point error");
         }
-        return numVal;
+        return result;
     }
 
     /// <summary>
@@ -1136,11 +1136,11 @@ internal partial class Module1 {
     /// </summary>
     internal static double mctruncFuzzy(double x)
     {
-        double num = Math.Round(x);
-        if (Math.Abs(x - num) <= Math.Abs(x) * 1e-15) {
-            return num;
+        double nearest = Math.Round(x);
+        if (Math.Abs(x - nearest) <= Math.Abs(x) * 1e-15) {
+            return nearest;
         }
-        return x < (double)0 ? Math.Ceiling(x) : Math.Floor(x);
+        return x < 0.0 ? Math.Ceiling(x) : Math.Floor(x);
     }
 
     /// <summary>
@@ -1149,7 +1149,7 @@ internal partial class Module1 {
     internal static double mctrunc(double x)
     {
         if (Mcd.RuntimeOptions.strict_comparisons) {
-            return x < (double)0 ? Math.Ceiling(x) : Math.Floor(x);
+            return x < 0.0 ? Math.Ceiling(x) : Math.Floor(x);
         }
         return mctruncFuzzy(x);
     }
@@ -1160,11 +1160,11 @@ internal partial class Module1 {
     /// </summary>
     internal static double mcFloor(double v, double step)
     {
-        if (step == (double)0) {
-            return (double)0;
+        if (step == 0.0) {
+            return 0.0;
         }
-        double num = Math.Abs(step);
-        return num * Math.Floor(v / num);
+        double absStep = Math.Abs(step);
+        return absStep * Math.Floor(v / absStep);
     }
 
     /// <summary>
@@ -1172,11 +1172,11 @@ internal partial class Module1 {
     /// </summary>
     internal static double mcFloorFuzzy(double v, double step)
     {
-        if (step == (double)0) {
-            return (double)0;
+        if (step == 0.0) {
+            return 0.0;
         }
-        double num = Math.Abs(step);
-        return num * mctruncFuzzy(v / num);
+        double absStep = Math.Abs(step);
+        return absStep * mctruncFuzzy(v / absStep);
     }
 
     internal static void mcTruncStrict(ref Mcd.num_val res, ref Mcd.num_val v, ref Mcd.num_val step)
@@ -1196,24 +1196,24 @@ internal partial class Module1 {
     /// </summary>
     private static void mcTruncBy(ref Mcd.num_val res, ref Mcd.num_val v, ref Mcd.num_val step, bool strict)
     {
-        double c = step.rp;
-        double d = step.ip;
-        Mcd.num_val q = default(Mcd.num_val);
-        if (c != (double)0 || d != (double)0) {
-            mcdiv(ref q, ref v, ref step);
+        double stepReal = step.rp;
+        double stepImag = step.ip;
+        Mcd.num_val quotient = default(Mcd.num_val);
+        if (stepReal != 0.0 || stepImag != 0.0) {
+            mcdiv(ref quotient, ref v, ref step);
         }
-        double qr = q.rp;
-        double qi = q.ip;
+        double quotientReal = quotient.rp;
+        double quotientImag = quotient.ip;
         if (strict) {
-            qr = Math.Truncate(qr);
-            qi = Math.Truncate(qi);
+            quotientReal = Math.Truncate(quotientReal);
+            quotientImag = Math.Truncate(quotientImag);
         }
         else {
-            qr = mctruncFuzzy(qr);
-            qi = mctruncFuzzy(qi);
+            quotientReal = mctruncFuzzy(quotientReal);
+            quotientImag = mctruncFuzzy(quotientImag);
         }
-        res.rp = c * qr - d * qi;
-        res.ip = c * qi + d * qr;
+        res.rp = stepReal * quotientReal - stepImag * quotientImag;
+        res.ip = stepReal * quotientImag + stepImag * quotientReal;
     }
 
     internal static Mcd.MatVal TruncMatrixScalarReal(Mcd.MatVal a, ref Mcd.num_val b)
@@ -1284,34 +1284,34 @@ internal partial class Module1 {
     {
         int rows = a.Data.m_rows;
         int cols = a.Data.m_cols;
-        int num = cols * rows;
-        double[] array = new double[num];
-        if (num != 0) {
-            double[] rarr = a.m_rarr;
-            int i = 0;
-            int num2 = rows;
-            int num3 = a.m_offset;
+        int count = cols * rows;
+        double[] values = new double[count];
+        if (count != 0) {
+            double[] source = a.m_rarr;
+            int index = 0;
+            int columnEnd = rows;
+            int offset = a.m_offset;
             for (; ; ) {
-                double num4 = rarr[num3];
-                num3++;
-                double x = swap ? num4 : b;
-                double y = swap ? b : num4;
-                double num5 = strict ? TruncSwappedStrict(x, y) : TruncSwappedFuzzy(x, y);
-                if (double.IsInfinity(num5)) {
+                double input = source[offset];
+                offset++;
+                double step = swap ? input : b;
+                double value = swap ? b : input;
+                double output = strict ? TruncSwappedStrict(step, value) : TruncSwappedFuzzy(step, value);
+                if (double.IsInfinity(output)) {
                     Mpl.Run.AppException.Raise("floating point error");
                 }
-                array[i] = num5;
-                i++;
-                if (i >= num2) {
-                    if (i >= num) {
+                values[index] = output;
+                index++;
+                if (index >= columnEnd) {
+                    if (index >= count) {
                         break;
                     }
-                    num2 = num2 + rows;
-                    num3 = num3 + (a.Data.m_anr - rows);
+                    columnEnd = columnEnd + rows;
+                    offset = offset + (a.Data.m_anr - rows);
                 }
             }
         }
-        return new Mcd.MatVal(array, null, rows, num / rows);
+        return new Mcd.MatVal(values, null, rows, count / rows);
     }
 
     /// <summary>
@@ -1322,49 +1322,49 @@ internal partial class Module1 {
     {
         int rows = a.Data.m_rows;
         int cols = a.Data.m_cols;
-        int num = cols * rows;
-        double[] array = new double[num];
-        double[] array2 = null;
-        if (num != 0) {
-            double[] rarr = a.m_rarr;
-            double[] iarr = a.m_iarr;
-            int i = 0;
-            int num2 = rows;
-            int num3 = a.m_offset;
-            Mcd.num_val x = new Mcd.num_val();
-            Mcd.num_val res = new Mcd.num_val();
+        int count = cols * rows;
+        double[] realValues = new double[count];
+        double[] imagValues = null;
+        if (count != 0) {
+            double[] sourceReal = a.m_rarr;
+            double[] sourceImag = a.m_iarr;
+            int index = 0;
+            int columnEnd = rows;
+            int offset = a.m_offset;
+            Mcd.num_val input = new Mcd.num_val();
+            Mcd.num_val output = new Mcd.num_val();
             for (; ; ) {
-                x.rp = rarr[num3];
-                x.ip = iarr == null ? 0.0 : iarr[num3];
-                num3++;
+                input.rp = sourceReal[offset];
+                input.ip = sourceImag == null ? 0.0 : sourceImag[offset];
+                offset++;
                 if (swap) {
-                    mcTruncBy(ref res, ref b, ref x, strict);
+                    mcTruncBy(ref output, ref b, ref input, strict);
                 }
                 else {
-                    mcTruncBy(ref res, ref x, ref b, strict);
+                    mcTruncBy(ref output, ref input, ref b, strict);
                 }
-                if (double.IsInfinity(res.ip) || 
-                    double.IsInfinity(res.rp)) {
+                if (double.IsInfinity(output.ip) || 
+                    double.IsInfinity(output.rp)) {
                     Mpl.Run.AppException.Raise("floating point error");
                 }
-                array[i] = res.rp;
-                if (res.ip != (double)0) {
-                    if (array2 == null) {
-                        array2 = new double[num];
+                realValues[index] = output.rp;
+                if (output.ip != 0.0) {
+                    if (imagValues == null) {
+                        imagValues = new double[count];
                     }
-                    array2[i] = res.ip;
+                    imagValues[index] = output.ip;
                 }
-                i++;
-                if (i >= num2) {
-                    if (i >= num) {
+                index++;
+                if (index >= columnEnd) {
+                    if (index >= count) {
                         break;
                     }
-                    num2 = num2 + rows;
-                    num3 = num3 + (a.Data.m_anr - rows);
+                    columnEnd = columnEnd + rows;
+                    offset = offset + (a.Data.m_anr - rows);
                 }
             }
         }
-        return new Mcd.MatVal(array, array2, rows, num / rows);
+        return new Mcd.MatVal(realValues, imagValues, rows, count / rows);
     }
 
     /// <summary>
@@ -1375,35 +1375,35 @@ internal partial class Module1 {
     {
         int rows = a.Data.m_rows;
         int cols = a.Data.m_cols;
-        int num = cols * rows;
-        double[] array = new double[num];
-        if (num != 0) {
-            double[] rarr = a.m_rarr;
-            double[] rarr2 = b.m_rarr;
-            int i = 0;
-            int num2 = rows;
-            int num3 = a.m_offset;
-            int num4 = b.m_offset;
+        int count = cols * rows;
+        double[] values = new double[count];
+        if (count != 0) {
+            double[] source = a.m_rarr;
+            double[] sourceB = b.m_rarr;
+            int index = 0;
+            int columnEnd = rows;
+            int offset = a.m_offset;
+            int offsetB = b.m_offset;
             for (; ; ) {
-                double num5 = strict ? TruncSwappedStrict(rarr2[num4], rarr[num3]) : TruncSwappedFuzzy(rarr2[num4], rarr[num3]);
-                num3++;
-                num4++;
-                if (double.IsInfinity(num5)) {
+                double output = strict ? TruncSwappedStrict(sourceB[offsetB], source[offset]) : TruncSwappedFuzzy(sourceB[offsetB], source[offset]);
+                offset++;
+                offsetB++;
+                if (double.IsInfinity(output)) {
                     Mpl.Run.AppException.Raise("floating point error");
                 }
-                array[i] = num5;
-                i++;
-                if (i >= num2) {
-                    if (i >= num) {
+                values[index] = output;
+                index++;
+                if (index >= columnEnd) {
+                    if (index >= count) {
                         break;
                     }
-                    num2 = num2 + rows;
-                    num3 = num3 + (a.Data.m_anr - rows);
-                    num4 = num4 + (b.Data.m_anr - rows);
+                    columnEnd = columnEnd + rows;
+                    offset = offset + (a.Data.m_anr - rows);
+                    offsetB = offsetB + (b.Data.m_anr - rows);
                 }
             }
         }
-        return new Mcd.MatVal(array, null, rows, num / rows);
+        return new Mcd.MatVal(values, null, rows, count / rows);
     }
 
     /// <summary>
@@ -1414,51 +1414,51 @@ internal partial class Module1 {
     {
         int rows = a.Data.m_rows;
         int cols = a.Data.m_cols;
-        int num = cols * rows;
-        double[] array = new double[num];
-        double[] array2 = null;
-        if (num != 0) {
-            double[] rarr = a.m_rarr;
-            double[] iarr = a.m_iarr;
-            double[] rarr2 = b.m_rarr;
-            double[] iarr2 = b.m_iarr;
-            int i = 0;
-            int num2 = rows;
-            int num3 = a.m_offset;
-            int num4 = b.m_offset;
-            Mcd.num_val x = new Mcd.num_val();
-            Mcd.num_val y = new Mcd.num_val();
-            Mcd.num_val res = new Mcd.num_val();
+        int count = cols * rows;
+        double[] realValues = new double[count];
+        double[] imagValues = null;
+        if (count != 0) {
+            double[] sourceReal = a.m_rarr;
+            double[] sourceImag = a.m_iarr;
+            double[] sourceRealB = b.m_rarr;
+            double[] sourceImagB = b.m_iarr;
+            int index = 0;
+            int columnEnd = rows;
+            int offset = a.m_offset;
+            int offsetB = b.m_offset;
+            Mcd.num_val input = new Mcd.num_val();
+            Mcd.num_val inputB = new Mcd.num_val();
+            Mcd.num_val output = new Mcd.num_val();
             for (; ; ) {
-                x.rp = rarr[num3];
-                x.ip = iarr == null ? 0.0 : iarr[num3];
-                y.rp = rarr2[num4];
-                y.ip = iarr2 == null ? 0.0 : iarr2[num4];
-                num3++;
-                num4++;
-                mcTruncBy(ref res, ref x, ref y, strict);
-                if (double.IsInfinity(res.ip) || 
-                    double.IsInfinity(res.rp)) {
+                input.rp = sourceReal[offset];
+                input.ip = sourceImag == null ? 0.0 : sourceImag[offset];
+                inputB.rp = sourceRealB[offsetB];
+                inputB.ip = sourceImagB == null ? 0.0 : sourceImagB[offsetB];
+                offset++;
+                offsetB++;
+                mcTruncBy(ref output, ref input, ref inputB, strict);
+                if (double.IsInfinity(output.ip) || 
+                    double.IsInfinity(output.rp)) {
                     Mpl.Run.AppException.Raise("floating point error");
                 }
-                array[i] = res.rp;
-                if (res.ip != (double)0) {
-                    if (array2 == null) {
-                        array2 = new double[num];
+                realValues[index] = output.rp;
+                if (output.ip != 0.0) {
+                    if (imagValues == null) {
+                        imagValues = new double[count];
                     }
-                    array2[i] = res.ip;
+                    imagValues[index] = output.ip;
                 }
-                i++;
-                if (i >= num2) {
-                    if (i >= num) {
+                index++;
+                if (index >= columnEnd) {
+                    if (index >= count) {
                         break;
                     }
-                    num2 = num2 + rows;
-                    num3 = num3 + (a.Data.m_anr - rows);
-                    num4 = num4 + (b.Data.m_anr - rows);
+                    columnEnd = columnEnd + rows;
+                    offset = offset + (a.Data.m_anr - rows);
+                    offsetB = offsetB + (b.Data.m_anr - rows);
                 }
             }
         }
-        return new Mcd.MatVal(array, array2, rows, num / rows);
+        return new Mcd.MatVal(realValues, imagValues, rows, count / rows);
     }
 }
