@@ -7,7 +7,7 @@ internal partial class Module1
 		double rp = a.rp;
 		if (Math.Abs(rp) > 1000000000000.0)
 		{
-			global::Mpl.Run.AppException.Raise("overflow", uint.MaxValue);
+			Mpl.Run.AppException.Raise("overflow", uint.MaxValue);
 		}
 		double ip = a.ip;
 		if (ip != 0.0)
@@ -42,7 +42,7 @@ internal partial class Module1
 		// An infinite part is reported here; a NaN result is not caught by this test.
 		if (double.IsInfinity(result.Data.ip) || double.IsInfinity(result.Data.rp))
 		{
-			global::Mpl.Run.AppException.Raise("floating point error");
+			Mpl.Run.AppException.Raise("floating point error");
 		}
 		return result;
 	}
@@ -84,12 +84,12 @@ internal partial class Module1
 					Mcd.MatVal vector = element as Mcd.MatVal;
 					if ((object)vector == null)
 					{
-						global::Mpl.Run.AppException.Raise("must be a scalar or a vector", 1u);
+						Mpl.Run.AppException.Raise("must be a scalar or a vector", 1u);
 						return result;
 					}
 					if (vector.Data.m_cols != 1)
 					{
-						global::Mpl.Run.AppException.Raise("must be vector", 1u);
+						Mpl.Run.AppException.Raise("must be vector", 1u);
 						return result;
 					}
 					// Recursion, so a nested vector may itself hold further nested values.
@@ -128,7 +128,7 @@ internal partial class Module1
 				double rp = output.rp;
 				if (double.IsInfinity(ip) || double.IsInfinity(rp))
 				{
-					global::Mpl.Run.AppException.Raise("floating point error");
+					Mpl.Run.AppException.Raise("floating point error");
 				}
 				realValues[index] = rp;
 				// The imaginary array is created only once some result has a nonzero imaginary
@@ -174,7 +174,7 @@ internal partial class Module1
 				double output = Math.Cosh(input);
 				if (double.IsInfinity(output))
 				{
-					global::Mpl.Run.AppException.Raise("floating point error");
+					Mpl.Run.AppException.Raise("floating point error");
 				}
 				values[index] = output;
 				index++;
@@ -198,7 +198,7 @@ internal partial class Module1
 		// angle reduction done inside Sin and Cos has no meaning left.
 		if (Math.Abs(rp) > 1000000000000.0)
 		{
-			global::Mpl.Run.AppException.Raise("significance lost", uint.MaxValue);
+			Mpl.Run.AppException.Raise("significance lost", uint.MaxValue);
 		}
 		double ip = a.ip;
 		if (ip == 0.0)
@@ -259,7 +259,7 @@ internal partial class Module1
 			// = n*pi; this is reported instead of dividing.
 			if (denominator == 0.0)
 			{
-				global::Mpl.Run.AppException.Raise("overflow", uint.MaxValue);
+				Mpl.Run.AppException.Raise("overflow", uint.MaxValue);
 			}
 			res.rp = sine / denominator;
 			res.ip = negativeSinh / denominator;
@@ -271,12 +271,12 @@ internal partial class Module1
 		// pole (x = 0) is reported instead of dividing.
 		if (Math.Abs(x) > 1000000000000.0)
 		{
-			global::Mpl.Run.AppException.Raise("significance lost", uint.MaxValue);
+			Mpl.Run.AppException.Raise("significance lost", uint.MaxValue);
 		}
 		double sine = Math.Sin(x);
 		if (sine == 0.0)
 		{
-			global::Mpl.Run.AppException.Raise("overflow", uint.MaxValue);
+			Mpl.Run.AppException.Raise("overflow", uint.MaxValue);
 		}
 		return Math.Cos(x) / sine;
 	}
@@ -289,7 +289,7 @@ internal partial class Module1
 		Module1.mccot(ref result.Data, ref a.Data);
 		if (double.IsInfinity(result.Data.ip) || double.IsInfinity(result.Data.rp))
 		{
-			global::Mpl.Run.AppException.Raise("floating point error");
+			Mpl.Run.AppException.Raise("floating point error");
 		}
 		return result;
 	}
@@ -326,12 +326,12 @@ internal partial class Module1
 					Mcd.MatVal vector = element as Mcd.MatVal;
 					if ((object)vector == null)
 					{
-						global::Mpl.Run.AppException.Raise("must be a scalar or a vector", 1u);
+						Mpl.Run.AppException.Raise("must be a scalar or a vector", 1u);
 						return result;
 					}
 					if (vector.Data.m_cols != 1)
 					{
-						global::Mpl.Run.AppException.Raise("must be vector", 1u);
+						Mpl.Run.AppException.Raise("must be vector", 1u);
 						return result;
 					}
 					value = Module1.CotMatrix(vector);
@@ -366,7 +366,7 @@ internal partial class Module1
 				double rp = output.rp;
 				if (double.IsInfinity(ip) || double.IsInfinity(rp))
 				{
-					global::Mpl.Run.AppException.Raise("floating point error");
+					Mpl.Run.AppException.Raise("floating point error");
 				}
 				realValues[index] = rp;
 				if (ip != 0.0)
@@ -409,7 +409,7 @@ internal partial class Module1
 				double output = Module1.mccot(input);
 				if (double.IsInfinity(output))
 				{
-					global::Mpl.Run.AppException.Raise("floating point error");
+					Mpl.Run.AppException.Raise("floating point error");
 				}
 				values[index] = output;
 				index++;
@@ -462,7 +462,7 @@ internal partial class Module1
 		{
 			// Zero is the only pole on the real axis. It is raised here so that the result is
 			// never written.
-			global::Mpl.Run.AppException.Raise("singularity", uint.MaxValue);
+			Mpl.Run.AppException.Raise("singularity", uint.MaxValue);
 			return;
 		}
 		res.rp = real;
@@ -477,7 +477,7 @@ internal partial class Module1
 		Module1.mccoth(ref result.Data, ref a.Data);
 		if (double.IsInfinity(result.Data.ip) || double.IsInfinity(result.Data.rp))
 		{
-			global::Mpl.Run.AppException.Raise("floating point error");
+			Mpl.Run.AppException.Raise("floating point error");
 		}
 		return result;
 	}
@@ -514,12 +514,12 @@ internal partial class Module1
 					Mcd.MatVal vector = element as Mcd.MatVal;
 					if ((object)vector == null)
 					{
-						global::Mpl.Run.AppException.Raise("must be a scalar or a vector", 1u);
+						Mpl.Run.AppException.Raise("must be a scalar or a vector", 1u);
 						return result;
 					}
 					if (vector.Data.m_cols != 1)
 					{
-						global::Mpl.Run.AppException.Raise("must be vector", 1u);
+						Mpl.Run.AppException.Raise("must be vector", 1u);
 						return result;
 					}
 					value = Module1.CothMatrix(vector);
@@ -554,7 +554,7 @@ internal partial class Module1
 				double rp = output.rp;
 				if (double.IsInfinity(ip) || double.IsInfinity(rp))
 				{
-					global::Mpl.Run.AppException.Raise("floating point error");
+					Mpl.Run.AppException.Raise("floating point error");
 				}
 				realValues[index] = rp;
 				if (ip != 0.0)
@@ -597,7 +597,7 @@ internal partial class Module1
 				double output = 1.0 / Module1.tanh(input);
 				if (double.IsInfinity(output))
 				{
-					global::Mpl.Run.AppException.Raise("floating point error");
+					Mpl.Run.AppException.Raise("floating point error");
 				}
 				values[index] = output;
 				index++;
@@ -630,7 +630,7 @@ internal partial class Module1
 		// too few digits for sin.
 		if (rp != 0.0 && Math.Abs(rp) > 1000000000000.0)
 		{
-			global::Mpl.Run.AppException.Raise("significance lost", uint.MaxValue);
+			Mpl.Run.AppException.Raise("significance lost", uint.MaxValue);
 		}
 		Mcd.num_val magnitude = default(Mcd.num_val);
 		Module1.mcabs(ref magnitude, ref a);
@@ -638,7 +638,7 @@ internal partial class Module1
 		// multiples of pi cannot be represented exactly.
 		if (magnitude.rp == 0.0)
 		{
-			global::Mpl.Run.AppException.Raise("singularity", uint.MaxValue);
+			Mpl.Run.AppException.Raise("singularity", uint.MaxValue);
 		}
 		// The imaginary part is read again from the input, because the early return above kept
 		// only the large case.
@@ -672,7 +672,7 @@ internal partial class Module1
 		Module1.mccsc(ref result.Data, ref a.Data);
 		if (double.IsInfinity(result.Data.ip) || double.IsInfinity(result.Data.rp))
 		{
-			global::Mpl.Run.AppException.Raise("floating point error");
+			Mpl.Run.AppException.Raise("floating point error");
 		}
 		return result;
 	}
@@ -709,12 +709,12 @@ internal partial class Module1
 					Mcd.MatVal vector = element as Mcd.MatVal;
 					if ((object)vector == null)
 					{
-						global::Mpl.Run.AppException.Raise("must be a scalar or a vector", 1u);
+						Mpl.Run.AppException.Raise("must be a scalar or a vector", 1u);
 						return result;
 					}
 					if (vector.Data.m_cols != 1)
 					{
-						global::Mpl.Run.AppException.Raise("must be vector", 1u);
+						Mpl.Run.AppException.Raise("must be vector", 1u);
 						return result;
 					}
 					value = Module1.CscMatrix(vector);
@@ -749,7 +749,7 @@ internal partial class Module1
 				double rp = output.rp;
 				if (double.IsInfinity(ip) || double.IsInfinity(rp))
 				{
-					global::Mpl.Run.AppException.Raise("floating point error");
+					Mpl.Run.AppException.Raise("floating point error");
 				}
 				realValues[index] = rp;
 				if (ip != 0.0)
@@ -793,18 +793,18 @@ internal partial class Module1
 				// either error the loop breaks, leaving the remaining values at zero.
 				if (Math.Abs(input) > 1000000000000.0)
 				{
-					global::Mpl.Run.AppException.Raise("significance lost", uint.MaxValue);
+					Mpl.Run.AppException.Raise("significance lost", uint.MaxValue);
 					break;
 				}
 				if (input == 0.0)
 				{
-					global::Mpl.Run.AppException.Raise("singularity", uint.MaxValue);
+					Mpl.Run.AppException.Raise("singularity", uint.MaxValue);
 					break;
 				}
 				double output = 1.0 / Math.Sin(input);
 				if (double.IsInfinity(output))
 				{
-					global::Mpl.Run.AppException.Raise("floating point error");
+					Mpl.Run.AppException.Raise("floating point error");
 				}
 				values[index] = output;
 				index++;
@@ -838,7 +838,7 @@ internal partial class Module1
 		{
 			if (rp == 0.0)
 			{
-				global::Mpl.Run.AppException.Raise("singularity", uint.MaxValue);
+				Mpl.Run.AppException.Raise("singularity", uint.MaxValue);
 			}
 			real = 1.0 / Module1.sinh(rp);
 			imag = 0.0;
@@ -850,7 +850,7 @@ internal partial class Module1
 			// sine itself comes out as zero.
 			if (sinImag == 0.0)
 			{
-				global::Mpl.Run.AppException.Raise("singularity", uint.MaxValue);
+				Mpl.Run.AppException.Raise("singularity", uint.MaxValue);
 			}
 			real = 0.0;
 			imag = -1.0 / sinImag;
@@ -872,7 +872,7 @@ internal partial class Module1
 	{
 		if (y == 0.0)
 		{
-			global::Mpl.Run.AppException.Raise("singularity", uint.MaxValue);
+			Mpl.Run.AppException.Raise("singularity", uint.MaxValue);
 		}
 		return 1.0 / Module1.sinh(y);
 	}
@@ -885,7 +885,7 @@ internal partial class Module1
 		Module1.mccsch(ref result.Data, ref a.Data);
 		if (double.IsInfinity(result.Data.ip) || double.IsInfinity(result.Data.rp))
 		{
-			global::Mpl.Run.AppException.Raise("floating point error");
+			Mpl.Run.AppException.Raise("floating point error");
 		}
 		return result;
 	}
@@ -922,12 +922,12 @@ internal partial class Module1
 					Mcd.MatVal vector = element as Mcd.MatVal;
 					if ((object)vector == null)
 					{
-						global::Mpl.Run.AppException.Raise("must be a scalar or a vector", 1u);
+						Mpl.Run.AppException.Raise("must be a scalar or a vector", 1u);
 						return result;
 					}
 					if (vector.Data.m_cols != 1)
 					{
-						global::Mpl.Run.AppException.Raise("must be vector", 1u);
+						Mpl.Run.AppException.Raise("must be vector", 1u);
 						return result;
 					}
 					value = Module1.CschMatrix(vector);
@@ -962,7 +962,7 @@ internal partial class Module1
 				double rp = output.rp;
 				if (double.IsInfinity(ip) || double.IsInfinity(rp))
 				{
-					global::Mpl.Run.AppException.Raise("floating point error");
+					Mpl.Run.AppException.Raise("floating point error");
 				}
 				realValues[index] = rp;
 				if (ip != 0.0)
@@ -1005,7 +1005,7 @@ internal partial class Module1
 				double output = Module1.mccsch(input);
 				if (double.IsInfinity(output))
 				{
-					global::Mpl.Run.AppException.Raise("floating point error");
+					Mpl.Run.AppException.Raise("floating point error");
 				}
 				values[index] = output;
 				index++;
@@ -1049,7 +1049,7 @@ internal partial class Module1
 		Module1.mccsign(ref result.Data, ref a.Data);
 		if (double.IsInfinity(result.Data.ip) || double.IsInfinity(result.Data.rp))
 		{
-			global::Mpl.Run.AppException.Raise("floating point error");
+			Mpl.Run.AppException.Raise("floating point error");
 		}
 		return result;
 	}
@@ -1084,12 +1084,12 @@ internal partial class Module1
 					Mcd.MatVal vector = element as Mcd.MatVal;
 					if ((object)vector == null)
 					{
-						global::Mpl.Run.AppException.Raise("must be a scalar or a vector", 1u);
+						Mpl.Run.AppException.Raise("must be a scalar or a vector", 1u);
 						return result;
 					}
 					if (vector.Data.m_cols != 1)
 					{
-						global::Mpl.Run.AppException.Raise("must be vector", 1u);
+						Mpl.Run.AppException.Raise("must be vector", 1u);
 						return result;
 					}
 					value = Module1.CsignMatrix(vector);
