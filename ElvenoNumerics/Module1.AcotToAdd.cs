@@ -5,8 +5,8 @@ using Mpl.Run;
 internal partial class Module1
 {
     /// <summary>
-    /// Walks a nested matrix column by column, mapping scalars through AcotScalar and column vectors
-    /// through AcotMatrix. Cells of any other kind raise an error.
+    /// Walks a nested matrix column by column, mapping scalars through AcotScalar and column
+    /// vectors through AcotMatrix. Cells of any other kind raise an error.
     /// </summary>
     internal static MatVal AcotNested(MatVal x)
     {
@@ -61,8 +61,8 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Complex-element loop over a strided buffer using AcotValue. It has the same column skip and the
-    /// same lazy imaginary array as AcothComplex.
+    /// Complex-element loop over a strided buffer using AcotValue. It has the same column skip and
+    /// the same lazy imaginary array as AcothComplex.
     /// </summary>
     internal static MatVal AcotComplex(MatVal x)
     {
@@ -112,8 +112,8 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Real-input loop using AcotValue that keeps only the real part of each result. The output never has
-    /// an imaginary array, and only an infinite real part is checked.
+    /// Real-input loop using AcotValue that keeps only the real part of each result. The output
+    /// never has an imaginary array, and only an infinite real part is checked.
     /// </summary>
     internal static MatVal AcotReal(MatVal x)
     {
@@ -264,8 +264,9 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Matrix acoth. Nested matrices go through AcothNested element by element. Flat matrices pick the
-    /// real-only loop (AcothReal) or the complex loop (AcothComplex) depending on whether an imaginary array exists.
+    /// Matrix acoth. Nested matrices go through AcothNested element by element. Flat matrices pick
+    /// the real-only loop (AcothReal) or the complex loop (AcothComplex) depending on whether an
+    /// imaginary array exists.
     /// </summary>
     internal static MatVal AcothMatrix(MatVal mx)
     {
@@ -297,9 +298,9 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Applies acoth to each cell of a nested matrix, column by column. Scalars go to AcothScalar and column
-    /// vectors recurse through AcothMatrix. Any other cell raises an error, and the partly filled result is
-    /// returned if Raise comes back.
+    /// Applies acoth to each cell of a nested matrix, column by column. Scalars go to AcothScalar
+    /// and column vectors recurse through AcothMatrix. Any other cell raises an error, and the
+    /// partly filled result is returned if Raise comes back.
     /// </summary>
     internal static MatVal AcothNested(MatVal x)
     {
@@ -497,8 +498,8 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Matrix acsc. This follows the same dispatch as AcothMatrix: nested matrices go to AcscNested, real-only
-    /// matrices to AcscReal, complex matrices to AcscComplex.
+    /// Matrix acsc. This follows the same dispatch as AcothMatrix: nested matrices go to
+    /// AcscNested, real-only matrices to AcscReal, complex matrices to AcscComplex.
     /// </summary>
     internal static MatVal AcscMatrix(MatVal mx)
     {
@@ -734,7 +735,8 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Matrix acsch. Nested matrices go to AcschNested, real-only matrices to AcschReal, complex matrices to AcschComplex.
+    /// Matrix acsch. Nested matrices go to AcschNested, real-only matrices to AcschReal, complex
+    /// matrices to AcschComplex.
     /// </summary>
     internal static MatVal AcschMatrix(MatVal mx)
     {
@@ -971,9 +973,9 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Matrix plus scalar. This chooses a loop by operand shape: nested matrices go to AddMatrixScalarNested; a real
-    /// matrix with a real scalar uses AddMatrixScalarReal so the result stays real-only; a complex scalar or a
-    /// complex matrix uses AddMatrixScalarComplex.
+    /// Matrix plus scalar. This chooses a loop by operand shape: nested matrices go to
+    /// AddMatrixScalarNested; a real matrix with a real scalar uses AddMatrixScalarReal so the
+    /// result stays real-only; a complex scalar or a complex matrix uses AddMatrixScalarComplex.
     /// </summary>
     internal static MatVal AddMatrixScalar(MatVal a, NumVal b)
     {
@@ -1013,8 +1015,8 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// The same dispatch as AddMatrixScalar, for the operand order where the scalar is the other side. Dim.Eq
-    /// receives the scalar's unit first.
+    /// The same dispatch as AddMatrixScalar, for the operand order where the scalar is the other
+    /// side. Dim.Eq receives the scalar's unit first.
     /// </summary>
     internal static MatVal AddScalarMatrix(MatVal a, NumVal b)
     {
@@ -1068,8 +1070,9 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Adds a scalar to every cell of a nested matrix. Each cell may itself be a scalar (AddScalars) or a
-    /// matrix (AddMatrices). A cell that is neither raises an error tagged as argument 1.
+    /// Adds a scalar to every cell of a nested matrix. Each cell may itself be a scalar
+    /// (AddScalars) or a matrix (AddMatrixScalar). A cell that is neither raises an error tagged as
+    /// argument 1.
     /// </summary>
     internal static MatVal AddMatrixScalarNested(MatVal a, NumVal b)
     {
@@ -1149,8 +1152,9 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// This is the nested counterpart used by AddScalarMatrix. Scalar cells use AddScalars(b, a), and matrix cells recurse
-    /// through AddScalarMatrix, so the argument numbers in the errors are swapped relative to AddMatrixScalarNested.
+    /// This is the nested counterpart used by AddScalarMatrix. Scalar cells use AddScalars(b, a),
+    /// and matrix cells recurse through AddScalarMatrix, so the argument numbers in the errors are
+    /// swapped relative to AddMatrixScalarNested.
     /// </summary>
     internal static MatVal AddScalarMatrixNested(MatVal a, NumVal b)
     {
@@ -1278,9 +1282,9 @@ internal partial class Module1
 
     /// <summary>
     /// Complex inverse hyperbolic tangent, principal branch: atanh(a) = 0.5*log((1+a)/(1-a)). The
-    /// real part is 0.5*atanh(2x/(1+|a|^2)) away from +-1 and the log of |1+a|^2/|1-a|^2 near them, so
-    /// both small and near-singular operands keep their precision. A real a in (-1, 1) gives a real
-    /// result; a real |a| > 1 gives +pi/2 as the imaginary part.
+    /// real part is 0.5*atanh(2x/(1+|a|^2)) away from +-1 and the log of |1+a|^2/|1-a|^2 near them,
+    /// so both small and near-singular operands keep their precision. A real a in (-1, 1) gives a
+    /// real result; a real |a| > 1 gives +pi/2 as the imaginary part.
     /// </summary>
     internal static void mcatanh(ref num_val r, ref num_val a)
     {
@@ -1472,8 +1476,8 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Element-wise sum where at least one side is complex, walked as in AddMatricesReal. A side with no m_iarr
-    /// reads as imaginary parts of 0.
+    /// Element-wise sum where at least one side is complex, walked as in AddMatricesReal. A side
+    /// with no m_iarr reads as imaginary parts of 0.
     /// </summary>
     internal static MatVal AddMatricesComplex(MatVal a, MatVal b)
     {
@@ -1524,8 +1528,9 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Adds two equal-size matrices cell by cell when either is nested. A scalar cell of a meeting a
-    /// matrix cell of b goes through AddScalarMatrix, so the result stays a + b with a's unit first.
+    /// Adds two equal-size matrices cell by cell when either is nested. A scalar cell of a meeting
+    /// a matrix cell of b goes through AddScalarMatrix, so the result stays a + b with a's unit
+    /// first.
     /// </summary>
     internal static MatVal AddMatricesNested(MatVal a, MatVal b)
     {

@@ -79,8 +79,8 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Real-only counterpart of the loop above: each element goes through mcsinc, with the same column
-    /// stride and infinity check. The result has no imaginary part.
+    /// Real-only counterpart of the loop above: each element goes through mcsinc, with the same
+    /// column stride and infinity check. The result has no imaginary part.
     /// </summary>
     internal static MatVal SincReal(MatVal x)
     {
@@ -189,8 +189,8 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Walks a nested array column by column. Scalars are mapped with SinhScalar and inner column vectors
-    /// recurse through SinhMatrix; anything else raises an error tagged with argument 1.
+    /// Walks a nested array column by column. Scalars are mapped with SinhScalar and inner column
+    /// vectors recurse through SinhMatrix; anything else raises an error tagged with argument 1.
     /// </summary>
     internal static MatVal SinhNested(MatVal x)
     {
@@ -777,8 +777,8 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Same dispatch as SubtractMatrixScalar, but with the operands swapped. In the nested walks it is called when
-    /// the scalar belongs to the left operand, so the scalar is the minuend.
+    /// Same dispatch as SubtractMatrixScalar, but with the operands swapped. In the nested walks it
+    /// is called when the scalar belongs to the left operand, so the scalar is the minuend.
     /// </summary>
     internal static MatVal SubtractScalarMatrix(MatVal a, NumVal b)
     {
@@ -833,34 +833,34 @@ internal partial class Module1
                     if (scalarB != null) value = SubtractScalars(scalar, scalarB);
                     else
                     {
-                        var vectorB = (object)b as MatVal;
-                        if (vectorB == null)
+                        var matrixB = (object)b as MatVal;
+                        if (matrixB == null)
                         {
                             AppException.Raise("must be a scalar or a matrix", 2u);
                             return result;
                         }
-                        value = SubtractScalarMatrix(vectorB, scalar);
+                        value = SubtractScalarMatrix(matrixB, scalar);
                     }
                 }
                 else
                 {
-                    var vector = element as MatVal;
-                    if (vector == null)
+                    var matrix = element as MatVal;
+                    if (matrix == null)
                     {
                         AppException.Raise("must be a scalar or a matrix", 1u);
                         return result;
                     }
                     var scalarB = b as NumVal;
-                    if (scalarB != null) value = SubtractMatrixScalar(vector, scalarB);
+                    if (scalarB != null) value = SubtractMatrixScalar(matrix, scalarB);
                     else
                     {
-                        var vectorB = (object)b as MatVal;
-                        if (vectorB == null)
+                        var matrixB = (object)b as MatVal;
+                        if (matrixB == null)
                         {
                             AppException.Raise("must be a scalar or a matrix", 2u);
                             return result;
                         }
-                        value = SubtractMatrices(vector, vectorB);
+                        value = SubtractMatrices(matrix, matrixB);
                     }
                 }
                 result.set___nd4735e3a265e16eee03f5971(row, col, value);
@@ -870,8 +870,9 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Mirror of SubtractMatrixScalarNested for the swapped operand order. Error tags 1 and 2 are exchanged accordingly,
-    /// and SubtractScalarsSwapped and SubtractMatrixScalar are used in place of SubtractScalars and SubtractScalarMatrix.
+    /// Mirror of SubtractMatrixScalarNested for the swapped operand order. Error tags 1 and 2 are
+    /// exchanged accordingly, and SubtractScalarsSwapped and SubtractMatrixScalar are used in place
+    /// of SubtractScalars and SubtractScalarMatrix.
     /// </summary>
     internal static MatVal SubtractScalarMatrixNested(MatVal a, NumVal b)
     {
@@ -890,34 +891,34 @@ internal partial class Module1
                     if (scalarB != null) value = SubtractScalarsSwapped(scalar, scalarB);
                     else
                     {
-                        var vectorB = (object)b as MatVal;
-                        if (vectorB == null)
+                        var matrixB = (object)b as MatVal;
+                        if (matrixB == null)
                         {
                             AppException.Raise("must be a scalar or a matrix", 1u);
                             return result;
                         }
-                        value = SubtractMatrixScalar(vectorB, scalar);
+                        value = SubtractMatrixScalar(matrixB, scalar);
                     }
                 }
                 else
                 {
-                    var vector = element as MatVal;
-                    if (vector == null)
+                    var matrix = element as MatVal;
+                    if (matrix == null)
                     {
                         AppException.Raise("must be a scalar or a matrix", 2u);
                         return result;
                     }
                     var scalarB = b as NumVal;
-                    if (scalarB != null) value = SubtractScalarMatrix(vector, scalarB);
+                    if (scalarB != null) value = SubtractScalarMatrix(matrix, scalarB);
                     else
                     {
-                        var vectorB = (object)b as MatVal;
-                        if (vectorB == null)
+                        var matrixB = (object)b as MatVal;
+                        if (matrixB == null)
                         {
                             AppException.Raise("must be a scalar or a matrix", 1u);
                             return result;
                         }
-                        value = SubtractMatrices(vectorB, vector);
+                        value = SubtractMatrices(matrixB, matrix);
                     }
                 }
                 result.set___nd4735e3a265e16eee03f5971(row, col, value);
@@ -928,7 +929,8 @@ internal partial class Module1
 
     /// <summary>
     /// Flat arrays take the real loop when neither operand carries an imaginary array, else the
-    /// complex one. If either array is nested, the element-wise walk in SubtractMatricesNested is used instead.
+    /// complex one. If either array is nested, the element-wise walk in SubtractMatricesNested is
+    /// used instead.
     /// </summary>
     internal static MatVal SubtractSameSize(MatVal a, MatVal b)
     {
@@ -980,36 +982,36 @@ internal partial class Module1
                     if (scalarB != null) value = SubtractScalars(scalar, scalarB);
                     else
                     {
-                        var vectorB = elementB as MatVal;
-                        if (vectorB == null)
+                        var matrixB = elementB as MatVal;
+                        if (matrixB == null)
                         {
                             AppException.Raise("must be a scalar or a matrix", 2u);
                             return result;
                         }
-                        // The scalar comes from a and the matrix from b, so the swapped-order SubtractScalarMatrix
-                        // keeps the result equal to a - b.
-                        value = SubtractScalarMatrix(vectorB, scalar);
+                        // The scalar comes from a and the matrix from b, so the swapped-order
+                        // SubtractScalarMatrix keeps the result equal to a - b.
+                        value = SubtractScalarMatrix(matrixB, scalar);
                     }
                 }
                 else
                 {
-                    var vector = element as MatVal;
-                    if (vector == null)
+                    var matrix = element as MatVal;
+                    if (matrix == null)
                     {
                         AppException.Raise("must be a scalar or a matrix", 1u);
                         return result;
                     }
                     var scalarB = elementB as NumVal;
-                    if (scalarB != null) value = SubtractMatrixScalar(vector, scalarB);
+                    if (scalarB != null) value = SubtractMatrixScalar(matrix, scalarB);
                     else
                     {
-                        var vectorB = elementB as MatVal;
-                        if (vectorB == null)
+                        var matrixB = elementB as MatVal;
+                        if (matrixB == null)
                         {
                             AppException.Raise("must be a scalar or a matrix", 2u);
                             return result;
                         }
-                        value = SubtractMatrices(vector, vectorB);
+                        value = SubtractMatrices(matrix, matrixB);
                     }
                 }
                 result.set___nd4735e3a265e16eee03f5971(row, col, value);
@@ -1080,7 +1082,8 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Loops of SubtractMatrixScalar (a - b) and SubtractScalarMatrix (b - a) for a flat array a and a scalar b.
+    /// Loops of SubtractMatrixScalar (a - b) and SubtractScalarMatrix (b - a) for a flat array a
+    /// and a scalar b.
     /// </summary>
     internal static MatVal SubtractMatrixScalarReal(MatVal a, ref num_val b)
     {
@@ -1237,7 +1240,8 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Loops of SubtractSameSize: a - b for flat arrays of equal size, each walked with its own offset and stride.
+    /// Loops of SubtractSameSize: a - b for flat arrays of equal size, each walked with its own
+    /// offset and stride.
     /// </summary>
     internal static MatVal SubtractMatricesReal(MatVal a, MatVal b)
     {

@@ -18,8 +18,8 @@ internal partial class Module1 {
     }
 
     /// <summary>
-    /// Unary truncation of a matrix. A matrix with nested elements goes to TruncNested, which recurses
-    /// element by element.
+    /// Unary truncation of a matrix. A matrix with nested elements goes to TruncNested, which
+    /// recurses element by element.
     /// </summary>
     internal static Mcd.MatVal TruncMatrix(Mcd.MatVal mx)
     {
@@ -77,8 +77,8 @@ internal partial class Module1 {
     }
 
     /// <summary>
-    /// Mirror of TruncMatrixScalar with the operand roles swapped for the unit check and the kernels. The
-    /// scalar's Dim is taken as the first argument.
+    /// Mirror of TruncMatrixScalar with the operand roles swapped for the unit check and the
+    /// kernels. The scalar's Dim is taken as the first argument.
     /// </summary>
     internal static Mcd.MatVal TruncScalarMatrix(Mcd.MatVal a, Mcd.NumVal b)
     {
@@ -214,8 +214,9 @@ internal partial class Module1 {
     }
 
     /// <summary>
-    /// Element-wise truncation of matrix a by matrix b. Nested arrays go to TruncFuzzyMatricesNested; flat arrays pick
-    /// the real kernel when neither operand carries an imaginary array, else the complex one.
+    /// Element-wise truncation of matrix a by matrix b. Nested arrays go to
+    /// TruncFuzzyMatricesNested; flat arrays pick the real kernel when neither operand carries an
+    /// imaginary array, else the complex one.
     /// </summary>
     internal static Mcd.MatVal TruncFuzzyMatrices(Mcd.MatVal a, Mcd.MatVal b)
     {
@@ -251,8 +252,8 @@ internal partial class Module1 {
 
     /// <summary>
     /// Walks a nested matrix cell by cell. A scalar cell is truncated directly and a vector cell
-    /// recurses into TruncMatrix. Any other cell, or a matrix with more than one column, raises an error,
-    /// and the partly filled result is returned.
+    /// recurses into TruncMatrix. Any other cell, or a matrix with more than one column, raises an
+    /// error, and the partly filled result is returned.
     /// </summary>
     internal static Mcd.MatVal TruncNested(Mcd.MatVal x)
     {
@@ -575,8 +576,8 @@ internal partial class Module1 {
 
     internal static Mcd.MatVal TruncFuzzyComplex(Mcd.MatVal x)
     {
-        // This is the same strided walk as TruncComplex, but it always uses mctruncFuzzy and ignores
-        // strict_comparisons.
+        // This is the same strided walk as TruncComplex, but it always uses mctruncFuzzy and
+        // ignores strict_comparisons.
         int rows = x.Data.m_rows;
         int cols = x.Data.m_cols;
         int count = cols * rows;
@@ -621,8 +622,8 @@ internal partial class Module1 {
     }
 
     /// <summary>
-    /// Nested walk like TruncMatrixScalarNested for the fuzzy scalar variant. A matrix-matrix cell goes through TruncFuzzyVectors's
-    /// vector checks.
+    /// Nested walk like TruncMatrixScalarNested for the fuzzy scalar variant. A matrix-matrix cell
+    /// goes through TruncFuzzyVectors's vector checks.
     /// </summary>
     internal static Mcd.MatVal TruncFuzzyMatrixScalarNested(Mcd.MatVal a, Mcd.NumVal b)
     {
@@ -730,8 +731,8 @@ internal partial class Module1 {
     }
 
     /// <summary>
-    /// Nested pairwise walk like TruncMatricesNested for the fuzzy matrix variant. A vector-vector cell is
-    /// validated by TruncFuzzyVectors.
+    /// Nested pairwise walk like TruncMatricesNested for the fuzzy matrix variant. A vector-vector
+    /// cell is validated by TruncFuzzyVectors.
     /// </summary>
     internal static Mcd.MatVal TruncFuzzyMatricesNested(Mcd.MatVal a, Mcd.MatVal b)
     {
@@ -794,8 +795,8 @@ internal partial class Module1 {
 
     internal static Mcd.MatVal TruncReal(Mcd.MatVal x)
     {
-        // Real-only counterpart of TruncComplex: it reads one array with the same m_offset/m_anr stride,
-        // and the result never has an imaginary part.
+        // Real-only counterpart of TruncComplex: it reads one array with the same m_offset/m_anr
+        // stride, and the result never has an imaginary part.
         int rows = x.Data.m_rows;
         int cols = x.Data.m_cols;
         int count = cols * rows;
@@ -829,8 +830,8 @@ internal partial class Module1 {
 
     internal static Mcd.MatVal TruncFuzzyReal(Mcd.MatVal x)
     {
-        // Real-only strided walk like TruncReal, but it calls mctruncFuzzy directly, so strict mode has
-        // no effect here.
+        // Real-only strided walk like TruncReal, but it calls mctruncFuzzy directly, so strict mode
+        // has no effect here.
         int rows = x.Data.m_rows;
         int cols = x.Data.m_cols;
         int count = cols * rows;
@@ -941,8 +942,8 @@ internal partial class Module1 {
     }
 
     /// <summary>
-    /// Checks that a is single-column and then delegates to TruncMatrixScalar. The error is reported against
-    /// argument 2.
+    /// Checks that a is single-column and then delegates to TruncMatrixScalar. The error is
+    /// reported against argument 2.
     /// </summary>
     internal static Mcd.MatVal TruncScalarVectorSwapped(Mcd.MatVal a, Mcd.NumVal b)
     {
@@ -953,8 +954,8 @@ internal partial class Module1 {
     }
 
     /// <summary>
-    /// Both arguments must be single-column vectors with matching row counts; then TruncMatrices gives
-    /// trunc(b_ij, a_ij).
+    /// Both arguments must be single-column vectors with matching row counts; then TruncMatrices
+    /// gives trunc(b_ij, a_ij).
     /// </summary>
     internal static Mcd.MatVal TruncVectorsSwapped(Mcd.MatVal a, Mcd.MatVal b)
     {
@@ -971,7 +972,8 @@ internal partial class Module1 {
     }
 
     /// <summary>
-    /// Same as TruncScalarsSwapped, but it always uses the fuzzy comparison whatever strict_comparisons says.
+    /// Same as TruncScalarsSwapped, but it always uses the fuzzy comparison whatever
+    /// strict_comparisons says.
     /// </summary>
     internal static Mcd.NumVal TruncFuzzyScalarsSwapped(Mcd.NumVal a, Mcd.NumVal b)
     {
@@ -997,7 +999,8 @@ internal partial class Module1 {
     }
 
     /// <summary>
-    /// Checks that a is single-column and then delegates to TruncFuzzyMatrixScalar, reporting argument 2.
+    /// Checks that a is single-column and then delegates to TruncFuzzyMatrixScalar, reporting
+    /// argument 2.
     /// </summary>
     internal static Mcd.MatVal TruncFuzzyScalarVectorSwapped(Mcd.MatVal a, Mcd.NumVal b)
     {
@@ -1008,7 +1011,8 @@ internal partial class Module1 {
     }
 
     /// <summary>
-    /// Same validation as TruncVectorsSwapped, then TruncFuzzyMatrices gives the fuzzy trunc(b_ij, a_ij).
+    /// Same validation as TruncVectorsSwapped, then TruncFuzzyMatrices gives the fuzzy trunc(b_ij,
+    /// a_ij).
     /// </summary>
     internal static Mcd.MatVal TruncFuzzyVectorsSwapped(Mcd.MatVal a, Mcd.MatVal b)
     {
@@ -1144,7 +1148,8 @@ internal partial class Module1 {
     }
 
     /// <summary>
-    /// Truncation of one real, strict or fuzzy by strict_comparisons, as TruncComplex does per part.
+    /// Truncation of one real, strict or fuzzy by strict_comparisons, as TruncComplex does per
+    /// part.
     /// </summary>
     internal static double mctrunc(double x)
     {
@@ -1192,7 +1197,8 @@ internal partial class Module1 {
     /// <summary>
     /// res = step * trunc(v / step), each part of the quotient cut strictly or fuzzily. The
     /// quotient comes from mcdiv, so for a real step and a real v it is exactly v.rp / step.rp: the
-    /// result equals TruncSwappedStrict's or TruncSwappedFuzzy's, with an imaginary part of 0. A zero step gives 0, as in mcFloor.
+    /// result equals TruncSwappedStrict's or TruncSwappedFuzzy's, with an imaginary part of 0. A
+    /// zero step gives 0, as in mcFloor.
     /// </summary>
     private static void mcTruncBy(ref Mcd.num_val res, ref Mcd.num_val v, ref Mcd.num_val step, bool strict)
     {
@@ -1277,8 +1283,9 @@ internal partial class Module1 {
     }
 
     /// <summary>
-    /// Strided walk like TruncReal over real a with real scalar b: trunc(a_ij, b), or trunc(b, a_ij)
-    /// when swap is set. strict picks TruncSwappedStrict, otherwise TruncSwappedFuzzy (both take the step first).
+    /// Strided walk like TruncReal over real a with real scalar b: trunc(a_ij, b), or trunc(b,
+    /// a_ij) when swap is set. strict picks TruncSwappedStrict, otherwise TruncSwappedFuzzy (both
+    /// take the step first).
     /// </summary>
     private static Mcd.MatVal mcTruncRealScalar(Mcd.MatVal a, double b, bool strict, bool swap)
     {
@@ -1315,8 +1322,8 @@ internal partial class Module1 {
     }
 
     /// <summary>
-    /// Strided walk like TruncComplex over a with scalar b: trunc(a_ij, b), or trunc(b, a_ij) when swap is
-    /// set. A real a (no imaginary array) reads as imaginary parts of 0.
+    /// Strided walk like TruncComplex over a with scalar b: trunc(a_ij, b), or trunc(b, a_ij) when
+    /// swap is set. A real a (no imaginary array) reads as imaginary parts of 0.
     /// </summary>
     private static Mcd.MatVal mcTruncCplxScalar(Mcd.MatVal a, ref Mcd.num_val b, bool strict, bool swap)
     {
